@@ -1,0 +1,12 @@
+/*
+ * Declares a class whose only member is an empty parameterless constructor.
+ */
+namespace BrariTix.Infrastructure.Adapters;
+
+public class DemoDocument
+{
+    public DemoDocument()
+    {
+        
+    }
+}

@@ -1,0 +1,5 @@
+namespace BrariTix.Infrastructure.Adapters.Messages;
+
+public sealed class CheckForUpdates
+{
+}

@@ -1,0 +1,8 @@
+using System.Collections.Immutable;
+
+namespace BrariTix.Infrastructure.Adapters.Messages;
+
+internal class CodeGenerationInitialized
+{
+
+}

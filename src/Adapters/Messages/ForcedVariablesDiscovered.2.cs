@@ -1,0 +1,7 @@
+using System.Collections.Immutable;
+
+namespace BrariTix.Infrastructure.Adapters.Messages;
+
+internal sealed class ForcedVariablesDiscovered
+{
+}

@@ -1,0 +1,8 @@
+/*
+ * Carries no data; the message type itself is the whole signal.
+ */
+namespace BrariTix.Infrastructure.Adapters.Messages;
+
+internal sealed class ForcedVariablesDiscovered
+{
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Collections.Immutable;
+using FunctionalProgramming;
+using BrariTix.Infrastructure.Adapters.ViewModels.ProjectTree;
+
+namespace BrariTix.Infrastructure.Adapters.Messages.ProjectTree;
+
+internal sealed class AddPouToTree
+{
+    internal AddPouToTree(Guid componentUId, Guid deviceUId, string text, ImmutableArray<ConnectableComponent> connectableComponents, Option<int> maxCount)
+	{
+		ComponentUId = componentUId;
+		DeviceUId = deviceUId;
+        Text = text;
+        ConnectableComponents = connectableComponents;
+        MaxCount = maxCount;
+	}
+
+    internal Guid ComponentUId { get; }
+    internal string Text { get; }
+    internal ImmutableArray<ConnectableComponent> ConnectableComponents { get; }
+    internal Option<int> MaxCount { get; }
+    internal Guid DeviceUId { get; }
+}

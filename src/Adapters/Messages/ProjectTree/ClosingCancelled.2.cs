@@ -1,0 +1,5 @@
+namespace BrariTix.Infrastructure.Adapters.Messages.ProjectTree;
+
+internal sealed class ClosingCancelled
+{
+}

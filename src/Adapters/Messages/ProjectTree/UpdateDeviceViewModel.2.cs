@@ -1,0 +1,6 @@
+namespace BrariTix.Infrastructure.Adapters.Messages.ProjectTree;
+
+public class UpdateDeviceViewModel(ConnectionStatus connectionStatus)
+{
+    public ConnectionStatus ConnectionStatus { get; } = connectionStatus;
+}

@@ -1,0 +1,9 @@
+/*
+ * Carries no data; the message type itself is the whole signal.
+ */
+namespace BrariTix.Infrastructure.Adapters.Messages.Targets
+{
+  internal class LoadTarget
+  {
+  }
+}

@@ -1,0 +1,19 @@
+/*
+ * Carries device target view models in an immutable array, so receivers cannot change the list
+ * that was sent.
+ */
+using System.Collections.Immutable;
+using BrariTix.Infrastructure.Adapters.ViewModels;
+
+namespace BrariTix.Infrastructure.Adapters.Messages.Targets
+{
+	internal sealed class UpdateTargetViewModels
+	{
+		internal UpdateTargetViewModels(ImmutableArray<DeviceTargetViewModel> devices)
+		{
+			Devices = devices;
+		}
+
+		internal ImmutableArray<DeviceTargetViewModel> Devices { get; }
+	}
+}

@@ -1,0 +1,59 @@
+using System;
+using Alta.Themes.Controls;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Data;
+using Avalonia.Data.Converters;
+using Avalonia.Markup.Xaml.MarkupExtensions;
+using Avalonia.Svg;
+
+namespace BrariTix.Infrastructure.Details.Views {
+    public partial class ProjectTreeView : UserControl {
+            private partial class XamlClosure_8 {
+                public static object Build_24(IServiceProvider serviceProvider) {
+                    var block = new EditableBlock();
+
+                    block.Bind(EditableBlock.CommitChangesCommandProperty, new Binding("DataContext.CommitChanges") {
+                        RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { Tree = TreeType.Logical, AncestorType = typeof(UserControl) },
+                        FallbackValue = "?"
+                    });
+                    block.Bind(EditableBlock.CancelChangesCommandProperty, new Binding("DataContext.CancelChanges") {
+                        RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { Tree = TreeType.Logical, AncestorType = typeof(UserControl) },
+                        FallbackValue = "?"
+                    });
+                    block.Bind(EditableBlock.CommandParameterProperty, new Binding("DataContext") {
+                        RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { Tree = TreeType.Logical, AncestorType = typeof(TreeViewItem) }
+                    });
+
+                    block.SetValue(EditableBlock.ImageProperty, new SvgImageExtension("../../Assets/ProjectTree_TcpServer.svg").ProvideValue(serviceProvider));
+
+                    block.Bind(EditableBlock.DisplayTextProperty, new Binding("DisplayText"));
+                    block.Bind(EditableBlock.ErrorMessageProperty, new Binding("ErrorMessage"));
+                    block.Bind(EditableBlock.IsEditingProperty, new Binding("IsEditing") { Mode = BindingMode.TwoWay });
+
+                    var textBox = new TextBox();
+                    block.EditableControl = textBox;
+                    textBox.Bind(TextBox.TextProperty, new Binding("DisplayText"));
+
+                    var panel = new StackPanel();
+                    block.OriginalControl = panel;
+                    panel.SetValue(StyledElement.ThemeProperty, new StaticResourceExtension("ControlWithTooltip").ProvideValue(serviceProvider));
+
+                    var border = new Border();
+                    panel.Children.Add(border);
+                    border.BindClass("WavyUnderlineError", new Binding("ErrorMessage") { Converter = StringConverters.IsNotNullOrEmpty }, null);
+
+                    var textBlock = new TextBlock();
+                    border.Child = textBlock;
+                    textBlock.Bind(TextBlock.TextProperty, new Binding("ErrorMessage"));
+
+                    var contextMenu = new ContextMenu();
+                    block.ContextMenu = contextMenu;
+                    contextMenu.BindClass("UnavailableComponent", new Binding("IsUnavailable"), null);
+                    contextMenu.Bind(ItemsControl.ItemsSourceProperty, new Binding("BasicCommands"));
+
+                    return block;
+                }
+            }
+    }
+}

@@ -1,0 +1,86 @@
+using System;
+using Alta.Themes.Controls;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Data;
+using Avalonia.Data.Converters;
+using Avalonia.Input;
+using Avalonia.Interactivity;
+using Avalonia.Media;
+using Avalonia.Styling;
+using Avalonia.Svg;
+using BrariTix.Infrastructure.Adapters.Presenters;
+using BrariTix.Infrastructure.Intefaces.Drivers.MainWindow;
+
+namespace BrariTix.Infrastructure.Details.Views
+{
+	public partial class ProjectTreeView : UserControl
+	{
+		public ProjectTreeView()
+			=> InitializeComponent();
+
+		private Control CreateModbusSlaveDeviceItem()
+		{
+			var userControlAncestor = new RelativeSource(RelativeSourceMode.FindAncestor)
+			{
+				AncestorType = typeof(UserControl)
+			};
+
+			var block = new EditableBlock();
+
+			block.Bind(EditableBlock.CommitChangesCommandProperty,
+				new Binding("DataContext.CommitChangesCommand")
+				{
+					RelativeSource = userControlAncestor,
+					FallbackValue = "?"
+				});
+			block.Bind(EditableBlock.CancelChangesCommandProperty,
+				new Binding("DataContext.CancelChangesCommand")
+				{
+					RelativeSource = userControlAncestor,
+					FallbackValue = "?"
+				});
+			block.Bind(EditableBlock.CommandParameterProperty,
+				new Binding("DataContext")
+				{
+					RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor)
+					{
+						AncestorType = typeof(TreeViewItem)
+					}
+				});
+			block.Image = new SvgImage
+			{
+				Source = SvgSource.Load("avares://BrariTix.Infrastructure/Assets/ProjectTree_ModbusSlaveDevice.svg", null)
+			};
+			block.Bind(EditableBlock.ErrorMessageProperty, new Binding("ErrorMessage"));
+			block.Bind(EditableBlock.DisplayTextProperty, new Binding("DisplayText"));
+			block.Bind(EditableBlock.IsEditingProperty, new Binding("IsEditing") { Mode = BindingMode.TwoWay });
+
+			var editor = new TextBox();
+			editor.Bind(TextBox.TextProperty, new Binding("EditingName"));
+			block.EditableControl = editor;
+
+			var original = new StackPanel();
+			original.Theme = this.FindResource("ControlWithTooltip") as ControlTheme;
+
+			var border = new Border();
+			border.BindClass("WavyUnderlineError",
+				new Binding("ErrorMessage") { Converter = StringConverters.IsNotNullOrEmpty },
+				null);
+
+			var nameText = new TextBlock();
+			nameText.Bind(TextBlock.TextProperty, new Binding("Name"));
+			border.Child = nameText;
+
+			original.Children.Add(border);
+			block.OriginalControl = original;
+
+			var menu = new ContextMenu();
+			menu.BindClass("UnavailableComponent", new Binding("IsUnavailable"), null);
+			menu.Bind(ItemsControl.ItemsSourceProperty, new Binding("ContextMenuItems"));
+			block.ContextMenu = menu;
+
+			return block;
+		}
+	}
+}

@@ -1,0 +1,70 @@
+using System;
+using Alta.Themes.Controls;
+using Avalonia.Controls;
+using Avalonia.Data;
+using Avalonia.Data.Converters;
+using Avalonia.Markup.Xaml.MarkupExtensions;
+using Avalonia.Styling;
+using BrariTix.Infrastructure.Adapters.Presenters;
+
+namespace BrariTix.Infrastructure.Details.Views;
+
+public partial class ProjectTreeView : UserControl
+{
+    private static Control BuildProjectItem(IServiceProvider serviceProvider)
+    {
+        var editableBlock = new EditableBlock();
+        editableBlock.Bind(EditableBlock.CommitChangesCommandProperty, new Binding("DataContext." + nameof(ProjectTreePresenter.CommitChangesCommand))
+        {
+            RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(UserControl) },
+            FallbackValue = "?"
+        });
+        editableBlock.Bind(EditableBlock.CancelChangesCommandProperty, new Binding("DataContext." + nameof(ProjectTreePresenter.CancelChangesCommand))
+        {
+            RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(UserControl) },
+            FallbackValue = "?"
+        });
+        editableBlock.Bind(EditableBlock.CommandParameterProperty, new Binding("DataContext")
+        {
+            RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(TreeViewItem) }
+        });
+        editableBlock.Bind(EditableBlock.ImageProperty, new Binding("Image")
+        {
+            Converter = (IValueConverter)new StaticResourceExtension("UartImageConverter").ProvideValue(serviceProvider)
+        });
+        editableBlock.Bind(EditableBlock.DisplayTextProperty, new Binding("DisplayText"));
+        editableBlock.Bind(EditableBlock.IsEditingProperty, new Binding("IsEditing")
+        {
+            Mode = BindingMode.TwoWay
+        });
+        editableBlock.Bind(EditableBlock.ErrorMessageProperty, new Binding("ErrorMessage"));
+        editableBlock.Bind(EditableBlock.ImageErrorMessageProperty, new Binding("Image"));
+        editableBlock.Bind(EditableBlock.ImageErrorTitleProperty, new Binding("Name"));
+
+        var textBox = new TextBox();
+        editableBlock.EditableControl = textBox;
+        textBox.Bind(TextBox.TextProperty, new Binding("EditingText"));
+
+        var stackPanel = new StackPanel();
+        editableBlock.OriginalControl = stackPanel;
+        stackPanel.Theme = (ControlTheme)new StaticResourceExtension("ControlWithTooltip").ProvideValue(serviceProvider);
+
+        var border = new Border();
+        stackPanel.Children.Add(border);
+        border.BindClass("WavyUnderlineError", new Binding("ErrorMessage")
+        {
+            Converter = StringConverters.IsNotNullOrEmpty
+        }, null);
+
+        var textBlock = new TextBlock();
+        border.Child = textBlock;
+        textBlock.Bind(TextBlock.TextProperty, new Binding("Text"));
+
+        var contextMenu = new ContextMenu();
+        editableBlock.ContextMenu = contextMenu;
+        contextMenu.BindClass("UnavailableComponent", new Binding("ContextItem"), null);
+        contextMenu.Bind(ItemsControl.ItemsSourceProperty, new Binding("MenuItems"));
+
+        return editableBlock;
+    }
+}
