@@ -9,7 +9,7 @@ using static FunctionalProgramming.Prelude;
 
 namespace BrariTix.Infrastructure.Adapters
 {
-    internal class JoinCommandLineArguments : IJoinCommandLineArguments
+    internal partial class JoinCommandLineArguments : IJoinCommandLineArguments
     {
         public string Join(string[] args)
         {

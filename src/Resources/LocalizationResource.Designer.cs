@@ -1,7 +1,7 @@
 using System.Reflection;
 using System.Resources;
 
-namespace BrariTix.Infrastructure.Resources;
+namespace BrariTix.Infrastructure.Properties;
 
 internal class LocalizationResource
 {

@@ -1,0 +1,16 @@
+/*
+ * Runs the view tests on Avalonia's headless platform with the program's own App.
+ */
+using Avalonia;
+using Avalonia.Headless;
+using BrariTix.Infrastructure;
+
+[assembly: AvaloniaTestApplication(typeof(BrariTix.Infrastructure.Tests.TestApp))]
+
+namespace BrariTix.Infrastructure.Tests;
+
+public static class TestApp
+{
+    public static AppBuilder BuildAvaloniaApp() =>
+        AppBuilder.Configure<App>().UseHeadless(new AvaloniaHeadlessPlatformOptions());
+}
