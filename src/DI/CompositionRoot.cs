@@ -1,5 +1,6 @@
 /*
- * The composition root: one Ninject kernel that creates the program's real classes.
+ * The composition root: one Ninject kernel that creates the program's real classes. Each part of
+ * the program binds its classes in its own file of this class.
  */
 using BrariTix.Infrastructure.Adapters.Presenters;
 using BrariTix.Infrastructure.Details;
@@ -9,17 +10,33 @@ using Ninject;
 
 namespace BrariTix.Infrastructure.DI;
 
-internal static class CompositionRoot
+internal static partial class CompositionRoot
 {
     public static IKernel Create(CommandLineArguments arguments)
     {
         var kernel = new StandardKernel();
         kernel.Bind<CommandLineArguments>().ToConstant(arguments);
-        kernel.Bind<PropertiesPresenter>().ToSelf().InSingletonScope();
-        kernel.Bind<DockFactory>().ToSelf().InSingletonScope()
-            .WithConstructorArgument("projectTree", new Tool { Id = "Devices", Title = Resources.DevicesTabTitle })
-            .WithConstructorArgument("documentDock", new DocumentDock())
-            .WithConstructorArgument("output", new Tool { Id = "Output", Title = Resources.OutputPanelTitle });
+        BindMainWindow(kernel);
+        BindProjectTree(kernel);
+        BindLanguageServer(kernel);
+        if (!kernel.GetBindings(typeof(DockFactory)).Any())
+        {
+            kernel.Bind<PropertiesPresenter>().ToSelf().InSingletonScope();
+            kernel.Bind<DockFactory>().ToSelf().InSingletonScope()
+                .WithConstructorArgument("projectTree", new Tool { Id = "Devices", Title = Resources.DevicesTabTitle })
+                .WithConstructorArgument("documentDock", new DocumentDock())
+                .WithConstructorArgument("output", new Tool { Id = "Output", Title = Resources.OutputPanelTitle });
+        }
+
         return kernel;
     }
+
+    /// <summary>The main window, its presenters, dialogs, message adapter and services.</summary>
+    static partial void BindMainWindow(IKernel kernel);
+
+    /// <summary>The project tree, its presenter, dialogs and services.</summary>
+    static partial void BindProjectTree(IKernel kernel);
+
+    /// <summary>The language-server client: runner, proxy and gateway.</summary>
+    static partial void BindLanguageServer(IKernel kernel);
 }
