@@ -15,7 +15,7 @@ using Application.Messages.MainPresenter.OnlineDebug;
 using Application.Messages.ProjectTree;
 using Application.Messages.ProjectTree.OnlineDebug;
 using AvaloniaEdit;
-using CustomDocumentDock;
+using Application.Messages.DocumentDock;
 using DeviceCommunication.Messages.Events;
 using FunctionalProgramming;
 using LanguageServerGateway.Contract;
@@ -39,7 +39,6 @@ using ProjectTree.Messages;
 using ProjectTree.Messages.Events;
 using Task = System.Threading.Tasks.Task;
 using TaskPouType = BrariTix.Infrastructure.Adapters.Messages.ProjectTree.PouType;
-using PouType = ProjectTree.Messages.PouType;
 
 namespace BrariTix.Infrastructure.Adapters;
 
@@ -214,7 +213,7 @@ class MessageAdapter : MessageEndPoint
         /// </summary>
         Task Handle(DeviceConnectionLostEvent ev) =>
             Task.WhenAll(
-                _mainPresenter.Send(new UpdateDeviceViewModel(ConnectionStatus.Offline, ev.IpAddress, false)),
+                _mainPresenter.Send(new Messages.UpdateDeviceViewModel(ConnectionStatus.Offline, ev.IpAddress, false)),
                 _projectTreePresenter.Send(new Application.Messages.ProjectTree.UpdateDeviceConnectionStatus(ConnectionStatus.Offline))
             );
 
@@ -224,7 +223,7 @@ class MessageAdapter : MessageEndPoint
         /// </summary>
         Task Handle(DevicePollingStartedEvent ev) =>
             Task.WhenAll(
-                _mainPresenter.Send(new UpdateDeviceViewModel(ConnectionStatus.Connecting, ev.IpAddress, false)),
+                _mainPresenter.Send(new Messages.UpdateDeviceViewModel(ConnectionStatus.Connecting, ev.IpAddress, false)),
                 _projectTreePresenter.Send(new Application.Messages.ProjectTree.UpdateDeviceConnectionStatus(ConnectionStatus.Connecting))
             );
 
@@ -236,8 +235,8 @@ class MessageAdapter : MessageEndPoint
         /// </summary>
         Task Handle(DeviceConnectedEvent ev) =>
             Task.WhenAll(
-                ev.IsApplicationRunning ? Task.CompletedTask : _mainPresenter.Send(new DisableOnlineMode()),
-                _mainPresenter.Send(new UpdateDeviceViewModel(ConnectionStatus.Online, ev.IpAddress, ev.IsApplicationRunning)),
+                ev.IsApplicationRunning ? Task.CompletedTask : _mainPresenter.Send(new Messages.DisableOnlineMode()),
+                _mainPresenter.Send(new Messages.UpdateDeviceViewModel(ConnectionStatus.Online, ev.IpAddress, ev.IsApplicationRunning)),
                 _projectTreePresenter.Send(new Application.Messages.ProjectTree.UpdateDeviceConnectionStatus(ConnectionStatus.Online))
             );
 
@@ -247,7 +246,7 @@ class MessageAdapter : MessageEndPoint
         /// </summary>
         Task Handle(StartPollingFailedEvent ev) =>
             Task.WhenAll(
-                _mainPresenter.Send(new UpdateDeviceViewModel(ConnectionStatus.NotConnected, Application.Properties.Resources.DeviceIdentification_DeviceNotDefined, false)),
+                _mainPresenter.Send(new Messages.UpdateDeviceViewModel(ConnectionStatus.NotConnected, Application.Properties.Resources.DeviceIdentification_DeviceNotDefined, false)),
                 _projectTreePresenter.Send(new Application.Messages.ProjectTree.UpdateDeviceConnectionStatus(ConnectionStatus.NotConnected))
             );
 
@@ -455,7 +454,7 @@ class MessageAdapter : MessageEndPoint
         /// </summary>
         Task Handle(LanguageServerFailedEvent ev) =>
             Task.WhenAll(_mainPresenter.Send(new ShowNotificationCommand(ev.ErrorMessage, ev.ErrorHeader)),
-                         _mainPresenter.Send(new DisableOnlineMode()));
+                         _mainPresenter.Send(new Messages.DisableOnlineMode()));
 
         /// <summary>
         /// Opens or brings forward the connection settings tab for the component whose settings

@@ -1,7 +1,8 @@
 /*
  * Builds the main window's Dock layout: the project tree on the left, the editor tabs in the
  * middle above the output pane, and the properties pane on the right. A tab document that is about
- * to close is first offered to DockableClosing, whose handlers may keep it open.
+ * to close is first offered to DockableClosing, whose handlers may keep it open, unless it is
+ * force-closed.
  */
 using Dock.Model.Controls;
 using Dock.Model.Core;
@@ -12,12 +13,13 @@ using BrariTix.Infrastructure.Adapters.Presenters;
 
 namespace BrariTix.Infrastructure.Details;
 
-public class DockFactory : Factory
+public class DockFactory : Factory, IDockFactory
 {
     private readonly Tool _projectTree;
     private readonly DocumentDock _documentDock;
     private readonly Tool _output;
     private readonly PropertiesPresenter _properties;
+    private bool _forceClosing;
 
     public DockFactory(Tool projectTree, DocumentDock documentDock, Tool output, PropertiesPresenter properties)
     {
@@ -66,7 +68,7 @@ public class DockFactory : Factory
 
     public override bool OnDockableClosing(IDockable? dockable)
     {
-        if (dockable is TabDocument tab)
+        if (dockable is TabDocument tab && !_forceClosing)
         {
             var args = new DockableClosingArgs(tab);
             DockableClosing?.Invoke(this, args);
@@ -77,6 +79,20 @@ public class DockFactory : Factory
         }
 
         return base.OnDockableClosing(dockable);
+    }
+
+    /// <summary>Closes a tab without offering it to DockableClosing first.</summary>
+    public void ForceCloseTabDocument(IDockable dockable)
+    {
+        _forceClosing = true;
+        try
+        {
+            CloseDockable(dockable);
+        }
+        finally
+        {
+            _forceClosing = false;
+        }
     }
 
     private ToolDock ToolDock(string id, double proportion, IDockable tool) => new()

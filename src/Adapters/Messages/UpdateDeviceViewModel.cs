@@ -1,6 +1,6 @@
 using System.Collections.Immutable;
 using FunctionalProgramming;
-using BrariTix.Infrastructure.Adapters.ViewModels.ProjectTreeWindows;
+using Application;
 using BrariTix.Infrastructure.Adapters.ViewModels.ProjectTree;
 
 namespace BrariTix.Infrastructure.Adapters.Messages;

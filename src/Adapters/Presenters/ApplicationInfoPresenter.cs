@@ -97,5 +97,5 @@ public sealed class ApplicationInfoPresenter : IAgent
 
     public StopWaiting Stop() => _self.Stop();
 
-    public string Name => Agent.NameFromType<ProjectTreePresenter>();
+    public string Name => Agent.NameFromType<ApplicationInfoPresenter>();
 }

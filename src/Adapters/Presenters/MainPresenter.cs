@@ -35,7 +35,6 @@ using MessageBus;
 using PluginsBridge.Messages;
 using PluginsBridge.Messages.Events;
 using ProjectTree.Messages;
-using ProjectTree.Messages.Commands;
 using ProjectTree.Messages.Events;
 using Avalonia;
 using Avalonia.Controls;
@@ -61,6 +60,8 @@ using BrariTix.Infrastructure.Details;
 using BrariTix.Messages.Commands;
 using BrariTix.Infrastructure.Properties;
 using DeviceCommunication.Messages.Commands;
+using DeviceCommunication.Messages.Events;
+using ProjectBuilding.Messages.Events;
 using PropertyModels.Extensions;
 using UniformResourceName;
 using static FunctionalProgramming.Prelude;
@@ -908,7 +909,7 @@ public class MainPresenter : ObservableObject, IAgent, ISyncAgent, IAgent<Projec
 		// type. The two DisableOnlineMode types are distinct and reach different overloads.
 		registrator.RegisterHandler<UpdateTitle>(Handle);
 		registrator.RegisterHandler<LoadTarget>(Handle);
-		registrator.RegisterHandler<UpdateDeviceViewModel>(Handle);
+		registrator.RegisterHandler<Messages.UpdateDeviceViewModel>(Handle);
 		registrator.RegisterHandler<CodeGenerationInitialized>(Handle);
 		registrator.RegisterHandler<ProjectBuildingCompletedEvent>(Handle);
 		registrator.RegisterHandler<ProjectToDeviceWritingCompletedEvent>(Handle);
@@ -1067,7 +1068,7 @@ public class MainPresenter : ObservableObject, IAgent, ISyncAgent, IAgent<Projec
 	/// Online mode becomes available only when the device is connected and reports the application
 	/// running; a connected device with a stopped application gives false.
 	/// </summary>
-	private void Handle(UpdateDeviceViewModel c)
+	private void Handle(Messages.UpdateDeviceViewModel c)
 	{
 		ViewModel.ConnectionStatus = c.ConnectionStatus;
 		ViewModel.DeviceIpAddress = c.DeviceIpAddress;

@@ -42,7 +42,7 @@ public class NewProjectPresenter : ObservableObject, IAgent
     {
         // HandleMessage runs for messages given to Send; Send, Stop and Name below only forward to
         // this agent.
-        _self = Agent.Start(Agent.NameFromType(this), HandleMessage, errorHandler.Send);
+        _self = Agent.Start(Agent.NameFromType(this), HandleMessage, errorHandler.Send, scheduler: TaskScheduler.FromCurrentSynchronizationContext());
         _findProjectFileName = findProjectFileName;
         // The trailing separator makes the initial path a bare folder prefix, so the
         // last-separator slicing in HandleUpdateDefaultProjectFileName keeps it whole.

@@ -43,7 +43,7 @@ public class OutputPresenter : Tool, IAgent
     public OutputPresenter(IAgent<Exception> errorHandler, IAgent<LogMessage> logAgent)
         : this()
     {
-        _self = Agent.Start(Agent.NameFromType(this), HandleMessage, errorHandler.Send, logAgent.Send);
+        _self = Agent.Start(Agent.NameFromType(this), HandleMessage, errorHandler.Send, logAgent.Send, TaskScheduler.FromCurrentSynchronizationContext());
     }
 
     private Task HandleMessage(object msg)

@@ -19,8 +19,9 @@ public partial class ApplicationInfoWindow : Window
     public ApplicationInfoWindow(ApplicationInfoPresenter presenter)
         : this()
     {
-        // Set after this() has loaded the markup; the OnCancel and ApplicationInfo bindings read
-        // from this presenter.
+        // Set after this() has loaded the markup; the OnCancel and ViewModel bindings read from
+        // this presenter, whose close request closes the window.
         DataContext = presenter;
+        this.WhenOpened(() => presenter.CloseViewCommand.Register(result => Close(result)));
     }
 }

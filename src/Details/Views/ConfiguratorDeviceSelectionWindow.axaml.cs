@@ -22,7 +22,7 @@ public partial class ConfiguratorDeviceSelectionWindow : Window
     /// </summary>
     public ConfiguratorDeviceSelectionWindow(ConfiguratorDeviceSelectionPresenter presenter) : this()
     {
-        // The markup is already loaded through this(), so the Devices, SelectedDevice, OnCancel
+        // The markup is already loaded through this(), so the Devices, SelectedItem, OnCancel
         // and OnImport bindings resolve against this presenter.
         DataContext = presenter;
     }

@@ -4,6 +4,7 @@
  */
 using Avalonia.Controls;
 using BrariTix.Infrastructure.Adapters.Presenters;
+using FunctionalProgramming;
 
 namespace BrariTix.Infrastructure.Details.Views;
 
@@ -22,5 +23,6 @@ public partial class SystemErrorView : Window
         SystemErrorPresenter presenter) : this()
     {
         DataContext = presenter;
+        this.WhenOpened(() => presenter.CloseViewCommand.Register(_ => Close()));
     }
 }

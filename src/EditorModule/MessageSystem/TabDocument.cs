@@ -1,7 +1,9 @@
 /*
- * An editor tab of a project component: its Id is the component's unique id as text.
+ * An editor tab of a project component: its Id is the component's unique id as text; DocumentUrn
+ * names the kind of document.
  */
 using Dock.Model.Mvvm.Controls;
+using UniformResourceName;
 
 namespace EditorModule.MessageSystem;
 
@@ -14,6 +16,9 @@ public abstract class TabDocument : Document
     }
 
     public Guid UniqueId { get; }
+
+    /// <summary>The kind of document: its editor plug-in or extension.</summary>
+    public Urn DocumentUrn { get; init; } = null!;
 
     public abstract bool IsModified();
 }

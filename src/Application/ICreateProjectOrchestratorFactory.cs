@@ -1,0 +1,9 @@
+/*
+ * Creates the scenario that creates a new project.
+ */
+namespace Application;
+
+public interface ICreateProjectOrchestratorFactory
+{
+    IOrchestrator Create(CreateProjectContext context);
+}

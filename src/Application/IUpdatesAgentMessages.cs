@@ -1,0 +1,8 @@
+/*
+ * The messages the updates agent accepts.
+ */
+namespace Application;
+
+public interface IUpdatesAgentMessages
+{
+}

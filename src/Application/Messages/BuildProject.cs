@@ -1,0 +1,8 @@
+/*
+ * Asks the back end to build the project.
+ */
+namespace Application.Messages;
+
+public sealed class BuildProject
+{
+}

@@ -1,0 +1,8 @@
+/*
+ * Closes every editor tab.
+ */
+namespace Application.Messages;
+
+public sealed class CloseAllDocuments
+{
+}

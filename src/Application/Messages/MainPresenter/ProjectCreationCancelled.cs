@@ -1,0 +1,8 @@
+/*
+ * Creating or opening a project was cancelled.
+ */
+namespace Application.Messages.MainPresenter;
+
+public sealed class ProjectCreationCancelled
+{
+}

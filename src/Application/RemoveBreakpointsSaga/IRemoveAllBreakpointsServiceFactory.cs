@@ -1,0 +1,9 @@
+/*
+ * Creates the scenario that removes every breakpoint.
+ */
+namespace Application.RemoveBreakpointsSaga;
+
+public interface IRemoveAllBreakpointsServiceFactory
+{
+    IOrchestrator Create();
+}

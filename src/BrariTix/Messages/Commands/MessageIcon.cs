@@ -1,0 +1,12 @@
+/*
+ * The icon a back-end message asks for.
+ */
+namespace BrariTix.Messages.Commands;
+
+public enum MessageIcon
+{
+    None,
+    Information,
+    Warning,
+    Error
+}

@@ -1,0 +1,144 @@
+/*
+ * The main window's part of the composition root: the log, the error handler, the message bus and
+ * its adapter, the main presenter with its dialogs, panes and document dock, the file and folder
+ * pickers, the component list service, and the back-end stand-ins under stubs/Backend. Agents that
+ * constructors ask for with [InjectAgent] are bound with that agent kind as metadata. The project
+ * tree's agent and pane and the language-server gateway belong to other parts; until those are
+ * bound, stand-ins take their place.
+ */
+using AgentModel.Contract;
+using AgentModel.Implementations;
+using Application;
+using Application.Messages;
+using Application.RemoveBreakpointsSaga;
+using Avalonia.Threading;
+using BrariTix.Infrastructure.Adapters;
+using BrariTix.Infrastructure.Adapters.Messages.Targets;
+using BrariTix.Infrastructure.Adapters.Presenters;
+using BrariTix.Infrastructure.Details;
+using BrariTix.Infrastructure.Properties;
+using BrariTix.Infrastructure.Stubs.Backend;
+using Dock.Model.Mvvm.Controls;
+using LanguageServerGateway.Contract;
+using MessageBus;
+using Ninject;
+using Ninject.Syntax;
+
+namespace BrariTix.Infrastructure.DI;
+
+internal static partial class CompositionRoot
+{
+    private static readonly string AgentKey = typeof(InjectAgentAttribute).FullName!;
+
+    static partial void BindMainWindow(IKernel kernel)
+    {
+        kernel.Bind<IAgent<LogMessage>, ISyncAgent<LogMessage>>().To<Logger>().InSingletonScope();
+        kernel.Bind<IShowMessage>().To<ShowMessage>().InSingletonScope();
+        kernel.Bind<IAgent<Exception>>().To<ErrorHandler>().InSingletonScope();
+        kernel.Bind<IShowOpenFileDialog, IShowOpenFolderDialog>().To<ShowOpenFileDialog>().InSingletonScope();
+        kernel.Bind<IFindProjectFileName>().To<FindProjectFileName>().InSingletonScope();
+        kernel.Bind<IAgent<LoadApplicationInfo>>().To<LoadApplicationInfoService>().InSingletonScope();
+        kernel.Bind<InProcessMessageBus>().ToSelf().InSingletonScope();
+        kernel.Bind<IMessageBus>().ToMethod(ctx => ctx.Kernel.Get<InProcessMessageBus>());
+        kernel.Bind<ICancellationAgent>().To<CancellationAgent>().InSingletonScope();
+        kernel.Bind<IReturnAddress>().ToMethod(_ => new ReturnAddress(TaskScheduler.FromCurrentSynchronizationContext())).InSingletonScope();
+        kernel.Bind<IMessageDispatcherWithConfirmation>()
+              .ToMethod(ctx => new MessageDispatcherWithConfirmation(ctx.Kernel.Get<IAgent<Exception>>()))
+              .InSingletonScope()
+              .WithMetadata(AgentKey, InjectingAgentType.UserScenarioCoordinator);
+
+        kernel.Bind<MainPresenter>().ToSelf().InSingletonScope().OnActivation((ctx, presenter) =>
+        {
+            // The adapter needs the presenter's agent, so the bus is joined once the presenter exists.
+            var bus = ctx.Kernel.Get<InProcessMessageBus>();
+            bus.Connect(ctx.Kernel.Get<MessageAdapter>());
+            bus.Connect(new TargetsService(bus, Path.Combine(AppContext.BaseDirectory, "targets.txt")));
+            presenter.Send(new LoadTarget());
+        });
+        kernel.Bind<MessageAdapter>().ToSelf().InSingletonScope();
+        kernel.Bind<MessageBoxPresenter>().ToSelf().InSingletonScope();
+        kernel.Bind<NewProjectPresenter>().ToSelf().InSingletonScope();
+        kernel.Bind<OutputPresenter>().ToSelf().InSingletonScope();
+        kernel.Bind<PropertiesPresenter>().ToSelf().InSingletonScope();
+        kernel.Bind<CustomDocumentDock>().ToSelf().InSingletonScope();
+        kernel.Bind<ShowOpenFileDialogPresenter>().ToSelf().InSingletonScope();
+        kernel.Bind<DockFactory>().ToMethod(ctx => new DockFactory(
+            ctx.Kernel.TryGet<Tool>("ProjectTree") ?? new Tool { Id = "Devices", Title = Resources.DevicesTabTitle },
+            ctx.Kernel.Get<CustomDocumentDock>(),
+            ctx.Kernel.Get<OutputPresenter>(),
+            ctx.Kernel.Get<PropertiesPresenter>())).InSingletonScope();
+
+        Agent<MainPresenter>(kernel, InjectingAgentType.MainPresenter);
+        Agent<OutputPresenter>(kernel, InjectingAgentType.OutputPresenter);
+        Agent<CustomDocumentDock>(kernel, InjectingAgentType.DocumentDock);
+        Agent<CustomDocumentDock>(kernel, InjectingAgentType.CustomDocumentDock);
+        Agent<NewProjectPresenter>(kernel, InjectingAgentType.NewProjectPresenter);
+        Agent<ShowOpenFileDialogPresenter>(kernel, InjectingAgentType.ShowOpenFileDialogPresenter);
+        Agent<CloseMainViewService>(kernel, InjectingAgentType.CloseMainViewService);
+        Agent<CodeGenerationStateAggregator>(kernel, InjectingAgentType.UpdateCodeGenerationStateAggregator);
+
+        BindBackEndStandIns(kernel);
+        BindAbsentParts(kernel);
+        ReportUnhandledExceptions(kernel);
+    }
+
+    private static void BindBackEndStandIns(IKernel kernel)
+    {
+        kernel.Bind<StandInProject>().ToSelf().InSingletonScope();
+        kernel.Bind<IAgent<SaveProject>, IAgent<BuildProject>, IAgent<WriteProjectToDevice>>().To<ProjectServices>().InSingletonScope();
+        kernel.Bind<ICreateProjectOrchestratorFactory>().To<CreateProjectOrchestratorFactory>().InSingletonScope();
+        kernel.Bind<IOpenProjectOrchestratorFactory>().To<OpenProjectOrchestratorFactory>().InSingletonScope();
+        kernel.Bind<IAgent<IUpdatesAgentMessages>>().To<UpdatesAgent>().InSingletonScope();
+        kernel.Bind<IDisconnectDeviceService>().To<DisconnectDeviceService>().InSingletonScope();
+        kernel.Bind<IShowDebuggerLocationService>().To<ShowDebuggerLocationService>().InSingletonScope();
+        kernel.Bind<IRemoveAllBreakpointsServiceFactory>().To<RemoveAllBreakpointsServiceFactory>().InSingletonScope();
+        kernel.Bind<IRollbackComponentChangesService>().To<RollbackComponentChangesService>().InSingletonScope();
+        kernel.Bind<CloseMainViewService>().ToMethod(ctx => new CloseMainViewService(ctx.Kernel.Get<CustomDocumentDock>())).InSingletonScope();
+        kernel.Bind<CodeGenerationStateAggregator>()
+              .ToMethod(ctx => new CodeGenerationStateAggregator(() => ctx.Kernel.Get<MainPresenter>()))
+              .InSingletonScope();
+    }
+
+    /// <summary>
+    /// Stand-ins for the project tree's agent and the language-server gateway; each steps aside as
+    /// soon as the part that owns it binds its own.
+    /// </summary>
+    private static void BindAbsentParts(IKernel kernel)
+    {
+        kernel.Bind<IAgent>()
+              .ToMethod(ctx => new AbsentPartAgent("ProjectTreePresenter", ctx.Kernel.Get<IAgent<LogMessage>>()))
+              .When(_ => kernel.GetBindings(typeof(IAgent)).Count(binding => IsAgent(binding.Metadata, InjectingAgentType.ProjectTreePresenter)) == 1)
+              .InSingletonScope()
+              .WithMetadata(AgentKey, InjectingAgentType.ProjectTreePresenter);
+        kernel.Bind<ILanguageServerGateway>()
+              .To<AbsentLanguageServerGateway>()
+              .When(_ => kernel.GetBindings(typeof(ILanguageServerGateway)).Count() == 1)
+              .InSingletonScope();
+    }
+
+    private static void ReportUnhandledExceptions(IKernel kernel)
+    {
+        Dispatcher.UIThread.UnhandledException += (_, e) =>
+        {
+            if (!kernel.IsDisposed)
+            {
+                e.Handled = true;
+                kernel.Get<IAgent<Exception>>().Send(e.Exception);
+            }
+        };
+        TaskScheduler.UnobservedTaskException += (_, e) =>
+        {
+            if (!kernel.IsDisposed)
+            {
+                e.SetObserved();
+                kernel.Get<IAgent<Exception>>().Send(e.Exception.InnerException ?? e.Exception);
+            }
+        };
+    }
+
+    private static void Agent<T>(IKernel kernel, InjectingAgentType agentType) where T : IAgent =>
+        kernel.Bind<IAgent>().ToMethod(ctx => ctx.Kernel.Get<T>()).WithMetadata(AgentKey, agentType);
+
+    private static bool IsAgent(Ninject.Planning.Bindings.IBindingMetadata metadata, InjectingAgentType agentType) =>
+        metadata.Has(AgentKey) && metadata.Get<InjectingAgentType>(AgentKey) == agentType;
+}

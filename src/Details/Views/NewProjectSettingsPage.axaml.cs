@@ -1,0 +1,34 @@
+/*
+ * The wizard's settings page: project name, folder (typed or picked) and author. Editing the name
+ * re-checks it and carries it into the folder's last part; editing the folder re-checks it. The
+ * checks' messages show under the boxes.
+ */
+using Avalonia.Controls;
+using BrariTix.Infrastructure.Adapters.Presenters;
+
+namespace BrariTix.Infrastructure.Details.Views;
+
+public partial class NewProjectSettingsPage : UserControl
+{
+    public NewProjectSettingsPage()
+    {
+        InitializeComponent();
+    }
+
+    private void OnFileNameChanged(object? sender, TextChangedEventArgs e)
+    {
+        if (DataContext is NewProjectSettingsPresenter presenter && FileNameBox.IsKeyboardFocusWithin)
+        {
+            presenter.ViewModel.UpdateErrors();
+            presenter.UpdateProjectPathCommand?.Execute(null);
+        }
+    }
+
+    private void OnPathChanged(object? sender, TextChangedEventArgs e)
+    {
+        if (DataContext is NewProjectSettingsPresenter presenter && PathBox.IsKeyboardFocusWithin)
+        {
+            presenter.ViewModel.UpdateErrors();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+/*
+ * Releases every forced variable.
+ */
+using MessageBus;
+
+namespace OnlineMode.Messages.Commands;
+
+public sealed class UnforceAllVariablesCommand : Command
+{
+}

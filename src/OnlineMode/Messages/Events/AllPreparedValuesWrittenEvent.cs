@@ -1,0 +1,8 @@
+/*
+ * Every prepared value was written.
+ */
+namespace OnlineMode.Messages.Events;
+
+public sealed class AllPreparedValuesWrittenEvent
+{
+}

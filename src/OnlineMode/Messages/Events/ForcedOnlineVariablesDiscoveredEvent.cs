@@ -1,0 +1,8 @@
+/*
+ * Some variables are forced.
+ */
+namespace OnlineMode.Messages.Events;
+
+public sealed class ForcedOnlineVariablesDiscoveredEvent
+{
+}

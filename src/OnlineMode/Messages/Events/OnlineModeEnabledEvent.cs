@@ -1,0 +1,8 @@
+/*
+ * The device entered online mode.
+ */
+namespace OnlineMode.Messages.Events;
+
+public sealed class OnlineModeEnabledEvent
+{
+}

@@ -1,0 +1,8 @@
+/*
+ * The project build ended.
+ */
+namespace ProjectBuilding.Messages.Events;
+
+public sealed class ProjectBuildingCompletedEvent
+{
+}

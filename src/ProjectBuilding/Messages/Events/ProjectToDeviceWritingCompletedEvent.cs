@@ -1,0 +1,8 @@
+/*
+ * Writing the project to the device ended.
+ */
+namespace ProjectBuilding.Messages.Events;
+
+public sealed class ProjectToDeviceWritingCompletedEvent
+{
+}

@@ -1,0 +1,8 @@
+/*
+ * The code generator is ready for the project.
+ */
+namespace ProjectTree.Messages.Events;
+
+public sealed class CodeGenerationInitializedEvent
+{
+}

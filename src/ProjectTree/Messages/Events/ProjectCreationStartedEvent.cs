@@ -1,0 +1,8 @@
+/*
+ * Creating or opening a project started.
+ */
+namespace ProjectTree.Messages.Events;
+
+public sealed class ProjectCreationStartedEvent
+{
+}

@@ -1,0 +1,8 @@
+/*
+ * The project was saved.
+ */
+namespace ProjectTree.Messages.Events;
+
+public sealed class ProjectSavedEvent
+{
+}
