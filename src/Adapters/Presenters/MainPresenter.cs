@@ -452,13 +452,13 @@ public class MainPresenter : ObservableObject, IAgent, ISyncAgent, IAgent<Projec
 	}
 
 	/// <summary>
-	/// Finds the top-level window for the control, looks up Help.pdf by relative path through its
+	/// Finds the top-level window for the control, looks up Help.pdf beside the program through its
 	/// storage provider, and launches it with the system handler. If no top-level window or no file
 	/// is found, nothing is launched.
 	/// </summary>
 	internal Task OnOpenHelp(Control control)
 	{
-		var helpFileName = "Help.pdf";
+		var helpFileName = Path.Combine(AppContext.BaseDirectory, "Help.pdf");
 
 		return TopLevel.GetTopLevel(control)
 			.AsOption()

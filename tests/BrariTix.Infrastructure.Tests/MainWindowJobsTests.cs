@@ -1,0 +1,297 @@
+using Application;
+using Application.Messages;
+using Avalonia.Controls;
+using Avalonia.Controls.Documents;
+using Avalonia.Controls.Notifications;
+using Avalonia.Headless.XUnit;
+using Avalonia.LogicalTree;
+using Avalonia.Platform.Storage;
+using Avalonia.Styling;
+using Avalonia.Threading;
+using Avalonia.VisualTree;
+using BrariTix.Infrastructure.Adapters;
+using BrariTix.Infrastructure.Adapters.Messages;
+using BrariTix.Infrastructure.Adapters.Presenters;
+using BrariTix.Infrastructure.Details;
+using BrariTix.Infrastructure.Details.Views;
+using BrariTix.Infrastructure.Properties;
+using BrariTix.Messages.Commands;
+using EditorModule.MessageSystem;
+using MessageBus;
+using Ninject;
+using ProjectTree.Messages.Events;
+using UniformResourceName;
+using Xunit;
+
+namespace BrariTix.Infrastructure.Tests;
+
+public class MainWindowJobsTests
+{
+    [AvaloniaFact]
+    public async Task Build_is_offered_once_the_back_end_reports_code_generation_ready()
+    {
+        using var ui = new Ui();
+        var window = Show(ui);
+        var build = Ui.Find<Button>(window, b => Equals(b.Content, "Build"));
+        Assert.False(build.IsEffectivelyEnabled);
+
+        await ui.Kernel.Get<IMessageBus>().Send(new CodeGenerationInitializedEvent());
+
+        await Ui.Until(() => build.IsEffectivelyEnabled);
+    }
+
+    [AvaloniaFact]
+    public void The_view_menu_switches_between_dark_and_light_themes()
+    {
+        using var ui = new Ui();
+        var window = Show(ui);
+
+        Ui.Click(Ui.Find<MenuItem>(window, m => Equals(m.Header, "_Dark theme")));
+        Assert.Equal(ThemeVariant.Dark, Avalonia.Application.Current!.ActualThemeVariant);
+        Ui.Click(Ui.Find<MenuItem>(window, m => Equals(m.Header, "_Light theme")));
+        Assert.Equal(ThemeVariant.Light, Avalonia.Application.Current!.ActualThemeVariant);
+    }
+
+    [AvaloniaFact]
+    public async Task About_lists_the_program_components_and_the_log_gets_them_at_load()
+    {
+        using var ui = new Ui();
+        Show(ui);
+
+        _ = ui.Kernel.Get<MainPresenter>().OnShowApplicationWindow();
+        var about = await ui.Window<ApplicationInfoWindow>();
+        var info = ((ApplicationInfoPresenter)about.DataContext!).ViewModel;
+        await Ui.Until(() => info.BuildComponents.Any(c => c.Name == "Ninject"));
+        Assert.Equal(Resources.AppTitle, info.Application!.Name);
+
+        await Ui.Until(() => Log().Contains(Resources.Log_SystemComponentList + ":"));
+        Assert.Contains("   Ninject - ", Log());
+    }
+
+    [AvaloniaFact]
+    public async Task Help_opens_the_pdf_beside_the_program()
+    {
+        using var ui = new Ui();
+        var window = Show(ui);
+
+        var help = await File.ReadAllBytesAsync(Path.Combine(AppContext.BaseDirectory, "Help.pdf"));
+        Assert.Equal("%PDF"u8.ToArray(), help[..4]);
+        await ui.Kernel.Get<MainPresenter>().OnOpenHelp(window);
+    }
+
+    [AvaloniaFact]
+    public async Task The_wizard_checks_the_settings_lists_the_targets_and_creates_the_chosen_project()
+    {
+        using var ui = new Ui();
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        ui.Kernel.Rebind<IShowOpenFolderDialog>().ToConstant(new PickedFolder(folder));
+        var window = Show(ui);
+        var wizard = ui.Kernel.Get<NewProjectPresenter>();
+        var settings = wizard.ViewModel.SettingsPageViewModel;
+        var device = wizard.ViewModel.DeviceParametersPageViewModel;
+
+        _ = ui.Kernel.Get<MainPresenter>().OnCreateNewProject();
+        var view = await ui.Window<NewProjectWindow>();
+        settings.FileName = "";
+        settings.UpdateErrors();
+        Assert.Equal([Resources.NewProject_Errors_ProjectNameCannotBeEmpty], settings.GetErrors("FileName").Cast<string>());
+        settings.FileName = "Line|1";
+        settings.UpdateErrors();
+        Assert.Equal([Resources.NewProject_Errors_ContainsInvalidCharacters], settings.GetErrors("FileName").Cast<string>());
+        settings.FileName = "Line1";
+        wizard.SettingsPresenter.OpenFolderDialogCommand.Execute(Ui.Find<NewProjectSettingsPage>(view, _ => true));
+        await Ui.Until(() => settings.Path == Path.Combine(folder, "Line1"));
+        Assert.False(settings.HasErrors);
+
+        wizard.NavigateToDeviceParametersViewCommand!.Execute(null);
+        await Ui.Until(() => device.Children.Count == 2);
+        device.SelectedDeviceTarget = device.Children[1];
+        wizard.HandleCreate();
+
+        var project = Path.Combine(folder, "Line1", "Line1" + PathExtensions.ProjectFileExtension);
+        await Ui.Until(() => File.Exists(project) && window.Title == Resources.AppTitle + " - Line1");
+        Assert.Contains("target=" + device.Children[1].TargetUniqueId, File.ReadAllLines(project));
+    }
+
+    [AvaloniaFact]
+    public async Task Open_project_offers_project_files_and_opens_the_chosen_one()
+    {
+        using var ui = new Ui();
+        var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Pump" + PathExtensions.ProjectFileExtension);
+        await File.WriteAllLinesAsync(file, ["target=" + Guid.NewGuid()]);
+        var dialog = new PickedFile(file);
+        ui.Kernel.Rebind<IShowOpenFileDialog>().ToConstant(dialog);
+        var window = Show(ui);
+        var presenter = ui.Kernel.Get<MainPresenter>();
+
+        await presenter.OnOpenProject(window);
+
+        await Ui.Until(() => window.Title == Resources.AppTitle + " - Pump" && presenter.CanSaveProject);
+        Assert.Equal(["*" + PathExtensions.ProjectFileExtension], dialog.Filter!.Patterns);
+    }
+
+    [AvaloniaFact]
+    public async Task The_output_pane_shows_footer_lines_and_clears_when_a_build_starts()
+    {
+        using var ui = new Ui();
+        var window = Show(ui);
+        await Ui.Until(() => Output(window) is not null);
+        var output = Output(window)!;
+
+        await ui.Kernel.Get<IMessageBus>().Send(new AddMessageToFooter("Library attached"));
+        await Ui.Until(() => Lines(output).Contains("Library attached"));
+
+        await ui.Kernel.Get<MainPresenter>().StartBuilding();
+        await Ui.Until(() => Lines(output).Any(line => line.StartsWith("Build failed")));
+        Assert.DoesNotContain("Library attached", Lines(output));
+    }
+
+    [AvaloniaFact]
+    public async Task A_message_from_the_back_end_shows_a_message_box()
+    {
+        using var ui = new Ui();
+        Show(ui);
+
+        await ui.Kernel.Get<IMessageBus>().Send(new ShowMessageViewCommand("The device is busy", MessageIcon.Warning, "Device"));
+
+        var box = await ui.Window<Window>();
+        Assert.Equal("Device", box.Title);
+        Assert.True(Shows(box, "The device is busy"));
+    }
+
+    [AvaloniaFact]
+    public async Task An_error_notification_appears_in_the_main_window()
+    {
+        using var ui = new Ui();
+        var window = Show(ui);
+
+        await ui.Kernel.Get<IMessageBus>().Send(new ShowNotificationCommand("The server stopped", "Language server"));
+
+        await Ui.Until(() => window.GetVisualDescendants().OfType<NotificationCard>().Any());
+    }
+
+    [AvaloniaFact]
+    public async Task An_update_notification_runs_its_action_on_yes()
+    {
+        using var ui = new Ui();
+        var window = Show(ui);
+        var accepted = false;
+
+        await ui.Kernel.Get<MainPresenter>().Send(new UpdatesDiscovered("Version 2 is out", "Update", () => Task.FromResult(accepted = true)));
+
+        await Ui.Until(() => window.GetVisualDescendants().OfType<YesNoNotificationView>().Any());
+        var yes = window.GetVisualDescendants().OfType<YesNoNotificationView>().Single().FindControl<Button>("YesButton")!;
+        yes.Command!.Execute(null);
+        await Ui.Until(() => accepted);
+    }
+
+    [AvaloniaFact]
+    public async Task The_progress_window_stays_until_its_operation_ends()
+    {
+        using var ui = new Ui();
+        Show(ui);
+        var operation = Guid.NewGuid();
+        var bus = ui.Kernel.Get<IMessageBus>();
+
+        await bus.Send(new ShowOperationProgressWindowCommand(operation, "Reading the device"));
+        var progress = await ui.Window<OperationProgressWindow>();
+        await bus.Send(new CloseOperationProgressWindowCommand(Guid.NewGuid()));
+        await bus.Send(new CloseOperationProgressWindowCommand(operation));
+
+        await Ui.Until(() => !progress.IsVisible);
+    }
+
+    [AvaloniaFact]
+    public async Task An_unhandled_exception_is_logged_and_shows_the_system_error_window()
+    {
+        using var ui = new Ui();
+        Show(ui);
+        var message = "Lost " + Guid.NewGuid();
+
+        Dispatcher.UIThread.Post(() => throw new InvalidOperationException(message));
+
+        var error = await ui.Window<SystemErrorView>();
+        await Ui.Until(() => Log().Contains(message));
+        Ui.Find<Button>(error, b => b.IsDefault).Command!.Execute(null);
+        await Ui.Until(() => !error.IsVisible);
+    }
+
+    [AvaloniaFact]
+    public async Task Closing_the_window_with_a_modified_tab_asks_to_save_it_first()
+    {
+        using var ui = new Ui();
+        var window = Show(ui);
+        ui.Kernel.Get<DockFactory>().AddDockable(ui.Kernel.Get<CustomDocumentDock>(), new Tab());
+
+        window.Close();
+
+        var question = await ui.Window<Window>();
+        Assert.True(Shows(question, Resources.SaveChangesMessageBoxMessage));
+        Assert.True(window.IsVisible);
+    }
+
+    [AvaloniaFact]
+    public async Task Closing_a_modified_tab_asks_to_save_it_first()
+    {
+        using var ui = new Ui();
+        Show(ui);
+        var tab = new Tab();
+        var factory = ui.Kernel.Get<DockFactory>();
+        factory.AddDockable(ui.Kernel.Get<CustomDocumentDock>(), tab);
+
+        factory.CloseDockable(tab);
+
+        var question = await ui.Window<Window>();
+        Assert.True(Shows(question, Resources.SaveChangesMessageBoxMessage));
+        Assert.Contains(tab, ui.Kernel.Get<CustomDocumentDock>().VisibleDockables!);
+    }
+
+    private static MainWindow Show(Ui ui)
+    {
+        var window = ui.Kernel.Get<MainWindow>();
+        window.Show();
+        ui.Opened.Clear();
+        return window;
+    }
+
+    private static bool Shows(Window window, string text) =>
+        window.GetVisualDescendants().Any(v => Equals(v.GetType().GetProperty("Text")?.GetValue(v), text))
+        ? true : throw new Xunit.Sdk.XunitException(string.Join("\n", window.GetVisualDescendants().Select(v => v.GetType().Name + " " + v.GetType().GetProperty("Text")?.GetValue(v))));
+
+    private static SelectableTextBlock? Output(Window window)
+    {
+        window.UpdateLayout();
+        return window.GetVisualDescendants().OfType<SelectableTextBlock>().FirstOrDefault(t => t.Name == "Text");
+    }
+
+    private static string[] Lines(SelectableTextBlock text) =>
+        text.Inlines!.OfType<Run>().Select(run => run.Text ?? string.Empty).ToArray();
+
+    private static string Log() =>
+        string.Concat(Directory.GetFiles(PathExtensions.LogsPath).Select(file =>
+        {
+            using var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+            return new StreamReader(stream).ReadToEnd();
+        }));
+
+    private sealed class Tab() : TabDocument(Guid.NewGuid())
+    {
+        public override bool IsModified() => true;
+    }
+
+    private sealed class PickedFolder(string folder) : IShowOpenFolderDialog
+    {
+        public Task<string?> Show(IStorageProvider storageProvider, string initialPath) => Task.FromResult<string?>(folder);
+    }
+
+    private sealed class PickedFile(string file) : IShowOpenFileDialog
+    {
+        public FilePickerFileType? Filter { get; private set; }
+
+        public Task<string> Show(IStorageProvider storageProvider, FilePickerFileType fileType)
+        {
+            Filter = fileType;
+            return Task.FromResult(file);
+        }
+    }
+}
