@@ -1,6 +1,7 @@
 using Application;
 using Application.Messages;
 using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
 using Avalonia.Controls.Documents;
 using Avalonia.Controls.Notifications;
 using Avalonia.Headless.XUnit;
@@ -245,6 +246,42 @@ public class MainWindowJobsTests
         Assert.True(Shows(question, Resources.SaveChangesMessageBoxMessage));
         Assert.Contains(tab, ui.Kernel.Get<CustomDocumentDock>().VisibleDockables!);
     }
+
+    [AvaloniaFact]
+    public async Task A_connected_device_whose_program_runs_offers_online_mode()
+    {
+        using var ui = new Ui();
+        var window = Show(ui);
+        var online = Ui.Find<ToggleButton>(window, b => Equals(b.Content, "Online"));
+
+        await ui.Kernel.Get<IMessageBus>().Send(new DeviceCommunication.Messages.Events.DeviceConnectedEvent("127.0.0.1", true));
+
+        await Ui.Until(() => online.IsEffectivelyEnabled);
+        Assert.Equal(ConnectionStatus.Connected, ui.Kernel.Get<MainPresenter>().ViewModel.ConnectionStatus);
+    }
+
+    [AvaloniaFact]
+    public async Task A_removed_task_closes_its_tab_without_asking()
+    {
+        using var ui = new Ui();
+        Show(ui);
+        var tab = new Tab();
+        var documents = ui.Kernel.Get<CustomDocumentDock>();
+        ui.Kernel.Get<DockFactory>().AddDockable(documents, tab);
+
+        await ui.Kernel.Get<IMessageBus>().Send(new TaskRemovedEvent(tab.UniqueId));
+
+        await Ui.Until(() => !documents.VisibleDockables!.Contains(tab));
+        Assert.Empty(ui.Opened);
+    }
+
+    [Theory]
+    [InlineData(MsBox.Avalonia.Enums.ButtonResult.Yes, true)]
+    [InlineData(MsBox.Avalonia.Enums.ButtonResult.Ok, true)]
+    [InlineData(MsBox.Avalonia.Enums.ButtonResult.No, false)]
+    [InlineData(MsBox.Avalonia.Enums.ButtonResult.None, null)]
+    public void A_message_box_answer_becomes_yes_no_or_none(MsBox.Avalonia.Enums.ButtonResult result, bool? answer) =>
+        Assert.Equal(answer, MainWindow.ToAnswer(result));
 
     private static MainWindow Show(Ui ui)
     {
