@@ -8,6 +8,7 @@ using EditorModule.MessageSystem;
 using FunctionalProgramming;
 using LanguageServerProxy.Messages;
 using LanguageServerProxy.Messages.Completion;
+using LanguageServerGateway.Contract;
 using CompletionItem = EditorModule.MessageSystem.CompletionItem;
 
 namespace BrariTix.Infrastructure.Adapters.LanguageServer;
@@ -17,6 +18,9 @@ internal sealed class LanguageServerGateway : ILanguageServerGateway
     private readonly IAgent<ILanguageServerMessage> _languageServer;
     private readonly Func<ChannelLocation, string> _createUri;
     private readonly Dictionary<ChannelLocation, string> _registeredEditors = [];
+
+    /// <summary>How long a caller waits for the server's completion list before its task fails.</summary>
+    private static readonly TimeSpan CompletionTimeout = TimeSpan.FromSeconds(5);
 
     public LanguageServerGateway(IAgent<ILanguageServerMessage> languageServer)
     {
@@ -38,7 +42,7 @@ internal sealed class LanguageServerGateway : ILanguageServerGateway
                     fileName,
                     "st-inline"
                 ))).Tap(fileName => _registeredEditors.Add(channelLocation, fileName))
-        ).Map(fileName => (fileName, new TaskCompletionSource<ImmutableArray<LanguageServerProxy.Messages.Completion.CompletionItem>>()))
+        ).Map(fileName => (fileName, new TaskCompletionSource<ImmutableArray<global::LanguageServerProxy.Messages.Completion.CompletionItem>>(TaskCreationOptions.RunContinuationsAsynchronously)))
             .Tap(tuple =>
                 Prelude.TryCatch(() =>
                         {
@@ -59,12 +63,17 @@ internal sealed class LanguageServerGateway : ILanguageServerGateway
                             tuple.Item2.SetException(exception);
                         })))
             )
-            .Match(tuple => tuple.Item2.Task.Select(items => items.Select(Translator.From).ToImmutableArray()),
+            .Match(tuple => tuple.Item2.Task.WaitAsync(CompletionTimeout).Select(items => items.Select(Translator.From).ToImmutableArray()),
                 () => throw new InvalidOperationException());
     }
 
     public void Reset()
     {
+        foreach (var fileName in _registeredEditors.Values)
+        {
+            _languageServer.Send(new ProgramClosedV2(fileName));
+        }
+
         _registeredEditors.Clear();
     }
 
@@ -77,7 +86,7 @@ internal sealed class LanguageServerGateway : ILanguageServerGateway
     {
         if (position <= allInputText.Length)
         {
-            return (position, position == allInputText.Length ? '\0' : allInputText[(int)position]);
+            return (position, position == 0 ? '\0' : allInputText[(int)position - 1]);
         }
 
         return ((uint)allInputText.Length, '\0');

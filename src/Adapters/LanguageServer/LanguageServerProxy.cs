@@ -180,7 +180,7 @@ internal class LanguageServerProxy : BaseAgent<ILanguageServerMessage>, ISyncAge
             .IfNone(() => throw new InvalidOperationException())
             .Tap(_ => _documentVersions[c.Uri] += 1);
 
-        Option<ILanguageServerProcess> withConsumedSemanticInfo = withUpdatedVersion
+        var withConsumedSemanticInfo = withUpdatedVersion
             .Tap(process => process.SendMessage(new NotificationMessage(
                 "textDocument/didChange",
                 new DidChangeTextDocumentParams(
@@ -280,7 +280,7 @@ internal class LanguageServerProxy : BaseAgent<ILanguageServerMessage>, ISyncAge
                             "textDocument/completion",
                             new CompletionParams(
                                 new TextDocumentIdentifier(c.Uri),
-                                new Position { Line = c.LineNumber, Character = c.Offset },
+                                new Messages.Position { Line = c.LineNumber, Character = c.Offset },
                                 context)),
                         HandleCompletionResponse(c.OnCompletionReceived)));
             },

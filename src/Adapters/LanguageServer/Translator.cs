@@ -13,7 +13,7 @@ using TextEdit = BrariTix.Infrastructure.Adapters.LanguageServer.Messages.TextEd
 using Range = BrariTix.Infrastructure.Adapters.LanguageServer.Messages.Range;
 using Position = BrariTix.Infrastructure.Adapters.LanguageServer.Messages.Position;
 
-namespace BrariTix.Infrastructure.Adapters.LanguageServer;
+namespace BrariTix.Infrastructure.Adapters; // outside the namespace whose class LanguageServerProxy hides the namespace of that name
 
 internal static class Translator
 { 

@@ -4,6 +4,8 @@ namespace BrariTix.Infrastructure.Adapters.LanguageServer.Messages
 {
     internal sealed class Requests
     {
+        [JsonInclude]
+        [JsonPropertyName("full")]
         internal bool? Full { get; }
 
         internal Requests(bool? full)

@@ -1,0 +1,9 @@
+/* Runs a program to its end and gives what it wrote to its standard output. */
+using FunctionalProgramming;
+
+namespace BrariTix.Application;
+
+internal interface IRunProcess
+{
+    Task<Result<string>> RunWithStdOut(string applicationFileName, string arguments, int timeout = 5000);
+}

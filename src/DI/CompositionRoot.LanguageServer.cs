@@ -1,0 +1,66 @@
+/*
+ * The language-server client: the runner that starts the server process, the proxy that talks to
+ * it, and the gateway the editors and the message adapter use. The proxy is sent Initialize when
+ * it is created and Stop when the kernel is disposed.
+ */
+using System.Collections.Immutable;
+using System.Diagnostics;
+using AgentModel;
+using AgentModel.Contract;
+using BrariTix.Application;
+using BrariTix.Infrastructure.Adapters;
+using BrariTix.Infrastructure.Details;
+using LanguageServerGateway.Contract;
+using LanguageServerProxy.Messages;
+using Ninject;
+using Gateway = BrariTix.Infrastructure.Adapters.LanguageServer.LanguageServerGateway;
+using Proxy = BrariTix.Infrastructure.Adapters.LanguageServer.LanguageServerProxy;
+
+namespace BrariTix.Infrastructure.DI;
+
+internal static partial class CompositionRoot
+{
+    /// <summary>The token types the editors can colour.</summary>
+    private static readonly ImmutableArray<string> EditorTokenTypes =
+        ["keyword", "variable", "type", "function", "number", "string", "comment", "operator"];
+
+    static partial void BindLanguageServer(IKernel kernel)
+    {
+        // Until the main window's part binds the program's error handler and logger, failures and
+        // log lines go to the trace.
+        if (!kernel.GetBindings(typeof(IAgent<Exception>)).Any())
+        {
+            kernel.Bind<IAgent<Exception>>().ToConstant(Agent.Start<Exception>("Errors", error =>
+            {
+                Trace.TraceError(error.ToString());
+                return Task.CompletedTask;
+            }));
+        }
+
+        if (!kernel.GetBindings(typeof(IAgent<LogMessage>)).Any())
+        {
+            kernel.Bind<IAgent<LogMessage>>().ToConstant(Agent.Start<LogMessage>("Log", message =>
+            {
+                Trace.TraceInformation(message.Text);
+                return Task.CompletedTask;
+            }));
+        }
+
+        kernel.Bind<IFileSystemManager>().To<FileSystemManager>().InSingletonScope();
+        kernel.Bind<IRunProcess>().To<RunProcess>().InSingletonScope();
+        kernel.Bind<IJoinCommandLineArguments>().To<JoinCommandLineArguments>().InSingletonScope();
+        kernel.Bind<IRunLanguageServerProcess>().To<RunLanguageServerProcess>().InSingletonScope();
+        kernel.Bind<IAgent<ILanguageServerMessage>, Proxy>().To<Proxy>().InSingletonScope()
+            .OnActivation((context, proxy) => proxy.Send(new Initialize(
+                PathExtensions.DefaultProjectPath,
+                EditorTokenTypes,
+                legend => context.Kernel.Get<IAgent<LogMessage>>().Send(new LogMessage(
+                    "The language server colours {TokenTypes}", string.Join(", ", legend.SemanticTokenTypes))))))
+            .OnDeactivation(proxy =>
+            {
+                proxy.Send(new Stop());
+                proxy.Stop().CompletionTask.Wait();
+            });
+        kernel.Bind<ILanguageServerGateway>().To<Gateway>().InSingletonScope();
+    }
+}

@@ -1,0 +1,10 @@
+/* Starts the language server; its responses and notifications go to the given agent. */
+using AgentModel.Contract;
+using LanguageServerProxy.Messages;
+
+namespace BrariTix.Infrastructure.Details;
+
+internal interface IRunLanguageServerProcess
+{
+    ILanguageServerProcess Run(IAgent<ILanguageServerMessage> self);
+}
