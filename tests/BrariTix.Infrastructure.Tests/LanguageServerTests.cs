@@ -5,7 +5,7 @@
 using System.Collections.Immutable;
 using AgentModel;
 using AgentModel.Contract;
-using BrariTix.Infrastructure.Adapters;
+using Translator = BrariTix.Infrastructure.Adapters.LanguageServer.Translator;
 using BrariTix.Infrastructure.DI;
 using BrariTix.Infrastructure.Properties;
 using BrariTix.Infrastructure.Settings;

@@ -13,18 +13,18 @@ using TextEdit = BrariTix.Infrastructure.Adapters.LanguageServer.Messages.TextEd
 using Range = BrariTix.Infrastructure.Adapters.LanguageServer.Messages.Range;
 using Position = BrariTix.Infrastructure.Adapters.LanguageServer.Messages.Position;
 
-namespace BrariTix.Infrastructure.Adapters; // outside the namespace whose class LanguageServerProxy hides the namespace of that name
+namespace BrariTix.Infrastructure.Adapters.LanguageServer;
 
 internal static class Translator
 { 
-    internal static LanguageServerProxy.Messages.Completion.CompletionItem From(CompletionItem item) =>
+    internal static global::LanguageServerProxy.Messages.Completion.CompletionItem From(CompletionItem item) =>
         new(
             item.Label,
             item.LabelDetails?.Detail,
             item.LabelDetails?.Description,
             From(item.Kind),
             item.Tags.IsDefault
-                ? ImmutableArray<LanguageServerProxy.Messages.Completion.CompletionItemTag>.Empty
+                ? ImmutableArray<global::LanguageServerProxy.Messages.Completion.CompletionItemTag>.Empty
                 : item.Tags
                     .Select(From)
                     .ToArray()
@@ -44,7 +44,7 @@ internal static class Translator
             item.AdditionalTextEdits?.Select(ToV2).ToImmutableArray(),
             ToImageSource(item.Kind));
 
-    internal static EditorModule.MessageSystem.CompletionItem From(LanguageServerProxy.Messages.Completion.CompletionItem item) =>
+    internal static EditorModule.MessageSystem.CompletionItem From(global::LanguageServerProxy.Messages.Completion.CompletionItem item) =>
         new(
             item.Label,
             item.LabelDescription ?? string.Empty,
@@ -88,64 +88,64 @@ internal static class Translator
             _ => throw new NotSupportedException()
         };
 
-    private static LanguageServerProxy.Messages.Completion.CompletionItemKind? From(CompletionItemKind? kind) =>
+    private static global::LanguageServerProxy.Messages.Completion.CompletionItemKind? From(CompletionItemKind? kind) =>
         kind switch
         {
             null => null,
-            CompletionItemKind.Text => LanguageServerProxy.Messages.Completion.CompletionItemKind.Text,
-            CompletionItemKind.Method => LanguageServerProxy.Messages.Completion.CompletionItemKind.Method,
-            CompletionItemKind.Function => LanguageServerProxy.Messages.Completion.CompletionItemKind.Function,
-            CompletionItemKind.Constructor => LanguageServerProxy.Messages.Completion.CompletionItemKind.Constructor,
-            CompletionItemKind.Field => LanguageServerProxy.Messages.Completion.CompletionItemKind.Field,
-            CompletionItemKind.Variable => LanguageServerProxy.Messages.Completion.CompletionItemKind.Variable,
-            CompletionItemKind.Class => LanguageServerProxy.Messages.Completion.CompletionItemKind.Class,
-            CompletionItemKind.Interface => LanguageServerProxy.Messages.Completion.CompletionItemKind.Interface,
-            CompletionItemKind.Module => LanguageServerProxy.Messages.Completion.CompletionItemKind.Module,
-            CompletionItemKind.Property => LanguageServerProxy.Messages.Completion.CompletionItemKind.Property,
-            CompletionItemKind.Unit => LanguageServerProxy.Messages.Completion.CompletionItemKind.Unit,
-            CompletionItemKind.Value => LanguageServerProxy.Messages.Completion.CompletionItemKind.Value,
-            CompletionItemKind.Enum => LanguageServerProxy.Messages.Completion.CompletionItemKind.Enum,
-            CompletionItemKind.Keyword => LanguageServerProxy.Messages.Completion.CompletionItemKind.Keyword,
-            CompletionItemKind.Snippet => LanguageServerProxy.Messages.Completion.CompletionItemKind.Snippet,
-            CompletionItemKind.Color => LanguageServerProxy.Messages.Completion.CompletionItemKind.Color,
-            CompletionItemKind.File => LanguageServerProxy.Messages.Completion.CompletionItemKind.File,
-            CompletionItemKind.Reference => LanguageServerProxy.Messages.Completion.CompletionItemKind.Reference,
-            CompletionItemKind.Folder => LanguageServerProxy.Messages.Completion.CompletionItemKind.Folder,
-            CompletionItemKind.EnumMember => LanguageServerProxy.Messages.Completion.CompletionItemKind.EnumMember,
-            CompletionItemKind.Constant => LanguageServerProxy.Messages.Completion.CompletionItemKind.Constant,
-            CompletionItemKind.Struct => LanguageServerProxy.Messages.Completion.CompletionItemKind.Struct,
-            CompletionItemKind.Event => LanguageServerProxy.Messages.Completion.CompletionItemKind.Event,
-            CompletionItemKind.Operator => LanguageServerProxy.Messages.Completion.CompletionItemKind.Operator,
-            CompletionItemKind.TypeParameter => LanguageServerProxy.Messages.Completion.CompletionItemKind.TypeParameter,
+            CompletionItemKind.Text => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.Text,
+            CompletionItemKind.Method => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.Method,
+            CompletionItemKind.Function => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.Function,
+            CompletionItemKind.Constructor => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.Constructor,
+            CompletionItemKind.Field => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.Field,
+            CompletionItemKind.Variable => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.Variable,
+            CompletionItemKind.Class => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.Class,
+            CompletionItemKind.Interface => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.Interface,
+            CompletionItemKind.Module => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.Module,
+            CompletionItemKind.Property => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.Property,
+            CompletionItemKind.Unit => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.Unit,
+            CompletionItemKind.Value => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.Value,
+            CompletionItemKind.Enum => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.Enum,
+            CompletionItemKind.Keyword => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.Keyword,
+            CompletionItemKind.Snippet => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.Snippet,
+            CompletionItemKind.Color => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.Color,
+            CompletionItemKind.File => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.File,
+            CompletionItemKind.Reference => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.Reference,
+            CompletionItemKind.Folder => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.Folder,
+            CompletionItemKind.EnumMember => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.EnumMember,
+            CompletionItemKind.Constant => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.Constant,
+            CompletionItemKind.Struct => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.Struct,
+            CompletionItemKind.Event => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.Event,
+            CompletionItemKind.Operator => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.Operator,
+            CompletionItemKind.TypeParameter => global::LanguageServerProxy.Messages.Completion.CompletionItemKind.TypeParameter,
             _ => throw new NotSupportedException()
         };
 
-    private static LanguageServerProxy.Messages.Completion.CompletionItemTag From(CompletionItemTag tag) =>
+    private static global::LanguageServerProxy.Messages.Completion.CompletionItemTag From(CompletionItemTag tag) =>
         tag switch
         {
-            CompletionItemTag.Deprecated => LanguageServerProxy.Messages.Completion.CompletionItemTag.Deprecated,
+            CompletionItemTag.Deprecated => global::LanguageServerProxy.Messages.Completion.CompletionItemTag.Deprecated,
             _ => throw new NotSupportedException()
         };
 
-    private static LanguageServerProxy.Messages.Completion.InsertTextFormat? From(InsertTextFormat? format) =>
+    private static global::LanguageServerProxy.Messages.Completion.InsertTextFormat? From(InsertTextFormat? format) =>
         format switch
         {
             null => null,
-            InsertTextFormat.PlainText => LanguageServerProxy.Messages.Completion.InsertTextFormat.PlainText,
-            InsertTextFormat.Snippet => LanguageServerProxy.Messages.Completion.InsertTextFormat.Snippet,
+            InsertTextFormat.PlainText => global::LanguageServerProxy.Messages.Completion.InsertTextFormat.PlainText,
+            InsertTextFormat.Snippet => global::LanguageServerProxy.Messages.Completion.InsertTextFormat.Snippet,
             _ => throw new NotSupportedException()
         };
 
-    private static LanguageServerProxy.Messages.Completion.InsertTextMode? From(InsertTextMode? mode) =>
+    private static global::LanguageServerProxy.Messages.Completion.InsertTextMode? From(InsertTextMode? mode) =>
         mode switch
         {
             null => null,
-            InsertTextMode.AsIs => LanguageServerProxy.Messages.Completion.InsertTextMode.AsIs,
-            InsertTextMode.AdjustIndentation => LanguageServerProxy.Messages.Completion.InsertTextMode.AdjustIndentation,
+            InsertTextMode.AsIs => global::LanguageServerProxy.Messages.Completion.InsertTextMode.AsIs,
+            InsertTextMode.AdjustIndentation => global::LanguageServerProxy.Messages.Completion.InsertTextMode.AdjustIndentation,
             _ => throw new NotSupportedException()
         };
 
-    private static LanguageServerProxy.Messages.Completion.TextEdit To(TextEdit textEdit) => 
+    private static global::LanguageServerProxy.Messages.Completion.TextEdit To(TextEdit textEdit) => 
         new(
             textEdit.Range.Start.Line,
             textEdit.Range.End.Line,
@@ -153,31 +153,31 @@ internal static class Translator
             textEdit.Range.End.Character,
             textEdit.NewText);
 
-    private static LanguageServerProxy.Messages.Completion.TextEdit? ToNullable(TextEdit? textEdit) =>
+    private static global::LanguageServerProxy.Messages.Completion.TextEdit? ToNullable(TextEdit? textEdit) =>
         textEdit is null || textEdit.Range is null ? null : To(textEdit);
 
-    private static LanguageServerProxy.Messages.Completion.TextEditV2 ToV2(TextEdit textEdit) =>
+    private static global::LanguageServerProxy.Messages.Completion.TextEditV2 ToV2(TextEdit textEdit) =>
         new(textEdit.NewText, From(textEdit.Range), From(textEdit.InsertRange), From(textEdit.ReplaceRange));
 
-    private static LanguageServerProxy.Messages.Completion.TextEditV2? ToV2Nullable(TextEdit? textEdit) =>
+    private static global::LanguageServerProxy.Messages.Completion.TextEditV2? ToV2Nullable(TextEdit? textEdit) =>
         textEdit is null ? null : ToV2(textEdit);
 
-    private static LanguageServerProxy.Messages.Range? From(Range? range) =>
-        range is null ? null : new LanguageServerProxy.Messages.Range(From(range.Start), From(range.End));
+    private static global::LanguageServerProxy.Messages.Range? From(Range? range) =>
+        range is null ? null : new global::LanguageServerProxy.Messages.Range(From(range.Start), From(range.End));
 
-    private static LanguageServerProxy.Messages.Position From(Position position) =>
+    private static global::LanguageServerProxy.Messages.Position From(Position position) =>
         new(position.Line, position.Character);
 
-    private static EditorModule.MessageSystem.TextEdit? From(LanguageServerProxy.Messages.Completion.TextEditV2? textEdit) =>
+    private static EditorModule.MessageSystem.TextEdit? From(global::LanguageServerProxy.Messages.Completion.TextEditV2? textEdit) =>
         textEdit is null ? null : new EditorModule.MessageSystem.TextEdit(
             textEdit.Value.NewText,
             From(textEdit.Value.Range),
             From(textEdit.Value.InsertRange),
             From(textEdit.Value.ReplaceRange));
 
-    private static EditorModule.MessageSystem.Range? From(LanguageServerProxy.Messages.Range? range) =>
+    private static EditorModule.MessageSystem.Range? From(global::LanguageServerProxy.Messages.Range? range) =>
         range is null ? null : new EditorModule.MessageSystem.Range(From(range.Value.Start), From(range.Value.End));
 
-    private static EditorModule.MessageSystem.Position From(LanguageServerProxy.Messages.Position position) =>
+    private static EditorModule.MessageSystem.Position From(global::LanguageServerProxy.Messages.Position position) =>
         new(position.Line, position.Character); 
 }
