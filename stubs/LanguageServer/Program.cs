@@ -1,5 +1,4 @@
-/*
- * Stand-in for the language server. Reads JSON-RPC messages framed with "Content-Length" headers
+/* Stand-in for the language server. Reads JSON-RPC messages framed with "Content-Length" headers
  * from standard input and answers on standard output: initialize (completion trigger characters and
  * the semantic-tokens legend), the open documents' text (didOpen, didChange, didClose), completion
  * with the document's keywords and identifiers that start with the word at the position, and

@@ -1,5 +1,4 @@
-/*
- * Stand-in for the language server: the little it knows of Structured Text. It splits a text into
+/* Stand-in for the language server: the little it knows of Structured Text. It splits a text into
  * words (skipping comments and string literals), tells keywords from identifiers, completes the
  * word before a position, and encodes the words as semantic tokens in the protocol's relative form.
  */
