@@ -7,7 +7,6 @@ using System.Collections.Immutable;
 using System.Diagnostics;
 using AgentModel;
 using AgentModel.Contract;
-using BrariTix.Application;
 using BrariTix.Infrastructure.Adapters;
 using BrariTix.Infrastructure.Details;
 using LanguageServerGateway.Contract;

@@ -1,7 +1,6 @@
 /*
  * The file system as the program asks it: whether a file exists.
  */
-using BrariTix.Application;
 
 namespace BrariTix.Infrastructure.Details;
 

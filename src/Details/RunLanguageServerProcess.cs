@@ -6,7 +6,6 @@
 using System.Diagnostics;
 using System.Text;
 using AgentModel.Contract;
-using BrariTix.Application;
 using BrariTix.Infrastructure.Adapters;
 using BrariTix.Infrastructure.Settings;
 using LanguageServerProxy.Messages;

@@ -6,7 +6,6 @@
  * code.
  */
 using FunctionalProgramming;
-using BrariTix.Application;
 using System.Diagnostics;
 using System.Text;
 

@@ -1,7 +1,7 @@
 /* Runs a program to its end and gives what it wrote to its standard output. */
 using FunctionalProgramming;
 
-namespace BrariTix.Application;
+namespace BrariTix.Infrastructure.Details;
 
 internal interface IRunProcess
 {

@@ -1,5 +1,5 @@
 /* The file system as the program asks it. */
-namespace BrariTix.Application;
+namespace BrariTix.Infrastructure.Details;
 
 internal interface IFileSystemManager
 {
