@@ -29,7 +29,7 @@ internal static partial class CompositionRoot
         // log lines go to the trace.
         if (!kernel.GetBindings(typeof(IAgent<Exception>)).Any())
         {
-            kernel.Bind<IAgent<Exception>>().ToConstant(Agent.Start<Exception>("Errors", error =>
+            kernel.Bind<IAgent<Exception>>().ToConstant(AgentModel.Agent.Start<Exception>("Errors", error =>
             {
                 Trace.TraceError(error.ToString());
                 return Task.CompletedTask;
@@ -38,7 +38,7 @@ internal static partial class CompositionRoot
 
         if (!kernel.GetBindings(typeof(IAgent<LogMessage>)).Any())
         {
-            kernel.Bind<IAgent<LogMessage>>().ToConstant(Agent.Start<LogMessage>("Log", message =>
+            kernel.Bind<IAgent<LogMessage>>().ToConstant(AgentModel.Agent.Start<LogMessage>("Log", message =>
             {
                 Trace.TraceInformation(message.Text);
                 return Task.CompletedTask;
