@@ -2,7 +2,8 @@
  * The main window's part of the composition root: the log, the error handler, the message bus and
  * its adapter, the main presenter with its dialogs, panes and document dock, the file and folder
  * pickers, the component list service, and the back-end stand-ins under stubs/Backend. Agents that
- * constructors ask for with [InjectAgent] are bound with that agent kind as metadata. The project
+ * constructors ask for with [InjectAgent] are bound with that agent kind as metadata. The device
+ * stand-in and the device services are created with the main presenter and joined to the bus. The project
  * tree's agent and pane and the language-server gateway belong to other parts; until those are
  * bound, stand-ins take their place.
  */
@@ -17,6 +18,7 @@ using BrariTix.Infrastructure.Adapters.Messages.Targets;
 using BrariTix.Infrastructure.Adapters.Presenters;
 using BrariTix.Infrastructure.Details;
 using BrariTix.Infrastructure.Properties;
+using BrariTix.Infrastructure.Settings;
 using BrariTix.Infrastructure.Stubs.Backend;
 using Dock.Model.Mvvm.Controls;
 using LanguageServerGateway.Contract;
@@ -40,7 +42,7 @@ internal static partial class CompositionRoot
         kernel.Bind<IAgent<LoadApplicationInfo>>().To<LoadApplicationInfoService>().InSingletonScope();
         kernel.Bind<InProcessMessageBus>().ToSelf().InSingletonScope();
         kernel.Bind<IMessageBus>().ToMethod(ctx => ctx.Kernel.Get<InProcessMessageBus>());
-        kernel.Bind<ICancellationAgent>().To<CancellationAgent>().InSingletonScope();
+        kernel.Bind<ICancellationAgent, CancellationAgent>().To<CancellationAgent>().InSingletonScope();
         kernel.Bind<IReturnAddress>().ToMethod(_ => new ReturnAddress(TaskScheduler.FromCurrentSynchronizationContext())).InSingletonScope();
         kernel.Bind<IMessageDispatcherWithConfirmation>()
               .ToMethod(ctx => new MessageDispatcherWithConfirmation(ctx.Kernel.Get<IAgent<Exception>>()))
@@ -53,6 +55,7 @@ internal static partial class CompositionRoot
             var bus = ctx.Kernel.Get<InProcessMessageBus>();
             bus.Connect(ctx.Kernel.Get<MessageAdapter>());
             bus.Connect(new TargetsService(bus, Path.Combine(AppContext.BaseDirectory, "targets.txt")));
+            bus.Connect(ctx.Kernel.Get<DeviceServices>());
             presenter.Send(new LoadTarget());
         });
         kernel.Bind<MessageAdapter>().ToSelf().InSingletonScope();
@@ -85,6 +88,8 @@ internal static partial class CompositionRoot
     private static void BindBackEndStandIns(IKernel kernel)
     {
         kernel.Bind<StandInProject>().ToSelf().InSingletonScope();
+        kernel.Bind<StandInDevice>().ToSelf().InSingletonScope();
+        kernel.Bind<DeviceServices>().ToSelf().InSingletonScope();
         kernel.Bind<IAgent<SaveProject>, IAgent<BuildProject>, IAgent<WriteProjectToDevice>>().To<ProjectServices>().InSingletonScope();
         kernel.Bind<ICreateProjectOrchestratorFactory>().To<CreateProjectOrchestratorFactory>().InSingletonScope();
         kernel.Bind<IOpenProjectOrchestratorFactory>().To<OpenProjectOrchestratorFactory>().InSingletonScope();

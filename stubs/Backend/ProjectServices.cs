@@ -1,11 +1,13 @@
 /*
  * Stand-ins for the application back end's save, build and write-to-device services. Save stamps
- * the project file; build checks that the project file is there and reports to the output pane;
- * writing builds first and then sends the project file's bytes to the device address of the
- * BRARITIX_DEVICE setting (host:port, 127.0.0.1 by default), reporting what happened. Each ends
- * with the event the main window waits for.
+ * the project file; build runs the compiler stand-in on the project with the cancellation agent's
+ * token and reports to the output pane; writing builds first and then sends the image to the
+ * device stand-in over loopback (its address comes from the Device setting), reporting what
+ * happened. Each ends with the event the main window waits for.
  */
 using System.Net.Sockets;
+using System.Text;
+using AgentModel.Implementations;
 using AgentModel;
 using AgentModel.Contract;
 using Application.Messages;
@@ -21,11 +23,15 @@ internal sealed class ProjectServices : IAgent<SaveProject>, IAgent<BuildProject
     private readonly StandInProject _project;
     private readonly IMessageBus _bus;
     private readonly IAgent _self;
+    private readonly CancellationAgent _cancellation;
+    private readonly StandInDevice _device;
 
-    public ProjectServices(StandInProject project, IMessageBus bus, IAgent<Exception> errorHandler)
+    public ProjectServices(StandInProject project, IMessageBus bus, IAgent<Exception> errorHandler, CancellationAgent cancellation, StandInDevice device)
     {
         _project = project;
         _bus = bus;
+        _cancellation = cancellation;
+        _device = device;
         var registrator = new MessageRegistrator(nameof(ProjectServices));
         registrator.RegisterHandler<SaveProject>(Save);
         registrator.RegisterHandler<BuildProject>(Build);
@@ -62,9 +68,9 @@ internal sealed class ProjectServices : IAgent<SaveProject>, IAgent<BuildProject
     {
         try
         {
-            if (await BuildCore())
+            if (await BuildCore() is { } image)
             {
-                await WriteCore();
+                await WriteCore(image);
             }
         }
         finally
@@ -74,32 +80,39 @@ internal sealed class ProjectServices : IAgent<SaveProject>, IAgent<BuildProject
         }
     }
 
-    private async Task<bool> BuildCore()
+    private async Task<string[]?> BuildCore()
     {
+        var token = _cancellation.Token;
         await _bus.Send(new AddMessageToFooter($"Building {_project.Name}..."));
         if (_project.FileName is not { } file || !File.Exists(file))
         {
             await _bus.Send(new AddMessageToFooter("Build failed: the project file is missing.", new FileNotFoundException(null, _project.FileName)));
-            return false;
+            return null;
         }
-        await _bus.Send(new AddMessageToFooter($"Build succeeded: {new FileInfo(file).Length} bytes."));
-        return true;
-    }
-
-    private async Task WriteCore()
-    {
-        var address = Environment.GetEnvironmentVariable("BRARITIX_DEVICE") ?? "127.0.0.1:50200";
-        var parts = address.Split(':');
         try
         {
-            using var client = new TcpClient();
-            using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(2));
-            await client.ConnectAsync(parts[0], int.Parse(parts[1]), timeout.Token);
-            var bytes = await File.ReadAllBytesAsync(_project.FileName!);
-            await client.GetStream().WriteAsync(bytes, timeout.Token);
-            await _bus.Send(new AddMessageToFooter($"Written to the device at {address}."));
+            return await StandInCompiler.Compile(_project, line => _bus.Send(new AddMessageToFooter(line)), token);
         }
-        catch (Exception exception) when (exception is SocketException or OperationCanceledException or FormatException or IndexOutOfRangeException)
+        catch (OperationCanceledException)
+        {
+            await _bus.Send(new AddMessageToFooter("Build cancelled."));
+            return null;
+        }
+    }
+
+    private async Task WriteCore(string[] image)
+    {
+        var address = _device.Address;
+        try
+        {
+            var bytes = Encoding.UTF8.GetBytes(string.Join('\n', image) + "\n");
+            await _bus.Send(new AddMessageToFooter($"Writing {bytes.Length} bytes to the device at {address}..."));
+            var answer = await StandInDevice.Request(address, "WRITE " + bytes.Length, bytes);
+            await _bus.Send(new AddMessageToFooter(answer.StartsWith("OK", StringComparison.Ordinal)
+                ? $"Written to the device at {address}; it runs {answer[2..].Trim()} program link(s)."
+                : $"The device at {address} refused the program: {answer}"));
+        }
+        catch (Exception exception) when (exception is SocketException or IOException or OperationCanceledException or FormatException)
         {
             await _bus.Send(new AddMessageToFooter($"Writing to the device at {address} failed.", exception));
         }

@@ -3,9 +3,11 @@
  * the document dock for modified tabs; each is offered for saving through ShowSaveChangesView and
  * the close is cancelled, otherwise the program shuts down), the code-generation state aggregator
  * (the main window may build once the back end reports code generation ready), the disconnect
- * service (leaves online mode, then tells the main window the device is disconnected), the
- * updates agent (compares the program's version with the one named by the BRARITIX_UPDATE_VERSION
- * setting), the debugger-location service, the breakpoint remover and the change rollback.
+ * service (stops the device polling, leaves online mode, then tells the main window the device is
+ * disconnected), the updates agent (compares the program's version with the first version line of
+ * the update feed, the local file the UpdateFeed setting names, updates.txt beside the program by
+ * default), the debugger-location service (reports where the device stand-in's debugger stopped),
+ * the breakpoint remover (clears the device's breakpoints) and the change rollback.
  */
 using AgentModel;
 using AgentModel.Contract;
@@ -13,6 +15,7 @@ using Application;
 using Application.Messages;
 using Application.Messages.DocumentDock;
 using Application.RemoveBreakpointsSaga;
+using BrariTix.Infrastructure.Settings;
 using BrariTix.Infrastructure.Adapters.Messages;
 using BrariTix.Infrastructure.Adapters.Messages.ProjectTree;
 using BrariTix.Messages.Commands;
@@ -66,10 +69,11 @@ internal sealed class CodeGenerationStateAggregator(Func<IAgent> mainPresenter) 
     public StopWaiting Stop() => new(Task.CompletedTask);
 }
 
-internal sealed class DisconnectDeviceService(IMessageBus bus) : IDisconnectDeviceService
+internal sealed class DisconnectDeviceService(IMessageBus bus, DeviceServices device) : IDisconnectDeviceService
 {
     public async Task Disconnect(bool isOnlineModeEnabled, IAgent replyTo)
     {
+        device.Disconnect();
         if (isOnlineModeEnabled)
         {
             await replyTo.Send(new Application.Messages.MainPresenter.DisableOnlineMode());
@@ -79,7 +83,7 @@ internal sealed class DisconnectDeviceService(IMessageBus bus) : IDisconnectDevi
     }
 }
 
-internal sealed class UpdatesAgent : IAgent<IUpdatesAgentMessages>
+internal sealed class UpdatesAgent(ProgramSettings settings) : IAgent<IUpdatesAgentMessages>
 {
     public string? Name => nameof(UpdatesAgent);
 
@@ -90,7 +94,9 @@ internal sealed class UpdatesAgent : IAgent<IUpdatesAgentMessages>
             throw new UnhandledMessageException(Name, message);
         }
         var current = typeof(UpdatesAgent).Assembly.GetName().Version ?? new Version();
-        return Version.TryParse(Environment.GetEnvironmentVariable("BRARITIX_UPDATE_VERSION"), out var offered) && offered > current
+        var feed = Path.Combine(AppContext.BaseDirectory, settings.Get("UpdateFeed", "updates.txt"));
+        var latest = File.Exists(feed) ? File.ReadLines(feed).FirstOrDefault(line => line.Trim() is { Length: > 0 } text && !text.StartsWith('#')) : null;
+        return Version.TryParse(latest?.Trim(), out var offered) && offered > current
             ? check.ReplyTo.Send(new UpdatesDiscovered($"Version {offered} is available (this is {current}). Install it?", "Update"))
             : Task.CompletedTask;
     }
@@ -98,18 +104,25 @@ internal sealed class UpdatesAgent : IAgent<IUpdatesAgentMessages>
     public StopWaiting Stop() => new(Task.CompletedTask);
 }
 
-internal sealed class ShowDebuggerLocationService(IMessageBus bus) : IShowDebuggerLocationService
+internal sealed class ShowDebuggerLocationService(IMessageBus bus, DeviceServices device) : IShowDebuggerLocationService
 {
-    public Task Show() => bus.Send(new AddMessageToFooter("The debugger is not stopped anywhere."));
+    public Task Show() => bus.Send(new AddMessageToFooter(device.Suspension is { } stop
+        ? $"The debugger stopped in program {stop.Program} at line {stop.Line} (task {stop.Task})."
+        : "The debugger is not stopped anywhere."));
 }
 
-internal sealed class RemoveAllBreakpointsServiceFactory(IMessageBus bus) : IRemoveAllBreakpointsServiceFactory
+internal sealed class RemoveAllBreakpointsServiceFactory(IMessageBus bus, DeviceServices device) : IRemoveAllBreakpointsServiceFactory
 {
-    public IOrchestrator Create() => new Removal(bus);
+    public IOrchestrator Create() => new Removal(bus, device);
 
-    private sealed class Removal(IMessageBus bus) : IOrchestrator
+    private sealed class Removal(IMessageBus bus, DeviceServices device) : IOrchestrator
     {
-        public Task Start() => bus.Send(new BreakpointsPolledEvent(BreakpointsState.NotExist));
+        public async Task Start()
+        {
+            var count = device.RemoveBreakpoints();
+            await bus.Send(new BreakpointsPolledEvent(BreakpointsState.NotExist));
+            await bus.Send(new AddMessageToFooter($"Removed {count} breakpoint(s)."));
+        }
     }
 }
 

@@ -1,0 +1,218 @@
+/*
+ * The device, build and online jobs of the main window, run through the program's kernel: the
+ * toolbar commands of MainPresenter go over the bus to the back-end stand-ins, and their answers
+ * come back through MessageAdapter.
+ */
+using Application;
+using Application.Messages;
+using Avalonia.Controls;
+using Avalonia.Controls.Documents;
+using Avalonia.Headless.XUnit;
+using Avalonia.VisualTree;
+using BrariTix.Infrastructure.Adapters.Presenters;
+using BrariTix.Infrastructure.Details.Views;
+using Ninject;
+using Xunit;
+
+namespace BrariTix.Infrastructure.Tests;
+
+public class DeviceJobsTests
+{
+    private static readonly string[] Model =
+        ["target=" + Guid.Empty, "program=Main", "program=Spare", "task=Fast", "task=Idle", "link=Fast>Main"];
+
+    [AvaloniaFact]
+    public async Task The_wizard_lists_the_targets_and_their_modifications_from_the_data_file()
+    {
+        using var ui = new Ui();
+        Show(ui);
+        var device = ui.Kernel.Get<NewProjectPresenter>().ViewModel.DeviceParametersPageViewModel;
+
+        await Ui.Until(() => device.Children.Count == 2);
+        Assert.Equal(["PLC-100", "PLC-200"], device.Children.Select(t => t.DisplayName));
+        Assert.Equal(["PLC-100 standard", "PLC-100 with Ethernet"], device.Children[0].Modifications.Select(m => m.DisplayName));
+    }
+
+    [AvaloniaFact]
+    public async Task Build_reports_each_program_task_and_link_and_is_off_until_it_completes()
+    {
+        using var ui = new Ui();
+        var window = Show(ui);
+        var presenter = await Opened(ui, Model);
+
+        await presenter.StartBuilding();
+        Assert.False(presenter.CanStartBuilding(null));
+        await Ui.Until(() => presenter.CanStartBuilding(null));
+
+        Assert.Equal(["Building Line...", "Compiling Line: 2 program(s), 2 task(s).", "Program Main: compiled.", "Program Spare: compiled.",
+                      "Task Fast: runs Main.", "Warning: task Idle runs no program.", "Warning: program Spare is linked to no task; it will not run.",
+                      "Build succeeded: 2 program(s) in 2 task(s), 2 warning(s)."], Lines(window));
+    }
+
+    [AvaloniaFact]
+    public async Task Stop_cancels_a_running_build()
+    {
+        using var ui = new Ui();
+        var window = Show(ui);
+        var presenter = await Opened(ui, Model);
+
+        await presenter.StartBuilding();
+        await Ui.Until(() => Lines(window).Contains("Program Main: compiled."));
+        await presenter.StopBuilding();
+
+        await Ui.Until(() => presenter.CanStartBuilding(null));
+        Assert.Equal("Build cancelled.", Lines(window).Last());
+    }
+
+    [AvaloniaFact]
+    public async Task Write_sends_the_built_program_to_the_device_and_gives_the_buttons_back()
+    {
+        using var ui = new Ui();
+        var window = Show(ui);
+        var presenter = await Opened(ui, Model);
+
+        await Written(presenter);
+
+        Assert.Matches(@"^Written to the device at 127\.0\.0\.1:\d+; it runs 1 program link\(s\)\.$", Lines(window).Last());
+        Assert.True(presenter.CanStartBuilding(null));
+    }
+
+    [AvaloniaFact]
+    public async Task Connect_goes_through_connecting_to_connected_with_the_address_and_disconnect_ends_it()
+    {
+        using var ui = new Ui();
+        Show(ui);
+        var presenter = await Opened(ui, Model);
+        var seen = new List<ConnectionStatus>();
+        presenter.ViewModel.PropertyChanged += (_, e) =>
+        {
+            if (e.PropertyName == nameof(presenter.ViewModel.ConnectionStatus)) seen.Add(presenter.ViewModel.ConnectionStatus);
+        };
+
+        await Connected(ui, presenter);
+        Assert.Equal([ConnectionStatus.Connecting, ConnectionStatus.Connected], seen);
+        Assert.Matches(@"^127\.0\.0\.1:\d+$", presenter.ViewModel.DeviceIpAddress);
+
+        await presenter.OnDisconnect();
+        await Ui.Until(() => presenter.ViewModel.ConnectionStatus == ConnectionStatus.Disconnected);
+    }
+
+    [AvaloniaFact]
+    public async Task Online_mode_goes_on_and_off_as_the_device_confirms()
+    {
+        using var ui = new Ui();
+        Show(ui);
+        var presenter = await Online(ui, Model);
+
+        await presenter.OnEnableOnlineMode();
+
+        await Ui.Until(() => !presenter.IsOnlineModeEnabled);
+        Assert.True(presenter.CanOnCreateNewProject(null));
+    }
+
+    [AvaloniaFact]
+    public async Task A_breakpoint_suspends_the_task_and_the_debug_actions_step_locate_and_remove()
+    {
+        using var ui = new Ui();
+        var window = Show(ui);
+        var presenter = await Online(ui, [.. Model, "breakpoint=Main:12"]);
+        await Ui.Until(() => presenter.IsDebugSuspended && presenter.ViewModel.IsBreakpointsExist);
+
+        await presenter.OnShowActiveDebuggerTab();
+        await Ui.Until(() => Lines(window).Contains("The debugger stopped in program Main at line 12 (task Fast)."));
+        await presenter.OnExecuteStepOver();
+        await Ui.Until(() => !presenter.IsDebugSuspended);
+        await Ui.Until(() => presenter.IsDebugSuspended);
+        await presenter.OnRemoveAllBreakpoints();
+
+        await Ui.Until(() => !presenter.ViewModel.IsBreakpointsExist);
+    }
+
+    [AvaloniaFact]
+    public async Task Forced_and_prepared_values_show_until_unforced_and_written()
+    {
+        using var ui = new Ui();
+        Show(ui);
+        var presenter = await Online(ui, [.. Model, "force=Speed:10", "prepare=Level:3"]);
+        await Ui.Until(() => presenter.ViewModel.IsForcedVariablesExist && presenter.ViewModel.IsPreparedValuesExist);
+
+        await presenter.UnforceAllVariables();
+        await presenter.OnWriteAllPreparedValues();
+
+        await Ui.Until(() => !presenter.ViewModel.IsForcedVariablesExist && !presenter.ViewModel.IsPreparedValuesExist);
+    }
+
+    [AvaloniaTheory]
+    [InlineData("99.0", true)]
+    [InlineData("1.0", false)]
+    public async Task Check_for_updates_offers_only_a_newer_version_from_the_feed(string offered, bool shown)
+    {
+        var feed = Path.GetTempFileName();
+        await File.WriteAllLinesAsync(feed, ["# feed", offered]);
+        Environment.SetEnvironmentVariable("BRARITIX_UPDATEFEED", feed);
+        using var ui = new Ui();
+        var window = Show(ui);
+        var presenter = ui.Kernel.Get<MainPresenter>();
+
+        await presenter.OnShowUpdates();
+        // The presenter takes its messages in order: once this one is in, the feed's answer is too.
+        await presenter.Send(new Application.Messages.MainPresenter.UpdateSaveProjectButton(true));
+        await Ui.Until(() => presenter.CanSaveProject);
+        window.UpdateLayout();
+
+        Environment.SetEnvironmentVariable("BRARITIX_UPDATEFEED", null);
+        Assert.Equal(shown, presenter.ViewModel.HasUpdates);
+        Assert.Equal(shown, window.GetVisualDescendants().OfType<YesNoNotificationView>().Any());
+    }
+
+    private static MainWindow Show(Ui ui)
+    {
+        var window = ui.Kernel.Get<MainWindow>();
+        window.Show();
+        return window;
+    }
+
+    /// <summary>Opens a project file with the given lines, as File > Open does, and waits until it may be built.</summary>
+    private static async Task<MainPresenter> Opened(Ui ui, string[] lines)
+    {
+        var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Line" + PathExtensions.ProjectFileExtension);
+        await File.WriteAllLinesAsync(file, lines);
+        var presenter = ui.Kernel.Get<MainPresenter>();
+        await presenter.Send(new ProjectFileSelected(file));
+        await Ui.Until(() => presenter.CanStartBuilding(null));
+        return presenter;
+    }
+
+    private static async Task Written(MainPresenter presenter)
+    {
+        await presenter.WriteToDevice();
+        Assert.False(presenter.CanWriteToDevice(null));
+        await Ui.Until(() => presenter.CanWriteToDevice(null));
+    }
+
+    /// <summary>The tree's Connect sends this command for its device.</summary>
+    private static async Task Connected(Ui ui, MainPresenter presenter)
+    {
+        await ui.Kernel.Get<MessageBus.IMessageBus>().Send(new PluginsBridge.Messages.Commands.ConnectToDeviceCommand(Guid.NewGuid(), new UniformResourceName.Urn(new UniformResourceName.Nid("device"), "settings")));
+        await Ui.Until(() => presenter.ViewModel.ConnectionStatus == ConnectionStatus.Connected);
+    }
+
+    private static async Task<MainPresenter> Online(Ui ui, string[] lines)
+    {
+        var presenter = await Opened(ui, lines);
+        await Written(presenter);
+        await Connected(ui, presenter);
+        await Ui.Until(() => presenter.CanOnEnableOnlineMode(null));
+        await presenter.OnEnableOnlineMode();
+        await Ui.Until(() => presenter.IsOnlineModeEnabled);
+        Assert.False(presenter.CanOnCreateNewProject(null));
+        return presenter;
+    }
+
+    private static string[] Lines(Window window)
+    {
+        window.UpdateLayout();
+        return window.GetVisualDescendants().OfType<SelectableTextBlock>().First(t => t.Name == "Text")
+                     .Inlines!.OfType<Run>().Select(run => run.Text ?? string.Empty).ToArray();
+    }
+}
