@@ -90,6 +90,7 @@ internal static partial class CompositionRoot
         kernel.Bind<StandInProject>().ToSelf().InSingletonScope();
         kernel.Bind<StandInDevice>().ToSelf().InSingletonScope();
         kernel.Bind<DeviceServices>().ToSelf().InSingletonScope();
+        kernel.Bind<EditorModule.MessageSystem.PluginCompositionRoot>().To<ConnectionSettingsEditor>().InSingletonScope();
         kernel.Bind<IAgent<SaveProject>, IAgent<BuildProject>, IAgent<WriteProjectToDevice>>().To<ProjectServices>().InSingletonScope();
         kernel.Bind<ICreateProjectOrchestratorFactory>().To<CreateProjectOrchestratorFactory>().InSingletonScope();
         kernel.Bind<IOpenProjectOrchestratorFactory>().To<OpenProjectOrchestratorFactory>().InSingletonScope();

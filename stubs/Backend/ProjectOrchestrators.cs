@@ -1,7 +1,8 @@
 /*
  * Stand-ins for the application back end's create-project and open-project scenarios. Creating
  * writes the project file with the wizard's choice; opening reads it back. Each tells the main
- * window how it ended (title, then ProjectCreationEnded or ProjectCreationFailed), reports a
+ * window how it ended (title, then ProjectCreationEnded or ProjectCreationFailed), announces the
+ * project's device, its task manager and the tasks of the model to the project tree, reports a
  * failure to the output pane over the bus, and completes the coordinator's header.
  */
 using AgentModel.Contract;
@@ -11,7 +12,9 @@ using Application.Messages.MainPresenter;
 using BrariTix.Infrastructure.Adapters.Messages;
 using BrariTix.Messages.Commands;
 using MessageBus;
+using ProjectTree.Messages;
 using ProjectTree.Messages.Events;
+using UniformResourceName;
 
 namespace BrariTix.Infrastructure.Stubs.Backend;
 
@@ -44,6 +47,7 @@ internal sealed class Scenario(Action work, StandInProject project, IMessageBus 
             await bus.Send(new ProjectCreationStartedEvent());
             work();
             await bus.Send(new ProjectCreatedEvent(project.Name));
+            await Announce();
             await replyTo.Send(new ProjectCreationEnded());
             await bus.Send(new CodeGenerationInitializedEvent());
         }
@@ -55,6 +59,19 @@ internal sealed class Scenario(Action work, StandInProject project, IMessageBus 
         finally
         {
             header.Complete();
+        }
+    }
+
+    private async Task Announce()
+    {
+        var device = StandInProject.IdOf("device");
+        var taskManager = StandInProject.IdOf("task manager");
+        var modification = project.Values("modification").FirstOrDefault() ?? string.Empty;
+        await bus.Send(new DeviceAddedEvent(device, "PLC", modification, new Urn(new Nid("device"), "plc"), ConnectionSettingsEditor.Urn, StandInProject.IdOf("connection settings")));
+        await bus.Send(new TaskManagerAddedEvent(taskManager, "Tasks", [new ConnectableComponentData("Task", new Urn(new Nid("device"), "task"))], new Urn(new Nid("device"), "task_manager"), device));
+        foreach (var task in project.Values("task"))
+        {
+            await bus.Send(new TaskAddedEvent(StandInProject.IdOf(task), task, task, new Urn(new Nid("device"), "task"), taskManager));
         }
     }
 }

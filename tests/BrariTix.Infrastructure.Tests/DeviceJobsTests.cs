@@ -9,6 +9,7 @@ using Avalonia.Controls;
 using Avalonia.Controls.Documents;
 using Avalonia.Headless.XUnit;
 using Avalonia.VisualTree;
+using BrariTix.Infrastructure.Adapters;
 using BrariTix.Infrastructure.Adapters.Presenters;
 using BrariTix.Infrastructure.Details.Views;
 using Ninject;
@@ -95,6 +96,11 @@ public class DeviceJobsTests
 
         await presenter.OnDisconnect();
         await Ui.Until(() => presenter.ViewModel.ConnectionStatus == ConnectionStatus.Disconnected);
+
+        // The tree's connection settings ask the dock for the device's settings editor.
+        var documents = ui.Kernel.Get<CustomDocumentDock>();
+        await documents.Send(new ActivateOrOpenTab(Guid.NewGuid(), Stubs.Backend.ConnectionSettingsEditor.Urn, _ => Task.CompletedTask));
+        await Ui.Until(() => documents.VisibleDockables?.Any(tab => tab.Title == "Connection settings") == true);
     }
 
     [AvaloniaFact]
