@@ -6,6 +6,8 @@ using Avalonia.Headless;
 using BrariTix.Infrastructure;
 
 [assembly: AvaloniaTestApplication(typeof(BrariTix.Infrastructure.Tests.TestApp))]
+// Tests count the language-server processes this test process starts, so they run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace BrariTix.Infrastructure.Tests;
 
