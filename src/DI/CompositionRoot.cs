@@ -23,7 +23,7 @@ internal static partial class CompositionRoot
         {
             kernel.Bind<PropertiesPresenter>().ToSelf().InSingletonScope();
             kernel.Bind<DockFactory>().ToSelf().InSingletonScope()
-                .WithConstructorArgument("projectTree", new Tool { Id = "Devices", Title = Resources.DevicesTabTitle })
+                .WithConstructorArgument("projectTree", ctx => ctx.Kernel.TryGet<Tool>("ProjectTree") ?? new Tool { Id = "Devices", Title = Resources.DevicesTabTitle })
                 .WithConstructorArgument("documentDock", new DocumentDock())
                 .WithConstructorArgument("output", new Tool { Id = "Output", Title = Resources.OutputPanelTitle });
         }

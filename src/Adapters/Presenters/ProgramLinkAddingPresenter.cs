@@ -7,7 +7,6 @@ using System.Collections.Immutable;
 using System.Linq;
 using System.Runtime.InteropServices;
 using CommunityToolkit.Mvvm.ComponentModel;
-using BrariTix.Infrastructure.Adapters.Messages.ProgramLinkAdding;
 using BrariTix.Infrastructure.Adapters.ViewModels.ProgramLinkAdding;
 
 namespace BrariTix.Infrastructure.Adapters.Presenters;

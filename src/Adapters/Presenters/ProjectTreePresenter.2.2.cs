@@ -180,20 +180,6 @@ public sealed partial class ProjectTreePresenter : Tool, INameValidator, IAgent
         return GetNestedViewModelsFrom<T>(seed).Where(predicate);
     }
 
-    private static IEnumerable<T> GetNestedViewModelsFrom<T>(IEnumerable<ViewModelBase> seed)
-    {
-        foreach (ViewModelBase viewModel in seed)
-        {
-            if (viewModel is T res)
-                yield return res;
-
-            if (viewModel is not IComponentContainer container)
-                continue;
-
-            foreach (T nested in GetNestedViewModelsFrom<T>(container.Items))
-                yield return nested;
-        }
-    }
 
     private static Option<IComponentContainer> FindParentComponentContainer(ViewModelBase viewModel, IComponentContainer container)
     {

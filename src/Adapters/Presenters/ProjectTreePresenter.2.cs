@@ -15,12 +15,10 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using deviceCommunication = DeviceCommunication.Messages;
 using deviceCommunicationCommands = DeviceCommunication.Messages.Commands;
-using deviceCommunicationEvents = DeviceCommunication.Messages.Events;
 using Dock.Model.Controls;
 using Dock.Model.Mvvm.Controls;
 using EditorModule.MessageSystem;
 using MessageBus;
-using BrariTix.Infrastructure.Adapters.SerialPort;
 using BrariTix.Infrastructure.Adapters.ViewModels;
 using BrariTix.Infrastructure.Adapters.ViewModels.ProjectTree;
 using BrariTix.Infrastructure.Adapters.ViewModels.ProjectTree.ModbusMaster;
@@ -32,11 +30,6 @@ using System.Collections.Immutable;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
-using BrariTix.Application;
-using BrariTix.Messages;
-using ProjectBuilding = ProjectBuilding.Messages;
-using ProjectBuildingCommands = ProjectBuilding.Messages.Commands;
-using ProjectTree = ProjectTree.Messages;
 using Application.Messages;
 using PluginsBridge.Messages;
 using Unit = FunctionalProgramming.Unit;
@@ -50,6 +43,7 @@ using Application;
 using System.Diagnostics.CodeAnalysis;
 using Application.LinkProgramToTaskSaga;
 using AgentModel.Implementations.Saga;
+using IOrchestrator = Application.IOrchestrator;
 
 namespace BrariTix.Infrastructure.Adapters.Presenters
 {
@@ -80,7 +74,7 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
         viewModel.AsOption()
             .ToResult(() => new InvalidOperationException())
             .Tap(vm => _projectTreeCoordinator.Forward(
-                    header => _documentDock.Send(new ActivateOrOpenTab(vm.ConnectionSettingsUId, vm.ConnectionSettingsEditorPluginName, _ => Task.CompletedTask)), [vm.ConnectionSettingsUId])
+                    header => _documentDock.Send(new ActivateOrOpenTab(vm.ConnectionSettingsUId, vm.ConnectionSettingsEditorPluginName, _ => Task.CompletedTask)).ContinueWith(_ => header.Complete()), [vm.ConnectionSettingsUId])
             )
             .MatchError(_errorHandler.Send, default);
 
@@ -92,7 +86,7 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
         viewModel.AsOption()
              .ToResult(() => new InvalidOperationException())
              .Tap(libraryManager => _projectTreeCoordinator.Forward(header =>
-                    _documentDock.Send(new ActivateOrOpenTab(libraryManager.ProjectComponentUId, libraryManager.Name, _ => _messageBus.Send(new ProjectTree.Events.DocumentTabActived(libraryManager.ProjectComponentUId, header, null))))))
+                    _documentDock.Send(new ActivateOrOpenTab(libraryManager.ProjectComponentUId, libraryManager.Urn, _ => _messageBus.Send(new ProjectTree.Messages.Events.DocumentTabActived(libraryManager.ProjectComponentUId, header, null))))))
              .MatchError(_errorHandler.Send, default);
 
         /// <summary>
@@ -115,7 +109,9 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
         private Task OnAddToContainer(Option<ConnectableComponent> addingComponent, Guid parentComponentUId) =>
             addingComponent
                 .ToResult(() => new InvalidOperationException())
-                .Tap(newComponent => { })
+                .Tap(newComponent => _projectTreeCoordinator.Forward(header =>
+                    _addNewComponentOrchestratorFactory.Create(new(this, header, parentComponentUId, newComponent.DisplayName, newComponent.PluginUrn)).Start(),
+                    [parentComponentUId]))
                 .MatchError(_errorHandler.Send, default);
 
         /// <summary>
@@ -181,10 +177,10 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
         /// </summary>
         private Task RemoveFromDevice(NewProjectTreeItemViewModel removing, CompletionHeader header, Func<Guid, IRemoveComponentService, IOrchestrator> configureFor)
         {
-            var service = Some(_removeComponentOrchestratorFactory.Create(new(removing.ToConfirmationKey(), removing.ToDialogMessage(), header), this));
+            var service = Some(_removeComponentOrchestratorFactory.Create(new(removing.ToConfirmationKey(), removing.ToDialogMessage(), header, removing.ProjectComponentUId), this));
 
             // Having no DeviceViewModel in the tree raises InvalidOperationException. The lookup
-            // goes through SingleOrDefault, so it expects at most one device.
+            // takes the first device.
             var orchestrator = service.Bind(service =>
                 FindViewModelFromRoot<DeviceViewModel>(_ => true)
                     .ThrowIfNone<InvalidOperationException>()
@@ -201,7 +197,7 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
         /// </summary>
         private Task RemoveFromProject(NewProjectTreeItemViewModel removing, Guid componentUId, CompletionHeader header, Func<IRemoveComponentService, IOrchestrator> configureFor)
         {
-            var service = Some(_removeComponentOrchestratorFactory.Create(new(removing.ToConfirmationKey(), removing.ToDialogMessage(), header), this));
+            var service = Some(_removeComponentOrchestratorFactory.Create(new(removing.ToConfirmationKey(), removing.ToDialogMessage(), header, removing.ProjectComponentUId), this));
 
             var orchestrator = service.Map(configureFor);
 
@@ -210,11 +206,10 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
 
         private Task RemoveProgramLink(ProgramLinkViewModel programLink, CompletionHeader header, Func<Guid, IRemoveComponentService, IOrchestrator> configureFor)
         {
-            var service = Some(_removeComponentOrchestratorFactory.Create(new(programLink.ToConfirmationKey(), programLink.ToDialogMessage(), header), this));
+            var service = Some(_removeComponentOrchestratorFactory.Create(new(programLink.ToConfirmationKey(), programLink.ToDialogMessage(), header, default, programLink.Name, programLink.Order), this));
 
             // The owning task is the one whose direct Items contain a link equal to programLink.
-            // No such task raises InvalidOperationException, and more than one matching task is
-            // outside what SingleOrDefault expects.
+            // No such task raises InvalidOperationException; the first matching task is taken.
             var orchestrator = service.Bind(service =>
                 FindViewModel(ViewModel.Items, (TaskViewModel task) => task.Items.OfType<ProgramLinkViewModel>().Any(l => Equals(l, programLink)))
                 .ThrowIfNone<InvalidOperationException>()
@@ -272,16 +267,31 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
             FindViewModels<T>(ViewModel.Items, predicate);
 
         /// <summary>
-        /// Returns one match through SingleOrDefault, so callers rely on the predicate selecting at
-        /// most one view model.
+        /// Returns the first match in tree order, so a predicate that several nodes meet (a second
+        /// device, say) yields the first of them.
         /// </summary>
         private static Option<T> FindViewModel<T>(IEnumerable<ViewModelBase> seed, Func<T, bool> predicate) =>
-            GetNestedViewModelsFrom<T>(seed).SingleOrDefault(predicate);
+            GetNestedViewModelsFrom<T>(seed).FirstOrDefault(predicate);
 
         /// <summary>
         /// Where is deferred, so the tree is walked again each time the result is enumerated.
         /// </summary>
         private static IEnumerable<T> FindViewModels<T>(IEnumerable<ViewModelBase> seed, Func<T, bool> predicate) =>
             GetNestedViewModelsFrom<T>(seed).Where(predicate);
+
+    private static IEnumerable<T> GetNestedViewModelsFrom<T>(IEnumerable<ViewModelBase> seed)
+    {
+        foreach (ViewModelBase viewModel in seed)
+        {
+            if (viewModel is T res)
+                yield return res;
+
+            if (viewModel is not IComponentContainer container)
+                continue;
+
+            foreach (T nested in GetNestedViewModelsFrom<T>(container.Items))
+                yield return nested;
+        }
+    }
     }
 }

@@ -15,38 +15,15 @@ using System.Runtime.InteropServices;
 using System.Windows.Input;
 using AgentModel.Contract;
 using Application;
-using Application.Lsp;
-using Application.Messages.Device;
-using Application.Messages.LibraryManager;
-using Application.Messages.LibraryManager.Export;
-using Application.Messages.LibraryManager.LibraryExport;
-using Application.Messages.LibraryManager.ProjectComponents;
-using Application.Messages.BrariTix;
-using Application.Messages.BrariTix.CloseProject;
-using Application.Messages.BrariTix.ExtensionsBridge;
-using Application.Messages.BrariTix.GatewayCollections;
-using Application.Messages.ProjectBuilding.Contract;
 using Application.Messages.ProjectTree;
-using Application.Messages.ProjectTree.Filewatching;
 using Avalonia.Input;
 using CommunityToolkit.Mvvm.Input;
 using Dock.Model.Mvvm.Controls;
 using FunctionalProgramming;
 using MessageBus;
-using OnlineMode.Messages.Messages;
-using BrariTix.Infrastructure.Adapters.Mapping.ProjectTree;
-using BrariTix.Infrastructure.Adapters.Messages.Device;
-using BrariTix.Infrastructure.Adapters.Messages.LibraryManager;
-using BrariTix.Infrastructure.Adapters.Messages.LibraryManager.Export;
-using BrariTix.Infrastructure.Adapters.Messages.LibraryManager.ProjectComponents;
 using BrariTix.Infrastructure.Adapters.Messages.ProjectTree;
-using BrariTix.Infrastructure.Adapters.ViewModels.Devices;
 using BrariTix.Infrastructure.Adapters.ViewModels.ProjectTree;
-using BrariTix.Infrastructure.Adapters.ViewModels.TextEditors;
 using BrariTix.Infrastructure.Properties;
-using BrariTix.Messages;
-using ProjectTree.Messages.Messages.ToBrariTixMessages;
-using ProjectTree.Messages.Messages.ToProjectTreeMessages;
 using UniformResourceName;
 using static FunctionalProgramming.Prelude;
 
@@ -112,30 +89,6 @@ public sealed partial class ProjectTreePresenter : Tool, IAgent, INameValidator
         // Having no device at all counts as an invalid state and throws InvalidOperationException.
         device.Match(device => device.ConnectionStatus = c.ConnectionStatus,
             () => throw new InvalidOperationException());
-    }
-
-    private void Handle(AddPouToTree c)
-    {
-        // The device is matched by PluginUrn against the message's DeviceUrn. A missing match
-        // throws at once, so the later steps only run with a found device.
-        Option<DeviceViewModel> device =
-            FindViewModelFromRoot<DeviceViewModel>(device => device.PluginUrn == c.DeviceUrn)
-                .ThrowIfNone<InvalidOperationException>();
-
-        device.Tap(d =>
-            {
-                // A new program unit starts with an empty child list. The AddPouComponentToTree
-                // handler adds components to PouViewModel nodes.
-                d.Items.Add(new PouViewModel(
-                    c.ComponentUId,
-                    c.Name,
-                    c.DisplayName,
-                    c.ModificationName,
-                    c.Description,
-                    []));
-            })
-            .Tap(SortViewModels)
-            .Tap(_ => { _isModified = true; });
     }
 
     private void Handle(AddPouComponentToTree c)

@@ -12,37 +12,24 @@ using System.Collections.Immutable;
 using AgentModel.Contract;
 
 using Application.Messages;
-using Application.Messages.Device;
 using Application.Messages.ProjectTree;
 using Application.Messages.ProjectTree.OnlineDebug;
-using Application.Services;
-using Application.Services.PluginsBridge;
 
 using Avalonia;
 using Avalonia.Controls;
 
 using Dock.Model.Mvvm.Controls;
 
-using EditorModule.MessageSystem.Messages;
 
 using FunctionalProgramming;
 
 using MessageBus;
-using Messages.ExtensionsBridge;
-using Messages.LanguageServerGateway;
-using Messages.Project;
 
-using Messages.ProjectTree;
 
-using Messages.ProjectTree.PluginsMenuItems;
 
-using BrariTix.Infrastructure.Adapters.Messages.DeviceCommunication;
 using BrariTix.Infrastructure.Adapters.Messages.ProjectTree;
 using BrariTix.Infrastructure.Adapters.ViewModels;
 using BrariTix.Infrastructure.Adapters.ViewModels.ProjectTree;
-using BrariTix.Infrastructure.Adapters.Views;
-using BrariTix.Messages;
-using BrariTix.Messages.Commands.Palsys;
 
 using ProjectTree.Messages;
 using ProjectTree.Messages.Events;
@@ -149,7 +136,7 @@ public sealed partial class ProjectTreePresenter : Tool, INameValidator, IAgent
                     _ =  FindParentComponentContainer(adding, ViewModel)
                     .OrElse(() => throw new InvalidOperationException())
                     .Tap(parent =>
-                         ReplaceComponent(parent, adding, new TaskViewModel(c.ComponentUId, c.InstanceName, c.DisplayName, c.PluginUrn)))
+                         ReplaceComponent(parent, adding, CreateTaskViewModel(new TaskComponent(c.ComponentUId, c.InstanceName, c.DisplayName, c.PluginUrn, c.InstanceName))))
                     .Tap(SortViewModels)
                     .Tap(_ => _isModified = true);
                 },
@@ -160,7 +147,7 @@ public sealed partial class ProjectTreePresenter : Tool, INameValidator, IAgent
                     _ = FindViewModelFromRoot<TaskManagerViewModel>(vm => vm.ProjectComponentUId == c.TaskManagerUId)
                         .OrElse(() => throw new InvalidOperationException())
                         .Tap(taskManager =>
-                             taskManager.Items.Add(new TaskViewModel(c.ComponentUId, c.InstanceName, c.DisplayName, c.PluginUrn)))
+                             taskManager.Items.Add(CreateTaskViewModel(new TaskComponent(c.ComponentUId, c.InstanceName, c.DisplayName, c.PluginUrn, c.InstanceName))))
                         .Tap(SortViewModels)
                         .Tap(_ => _isModified = true);
                 });

@@ -19,11 +19,8 @@ using CommunityToolkit.Mvvm.Input;
 using DeviceCommunication.Messages;
 using Dock.Model.Mvvm.Controls;
 using FunctionalProgramming;
-using LibraryManager.Messages;
-using BrariTix.Infrastructure.Adapters.Services;
 using BrariTix.Infrastructure.Adapters.ViewModels;
 using BrariTix.Infrastructure.Adapters.ViewModels.ProjectTree;
-using BrariTix.Messages;
 using ProjectTree.Messages;
 using UniformResourceName;
 using ConnectableComponent = BrariTix.Infrastructure.Adapters.ViewModels.ProjectTree.ConnectableComponent;
@@ -95,7 +92,7 @@ public sealed partial class ProjectTreePresenter : Tool, INameValidator, IAgent
     {
         return FindViewModelFromRoot<NewProjectTreeItemViewModel>(vm => vm.ProjectComponentUId == c.ComponentUId)
             .Map(vm => vm as IEditableNameViewModel).IfNone(() => throw new InvalidOperationException())
-            .Tap(vm => vm.EditableName = vm.OriginalName).Tap(vm => vm.IsEditing = false);
+            .Tap(vm => vm.EditableName = vm.OriginalName).Tap(vm => vm.IsEditing = false).Ignore();
     }
 
     /// <summary>
@@ -186,7 +183,7 @@ public sealed partial class ProjectTreePresenter : Tool, INameValidator, IAgent
                 }));
     }
 
-    private ModbusComponentViewModel CreateModbusComponentViewModel(Guid modbusComponentUId, string instanceName, string displayName, Urn pluginUrn, ImmutableArray<ProjectTree.Messages.ConnectableComponent> connectableComponents)
+    private ModbusComponentViewModel CreateModbusComponentViewModel(Guid modbusComponentUId, string instanceName, string displayName, Urn pluginUrn, ImmutableArray<ProjectTree.Messages.ConnectableComponentData> connectableComponents)
     {
         // The handler captures `modbusComponentUId`, so every "Add" menu entry adds its component
         // to this Modbus component.

@@ -14,16 +14,10 @@ using CommunityToolkit.Mvvm.Input;
 using DeviceCommunication.Messages;
 using Dock.Model.Mvvm.Controls;
 using FunctionalProgramming;
-using LibraryManager.Messages;
 using MessageBus;
-using BrariTix.Infrastructure.Adapters.Context;
-using BrariTix.Infrastructure.Adapters.Messages.PluginsBridge;
 using BrariTix.Infrastructure.Adapters.Messages.ProjectTree;
-using BrariTix.Infrastructure.Adapters.Views.ProjectTree;
-using BrariTix.Infrastructure.Adapters.Views.ProjectTree.ModbusMaster;
 using BrariTix.Infrastructure.Adapters.ViewModels.ProjectTree;
 using BrariTix.Infrastructure.Adapters.ViewModels.ProjectTree.ModbusMaster;
-using BrariTix.Infrastructure.Adapters.ViewModels.Validators;
 using BrariTix.Infrastructure.Properties;
 using System;
 using System.Collections.Immutable;
@@ -32,27 +26,15 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using UniformResourceName;
+using PouType = BrariTix.Infrastructure.Adapters.Messages.ProjectTree.PouType;
 using AgentModel.Contract;
 using AgentModel.Implementations.Saga.Workflows;
 using Application;
 using AgentModel.Implementations.Saga;
-using Application.ProgramLinkToTask;
-using Application.RemoveProjectComponent;
 using Ninject;
-using BrariTix.Infrastructure.Adapters.Interfaces.Localization;
-using BrariTix.Infrastructure.Adapters.Presenters.Dialog;
-using BrariTix.Infrastructure.Adapters.Presenters.XmlHandlingService;
-using BrariTix.Infrastructure.Adapters.Presenters.XmlHandlingService.Messages;
-using BrariTix.Infrastructure.Adapters.Presenters.XmlHandlingService.ViewModels;
 using BrariTix.Infrastructure.Adapters.ViewModels.ProgramLinkAdding;
-using BrariTix.Infrastructure.Adapters.Views.ProjectTree.Dialog;
-using BrariTix.Infrastructure.Adapters.Views.ProjectTree.XmlHandlingService.ProgramLinkAddingWindow;
-using BrariTix.Infrastructure.Adapters.Views.ProjectTree.XmlHandlingService.ProgramLinkAddingWindow.ProgramLinkAddingWindow;
 using Serilog;
-using PropertyModels.XmlPropertyModels.LanguageElements;
 using ProjectTree.Messages;
-using FileMovedToProject = BrariTix.Infrastructure.Adapters.Messages.ProjectTree.FileMovedToProject;
-using PropertyModels.XmlPropertyModels.Libraries;
 
 namespace BrariTix.Infrastructure.Adapters.Presenters;
 
@@ -95,6 +77,16 @@ public sealed partial class ProjectTreePresenter : Tool, INameValidator, IAgent
             CommandParameter = connectableComponent
         }).ToArray().ToImmutableArray());
     }
+
+    /// <summary>
+    /// A communications component that offers components to add becomes a communications folder
+    /// of the device; one that offers none becomes a Modbus node.
+    /// </summary>
+    private Option<NewProjectTreeItemViewModel> CreateNewCommunicationViewModel(CommunicationsComponent c, DeviceViewModel device) =>
+        c.ConnectableComponents.IsDefaultOrEmpty ? Prelude.None : CreateCommunicationViewModel(c);
+
+    private Option<NewProjectTreeItemViewModel> CreateNewModbusViewModel(CommunicationsComponent c, DeviceViewModel device) =>
+        CreateModbusComponentViewModel(c.UniqueId, c.Name, c.DisplayName, c.PluginUrn, c.ConnectableComponents.IsDefault ? [] : c.ConnectableComponents);
 
     /// <summary>
     /// Builds a task whose menu puts the program-link entry first, ahead of the standard three,

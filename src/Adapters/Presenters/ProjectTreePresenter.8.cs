@@ -59,4 +59,6 @@ public sealed partial class ProjectTreePresenter :
     }
 
     #endregion
+
+    private Task OnException(Exception exception) => _errorHandler.Send(exception);
 }

@@ -99,13 +99,13 @@ public sealed partial class ProjectTreePresenter
         // new message needs both a Handle method and a line here.
         r.RegisterHandler<ResetTree>(Handle);
         r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.AddDeviceToTree>(Handle);
-        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.AddPouToTree>(Handle);
+        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.AddPouToTree>(HandleAddPouToTree);
         r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.AddPouComponentToTree>(Handle);
         r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.AddTaskManagerToTree>(Handle);
         r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.AddTaskToTree>(Handle);
         r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.AddOpeningComponentToTree>(Handle);
         r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.AddConfiguratorDeviceToTree>(Handle);
-        r.RegisterHandler<UpdateComponentName>(Handle);
+        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.UpdateComponentName>(Handle);
         r.RegisterHandler<MarkAsSaved>(Handle);
         r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.RemoveTaskFromTree>(Handle);
         r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.RemoveCommunicationFromTree>(Handle);
@@ -125,7 +125,7 @@ public sealed partial class ProjectTreePresenter
         r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.UnlinkProgramFromTask>(Handle);
         r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.ConnectToDevice>(Handle);
         r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.UpdateProgramLinkOrder>(Handle);
-        r.RegisterHandler<Application.Messages.EnableOnlineMode>(Handle);
+        r.RegisterHandler<global::Application.Messages.EnableOnlineMode>(Handle);
         r.RegisterHandler<DisableOnlineMode>(Handle);
         r.RegisterHandler<ProjectTree.Messages.Events.ComponentOpenedEvent>(Handle);
         r.RegisterHandler<ProjectTree.Messages.Events.ComponentAddedEvent>(Handle);
@@ -148,8 +148,8 @@ public sealed partial class ProjectTreePresenter
         r.RegisterHandler<UpdateComponentInstanceName>(Handle);
 
         // online debug
-        r.RegisterHandler<Application.Messages.ProjectTree.OnlineDebug.MarkTasksAsPaused>(Handle);
-        r.RegisterHandler<Application.Messages.ProjectTree.OnlineDebug.MarkTasksAsExecuting>(Handle);
+        r.RegisterHandler<global::Application.Messages.ProjectTree.OnlineDebug.MarkTasksAsPaused>(Handle);
+        r.RegisterHandler<global::Application.Messages.ProjectTree.OnlineDebug.MarkTasksAsExecuting>(Handle);
         r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.ChangeProgramState>(Handle);
     }
 
@@ -178,7 +178,7 @@ public sealed partial class ProjectTreePresenter
     {
         // The first matching case wins, so a derived component type has to be listed before any
         // base type it shares a case with. A type with no case throws NotSupportedException.
-        var viewModel = ev.Component switch
+        NewProjectTreeItemViewModel viewModel = ev.Component switch
         {
             TcpMasterComponent c => CreateModbusComponentViewModel(c.UniqueId, c.Name, c.DisplayName, c.PluginUrn, c.ConnectableComponents),
             SerialMasterComponent c => CreateModbusComponentViewModel(c.UniqueId, c.Name, c.DisplayName, c.PluginUrn, c.ConnectableComponents),

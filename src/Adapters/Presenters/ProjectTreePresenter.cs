@@ -2,7 +2,7 @@
  * Backs the project's device tree panel by exposing bindable commands and routing each user action
  * to an orchestrator that a per-action factory builds. Name editing runs through
  * IEditableNameViewModel items: the rename command puts an item into edit mode, commit either
- * starts an add-new-component orchestrator through the coordinator or sends CommitAdding to the
+ * starts the rename orchestrator through the coordinator or sends CommitAdding to the
  * stored adding orchestrator, and cancel either sends CancelAdding or restores the original name.
  * Every path turns a bad input into an exception result and hands it to the error handler agent
  * instead of throwing. Drops count only when the target is a task, and most editing commands are
@@ -198,10 +198,10 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
 
         /// <summary>
         /// A null parameter becomes InvalidOperationException. The switch arms are tested in order,
-        /// so a type that matches both of the first two arms takes the first. A new tree item
-        /// starts the add-new-component orchestrator through the coordinator, keyed by its
-        /// component id, and the outcome is then mapped to Ok. An AddingViewModel sends
-        /// CommitAdding to the stored orchestrator, and its DeviceViewModel reply is discarded. Any
+        /// so a type that matches both of the first two arms takes the first. A renamed tree item
+        /// starts the rename orchestrator through the coordinator, keyed by its component id, and
+        /// the outcome is then mapped to Ok. An AddingViewModel sends CommitAdding with the typed
+        /// name to the stored orchestrator. Any
         /// other type fails with NotSupportedException. Every failure ends at the error handler.
         /// </summary>
         private Task OnCommitChanges(
@@ -214,17 +214,15 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
                     {
                         NewProjectTreeItemViewModel viewModel =>
                             _projectTreeCoordinator.Forward(
-                                header => _addNewComponentOrchestratorFactory.Create(
-                                        new AddNewComponentContext(this, header, viewModel.ProjectComponentUId))
-                                    .Start(),
+                                header => RenameComponent(model, header),
                                 [viewModel.ProjectComponentUId])
                                 .Then(() => Prelude.Ok(Unit.Default))
                         ,
-                        AddingViewModel =>
+                        AddingViewModel adding =>
                             _addingComponentOrchestrator
                                 .ToResult(() => new InvalidOperationException())
-                                .Bind(agent => agent.Send(new CommitAdding()))
-                                .Map<DeviceViewModel, Unit>(_ => Unit.Default),
+                                .Tap(agent => agent.Send(new CommitAdding(adding.EditableName)))
+                                .Map<IAgent, Unit>(_ => Unit.Default),
                         _ => Task.FromResult(Prelude.Failure<Unit>(new NotSupportedException()))
                     })
                 .MatchError(

@@ -12,6 +12,7 @@ namespace BrariTix.Infrastructure.Adapters.ViewModels.ProjectTree
         public int Order { get; }
         public string Name { get; }
         public Urn Urn { get; }
+        public Guid ProjectComponentUId { get; } = Guid.NewGuid();
 
         public ImmutableArray<MenuItemViewModel> MenuItems { get; set; }
 

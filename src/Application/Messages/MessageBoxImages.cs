@@ -1,0 +1,12 @@
+/*
+ * The icons of a message box.
+ */
+namespace Application.Messages;
+
+public enum MessageBoxImages
+{
+    None,
+    Information,
+    Warning,
+    Error
+}

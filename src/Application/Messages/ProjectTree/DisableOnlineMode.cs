@@ -1,0 +1,8 @@
+/*
+ * Tells the project tree that online mode is off.
+ */
+namespace Application.Messages.ProjectTree;
+
+public sealed class DisableOnlineMode
+{
+}

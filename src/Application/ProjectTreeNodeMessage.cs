@@ -1,0 +1,24 @@
+/*
+ * A message shown on a project tree node: an error, a warning or none, with its text and title.
+ */
+namespace Application;
+
+public sealed class ProjectTreeNodeMessage
+{
+    private ProjectTreeNodeMessage(string? message, string? title, bool isError, bool isWarning)
+    {
+        Message = message;
+        Title = title;
+        IsError = isError;
+        IsWarning = isWarning;
+    }
+
+    public string? Message { get; }
+    public string? Title { get; }
+    public bool IsError { get; }
+    public bool IsWarning { get; }
+
+    public static ProjectTreeNodeMessage AsError(string message, string? title = null) => new(message, title, true, false);
+    public static ProjectTreeNodeMessage AsWarning(string message, string? title = null) => new(message, title, false, true);
+    public static ProjectTreeNodeMessage AsDefault() => new(null, null, false, false);
+}

@@ -1,0 +1,71 @@
+/*
+ * The project tree part of the composition root: the tree presenter (also the "ProjectTree" tool
+ * of the dock and the ProjectTreePresenter agent), its validator and the back-end scenario
+ * stand-ins. What the main window part binds (bus, error handler, log, document dock, scenario
+ * coordinator) gets a stand-in here only while it is not bound.
+ */
+using AgentModel.Contract;
+using AgentModel.Implementations;
+using Application;
+using Application.AddNewComponentSaga;
+using Application.LinkProgramToTaskSaga;
+using BrariTix.Infrastructure.Adapters.Presenters;
+using BrariTix.Infrastructure.Adapters.Validators;
+using BrariTix.Stubs.Backend.ProjectTree;
+using Dock.Model.Mvvm.Controls;
+using MessageBus;
+using Ninject;
+
+namespace BrariTix.Infrastructure.DI;
+
+internal static partial class CompositionRoot
+{
+    private static readonly string TreeAgentKey = typeof(InjectAgentAttribute).FullName!;
+
+    static partial void BindProjectTree(IKernel kernel)
+    {
+        BindMainWindowPartsIfAbsent(kernel);
+        kernel.Bind<ProjectTreeItemNameValidator>().ToSelf().InSingletonScope();
+        kernel.Bind<ProjectTreePresenter>().ToSelf().InSingletonScope().OnActivation((ctx, presenter) =>
+        {
+            if (ctx.Kernel.Get<IMessageBus>() is InProcessMessageBus bus)
+                bus.Connect(new StandInEditorEndPoint(() => TreeAgent(ctx.Kernel, InjectingAgentType.CustomDocumentDock)));
+        });
+        kernel.Bind<Tool>().ToMethod(ctx => ctx.Kernel.Get<ProjectTreePresenter>()).Named("ProjectTree");
+        kernel.Bind<IAgent>().ToMethod(ctx => ctx.Kernel.Get<ProjectTreePresenter>())
+            .WithMetadata(TreeAgentKey, InjectingAgentType.ProjectTreePresenter);
+
+        kernel.Bind<IAddNewComponentOrchestratorFactory>().To<StandInAddNewComponentOrchestratorFactory>().InSingletonScope();
+        kernel.Bind<IRenameComponentOrchestratorFactory>().To<StandInRenameComponentOrchestratorFactory>().InSingletonScope();
+        kernel.Bind<IRemoveComponentOrchestratorFactory>().To<StandInRemoveComponentOrchestratorFactory>().InSingletonScope();
+        kernel.Bind<ILinkProgramToTaskOrchestratorFactory>().To<StandInLinkProgramToTaskOrchestratorFactory>().InSingletonScope();
+        kernel.Bind<ISyncComponentNameOrchestratorFactory>().To<StandInSyncComponentNameOrchestratorFactory>().InSingletonScope();
+        kernel.Bind<IImportTagsOrchestratorFactory>().To<StandInImportTagsOrchestratorFactory>().InSingletonScope();
+        kernel.Bind<IChangeFileNameByComponentNameServiceFactory>().ToMethod(ctx =>
+            new StandInChangeFileNameByComponentNameServiceFactory(() => ctx.Kernel.Get<ProjectTreePresenter>())).InSingletonScope();
+    }
+
+    private static void BindMainWindowPartsIfAbsent(IKernel kernel)
+    {
+        if (!kernel.GetBindings(typeof(IMessageBus)).Any())
+            kernel.Bind<IMessageBus>().To<InProcessMessageBus>().InSingletonScope();
+        if (!kernel.GetBindings(typeof(IAgent<Exception>)).Any())
+            kernel.Bind<IAgent<Exception>>().To<StandInAgent<Exception>>().InSingletonScope();
+        if (!kernel.GetBindings(typeof(IAgent<LogMessage>)).Any())
+            kernel.Bind<IAgent<LogMessage>>().To<StandInAgent<LogMessage>>().InSingletonScope();
+        if (!kernel.GetBindings(typeof(IMessageDispatcherWithConfirmation)).Any())
+            kernel.Bind<IMessageDispatcherWithConfirmation>()
+                .ToMethod(ctx => new MessageDispatcherWithConfirmation(ctx.Kernel.Get<IAgent<Exception>>()))
+                .InSingletonScope()
+                .WithMetadata(TreeAgentKey, InjectingAgentType.UserScenarioCoordinator);
+        if (!kernel.GetBindings(typeof(IAgent)).Any(b => IsTreeAgent(b.Metadata, InjectingAgentType.CustomDocumentDock)))
+            kernel.Bind<IAgent>().To<StandInAgent<object>>().InSingletonScope()
+                .WithMetadata(TreeAgentKey, InjectingAgentType.CustomDocumentDock);
+    }
+
+    private static IAgent TreeAgent(IKernel kernel, InjectingAgentType type) =>
+        kernel.GetAll<IAgent>(metadata => IsTreeAgent(metadata, type)).First();
+
+    private static bool IsTreeAgent(Ninject.Planning.Bindings.IBindingMetadata metadata, InjectingAgentType type) =>
+        metadata.Has(TreeAgentKey) && metadata.Get<InjectingAgentType>(TreeAgentKey) == type;
+}

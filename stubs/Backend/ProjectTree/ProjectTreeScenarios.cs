@@ -1,0 +1,205 @@
+/*
+ * Stand-in for the application back end's project tree scenarios (adding, renaming, removing,
+ * linking, name syncing, tag import). Each scenario works on its inputs: it talks to the tree
+ * presenter with the same messages the back end sends, and completes the CompletionHeader it was
+ * handed when it ends. The real back end is not part of this program.
+ */
+using AgentModel.Contract;
+using AgentModel.Messages;
+using Application;
+using Application.AddNewComponentSaga;
+using Application.LinkProgramToTaskSaga;
+using Application.Messages.ProjectTree;
+using BrariTix.Infrastructure.Adapters.Messages.ProjectTree;
+using ProjectTree.Messages;
+using ProjectTree.Messages.Events;
+using ProjectTree.Messages.ModbusMaster;
+using UniformResourceName;
+
+namespace BrariTix.Stubs.Backend.ProjectTree;
+
+/// <summary>A scenario that runs a function when started.</summary>
+internal sealed class StandInScenario(Func<Task> start) : IOrchestrator
+{
+    public Task Start() => start();
+}
+
+/// <summary>
+/// Adds a component: asks the tree for a placeholder, then on CommitAdding sends the node for the
+/// kind of component named by the plug-in (task, program, function, function block, Modbus, TCP
+/// server, UART, slave device); on CancelAdding it removes the placeholder.
+/// </summary>
+internal sealed class StandInAddNewComponentOrchestratorFactory : IAddNewComponentOrchestratorFactory
+{
+    public IOrchestrator Create(AddNewComponentContext context) => new AddingScenario(context);
+
+    private sealed class AddingScenario(AddNewComponentContext context) : IOrchestrator, IAgent
+    {
+        private readonly Guid _newComponentUId = Guid.NewGuid();
+        private string _name = "";
+
+        public string? Name => nameof(AddingScenario);
+
+        public Task Start() =>
+            context.Presenter.Send(new ShowAddingComponent(context.ParentComponentUId, this, TemplateName(), _newComponentUId,
+                context.TemplateName, context.PluginUrn?.ToString() ?? ""));
+
+        public async Task Send(object message)
+        {
+            switch (message)
+            {
+                case CommitAdding commit:
+                    _name = string.IsNullOrWhiteSpace(commit.Name) ? TemplateName() : commit.Name;
+                    await context.Presenter.Send(NodeMessage());
+                    break;
+                case CancelAdding:
+                    await context.Presenter.Send(new RemoveComponentFromTree(_newComponentUId));
+                    break;
+                default:
+                    return;
+            }
+
+            context.Header.Complete();
+        }
+
+        public StopWaiting Stop() => new(Task.CompletedTask);
+
+        private string TemplateName() => new string(context.TemplateName.Where(char.IsLetterOrDigit).ToArray()) is { Length: > 0 } t ? t : "Component";
+
+        private object NodeMessage()
+        {
+            var urn = context.PluginUrn ?? new Urn(new Nid("plugin"), "component");
+            var kind = urn.ToString().ToLowerInvariant();
+            return kind switch
+            {
+                _ when kind.Contains("task") => new AddTaskToTree(_newComponentUId, _name, context.TemplateName, urn, context.ParentComponentUId),
+                _ when kind.Contains("program") => new AddPouComponentToTree(_newComponentUId, _name, context.TemplateName, urn, PouType.Program, _name),
+                _ when kind.Contains("function_block") || kind.Contains("functionblock") => new AddPouComponentToTree(_newComponentUId, _name, context.TemplateName, urn, PouType.FunctionBlock, _name),
+                _ when kind.Contains("function") => new AddPouComponentToTree(_newComponentUId, _name, context.TemplateName, urn, PouType.Function, _name),
+                _ when kind.Contains("tcp_server") => new ComponentAddedEvent(new TcpServerComponent(_newComponentUId, _name, context.TemplateName, urn, _name)),
+                _ when kind.Contains("uart") => new ComponentAddedEvent(new UartComponent(_newComponentUId, _name, context.TemplateName, urn, _name)),
+                _ when kind.Contains("slave") => new ComponentAddedEvent(new SlaveDeviceComponent(_newComponentUId, _name, context.TemplateName, urn, _name)),
+                _ => new ComponentAddedEvent(new TcpMasterComponent(_newComponentUId, _name, context.TemplateName, urn, _name, []))
+            };
+        }
+    }
+}
+
+/// <summary>Renames a component: the tree gets the new name and leaves edit mode.</summary>
+internal sealed class StandInRenameComponentOrchestratorFactory : IRenameComponentOrchestratorFactory
+{
+    public IOrchestrator Create(RenameComponentContext context) => new StandInScenario(async () =>
+    {
+        await context.Presenter.Send(new UpdateComponentName(context.NewName, context.ComponentUId));
+        await context.Presenter.Send(new CancelNameEditing(context.ComponentUId));
+        context.Header.Complete();
+    });
+}
+
+/// <summary>
+/// Removes a component after the user confirms; a "don't ask again" answer is kept per
+/// confirmation key for the rest of the session.
+/// </summary>
+internal sealed class StandInRemoveComponentOrchestratorFactory : IRemoveComponentOrchestratorFactory
+{
+    private readonly HashSet<string> _notAskAgain = [];
+
+    public IRemoveComponentService Create(RemoveComponentContext context, IAgent presenter) => new Service(context, presenter);
+
+    public IOrchestrator ConfigureForTask(Guid componentUId, IRemoveComponentService service) =>
+        Confirmed(service, () => new RemoveTaskFromTree(service.Context.ComponentUId));
+    public IOrchestrator ConfigureForPou(Guid componentUId, IRemoveComponentService service) =>
+        Confirmed(service, () => new RemoveComponentFromTree(service.Context.ComponentUId));
+    public IOrchestrator ConfigureForSlave(Guid componentUId, IRemoveComponentService service) =>
+        Confirmed(service, () => new RemoveCommunicationInterfaceFromTree(service.Context.ComponentUId));
+    public IOrchestrator ConfigureForModbus(Guid componentUId, IRemoveComponentService service) =>
+        Confirmed(service, () => new RemoveCommunicationFromTree(service.Context.ComponentUId));
+    public IOrchestrator ConfigureForTcpServer(Guid componentUId, IRemoveComponentService service) =>
+        Confirmed(service, () => new RemoveCommunicationFromTree(service.Context.ComponentUId));
+    public IOrchestrator ConfigureForUart(Guid componentUId, IRemoveComponentService service) =>
+        Confirmed(service, () => new RemoveCommunicationInterfaceFromTree(service.Context.ComponentUId));
+    public IOrchestrator ConfigureForProgramLink(Guid taskComponentUId, IRemoveComponentService service) =>
+        Confirmed(service, () => new UnlinkProgramFromTask(taskComponentUId, service.Context.LinkName!, service.Context.LinkOrder));
+    public IOrchestrator ConfigureForConfigurator(IRemoveComponentService service) =>
+        Confirmed(service, () => new RemoveComponentFromTree(service.Context.ComponentUId));
+
+    private StandInScenario Confirmed(IRemoveComponentService service, Func<object> removal) => new(async () =>
+    {
+        var context = service.Context;
+        if (_notAskAgain.Contains(context.ConfirmationKey))
+        {
+            await service.Presenter.Send(removal());
+            context.Header.Complete();
+            return;
+        }
+
+        await service.Presenter.Send(new ShowConfirmationView(context.DialogMessage, false, async result =>
+        {
+            if (result.IsConfirmed)
+            {
+                if (result.IsNotNeedConfirmation) _notAskAgain.Add(context.ConfirmationKey);
+                await service.Presenter.Send(removal());
+            }
+
+            context.Header.Complete();
+        }));
+    });
+
+    private sealed record Service(RemoveComponentContext Context, IAgent Presenter) : IRemoveComponentService;
+}
+
+/// <summary>Links programs to a task at the orders following the given one.</summary>
+internal sealed class StandInLinkProgramToTaskOrchestratorFactory : ILinkProgramToTaskOrchestratorFactory
+{
+    public IOrchestrator CreateWithProgramSelection(LinkProgramToTaskContext context, string taskName) => new StandInScenario(() =>
+        context.Presenter.Send(new ShowSelectProgramView(taskName, async names =>
+        {
+            var order = context.Order;
+            foreach (var name in names)
+                await context.Presenter.Send(new LinkProgramToTask(context.TaskComponentUId, name, order++));
+            context.Header.Complete();
+        })));
+
+    public IOrchestrator CreateForLinkByDragAndDrop(LinkProgramToTaskContext context, string programInstanceName) => new StandInScenario(async () =>
+    {
+        await context.Presenter.Send(new LinkProgramToTask(context.TaskComponentUId, programInstanceName, context.Order));
+        context.Header.Complete();
+    });
+}
+
+/// <summary>Renames the component's file after the name in the tree.</summary>
+internal sealed class StandInSyncComponentNameOrchestratorFactory : ISyncComponentNameOrchestratorFactory
+{
+    public IOrchestrator Create(SyncComponentNameContext context) => new StandInScenario(async () =>
+    {
+        await context.Presenter.Send(new UpdateComponentInstanceName(context.ComponentUId, context.Name));
+        await context.Presenter.Send(new MarkComponentNameAsSynced(context.ComponentUId));
+        context.Header.Complete();
+    });
+}
+
+/// <summary>Renames the component after its file, unless another component has that name.</summary>
+internal sealed class StandInChangeFileNameByComponentNameServiceFactory(Func<IAgent> presenter) : IChangeFileNameByComponentNameServiceFactory
+{
+    public IOrchestrator Create(ChangeFileNameContext context) => new StandInScenario(async () =>
+    {
+        if (!context.AllNames.Any(n => string.Equals(n, context.InstanceName, StringComparison.OrdinalIgnoreCase)))
+        {
+            await presenter().Send(new UpdateComponentName(context.InstanceName, context.ComponentUId));
+            await presenter().Send(new MarkComponentNameAsSynced(context.ComponentUId));
+        }
+
+        context.Header.Complete();
+    });
+}
+
+/// <summary>Imports tags: the user picks the configurator device to import from.</summary>
+internal sealed class StandInImportTagsOrchestratorFactory : IImportTagsOrchestratorFactory
+{
+    public IOrchestrator Create(ImportTagsContext context) => new StandInScenario(() =>
+        context.Presenter.Send(new ShowConfiguratorDeviceSelectionView(_ =>
+        {
+            context.Header.Complete();
+            return Task.CompletedTask;
+        })));
+}
