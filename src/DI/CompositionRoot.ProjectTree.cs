@@ -12,6 +12,8 @@ using Application.LinkProgramToTaskSaga;
 using BrariTix.Infrastructure.Adapters.Presenters;
 using BrariTix.Infrastructure.Adapters.Validators;
 using BrariTix.Stubs.Backend.ProjectTree;
+using Avalonia.Controls.Templates;
+using BrariTix.Infrastructure.Details.Views;
 using Dock.Model.Mvvm.Controls;
 using MessageBus;
 using Ninject;
@@ -28,6 +30,9 @@ internal static partial class CompositionRoot
         kernel.Bind<ProjectTreeItemNameValidator>().ToSelf().InSingletonScope();
         kernel.Bind<ProjectTreePresenter>().ToSelf().InSingletonScope().OnActivation((ctx, presenter) =>
         {
+            // The dock shows the tree tool through this template.
+            Avalonia.Application.Current?.DataTemplates.Add(
+                new FuncDataTemplate<ProjectTreePresenter>((tree, _) => new ProjectTreeView { DataContext = tree }));
             if (ctx.Kernel.Get<IMessageBus>() is InProcessMessageBus bus)
                 bus.Connect(new StandInEditorEndPoint(() => TreeAgent(ctx.Kernel, InjectingAgentType.CustomDocumentDock)));
         });

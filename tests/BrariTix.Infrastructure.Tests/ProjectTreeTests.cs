@@ -15,6 +15,8 @@ using BrariTix.Infrastructure.DI;
 using FunctionalProgramming;
 using Ninject;
 using UniformResourceName;
+using Avalonia.Headless;
+using Avalonia.VisualTree;
 using Xunit;
 
 namespace BrariTix.Infrastructure.Tests;
@@ -65,5 +67,26 @@ public sealed class ProjectTreeTests
         Assert.Equal(["POU", "Tasks", "Library manager"], device.Items.Select(i => i is LibraryManagerViewModel l ? l.Name : ((NewProjectTreeItemViewModel)i).Name));
         Assert.Equal(["Add", "Main"], Node<PouViewModel>(tree, _ => true).Items.Cast<PouComponentViewModel>().Select(p => p.Name));
         Assert.Equal("Fast", Assert.IsType<TaskViewModel>(Assert.Single(Node<TaskManagerViewModel>(tree, _ => true).Items)).Name);
+    }
+}
+
+public sealed class ProjectTreeViewTests
+{
+    [AvaloniaFact]
+    public async Task The_view_shows_the_tree_the_messages_build()
+    {
+        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        var tree = await ProjectTreeTests.Project(kernel);
+        var window = new Avalonia.Controls.Window { Width = 360, Height = 300, Content = new Details.Views.ProjectTreeView { DataContext = tree } };
+        window.Show();
+        await ProjectTreeTests.Settle();
+
+        var frame = window.CaptureRenderedFrame();
+        frame?.Save(Path.Combine(Path.GetTempPath(), "project-tree.png"));
+        var texts = window.GetVisualDescendants().OfType<Avalonia.Controls.TextBlock>().Select(t => t.Text).ToArray();
+        Assert.Contains("Plc", texts);
+        Assert.Contains("Fast", texts);
+        Assert.Contains("Main", texts);
+        Assert.Contains("Library manager", texts);
     }
 }

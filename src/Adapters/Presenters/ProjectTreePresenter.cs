@@ -119,11 +119,12 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
             // predicates below read its IsOnlineModeEnabled flag, so it has to exist before any
             // command is queried.
             ViewModel = new ProjectViewModel("Пустой проект");
-            // These predicates ignore their parameter and check only online mode;
+            // Commit also needs a name the validator accepts; the other predicates ignore their
+            // parameter and check only online mode;
             // AsyncRelayCommand re-evaluates them only when CanExecute is queried again, so
             // switching modes takes effect only after that.
             CommitChangesCommand = new AsyncRelayCommand<IEditableNameViewModel>(OnCommitChanges,
-                _ => !ViewModel.IsOnlineModeEnabled);
+                vm => !ViewModel.IsOnlineModeEnabled && (vm is null || Validation(vm) == ValidationResult.Success));
             CancelChangesCommand = new AsyncRelayCommand<IEditableNameViewModel>(OnCancelChanges,
                 _ => !ViewModel.IsOnlineModeEnabled);
             // Connection settings, generic edit and library manager have no predicate, so they

@@ -11,6 +11,7 @@ namespace BrariTix.Infrastructure.Details.Views
         public ProjectTreeView()
         {
             InitializeComponent();
+            AddNodeTemplates(this.FindControl<TreeView>("Tree")!);
         }
     }
 }
