@@ -13,6 +13,7 @@ using BrariTix.Infrastructure.Adapters.ViewModels;
 using BrariTix.Infrastructure.Adapters.ViewModels.ProjectTree;
 using BrariTix.Infrastructure.DI;
 using FunctionalProgramming;
+using System.Collections.Immutable;
 using Ninject;
 using UniformResourceName;
 using Avalonia.Headless;
@@ -68,6 +69,157 @@ public sealed class ProjectTreeTests
         Assert.Equal(["Add", "Main"], Node<PouViewModel>(tree, _ => true).Items.Cast<PouComponentViewModel>().Select(p => p.Name));
         Assert.Equal("Fast", Assert.IsType<TaskViewModel>(Assert.Single(Node<TaskManagerViewModel>(tree, _ => true).Items)).Name);
     }
+    [AvaloniaFact]
+    public async Task Rename_in_place_refuses_bad_names_restores_on_escape_and_commits_on_enter()
+    {
+        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        var tree = await Project(kernel);
+        var main = Node<ProgramViewModel>(tree, _ => true);
+
+        tree.RenameComponentCommand.Execute(main);
+        Assert.True(main.IsEditing);
+        main.EditableName = "Add";
+        Assert.False(tree.CommitChangesCommand.CanExecute(main));
+        Assert.Equal("A component with this name already exists", tree.Validation(main)!.ErrorMessage);
+        tree.CancelChangesCommand.Execute(main);
+        await Settle();
+        Assert.Equal(("Main", false), (main.EditableName, main.IsEditing));
+
+        tree.RenameComponentCommand.Execute(main);
+        main.EditableName = "Motor";
+        tree.CommitChangesCommand.Execute(main);
+        await Settle();
+        Assert.Equal(("Motor", false), (main.Name, main.IsEditing));
+    }
+
+    [AvaloniaFact]
+    public async Task Adding_from_a_container_menu_opens_a_placeholder_with_a_free_name_and_commits_it()
+    {
+        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        var tree = await Project(kernel);
+        var taskManager = Node<TaskManagerViewModel>(tree, _ => true);
+
+        taskManager.MenuItems[0].Command!.Execute(taskManager.MenuItems[0].CommandParameter);
+        await Settle();
+        var adding = Assert.IsType<AddingViewModel>(taskManager.Items[0]);
+        Assert.Equal(("Task_1", true), (adding.EditableName, adding.IsEditing));
+
+        tree.CommitChangesCommand.Execute(adding);
+        await Settle();
+        Assert.Equal(["Fast", "Task_1"], taskManager.Items.Cast<TaskViewModel>().Select(t => t.Name));
+    }
+
+    [AvaloniaFact]
+    public async Task Remove_asks_for_confirmation_and_the_node_goes()
+    {
+        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        var tree = await Project(kernel);
+        var asked = new List<string>();
+        tree.ConfirmActionView.Register(p => { asked.Add(p.ViewModel.Message); p.HandleYes(); return Task.FromResult(p.ViewModel); });
+        var function = Node<FunctionViewModel>(tree, _ => true);
+
+        Assert.False(tree.RemoveComponentCommand.CanExecute(Node<DeviceViewModel>(tree, _ => true)));
+        tree.RemoveComponentCommand.Execute(function);
+        await Settle();
+
+        Assert.Equal(["Remove the component 'Add'?"], asked);
+        Assert.DoesNotContain(function, Node<PouViewModel>(tree, _ => true).Items);
+    }
+
+    [AvaloniaFact]
+    public async Task Programs_chosen_in_the_dialog_are_linked_reordered_and_marked_in_error()
+    {
+        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        var tree = await Project(kernel);
+        tree.ProgramLinkAddingView.Register(p => Task.FromResult(p.AddingViewModel.Programs.Where(r => r.Name == "Main").ToImmutableArray()));
+        var task = Node<TaskViewModel>(tree, _ => true);
+
+        tree.AddProgramLinkToTask.Execute(task);
+        await Settle();
+        await tree.Send(new LinkProgramToTask(Task1, "Add", 1));
+        await tree.Send(new UpdateProgramLinkOrder(Task1, "Main", 0, 2));
+        await tree.Send(new UpdateProgramLinkError(Task1, 2, "Missing", "Error", "Main", [.. "<svg xmlns=\"http://www.w3.org/2000/svg\"/>"u8]));
+        await Settle();
+
+        Assert.Equal(["Add", "Main"], task.Items.Cast<ProgramLinkViewModel>().Select(l => l.Name));
+        Assert.True(Node<ProgramViewModel>(tree, _ => true).IsLinkedToTask);
+        Assert.True(((ProgramLinkViewModel)task.Items[1]).HasError);
+    }
+
+    [AvaloniaFact]
+    public async Task Edit_opens_the_component_library_manager_and_connection_settings_tabs()
+    {
+        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        var tree = await Project(kernel);
+        var dock = (BrariTix.Stubs.Backend.ProjectTree.StandInAgent<object>)kernel.GetAll<AgentModel.Contract.IAgent>()
+            .First(a => a is BrariTix.Stubs.Backend.ProjectTree.StandInAgent<object>);
+        var device = Node<DeviceViewModel>(tree, _ => true);
+
+        tree.EditProjectComponentCommand.Execute(Node<ProgramViewModel>(tree, _ => true));
+        tree.EditProjectComponentCommand.Execute(Node<LibraryManagerViewModel>(tree, _ => true));
+        tree.EditDeviceConnectionSettingsCommand.Execute(device);
+        await Settle();
+
+        Assert.Equal([Program1, Node<LibraryManagerViewModel>(tree, _ => true).ProjectComponentUId, device.ConnectionSettingsUId],
+            dock.Received.OfType<Application.Messages.ActivateOrOpenTab>().Select(t => t.ProjectComponentUId));
+    }
+
+    [AvaloniaFact]
+    public async Task Online_mode_disables_editing_and_shows_task_state_and_unavailable_components()
+    {
+        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        var tree = await Project(kernel);
+        var task = Node<TaskViewModel>(tree, _ => true);
+
+        await tree.Send(new Application.Messages.EnableOnlineMode());
+        await tree.Send(new Application.Messages.ProjectTree.OnlineDebug.MarkTasksAsPaused(Task1));
+        await tree.Send(new MarkComponentAsUnavailable(Function1, Application.ProjectTreeNodeMessage.AsError("Not found")));
+        await Settle();
+
+        Assert.False(tree.RenameComponentCommand.CanExecute(task));
+        Assert.False(tree.AddProgramLinkToTask.CanExecute(task));
+        Assert.True(task.IsLinkedProgramSuspended);
+        Assert.True(Node<FunctionViewModel>(tree, _ => true).IsUnavailable);
+    }
+
+    [AvaloniaFact]
+    public async Task The_configurator_device_selection_returns_the_chosen_device()
+    {
+        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        var tree = kernel.Get<ProjectTreePresenter>();
+        var second = Guid.NewGuid();
+        await tree.Send(new AddConfiguratorDeviceToTree(Guid.NewGuid(), "Panel1", "Panel", U("configurator")));
+        await tree.Send(new AddConfiguratorDeviceToTree(second, "Panel2", "Panel", U("configurator")));
+        tree.ConfiguratorDeviceSelectionView.Register(p => { p.SelectedItem = p.Devices[1]; return Task.FromResult<Option<ConfiguratorDeviceViewModel>>(p.SelectedItem); });
+        Option<Guid> chosen = default;
+
+        await tree.Send(new ShowConfiguratorDeviceSelectionView(id => { chosen = id; return Task.CompletedTask; }));
+        await Settle();
+
+        Assert.Equal(Prelude.Some(second), chosen);
+    }
+
+    [Fact]
+    public void The_validator_accepts_only_free_IEC_identifiers()
+    {
+        var validator = new ProjectTreeItemNameValidator();
+        string[] others = ["Pump"];
+
+        Assert.Equal(System.ComponentModel.DataAnnotations.ValidationResult.Success, validator.Validation("Motor_1", others));
+        Assert.All(new[] { "1Motor", "_Motor", "Motor__1", "Motör", "INT", "" },
+            name => Assert.Equal("The name is not a valid identifier", validator.Validation(name, others)!.ErrorMessage));
+        Assert.Equal("A component with this name already exists", validator.Validation("pump", others)!.ErrorMessage);
+    }
+
+    [Fact]
+    public void The_name_generator_takes_the_lowest_free_number()
+    {
+        var service = new GenerateInstanceNameService();
+
+        Assert.Equal(Prelude.Some("Pump_2"), service.GenerateInstanceNameBy("Pump", ["Pump_1", "pump_3", "Motor_2"]));
+        Assert.Equal(Prelude.Some("Pump_1"), service.GenerateInstanceNameBy("Pump", []));
+    }
+
 }
 
 public sealed class ProjectTreeViewTests

@@ -1,0 +1,101 @@
+/*
+ * The dialogs the project tree shows, built in code: the removal confirmation with its "don't ask
+ * again" box, the selection of programs to link to a task, the configurator device selection and
+ * a message box. Each closes through its presenter's CloseViewCommand; the tree view registers
+ * them with the presenter's ViewRegistrators while it is shown in a window.
+ */
+using System.Collections.Immutable;
+using Application.Messages;
+using Avalonia.Controls;
+using Avalonia.Data;
+using Avalonia.Layout;
+using BrariTix.Infrastructure.Adapters.Presenters;
+using BrariTix.Infrastructure.Adapters.ViewModels.ProjectTree;
+using FunctionalProgramming;
+using ProgramRow = BrariTix.Infrastructure.Adapters.ViewModels.ProgramLinkAdding.ProgramViewModel;
+using R = BrariTix.Infrastructure.Properties.Resources;
+
+namespace BrariTix.Infrastructure.Details.Views;
+
+internal static class ProjectTreeDialogs
+{
+    public static IDisposable RegisterAll(ProjectTreePresenter tree, Window owner)
+    {
+        var registrations = new[]
+        {
+            tree.ConfirmActionView.Register(p => Show(owner, p.CloseViewCommand, Confirm(p))),
+            tree.ProgramLinkAddingView.Register(p => Show(owner, p.CloseViewCommand, SelectPrograms(p))),
+            tree.ConfiguratorDeviceSelectionView.Register(p => Show(owner, p.CloseViewCommand, SelectDevice(p))),
+            tree.MessageView.Register(data => ShowMessage(owner, data)),
+        };
+        return AgentModel.Disposable.Create(() => Array.ForEach(registrations, r => r.Dispose()));
+    }
+
+    private static async Task<T> Show<T>(Window owner, CloseViewRequest<T> close, Window dialog)
+    {
+        var result = new TaskCompletionSource<T>();
+        using (close.Register(value => { result.TrySetResult(value); dialog.Close(); }))
+        {
+            await dialog.ShowDialog(owner);
+            return await result.Task;
+        }
+    }
+
+    private static Window Dialog(string title, Control body, params Button[] buttons)
+    {
+        var bar = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right, Spacing = 8 };
+        foreach (var b in buttons) bar.Children.Add(b);
+        var panel = new DockPanel { Margin = new Avalonia.Thickness(12) };
+        DockPanel.SetDock(bar, Avalonia.Controls.Dock.Bottom);
+        panel.Children.Add(bar);
+        panel.Children.Add(body);
+        return new Window { Title = title, Width = 420, Height = 300, Content = panel, WindowStartupLocation = WindowStartupLocation.CenterOwner };
+    }
+
+    private static Button Button(string text, Action click)
+    {
+        var button = new Button { Content = text };
+        button.Click += (_, _) => click();
+        return button;
+    }
+
+    internal static Window Confirm(ConfirmActionPresenter p)
+    {
+        var ask = new CheckBox { Content = "Don't ask again", IsChecked = p.ViewModel.IsNotNeedConfirmation };
+        ask.IsCheckedChanged += (_, _) => p.ViewModel.IsNotNeedConfirmation = ask.IsChecked == true;
+        var body = new StackPanel { Spacing = 12, Children = { new TextBlock { Text = p.ViewModel.Message, TextWrapping = Avalonia.Media.TextWrapping.Wrap }, ask } };
+        var dialog = Dialog(R.AppTitle, body, Button(R.MessageBoxButton_Yes, p.HandleYes), Button(R.MessageBoxButton_No, p.HandleNo));
+        dialog.Closing += (_, _) => p.CloseViewCommand.Execute(p.ViewModel);
+        return dialog;
+    }
+
+    internal static Window SelectPrograms(ProgramLinkAddingPresenter p)
+    {
+        var list = new ListBox { SelectionMode = SelectionMode.Multiple, ItemsSource = p.AddingViewModel.Programs };
+        list.ItemTemplate = new Avalonia.Controls.Templates.FuncDataTemplate<ProgramRow>((row, _) => new TextBlock
+        {
+            Text = row.LinkedTaskNames.Count == 0 ? row.Name : $"{row.Name}  ({string.Join(", ", row.LinkedTaskNames)})"
+        });
+        var dialog = Dialog(p.AddingViewModel.Title, list, Button(R.MessageBoxButton_Ok, () => p.OnSave(list.SelectedItems!)), Button(R.MessageBoxButton_Cancel, p.OnCancel));
+        dialog.Closing += (_, _) => p.OnCancel();
+        return dialog;
+    }
+
+    internal static Window SelectDevice(ConfiguratorDeviceSelectionPresenter p)
+    {
+        var list = new ListBox { ItemsSource = p.Devices, DisplayMemberBinding = new Binding(nameof(ConfiguratorDeviceViewModel.Name)) };
+        list.Bind(Avalonia.Controls.Primitives.SelectingItemsControl.SelectedItemProperty, new Binding(nameof(p.SelectedItem)) { Source = p, Mode = BindingMode.TwoWay });
+        Control body = p.Devices.Count == 0 ? new TextBlock { Text = R.ConfiguratorDevice_NoAvailableDevices } : list;
+        var dialog = Dialog(R.ConfiguratorDevice_SelectDeviceForImport, body, Button(R.MessageBoxButton_Import, p.OnImport), Button(R.MessageBoxButton_DoCancel, p.OnCancel));
+        dialog.Closing += (_, _) => p.OnCancel();
+        return dialog;
+    }
+
+    private static async Task<bool?> ShowMessage(Window owner, MessageData data)
+    {
+        var dialog = Dialog(data.Header ?? R.AppTitle, new TextBlock { Text = data.Content, TextWrapping = Avalonia.Media.TextWrapping.Wrap });
+        ((StackPanel)((DockPanel)dialog.Content!).Children[0]).Children.Add(Button(R.MessageBoxButton_Ok, dialog.Close));
+        await dialog.ShowDialog(owner);
+        return true;
+    }
+}
