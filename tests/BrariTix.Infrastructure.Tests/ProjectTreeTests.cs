@@ -240,5 +240,26 @@ public sealed class ProjectTreeViewTests
         Assert.Contains("Fast", texts);
         Assert.Contains("Main", texts);
         Assert.Contains("Library manager", texts);
+
+        var main = tree.ViewModel.Items.OfType<DeviceViewModel>().Single().Items.OfType<PouViewModel>().Single().Items.OfType<ProgramViewModel>().Single();
+        tree.RenameComponentCommand.Execute(main);
+        await ProjectTreeTests.Settle();
+        window.CaptureRenderedFrame()?.Save(Path.Combine(Path.GetTempPath(), "project-tree-rename.png"));
+        Assert.Contains(window.GetVisualDescendants().OfType<Avalonia.Controls.TextBox>(), box => box.Text == "Main");
+    }
+
+    [AvaloniaFact]
+    public void The_confirmation_dialog_answers_yes_with_the_dont_ask_again_box()
+    {
+        var presenter = new ConfirmActionPresenter(new ConfirmActionViewModel { Message = "Remove the component 'Add'?" });
+        var dialog = Details.Views.ProjectTreeDialogs.Confirm(presenter);
+        dialog.Show();
+        dialog.CaptureRenderedFrame()?.Save(Path.Combine(Path.GetTempPath(), "project-tree-confirm.png"));
+
+        dialog.GetVisualDescendants().OfType<Avalonia.Controls.CheckBox>().Single().IsChecked = true;
+        dialog.GetVisualDescendants().OfType<Avalonia.Controls.Button>().First(b => Equals(b.Content, "Yes"))
+            .RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Avalonia.Controls.Button.ClickEvent));
+
+        Assert.Equal((true, true), (presenter.ViewModel.DialogResult, presenter.ViewModel.IsNotNeedConfirmation));
     }
 }
