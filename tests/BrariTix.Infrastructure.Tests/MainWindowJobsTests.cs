@@ -272,7 +272,8 @@ public class MainWindowJobsTests
         await ui.Kernel.Get<IMessageBus>().Send(new TaskRemovedEvent(tab.UniqueId));
 
         await Ui.Until(() => !documents.VisibleDockables!.Contains(tab));
-        Assert.Empty(ui.Opened);
+        // The tree holds no such task and reports it; no save prompt is shown.
+        Assert.DoesNotContain(ui.Opened, window => window is not SystemErrorView);
     }
 
     [Theory]

@@ -1,0 +1,273 @@
+/*
+ * The project tree's jobs, run through the presenter as the composition root joins it with the
+ * back-end stand-ins, and the rules of the name validator and the instance-name generator.
+ */
+using Application.Messages.ProjectTree;
+using Avalonia.Headless.XUnit;
+using Avalonia.Threading;
+using BrariTix.Infrastructure.Adapters;
+using BrariTix.Infrastructure.Adapters.Messages.ProjectTree;
+using BrariTix.Infrastructure.Adapters.Presenters;
+using BrariTix.Infrastructure.Adapters.Validators;
+using BrariTix.Infrastructure.Adapters.ViewModels;
+using BrariTix.Infrastructure.Adapters.ViewModels.ProjectTree;
+using BrariTix.Infrastructure.DI;
+using FunctionalProgramming;
+using System.Collections.Immutable;
+using Ninject;
+using UniformResourceName;
+using Avalonia.Headless;
+using Avalonia.VisualTree;
+using Xunit;
+
+namespace BrariTix.Infrastructure.Tests;
+
+public sealed class ProjectTreeTests
+{
+    internal static readonly Guid Device = Guid.NewGuid(), TaskManager = Guid.NewGuid(), Task1 = Guid.NewGuid(),
+        Pou = Guid.NewGuid(), Program1 = Guid.NewGuid(), Function1 = Guid.NewGuid();
+
+    internal static Urn U(string nss) => new(new Nid("plugin"), nss);
+
+    /// <summary>A project with a device, its task manager with one task, and a POU folder with a program and a function.</summary>
+    internal static async Task<ProjectTreePresenter> Project(IKernel kernel)
+    {
+        var tree = kernel.Get<ProjectTreePresenter>();
+        await tree.Send(new AddDeviceToTree(Device, "Plc", "Model 1", U("device"), U("connection_settings"), Guid.NewGuid()));
+        await tree.Send(new AddTaskManagerToTree(TaskManager, "Tasks", [new ConnectableComponent("Task", U("task"))], U("task_manager"), Device));
+        await tree.Send(new AddTaskToTree(Task1, "Fast", "Task", U("task"), TaskManager));
+        await tree.Send(new AddPouToTree(Pou, Device, "POU", [new ConnectableComponent("Program", U("program"))]));
+        await tree.Send(new AddPouComponentToTree(Program1, "Main", "Program", U("program"), PouType.Program, "Main"));
+        await tree.Send(new AddPouComponentToTree(Function1, "Add", "Function", U("function"), PouType.Function, "Add"));
+        await Settle();
+        return tree;
+    }
+
+    internal static async Task Settle()
+    {
+        for (var i = 0; i < 20; i++)
+        {
+            Dispatcher.UIThread.RunJobs();
+            await Task.Delay(5);
+        }
+    }
+
+    private static T Node<T>(ProjectTreePresenter tree, Func<T, bool> predicate) => All<T>(tree.ViewModel.Items).First(predicate);
+
+    private static IEnumerable<T> All<T>(IEnumerable<ViewModelBase> items) =>
+        items.SelectMany(item => (item is T t ? [t] : Array.Empty<T>())
+            .Concat(item is IComponentContainer c ? All<T>(c.Items) : []));
+
+    [AvaloniaFact]
+    public async Task The_tree_shows_the_device_with_its_parts_sorted()
+    {
+        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        var tree = await Project(kernel);
+
+        var device = Assert.IsType<DeviceViewModel>(Assert.Single(tree.ViewModel.Items));
+        Assert.Equal(["POU", "Tasks", "Library manager"], device.Items.Select(i => i is LibraryManagerViewModel l ? l.Name : ((NewProjectTreeItemViewModel)i).Name));
+        Assert.Equal(["Add", "Main"], Node<PouViewModel>(tree, _ => true).Items.Cast<PouComponentViewModel>().Select(p => p.Name));
+        Assert.Equal("Fast", Assert.IsType<TaskViewModel>(Assert.Single(Node<TaskManagerViewModel>(tree, _ => true).Items)).Name);
+    }
+    [AvaloniaFact]
+    public async Task Rename_in_place_refuses_bad_names_restores_on_escape_and_commits_on_enter()
+    {
+        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        var tree = await Project(kernel);
+        var main = Node<ProgramViewModel>(tree, _ => true);
+
+        tree.RenameComponentCommand.Execute(main);
+        Assert.True(main.IsEditing);
+        main.EditableName = "Add";
+        Assert.False(tree.CommitChangesCommand.CanExecute(main));
+        Assert.Equal("A component with this name already exists", tree.Validation(main)!.ErrorMessage);
+        tree.CancelChangesCommand.Execute(main);
+        await Settle();
+        Assert.Equal(("Main", false), (main.EditableName, main.IsEditing));
+
+        tree.RenameComponentCommand.Execute(main);
+        main.EditableName = "Motor";
+        tree.CommitChangesCommand.Execute(main);
+        await Settle();
+        Assert.Equal(("Motor", false), (main.Name, main.IsEditing));
+    }
+
+    [AvaloniaFact]
+    public async Task Adding_from_a_container_menu_opens_a_placeholder_with_a_free_name_and_commits_it()
+    {
+        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        var tree = await Project(kernel);
+        var taskManager = Node<TaskManagerViewModel>(tree, _ => true);
+
+        taskManager.MenuItems[0].Command!.Execute(taskManager.MenuItems[0].CommandParameter);
+        await Settle();
+        var adding = Assert.IsType<AddingViewModel>(taskManager.Items[0]);
+        Assert.Equal(("Task_1", true), (adding.EditableName, adding.IsEditing));
+
+        tree.CommitChangesCommand.Execute(adding);
+        await Settle();
+        Assert.Equal(["Fast", "Task_1"], taskManager.Items.Cast<TaskViewModel>().Select(t => t.Name));
+    }
+
+    [AvaloniaFact]
+    public async Task Remove_asks_for_confirmation_and_the_node_goes()
+    {
+        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        var tree = await Project(kernel);
+        var asked = new List<string>();
+        tree.ConfirmActionView.Register(p => { asked.Add(p.ViewModel.Message); p.HandleYes(); return Task.FromResult(p.ViewModel); });
+        var function = Node<FunctionViewModel>(tree, _ => true);
+
+        Assert.False(tree.RemoveComponentCommand.CanExecute(Node<DeviceViewModel>(tree, _ => true)));
+        tree.RemoveComponentCommand.Execute(function);
+        await Settle();
+
+        Assert.Equal(["Remove the component 'Add'?"], asked);
+        Assert.DoesNotContain(function, Node<PouViewModel>(tree, _ => true).Items);
+    }
+
+    [AvaloniaFact]
+    public async Task Programs_chosen_in_the_dialog_are_linked_reordered_and_marked_in_error()
+    {
+        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        var tree = await Project(kernel);
+        tree.ProgramLinkAddingView.Register(p => Task.FromResult(p.AddingViewModel.Programs.Where(r => r.Name == "Main").ToImmutableArray()));
+        var task = Node<TaskViewModel>(tree, _ => true);
+
+        tree.AddProgramLinkToTask.Execute(task);
+        await Settle();
+        await tree.Send(new LinkProgramToTask(Task1, "Add", 1));
+        await tree.Send(new UpdateProgramLinkOrder(Task1, "Main", 0, 2));
+        await tree.Send(new UpdateProgramLinkError(Task1, 2, "Missing", "Error", "Main", [.. "<svg xmlns=\"http://www.w3.org/2000/svg\"/>"u8]));
+        await Settle();
+
+        Assert.Equal(["Add", "Main"], task.Items.Cast<ProgramLinkViewModel>().Select(l => l.Name));
+        Assert.True(Node<ProgramViewModel>(tree, _ => true).IsLinkedToTask);
+        Assert.True(((ProgramLinkViewModel)task.Items[1]).HasError);
+    }
+
+    [AvaloniaFact]
+    public async Task Edit_opens_the_component_library_manager_and_connection_settings_tabs()
+    {
+        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        // The tree's document-dock agent is replaced by one that records what the tree asks it.
+        var key = typeof(InjectAgentAttribute).FullName!;
+        foreach (var binding in kernel.GetBindings(typeof(AgentModel.Contract.IAgent))
+                     .Where(b => b.BindingConfiguration.Metadata.Has(key)
+                                 && b.BindingConfiguration.Metadata.Get<InjectingAgentType>(key) == InjectingAgentType.CustomDocumentDock).ToList())
+        {
+            kernel.RemoveBinding(binding);
+        }
+        var dock = new BrariTix.Stubs.Backend.ProjectTree.StandInAgent<object>();
+        kernel.Bind<AgentModel.Contract.IAgent>().ToConstant(dock).WithMetadata(key, InjectingAgentType.CustomDocumentDock);
+        var tree = await Project(kernel);
+        var device = Node<DeviceViewModel>(tree, _ => true);
+
+        tree.EditProjectComponentCommand.Execute(Node<ProgramViewModel>(tree, _ => true));
+        tree.EditProjectComponentCommand.Execute(Node<LibraryManagerViewModel>(tree, _ => true));
+        tree.EditDeviceConnectionSettingsCommand.Execute(device);
+        await Settle();
+
+        Assert.Equal([Program1, Node<LibraryManagerViewModel>(tree, _ => true).ProjectComponentUId, device.ConnectionSettingsUId],
+            dock.Received.OfType<Application.Messages.ActivateOrOpenTab>().Select(t => t.ProjectComponentUId));
+    }
+
+    [AvaloniaFact]
+    public async Task Online_mode_disables_editing_and_shows_task_state_and_unavailable_components()
+    {
+        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        var tree = await Project(kernel);
+        var task = Node<TaskViewModel>(tree, _ => true);
+
+        await tree.Send(new Application.Messages.EnableOnlineMode());
+        await tree.Send(new Application.Messages.ProjectTree.OnlineDebug.MarkTasksAsPaused(Task1));
+        await tree.Send(new MarkComponentAsUnavailable(Function1, Application.ProjectTreeNodeMessage.AsError("Not found")));
+        await Settle();
+
+        Assert.False(tree.RenameComponentCommand.CanExecute(task));
+        Assert.False(tree.AddProgramLinkToTask.CanExecute(task));
+        Assert.True(task.IsLinkedProgramSuspended);
+        Assert.True(Node<FunctionViewModel>(tree, _ => true).IsUnavailable);
+    }
+
+    [AvaloniaFact]
+    public async Task The_configurator_device_selection_returns_the_chosen_device()
+    {
+        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        var tree = kernel.Get<ProjectTreePresenter>();
+        var second = Guid.NewGuid();
+        await tree.Send(new AddConfiguratorDeviceToTree(Guid.NewGuid(), "Panel1", "Panel", U("configurator")));
+        await tree.Send(new AddConfiguratorDeviceToTree(second, "Panel2", "Panel", U("configurator")));
+        tree.ConfiguratorDeviceSelectionView.Register(p => { p.SelectedItem = p.Devices[1]; return Task.FromResult<Option<ConfiguratorDeviceViewModel>>(p.SelectedItem); });
+        Option<Guid> chosen = default;
+
+        await tree.Send(new ShowConfiguratorDeviceSelectionView(id => { chosen = id; return Task.CompletedTask; }));
+        await Settle();
+
+        Assert.Equal(Prelude.Some(second), chosen);
+    }
+
+    [Fact]
+    public void The_validator_accepts_only_free_IEC_identifiers()
+    {
+        var validator = new ProjectTreeItemNameValidator();
+        string[] others = ["Pump"];
+
+        Assert.Equal(System.ComponentModel.DataAnnotations.ValidationResult.Success, validator.Validation("Motor_1", others));
+        Assert.All(new[] { "1Motor", "_Motor", "Motor__1", "Motör", "INT", "" },
+            name => Assert.Equal("The name is not a valid identifier", validator.Validation(name, others)!.ErrorMessage));
+        Assert.Equal("A component with this name already exists", validator.Validation("pump", others)!.ErrorMessage);
+    }
+
+    [Fact]
+    public void The_name_generator_takes_the_lowest_free_number()
+    {
+        var service = new GenerateInstanceNameService();
+
+        Assert.Equal(Prelude.Some("Pump_2"), service.GenerateInstanceNameBy("Pump", ["Pump_1", "pump_3", "Motor_2"]));
+        Assert.Equal(Prelude.Some("Pump_1"), service.GenerateInstanceNameBy("Pump", []));
+    }
+
+}
+
+public sealed class ProjectTreeViewTests
+{
+    [AvaloniaFact]
+    public async Task The_view_shows_the_tree_the_messages_build()
+    {
+        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        var tree = await ProjectTreeTests.Project(kernel);
+        var window = new Avalonia.Controls.Window { Width = 360, Height = 300, Content = new Details.Views.ProjectTreeView { DataContext = tree } };
+        window.Show();
+        await ProjectTreeTests.Settle();
+
+        var frame = window.CaptureRenderedFrame();
+        frame?.Save(Path.Combine(Path.GetTempPath(), "project-tree.png"));
+        var texts = window.GetVisualDescendants().OfType<Avalonia.Controls.TextBlock>().Select(t => t.Text).ToArray();
+        Assert.Contains("Plc", texts);
+        Assert.Contains("Fast", texts);
+        Assert.Contains("Main", texts);
+        Assert.Contains("Library manager", texts);
+
+        var main = tree.ViewModel.Items.OfType<DeviceViewModel>().Single().Items.OfType<PouViewModel>().Single().Items.OfType<ProgramViewModel>().Single();
+        tree.RenameComponentCommand.Execute(main);
+        await ProjectTreeTests.Settle();
+        window.CaptureRenderedFrame()?.Save(Path.Combine(Path.GetTempPath(), "project-tree-rename.png"));
+        Assert.Contains(window.GetVisualDescendants().OfType<Avalonia.Controls.TextBox>(), box => box.Text == "Main");
+    }
+
+    [AvaloniaFact]
+    public void The_confirmation_dialog_answers_yes_with_the_dont_ask_again_box()
+    {
+        var presenter = new ConfirmActionPresenter(new ConfirmActionViewModel { Message = "Remove the component 'Add'?" });
+        var dialog = Details.Views.ProjectTreeDialogs.Confirm(presenter);
+        dialog.Show();
+        dialog.CaptureRenderedFrame()?.Save(Path.Combine(Path.GetTempPath(), "project-tree-confirm.png"));
+
+        dialog.GetVisualDescendants().OfType<Avalonia.Controls.CheckBox>().Single().IsChecked = true;
+        dialog.GetVisualDescendants().OfType<Avalonia.Controls.Button>().First(b => Equals(b.Content, "Yes"))
+            .RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Avalonia.Controls.Button.ClickEvent));
+
+        Assert.Equal((true, true), (presenter.ViewModel.DialogResult, presenter.ViewModel.IsNotNeedConfirmation));
+    }
+}
