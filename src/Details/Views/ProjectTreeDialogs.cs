@@ -1,8 +1,8 @@
 /*
- * The dialogs the project tree shows, built in code: the removal confirmation with its "don't ask
- * again" box, the selection of programs to link to a task, the configurator device selection and
- * a message box. Each closes through its presenter's CloseViewCommand; the tree view registers
- * them with the presenter's ViewRegistrators while it is shown in a window.
+ * The dialogs the project tree shows: the removal confirmation with its "don't ask again" box,
+ * the selection of programs to link to a task and a message box, built in code, and the
+ * configurator device selection window. Each closes through its presenter's CloseViewCommand; the
+ * tree view registers them with the presenter's ViewRegistrators while it is shown in a window.
  */
 using System.Collections.Immutable;
 using Application.Messages;
@@ -25,7 +25,7 @@ internal static class ProjectTreeDialogs
         {
             tree.ConfirmActionView.Register(p => Show(owner, p.CloseViewCommand, Confirm(p))),
             tree.ProgramLinkAddingView.Register(p => Show(owner, p.CloseViewCommand, SelectPrograms(p))),
-            tree.ConfiguratorDeviceSelectionView.Register(p => Show(owner, p.CloseViewCommand, SelectDevice(p))),
+            tree.ConfiguratorDeviceSelectionView.Register(p => Show(owner, p.CloseViewCommand, new ConfiguratorDeviceSelectionWindow(p))),
             tree.MessageView.Register(data => ShowMessage(owner, data)),
         };
         return AgentModel.Disposable.Create(() => Array.ForEach(registrations, r => r.Dispose()));
@@ -77,16 +77,6 @@ internal static class ProjectTreeDialogs
             Text = row.LinkedTaskNames.Count == 0 ? row.Name : $"{row.Name}  ({string.Join(", ", row.LinkedTaskNames)})"
         });
         var dialog = Dialog(p.AddingViewModel.Title, list, Button(R.MessageBoxButton_Ok, () => p.OnSave(list.SelectedItems!)), Button(R.MessageBoxButton_Cancel, p.OnCancel));
-        dialog.Closing += (_, _) => p.OnCancel();
-        return dialog;
-    }
-
-    internal static Window SelectDevice(ConfiguratorDeviceSelectionPresenter p)
-    {
-        var list = new ListBox { ItemsSource = p.Devices, DisplayMemberBinding = new Binding(nameof(ConfiguratorDeviceViewModel.Name)) };
-        list.Bind(Avalonia.Controls.Primitives.SelectingItemsControl.SelectedItemProperty, new Binding(nameof(p.SelectedItem)) { Source = p, Mode = BindingMode.TwoWay });
-        Control body = p.Devices.Count == 0 ? new TextBlock { Text = R.ConfiguratorDevice_NoAvailableDevices } : list;
-        var dialog = Dialog(R.ConfiguratorDevice_SelectDeviceForImport, body, Button(R.MessageBoxButton_Import, p.OnImport), Button(R.MessageBoxButton_DoCancel, p.OnCancel));
         dialog.Closing += (_, _) => p.OnCancel();
         return dialog;
     }
