@@ -87,13 +87,13 @@ internal static partial class CompositionRoot
 
     private static void BindBackEndStandIns(IKernel kernel)
     {
-        kernel.Bind<StandInProject>().ToSelf().InSingletonScope();
+        kernel.Bind<StandInProject>().ToMethod(ctx => new StandInProject(() => ctx.Kernel.Get<MainPresenter>())).InSingletonScope();
         kernel.Bind<StandInDevice>().ToSelf().InSingletonScope();
         kernel.Bind<DeviceServices>().ToSelf().InSingletonScope();
         kernel.Bind<EditorModule.MessageSystem.PluginCompositionRoot>().To<ConnectionSettingsEditor>().InSingletonScope();
         kernel.Bind<IAgent<SaveProject>, IAgent<BuildProject>, IAgent<WriteProjectToDevice>>().To<ProjectServices>().InSingletonScope();
-        kernel.Bind<ICreateProjectOrchestratorFactory>().To<CreateProjectOrchestratorFactory>().InSingletonScope();
-        kernel.Bind<IOpenProjectOrchestratorFactory>().To<OpenProjectOrchestratorFactory>().InSingletonScope();
+        kernel.Bind<ICreateProjectOrchestratorFactory>().ToMethod(ctx => new CreateProjectOrchestratorFactory(ctx.Kernel.Get<StandInProject>(), ctx.Kernel.Get<IMessageBus>(), () => ctx.Kernel.Get<ProjectTreePresenter>())).InSingletonScope();
+        kernel.Bind<IOpenProjectOrchestratorFactory>().ToMethod(ctx => new OpenProjectOrchestratorFactory(ctx.Kernel.Get<StandInProject>(), ctx.Kernel.Get<IMessageBus>(), () => ctx.Kernel.Get<ProjectTreePresenter>())).InSingletonScope();
         kernel.Bind<IAgent<IUpdatesAgentMessages>>().To<UpdatesAgent>().InSingletonScope();
         kernel.Bind<IDisconnectDeviceService>().To<DisconnectDeviceService>().InSingletonScope();
         kernel.Bind<IShowDebuggerLocationService>().To<ShowDebuggerLocationService>().InSingletonScope();

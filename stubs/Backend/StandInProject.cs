@@ -1,58 +1,142 @@
 /*
- * Stand-in for the application back end's project store: remembers the project file that the
- * stand-in orchestrators created or opened, and reads and writes that file. The project file is a
- * plain text file of "key=value" lines; besides the target, modification and author it lists the
- * project's model, one entry a line: program=Name, task=Name, link=Task>Program (the task runs the
- * program), and what the device gets with the program: breakpoint=Program:line[:off],
- * force=Variable:value, prepare=Variable:value.
+ * Stand-in for the application back end's project model and store: keeps the model of the project
+ * that the stand-in orchestrators created or opened, changes it as the tree scenarios ask, and
+ * writes it to the project file on Save. The project file is plain JSON: an object whose keys each
+ * hold a list of strings — target, targetFile, modification, author, and the model: program,
+ * function, functionBlock, task, link ("Task>Program", in execution order), tcpMaster, tcpServer,
+ * uart, slave, and what the device gets with the program: breakpoint ("Program:line[:off]"),
+ * force and prepare ("Variable:value"). A change marks the title modified; Save clears the mark.
  */
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.Json;
+using AgentModel.Contract;
+using Application.Messages.MainPresenter;
 
 namespace BrariTix.Infrastructure.Stubs.Backend;
 
-internal sealed class StandInProject
+internal sealed class StandInProject(Func<IAgent> mainWindow)
 {
+    private Dictionary<string, List<string>> _values = [];
+    private readonly Dictionary<Guid, (string Key, string Name)> _ids = [];
+
     public string? FileName { get; private set; }
 
     public string Name => Path.GetFileNameWithoutExtension(FileName) ?? string.Empty;
 
+    /// <summary>The keys of the model that name components, each announced to the tree on opening.</summary>
+    public static readonly string[] ComponentKeys = ["task", "program", "function", "functionBlock", "tcpMaster", "tcpServer", "uart", "slave"];
+
     public void Create(string fileName, IReadOnlyDictionary<string, string> values)
     {
-        var folder = Path.GetDirectoryName(fileName)!;
-        Directory.CreateDirectory(folder);
-        File.WriteAllLines(fileName, values.Select(pair => pair.Key + "=" + pair.Value));
-        FileName = fileName;
+        if (File.Exists(fileName))
+        {
+            throw new IOException($"The project file {fileName} exists already.");
+        }
+        Directory.CreateDirectory(Path.GetDirectoryName(fileName)!);
+        Load(fileName, values.ToDictionary(pair => pair.Key, pair => new List<string> { pair.Value }));
+        Write();
     }
 
-    public IReadOnlyDictionary<string, string> Open(string fileName)
+    public void Open(string fileName)
     {
-        var values = Entries(fileName).GroupBy(entry => entry.Key).ToDictionary(group => group.Key, group => group.First().Value);
-        if (!values.ContainsKey("target"))
+        Dictionary<string, List<string>>? values;
+        try
+        {
+            values = JsonSerializer.Deserialize<Dictionary<string, List<string>>>(File.ReadAllText(fileName));
+        }
+        catch (JsonException exception)
+        {
+            throw new InvalidDataException($"{fileName} is not a project file: {exception.Message}", exception);
+        }
+        if (values is null || !values.ContainsKey("target"))
         {
             throw new InvalidDataException($"{fileName} is not a project file: it names no target.");
         }
-        FileName = fileName;
-        return values;
+        Load(fileName, values);
     }
 
     public void Save()
     {
-        var fileName = FileName ?? throw new InvalidOperationException("No project is open.");
-        var lines = File.ReadAllLines(fileName).Where(line => !line.StartsWith("saved=", StringComparison.Ordinal));
-        File.WriteAllLines(fileName, lines.Append("saved=" + DateTime.Now.ToString("O")));
+        Write();
+        _ = mainWindow().Send(new UpdateTitle(Name, false));
     }
 
-    /// <summary>The values of every line with the key, in file order; empty when no project is open.</summary>
-    public IReadOnlyList<string> Values(string key) =>
-        FileName is { } file && File.Exists(file) ? Entries(file).Where(entry => entry.Key == key).Select(entry => entry.Value).ToList() : [];
+    /// <summary>The values of the key, in order; empty when no project is open.</summary>
+    public IReadOnlyList<string> Values(string key) => _values.TryGetValue(key, out var list) ? list.ToList() : [];
 
     /// <summary>The id a component of the model goes by: the same name always gives the same id.</summary>
     public static Guid IdOf(string name) => new(MD5.HashData(Encoding.UTF8.GetBytes(name)));
 
-    private static IEnumerable<KeyValuePair<string, string>> Entries(string fileName) =>
-        File.ReadAllLines(fileName)
-            .Select(line => line.Split('=', 2))
-            .Where(parts => parts.Length == 2)
-            .Select(parts => KeyValuePair.Create(parts[0].Trim(), parts[1].Trim()));
+    /// <summary>The kind and name of the component with the id, if the model holds it.</summary>
+    public (string Key, string Name)? Component(Guid id) => _ids.TryGetValue(id, out var component) ? component : null;
+
+    public void Add(Guid id, string key, string name)
+    {
+        List(key).Add(name);
+        _ids[id] = (key, name);
+        Modified();
+    }
+
+    public void Rename(Guid id, string newName)
+    {
+        if (Component(id) is not var (key, name)) return;
+        var list = List(key);
+        list[list.IndexOf(name)] = newName;
+        _ids[id] = (key, newName);
+        if (key is "task" or "program")
+        {
+            var links = List("link");
+            for (var i = 0; i < links.Count; i++)
+            {
+                var parts = links[i].Split('>', 2);
+                if (key == "task" && parts[0] == name) links[i] = newName + ">" + parts[1];
+                if (key == "program" && parts[1] == name) links[i] = parts[0] + ">" + newName;
+            }
+        }
+        Modified();
+    }
+
+    public void Remove(Guid id)
+    {
+        if (Component(id) is not var (key, name)) return;
+        List(key).Remove(name);
+        _ids.Remove(id);
+        if (key == "task") List("link").RemoveAll(link => link.StartsWith(name + ">", StringComparison.Ordinal));
+        Modified();
+    }
+
+    /// <summary>The programs the task runs, in execution order (0 first).</summary>
+    public List<string> Links(string task) =>
+        List("link").Select(link => link.Split('>', 2)).Where(parts => parts[0] == task).Select(parts => parts[1]).ToList();
+
+    /// <summary>Replaces the task's links with the programs given, in that order.</summary>
+    public void SetLinks(string task, IEnumerable<string> programs)
+    {
+        var links = List("link");
+        links.RemoveAll(link => link.StartsWith(task + ">", StringComparison.Ordinal));
+        links.AddRange(programs.Select(program => task + ">" + program));
+        Modified();
+    }
+
+    private List<string> List(string key) => _values.TryGetValue(key, out var list) ? list : _values[key] = [];
+
+    private void Load(string fileName, Dictionary<string, List<string>> values)
+    {
+        _values = values;
+        _ids.Clear();
+        foreach (var key in ComponentKeys)
+        {
+            foreach (var name in Values(key)) _ids[IdOf(name)] = (key, name);
+        }
+        FileName = fileName;
+    }
+
+    private void Write()
+    {
+        var fileName = FileName ?? throw new InvalidOperationException("No project is open.");
+        File.WriteAllText(fileName, JsonSerializer.Serialize(_values, new JsonSerializerOptions { WriteIndented = true }));
+    }
+
+    private void Modified() => _ = mainWindow().Send(new UpdateTitle(Name, true));
 }

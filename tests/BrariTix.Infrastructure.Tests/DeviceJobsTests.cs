@@ -182,7 +182,7 @@ public class DeviceJobsTests
     private static async Task<MainPresenter> Opened(Ui ui, string[] lines)
     {
         var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Line" + PathExtensions.ProjectFileExtension);
-        await File.WriteAllLinesAsync(file, lines);
+        await File.WriteAllTextAsync(file, Ui.ProjectJson(lines));
         var presenter = ui.Kernel.Get<MainPresenter>();
         await presenter.Send(new ProjectFileSelected(file));
         await Ui.Until(() => presenter.CanStartBuilding(null));

@@ -111,7 +111,7 @@ public class MainWindowJobsTests
 
         var project = Path.Combine(folder, "Line1", "Line1" + PathExtensions.ProjectFileExtension);
         await Ui.Until(() => File.Exists(project) && window.Title == Resources.AppTitle + " - Line1");
-        Assert.Contains("target=" + device.Children[1].TargetUniqueId, File.ReadAllLines(project));
+        Assert.Contains(device.Children[1].TargetUniqueId.ToString(), File.ReadAllText(project));
     }
 
     [AvaloniaFact]
@@ -119,7 +119,7 @@ public class MainWindowJobsTests
     {
         using var ui = new Ui();
         var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Pump" + PathExtensions.ProjectFileExtension);
-        await File.WriteAllLinesAsync(file, ["target=" + Guid.NewGuid()]);
+        await File.WriteAllTextAsync(file, Ui.ProjectJson("target=" + Guid.NewGuid()));
         var dialog = new PickedFile(file);
         ui.Kernel.Rebind<IShowOpenFileDialog>().ToConstant(dialog);
         var window = Show(ui);

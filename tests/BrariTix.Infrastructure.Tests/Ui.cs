@@ -51,6 +51,11 @@ internal sealed class Ui : IDisposable
     public static T Find<T>(Control root, Func<T, bool> predicate) where T : Control =>
         root.GetLogicalDescendants().OfType<T>().First(predicate);
 
+    /// <summary>The JSON of a project file holding the "key=value" entries, as the back-end stand-in writes it.</summary>
+    public static string ProjectJson(params string[] entries) =>
+        System.Text.Json.JsonSerializer.Serialize(entries.Select(entry => entry.Split('=', 2)).GroupBy(parts => parts[0])
+            .ToDictionary(group => group.Key, group => group.Select(parts => parts[1]).ToList()));
+
     public static void Click(MenuItem item) => item.RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
 
     public void Dispose()
