@@ -75,6 +75,9 @@ internal sealed class Scenario(Action work, StandInProject project, IMessageBus 
         var modification = project.Values("modification").FirstOrDefault() ?? string.Empty;
         await bus.Send(new DeviceAddedEvent(device, "PLC", modification, new Urn(new Nid("device"), "plc"), ConnectionSettingsEditor.Urn, StandInProject.IdOf("connection settings")));
         await bus.Send(new TaskManagerAddedEvent(taskManager, "Tasks", [new ConnectableComponentData("Task", new Urn(new Nid("device"), "task"))], new Urn(new Nid("device"), "task_manager"), device));
+        await bus.Send(new PouAddedEvent(StandInProject.IdOf("pou"), device, "POU",
+            [new ConnectableComponentData("Program", UrnOf("program")), new ConnectableComponentData("Function", UrnOf("function")),
+             new ConnectableComponentData("Function block", UrnOf("functionBlock"))]));
         foreach (var key in StandInProject.ComponentKeys)
         {
             foreach (var name in project.Values(key))

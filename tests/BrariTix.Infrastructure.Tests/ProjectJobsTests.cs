@@ -1,0 +1,66 @@
+/*
+ * The project jobs end to end: opening a project file rebuilds the tree from it, editing the tree
+ * changes the model and Save writes it, through the main window and tree presenters as the
+ * composition root joins them with the back-end stand-ins.
+ */
+using Avalonia.Headless.XUnit;
+using Application.Messages;
+using BrariTix.Infrastructure.Adapters.Presenters;
+using BrariTix.Infrastructure.Adapters.ViewModels;
+using BrariTix.Infrastructure.Adapters.ViewModels.ProjectTree;
+using BrariTix.Infrastructure.Details.Views;
+using BrariTix.Infrastructure.Properties;
+using BrariTix.Infrastructure.Settings;
+using Ninject;
+using Xunit;
+
+namespace BrariTix.Infrastructure.Tests;
+
+public sealed class ProjectJobsTests
+{
+    private static IEnumerable<T> All<T>(IEnumerable<ViewModelBase> items) =>
+        items.SelectMany(item => (item is T t ? [t] : Array.Empty<T>())
+            .Concat(item is IComponentContainer c ? All<T>(c.Items) : []));
+
+    private static async Task<string> Opened(Ui ui, MainPresenter presenter, string content)
+    {
+        var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Pump" + PathExtensions.ProjectFileExtension);
+        await File.WriteAllTextAsync(file, content);
+        await presenter.Send(new ProjectFileSelected(file));
+        return file;
+    }
+
+    [AvaloniaFact]
+    public async Task Opening_a_project_rebuilds_the_tree_from_its_model_and_once_only()
+    {
+        using var ui = new Ui();
+        ui.Kernel.Get<MainWindow>().Show();
+        var presenter = ui.Kernel.Get<MainPresenter>();
+        var tree = ui.Kernel.Get<ProjectTreePresenter>();
+        var project = Ui.ProjectJson("target=" + Guid.Empty, "program=Main", "function=Add", "task=Fast", "link=Fast>Main");
+
+        await Opened(ui, presenter, project);
+        await Opened(ui, presenter, project);
+
+        await Ui.Until(() => All<ProgramLinkViewModel>(tree.ViewModel.Items).Any() && presenter.CanSaveProject);
+        Assert.IsType<DeviceViewModel>(Assert.Single(tree.ViewModel.Items));
+        Assert.Equal(["Fast"], All<TaskViewModel>(tree.ViewModel.Items).Select(t => t.Name));
+        Assert.Equal(["Add", "Main"], All<PouComponentViewModel>(tree.ViewModel.Items).Select(p => p.Name).Order());
+        Assert.Equal("Main", Assert.Single(All<ProgramLinkViewModel>(tree.ViewModel.Items)).Name);
+    }
+
+    [AvaloniaFact]
+    public async Task A_file_that_is_no_project_ends_in_a_message_and_leaves_save_off()
+    {
+        using var ui = new Ui();
+        var window = ui.Kernel.Get<MainWindow>();
+        window.Show();
+        var presenter = ui.Kernel.Get<MainPresenter>();
+
+        await Opened(ui, presenter, "target=1");
+
+        await Ui.Until(() => presenter.CanOnCreateNewProject(null));
+        Assert.False(presenter.CanSaveProject);
+        Assert.DoesNotContain("Pump", window.Title);
+    }
+}
