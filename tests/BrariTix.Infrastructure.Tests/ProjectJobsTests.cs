@@ -11,6 +11,7 @@ using BrariTix.Infrastructure.Adapters.ViewModels.ProjectTree;
 using BrariTix.Infrastructure.Details.Views;
 using BrariTix.Infrastructure.Properties;
 using BrariTix.Infrastructure.Settings;
+using System.Collections.Immutable;
 using Ninject;
 using Xunit;
 
@@ -62,5 +63,34 @@ public sealed class ProjectJobsTests
         await Ui.Until(() => presenter.CanOnCreateNewProject(null));
         Assert.False(presenter.CanSaveProject);
         Assert.DoesNotContain("Pump", window.Title);
+    }
+
+    [AvaloniaFact]
+    public async Task Adding_linking_and_removing_mark_the_project_modified_and_save_writes_them()
+    {
+        using var ui = new Ui();
+        var presenter = ui.Kernel.Get<MainPresenter>();
+        var tree = ui.Kernel.Get<ProjectTreePresenter>();
+        tree.ProgramLinkAddingView.Register(p => Task.FromResult(p.AddingViewModel.Programs.Where(r => r.Name == "Main").ToImmutableArray()));
+        tree.ConfirmActionView.Register(p => { p.HandleYes(); return Task.FromResult(p.ViewModel); });
+        var file = await Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "program=Main", "function=Add", "task=Fast"));
+        await Ui.Until(() => All<FunctionViewModel>(tree.ViewModel.Items).Any() && presenter.CanSaveProject);
+
+        var taskManager = All<TaskManagerViewModel>(tree.ViewModel.Items).Single();
+        taskManager.MenuItems[0].Command!.Execute(taskManager.MenuItems[0].CommandParameter);
+        await Ui.Until(() => taskManager.Items.OfType<AddingViewModel>().Any());
+        tree.CommitChangesCommand.Execute(taskManager.Items.OfType<AddingViewModel>().Single());
+        tree.AddProgramLinkToTask.Execute(All<TaskViewModel>(tree.ViewModel.Items).Single(t => t.Name == "Fast"));
+        tree.RemoveComponentCommand.Execute(All<FunctionViewModel>(tree.ViewModel.Items).Single());
+        await Ui.Until(() => presenter.ViewModel.Title.EndsWith('*') && !All<FunctionViewModel>(tree.ViewModel.Items).Any()
+            && All<ProgramLinkViewModel>(tree.ViewModel.Items).Any());
+
+        await presenter.OnSaveProject();
+
+        await Ui.Until(() => presenter.ViewModel.Title == Resources.AppTitle + " - Pump");
+        var saved = System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, List<string>>>(File.ReadAllText(file))!;
+        Assert.Equal(["Fast", "Task_1"], saved["task"]);
+        Assert.Equal(["Fast>Main"], saved["link"]);
+        Assert.Empty(saved["function"]);
     }
 }

@@ -1,8 +1,9 @@
 /*
  * Stand-in for the application back end's project tree scenarios (adding, renaming, removing,
  * linking, name syncing, tag import). Each scenario works on its inputs: it talks to the tree
- * presenter with the same messages the back end sends, and completes the CompletionHeader it was
- * handed when it ends. The real back end is not part of this program.
+ * presenter with the same messages the back end sends, keeps the change in the project model of
+ * the project stand-in (added, renamed and removed components, program links), and completes the
+ * CompletionHeader it was handed when it ends. The real back end is not part of this program.
  */
 using AgentModel.Contract;
 using AgentModel.Messages;
@@ -15,6 +16,7 @@ using ProjectTree.Messages;
 using ProjectTree.Messages.Events;
 using ProjectTree.Messages.ModbusMaster;
 using UniformResourceName;
+using BrariTix.Infrastructure.Stubs.Backend;
 
 namespace BrariTix.Stubs.Backend.ProjectTree;
 
@@ -29,11 +31,11 @@ internal sealed class StandInScenario(Func<Task> start) : IOrchestrator
 /// kind of component named by the plug-in (task, program, function, function block, Modbus, TCP
 /// server, UART, slave device); on CancelAdding it removes the placeholder.
 /// </summary>
-internal sealed class StandInAddNewComponentOrchestratorFactory : IAddNewComponentOrchestratorFactory
+internal sealed class StandInAddNewComponentOrchestratorFactory(StandInProject project) : IAddNewComponentOrchestratorFactory
 {
-    public IOrchestrator Create(AddNewComponentContext context) => new AddingScenario(context);
+    public IOrchestrator Create(AddNewComponentContext context) => new AddingScenario(context, project);
 
-    private sealed class AddingScenario(AddNewComponentContext context) : IOrchestrator, IAgent
+    private sealed class AddingScenario(AddNewComponentContext context, StandInProject project) : IOrchestrator, IAgent
     {
         private readonly Guid _newComponentUId = Guid.NewGuid();
         private string _name = "";
@@ -51,6 +53,7 @@ internal sealed class StandInAddNewComponentOrchestratorFactory : IAddNewCompone
                 case CommitAdding commit:
                     _name = string.IsNullOrWhiteSpace(commit.Name) ? TemplateName() : commit.Name;
                     await context.Presenter.Send(NodeMessage());
+                    project.Add(_newComponentUId, Key(), _name);
                     break;
                 case CancelAdding:
                     await context.Presenter.Send(new RemoveComponentFromTree(_newComponentUId));
@@ -65,6 +68,22 @@ internal sealed class StandInAddNewComponentOrchestratorFactory : IAddNewCompone
         public StopWaiting Stop() => new(Task.CompletedTask);
 
         private string TemplateName() => new string(context.TemplateName.Where(char.IsLetterOrDigit).ToArray()) is { Length: > 0 } t ? t : "Component";
+
+        private string Key()
+        {
+            var kind = context.PluginUrn?.ToString().ToLowerInvariant() ?? "";
+            return kind switch
+            {
+                _ when kind.Contains("task") => "task",
+                _ when kind.Contains("program") => "program",
+                _ when kind.Contains("function_block") || kind.Contains("functionblock") => "functionBlock",
+                _ when kind.Contains("function") => "function",
+                _ when kind.Contains("tcp_server") => "tcpServer",
+                _ when kind.Contains("uart") => "uart",
+                _ when kind.Contains("slave") => "slave",
+                _ => "tcpMaster"
+            };
+        }
 
         private object NodeMessage()
         {
@@ -86,10 +105,11 @@ internal sealed class StandInAddNewComponentOrchestratorFactory : IAddNewCompone
 }
 
 /// <summary>Renames a component: the tree gets the new name and leaves edit mode.</summary>
-internal sealed class StandInRenameComponentOrchestratorFactory : IRenameComponentOrchestratorFactory
+internal sealed class StandInRenameComponentOrchestratorFactory(StandInProject project) : IRenameComponentOrchestratorFactory
 {
     public IOrchestrator Create(RenameComponentContext context) => new StandInScenario(async () =>
     {
+        project.Rename(context.ComponentUId, context.NewName);
         await context.Presenter.Send(new UpdateComponentName(context.NewName, context.ComponentUId));
         await context.Presenter.Send(new CancelNameEditing(context.ComponentUId));
         context.Header.Complete();
@@ -100,7 +120,7 @@ internal sealed class StandInRenameComponentOrchestratorFactory : IRenameCompone
 /// Removes a component after the user confirms; a "don't ask again" answer is kept per
 /// confirmation key for the rest of the session.
 /// </summary>
-internal sealed class StandInRemoveComponentOrchestratorFactory : IRemoveComponentOrchestratorFactory
+internal sealed class StandInRemoveComponentOrchestratorFactory(StandInProject project) : IRemoveComponentOrchestratorFactory
 {
     private readonly HashSet<string> _notAskAgain = [];
 
@@ -119,7 +139,16 @@ internal sealed class StandInRemoveComponentOrchestratorFactory : IRemoveCompone
     public IOrchestrator ConfigureForUart(Guid componentUId, IRemoveComponentService service) =>
         Confirmed(service, () => new RemoveCommunicationInterfaceFromTree(service.Context.ComponentUId));
     public IOrchestrator ConfigureForProgramLink(Guid taskComponentUId, IRemoveComponentService service) =>
-        Confirmed(service, () => new UnlinkProgramFromTask(taskComponentUId, service.Context.LinkName!, service.Context.LinkOrder));
+        Confirmed(service, () =>
+        {
+            if (project.Component(taskComponentUId) is { Key: "task" } task)
+            {
+                var links = project.Links(task.Name);
+                if (service.Context.LinkOrder < links.Count) links.RemoveAt(service.Context.LinkOrder);
+                project.SetLinks(task.Name, links);
+            }
+            return new UnlinkProgramFromTask(taskComponentUId, service.Context.LinkName!, service.Context.LinkOrder);
+        });
     public IOrchestrator ConfigureForConfigurator(IRemoveComponentService service) =>
         Confirmed(service, () => new RemoveComponentFromTree(service.Context.ComponentUId));
 
@@ -128,7 +157,7 @@ internal sealed class StandInRemoveComponentOrchestratorFactory : IRemoveCompone
         var context = service.Context;
         if (_notAskAgain.Contains(context.ConfirmationKey))
         {
-            await service.Presenter.Send(removal());
+            await service.Presenter.Send(Removed(context, removal));
             context.Header.Complete();
             return;
         }
@@ -138,22 +167,39 @@ internal sealed class StandInRemoveComponentOrchestratorFactory : IRemoveCompone
             if (result.IsConfirmed)
             {
                 if (result.IsNotNeedConfirmation) _notAskAgain.Add(context.ConfirmationKey);
-                await service.Presenter.Send(removal());
+                await service.Presenter.Send(Removed(context, removal));
             }
 
             context.Header.Complete();
         }));
     });
 
+    /// <summary>Takes the component out of the model, then gives the tree's removal message.</summary>
+    private object Removed(RemoveComponentContext context, Func<object> removal)
+    {
+        project.Remove(context.ComponentUId);
+        return removal();
+    }
+
     private sealed record Service(RemoveComponentContext Context, IAgent Presenter) : IRemoveComponentService;
 }
 
 /// <summary>Links programs to a task at the orders following the given one.</summary>
-internal sealed class StandInLinkProgramToTaskOrchestratorFactory : ILinkProgramToTaskOrchestratorFactory
+internal sealed class StandInLinkProgramToTaskOrchestratorFactory(StandInProject project) : ILinkProgramToTaskOrchestratorFactory
 {
+    /// <summary>Puts the programs into the task's links of the model at the given order.</summary>
+    private void Link(LinkProgramToTaskContext context, IEnumerable<string> programs)
+    {
+        if (project.Component(context.TaskComponentUId) is not { Key: "task" } task) return;
+        var links = project.Links(task.Name);
+        links.InsertRange(Math.Clamp(context.Order, 0, links.Count), programs);
+        project.SetLinks(task.Name, links);
+    }
+
     public IOrchestrator CreateWithProgramSelection(LinkProgramToTaskContext context, string taskName) => new StandInScenario(() =>
         context.Presenter.Send(new ShowSelectProgramView(taskName, async names =>
         {
+            Link(context, names);
             var order = context.Order;
             foreach (var name in names)
                 await context.Presenter.Send(new LinkProgramToTask(context.TaskComponentUId, name, order++));
@@ -162,6 +208,7 @@ internal sealed class StandInLinkProgramToTaskOrchestratorFactory : ILinkProgram
 
     public IOrchestrator CreateForLinkByDragAndDrop(LinkProgramToTaskContext context, string programInstanceName) => new StandInScenario(async () =>
     {
+        Link(context, [programInstanceName]);
         await context.Presenter.Send(new LinkProgramToTask(context.TaskComponentUId, programInstanceName, context.Order));
         context.Header.Complete();
     });
