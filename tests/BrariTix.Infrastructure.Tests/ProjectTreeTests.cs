@@ -119,11 +119,11 @@ public sealed class ProjectTreeTests
         var function = Node<FunctionViewModel>(tree, _ => true);
 
         Assert.False(tree.RemoveComponentCommand.CanExecute(Node<DeviceViewModel>(tree, _ => true)));
+        kernel.Get<MainPresenter>(); // joins the adapter that hands the back end's removal to the tree
         tree.RemoveComponentCommand.Execute(function);
-        await Settle();
+        await Ui.Until(() => !Node<PouViewModel>(tree, _ => true).Items.Contains(function));
 
         Assert.Equal(["Remove the component 'Add'?"], asked);
-        Assert.DoesNotContain(function, Node<PouViewModel>(tree, _ => true).Items);
     }
 
     [AvaloniaFact]

@@ -117,27 +117,27 @@ internal sealed class StandInRenameComponentOrchestratorFactory(StandInProject p
 }
 
 /// <summary>
-/// Removes a component after the user confirms; a "don't ask again" answer is kept per
+/// Removes a component after the user confirms, closing its tab; a "don't ask again" answer is kept per
 /// confirmation key for the rest of the session.
 /// </summary>
-internal sealed class StandInRemoveComponentOrchestratorFactory(StandInProject project) : IRemoveComponentOrchestratorFactory
+internal sealed class StandInRemoveComponentOrchestratorFactory(StandInProject project, MessageBus.IMessageBus bus) : IRemoveComponentOrchestratorFactory
 {
     private readonly HashSet<string> _notAskAgain = [];
 
     public IRemoveComponentService Create(RemoveComponentContext context, IAgent presenter) => new Service(context, presenter);
 
     public IOrchestrator ConfigureForTask(Guid componentUId, IRemoveComponentService service) =>
-        Confirmed(service, () => new RemoveTaskFromTree(service.Context.ComponentUId));
+        Confirmed(service, () => new TaskRemovedEvent(service.Context.ComponentUId));
     public IOrchestrator ConfigureForPou(Guid componentUId, IRemoveComponentService service) =>
-        Confirmed(service, () => new RemoveComponentFromTree(service.Context.ComponentUId));
+        Confirmed(service, () => new ComponentRemovedEvent(service.Context.ComponentUId));
     public IOrchestrator ConfigureForSlave(Guid componentUId, IRemoveComponentService service) =>
-        Confirmed(service, () => new RemoveCommunicationInterfaceFromTree(service.Context.ComponentUId));
+        Confirmed(service, () => new CommunicationInterfaceRemovedEvent(service.Context.ComponentUId));
     public IOrchestrator ConfigureForModbus(Guid componentUId, IRemoveComponentService service) =>
-        Confirmed(service, () => new RemoveCommunicationFromTree(service.Context.ComponentUId));
+        Confirmed(service, () => new CommunicationComponentRemovedEvent(service.Context.ComponentUId));
     public IOrchestrator ConfigureForTcpServer(Guid componentUId, IRemoveComponentService service) =>
-        Confirmed(service, () => new RemoveCommunicationFromTree(service.Context.ComponentUId));
+        Confirmed(service, () => new CommunicationComponentRemovedEvent(service.Context.ComponentUId));
     public IOrchestrator ConfigureForUart(Guid componentUId, IRemoveComponentService service) =>
-        Confirmed(service, () => new RemoveCommunicationInterfaceFromTree(service.Context.ComponentUId));
+        Confirmed(service, () => new CommunicationInterfaceRemovedEvent(service.Context.ComponentUId));
     public IOrchestrator ConfigureForProgramLink(Guid taskComponentUId, IRemoveComponentService service) =>
         Confirmed(service, () =>
         {
@@ -150,14 +150,14 @@ internal sealed class StandInRemoveComponentOrchestratorFactory(StandInProject p
             return new UnlinkProgramFromTask(taskComponentUId, service.Context.LinkName!, service.Context.LinkOrder);
         });
     public IOrchestrator ConfigureForConfigurator(IRemoveComponentService service) =>
-        Confirmed(service, () => new RemoveComponentFromTree(service.Context.ComponentUId));
+        Confirmed(service, () => new ComponentRemovedEvent(service.Context.ComponentUId));
 
     private StandInScenario Confirmed(IRemoveComponentService service, Func<object> removal) => new(async () =>
     {
         var context = service.Context;
         if (_notAskAgain.Contains(context.ConfirmationKey))
         {
-            await service.Presenter.Send(Removed(context, removal));
+            await Removed(service, removal);
             context.Header.Complete();
             return;
         }
@@ -167,18 +167,22 @@ internal sealed class StandInRemoveComponentOrchestratorFactory(StandInProject p
             if (result.IsConfirmed)
             {
                 if (result.IsNotNeedConfirmation) _notAskAgain.Add(context.ConfirmationKey);
-                await service.Presenter.Send(Removed(context, removal));
+                await Removed(service, removal);
             }
 
             context.Header.Complete();
         }));
     });
 
-    /// <summary>Takes the component out of the model, then gives the tree's removal message.</summary>
-    private object Removed(RemoveComponentContext context, Func<object> removal)
+    /// <summary>
+    /// Takes the component out of the model, then announces the removal on the bus (the adapter
+    /// closes the component's tab and tells the tree); an unlinking goes to the tree itself.
+    /// </summary>
+    private Task Removed(IRemoveComponentService service, Func<object> removal)
     {
-        project.Remove(context.ComponentUId);
-        return removal();
+        project.Remove(service.Context.ComponentUId);
+        var message = removal();
+        return message is UnlinkProgramFromTask ? service.Presenter.Send(message) : bus.Send(message);
     }
 
     private sealed record Service(RemoveComponentContext Context, IAgent Presenter) : IRemoveComponentService;
