@@ -2,8 +2,8 @@
  * Stand-ins for the application back end's create-project and open-project scenarios. Creating
  * writes the project file with the wizard's choice; opening reads it back. Each tells the main
  * window how it ended (title, then ProjectCreationEnded or ProjectCreationFailed), empties the
- * project tree and announces the project's device, its task manager and every component and
- * program link of the model to it, reports a
+ * project tree and announces the project's device, its task manager, POU folder, tasks, POUs and
+ * program links of the model to it, reports a
  * failure to the output pane over the bus, and completes the coordinator's header.
  */
 using AgentModel.Contract;
@@ -78,7 +78,9 @@ internal sealed class Scenario(Action work, StandInProject project, IMessageBus 
         await bus.Send(new PouAddedEvent(StandInProject.IdOf("pou"), device, "POU",
             [new ConnectableComponentData("Program", UrnOf("program")), new ConnectableComponentData("Function", UrnOf("function")),
              new ConnectableComponentData("Function block", UrnOf("functionBlock"))]));
-        foreach (var key in StandInProject.ComponentKeys)
+        // The tree takes a communication component only in place of its adding placeholder, so the
+        // model's communications are kept and saved but not announced on opening.
+        foreach (var key in new[] { "task", "program", "function", "functionBlock" })
         {
             foreach (var name in project.Values(key))
             {
@@ -89,11 +91,7 @@ internal sealed class Scenario(Action work, StandInProject project, IMessageBus 
                     "task" => new TaskAddedEvent(id, name, name, urn, taskManager),
                     "program" => new PouComponentAddedEvent(new ProgramComponent(id, name, name, urn, name)),
                     "function" => new PouComponentAddedEvent(new FunctionComponent(id, name, name, urn, name)),
-                    "functionBlock" => new PouComponentAddedEvent(new FunctionBlockComponent(id, name, name, urn, name)),
-                    "tcpServer" => new ComponentAddedEvent(new TcpServerComponent(id, name, name, urn, name)),
-                    "uart" => new ComponentAddedEvent(new UartComponent(id, name, name, urn, name)),
-                    "slave" => new ComponentAddedEvent(new SlaveDeviceComponent(id, name, name, urn, name)),
-                    _ => new ComponentAddedEvent(new TcpMasterComponent(id, name, name, urn, name, []))
+                    _ => new PouComponentAddedEvent(new FunctionBlockComponent(id, name, name, urn, name))
                 });
             }
         }
