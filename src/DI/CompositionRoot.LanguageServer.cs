@@ -25,26 +25,6 @@ internal static partial class CompositionRoot
 
     static partial void BindLanguageServer(IKernel kernel)
     {
-        // Until the main window's part binds the program's error handler and logger, failures and
-        // log lines go to the trace.
-        if (!kernel.GetBindings(typeof(IAgent<Exception>)).Any())
-        {
-            kernel.Bind<IAgent<Exception>>().ToConstant(AgentModel.Agent.Start<Exception>("Errors", error =>
-            {
-                Trace.TraceError(error.ToString());
-                return Task.CompletedTask;
-            }));
-        }
-
-        if (!kernel.GetBindings(typeof(IAgent<LogMessage>)).Any())
-        {
-            kernel.Bind<IAgent<LogMessage>>().ToConstant(AgentModel.Agent.Start<LogMessage>("Log", message =>
-            {
-                Trace.TraceInformation(message.Text);
-                return Task.CompletedTask;
-            }));
-        }
-
         kernel.Bind<IFileSystemManager>().To<FileSystemManager>().InSingletonScope();
         kernel.Bind<IRunProcess>().To<RunProcess>().InSingletonScope();
         kernel.Bind<IJoinCommandLineArguments>().To<JoinCommandLineArguments>().InSingletonScope();

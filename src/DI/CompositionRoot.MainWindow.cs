@@ -81,7 +81,6 @@ internal static partial class CompositionRoot
         Agent<CodeGenerationStateAggregator>(kernel, InjectingAgentType.UpdateCodeGenerationStateAggregator);
 
         BindBackEndStandIns(kernel);
-        BindAbsentParts(kernel);
         ReportUnhandledExceptions(kernel);
     }
 
@@ -102,23 +101,6 @@ internal static partial class CompositionRoot
         kernel.Bind<CloseMainViewService>().ToMethod(ctx => new CloseMainViewService(ctx.Kernel.Get<CustomDocumentDock>())).InSingletonScope();
         kernel.Bind<CodeGenerationStateAggregator>()
               .ToMethod(ctx => new CodeGenerationStateAggregator(() => ctx.Kernel.Get<MainPresenter>()))
-              .InSingletonScope();
-    }
-
-    /// <summary>
-    /// Stand-ins for the project tree's agent and the language-server gateway; each steps aside as
-    /// soon as the part that owns it binds its own.
-    /// </summary>
-    private static void BindAbsentParts(IKernel kernel)
-    {
-        kernel.Bind<IAgent>()
-              .ToMethod(ctx => new AbsentPartAgent("ProjectTreePresenter", ctx.Kernel.Get<IAgent<LogMessage>>()))
-              .When(_ => kernel.GetBindings(typeof(IAgent)).Count(binding => IsAgent(binding.Metadata, InjectingAgentType.ProjectTreePresenter)) == 1)
-              .InSingletonScope()
-              .WithMetadata(AgentKey, InjectingAgentType.ProjectTreePresenter);
-        kernel.Bind<ILanguageServerGateway>()
-              .To<AbsentLanguageServerGateway>()
-              .When(_ => kernel.GetBindings(typeof(ILanguageServerGateway)).Count() == 1)
               .InSingletonScope();
     }
 

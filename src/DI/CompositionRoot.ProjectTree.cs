@@ -1,8 +1,7 @@
 /*
  * The project tree part of the composition root: the tree presenter (also the "ProjectTree" tool
  * of the dock and the ProjectTreePresenter agent), its validator and the back-end scenario
- * stand-ins. What the main window part binds (bus, error handler, log, document dock, scenario
- * coordinator) gets a stand-in here only while it is not bound.
+ * stand-ins.
  */
 using AgentModel.Contract;
 using AgentModel.Implementations;
@@ -26,7 +25,6 @@ internal static partial class CompositionRoot
 
     static partial void BindProjectTree(IKernel kernel)
     {
-        BindMainWindowPartsIfAbsent(kernel);
         kernel.Bind<ProjectTreeItemNameValidator>().ToSelf().InSingletonScope();
         kernel.Bind<ProjectTreePresenter>().ToSelf().InSingletonScope().OnActivation((ctx, presenter) =>
         {
@@ -48,24 +46,6 @@ internal static partial class CompositionRoot
         kernel.Bind<IImportTagsOrchestratorFactory>().To<StandInImportTagsOrchestratorFactory>().InSingletonScope();
         kernel.Bind<IChangeFileNameByComponentNameServiceFactory>().ToMethod(ctx =>
             new StandInChangeFileNameByComponentNameServiceFactory(() => ctx.Kernel.Get<ProjectTreePresenter>())).InSingletonScope();
-    }
-
-    private static void BindMainWindowPartsIfAbsent(IKernel kernel)
-    {
-        if (!kernel.GetBindings(typeof(IMessageBus)).Any())
-            kernel.Bind<IMessageBus>().To<InProcessMessageBus>().InSingletonScope();
-        if (!kernel.GetBindings(typeof(IAgent<Exception>)).Any())
-            kernel.Bind<IAgent<Exception>>().To<StandInAgent<Exception>>().InSingletonScope();
-        if (!kernel.GetBindings(typeof(IAgent<LogMessage>)).Any())
-            kernel.Bind<IAgent<LogMessage>>().To<StandInAgent<LogMessage>>().InSingletonScope();
-        if (!kernel.GetBindings(typeof(IMessageDispatcherWithConfirmation)).Any())
-            kernel.Bind<IMessageDispatcherWithConfirmation>()
-                .ToMethod(ctx => new MessageDispatcherWithConfirmation(ctx.Kernel.Get<IAgent<Exception>>()))
-                .InSingletonScope()
-                .WithMetadata(TreeAgentKey, InjectingAgentType.UserScenarioCoordinator);
-        if (!kernel.GetBindings(typeof(IAgent)).Any(b => IsTreeAgent(b.Metadata, InjectingAgentType.CustomDocumentDock)))
-            kernel.Bind<IAgent>().To<StandInAgent<object>>().InSingletonScope()
-                .WithMetadata(TreeAgentKey, InjectingAgentType.CustomDocumentDock);
     }
 
     private static IAgent TreeAgent(IKernel kernel, InjectingAgentType type) =>

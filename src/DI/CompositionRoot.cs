@@ -2,10 +2,6 @@
  * The composition root: one Ninject kernel that creates the program's real classes. Each part of
  * the program binds its classes in its own file of this class.
  */
-using BrariTix.Infrastructure.Adapters.Presenters;
-using BrariTix.Infrastructure.Details;
-using BrariTix.Infrastructure.Properties;
-using Dock.Model.Mvvm.Controls;
 using Ninject;
 
 namespace BrariTix.Infrastructure.DI;
@@ -19,15 +15,6 @@ internal static partial class CompositionRoot
         BindMainWindow(kernel);
         BindProjectTree(kernel);
         BindLanguageServer(kernel);
-        if (!kernel.GetBindings(typeof(DockFactory)).Any())
-        {
-            kernel.Bind<PropertiesPresenter>().ToSelf().InSingletonScope();
-            kernel.Bind<DockFactory>().ToSelf().InSingletonScope()
-                .WithConstructorArgument("projectTree", ctx => ctx.Kernel.TryGet<Tool>("ProjectTree") ?? new Tool { Id = "Devices", Title = Resources.DevicesTabTitle })
-                .WithConstructorArgument("documentDock", new DocumentDock())
-                .WithConstructorArgument("output", new Tool { Id = "Output", Title = Resources.OutputPanelTitle });
-        }
-
         return kernel;
     }
 

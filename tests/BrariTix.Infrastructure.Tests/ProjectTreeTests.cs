@@ -158,7 +158,7 @@ public sealed class ProjectTreeTests
         {
             kernel.RemoveBinding(binding);
         }
-        var dock = new BrariTix.Stubs.Backend.ProjectTree.StandInAgent<object>();
+        var dock = new DockRecorder();
         kernel.Bind<AgentModel.Contract.IAgent>().ToConstant(dock).WithMetadata(key, InjectingAgentType.CustomDocumentDock);
         var tree = await Project(kernel);
         var device = Node<DeviceViewModel>(tree, _ => true);
@@ -228,6 +228,21 @@ public sealed class ProjectTreeTests
         Assert.Equal(Prelude.Some("Pump_1"), service.GenerateInstanceNameBy("Pump", []));
     }
 
+
+    private sealed class DockRecorder : AgentModel.Contract.IAgent
+    {
+        public List<object> Received { get; } = [];
+        public string? Name => nameof(DockRecorder);
+
+        public Task Send(object message)
+        {
+            Received.Add(message);
+            // As the dock does once a tab is open.
+            return message is Application.Messages.ActivateOrOpenTab tab ? tab.OnSuccess(FunctionalProgramming.Unit.Default) : Task.CompletedTask;
+        }
+
+        public AgentModel.Contract.StopWaiting Stop() => new(Task.CompletedTask);
+    }
 }
 
 public sealed class ProjectTreeViewTests
@@ -270,4 +285,5 @@ public sealed class ProjectTreeViewTests
 
         Assert.Equal((true, true), (presenter.ViewModel.DialogResult, presenter.ViewModel.IsNotNeedConfirmation));
     }
+
 }
