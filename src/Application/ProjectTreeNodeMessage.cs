@@ -1,5 +1,6 @@
 /*
- * A message shown on a project tree node: an error, a warning or none, with its text and title.
+ * A message shown on a project tree node: an error, a warning or none, with its text and title;
+ * Type names which of the three it is (the tree's icon converters pick an image by it).
  */
 namespace Application;
 
@@ -17,6 +18,9 @@ public sealed class ProjectTreeNodeMessage
     public string? Title { get; }
     public bool IsError { get; }
     public bool IsWarning { get; }
+    public MessageType Type => IsError ? MessageType.Error : IsWarning ? MessageType.Warning : MessageType.Default;
+
+    public enum MessageType { Default, Warning, Error }
 
     public static ProjectTreeNodeMessage AsError(string message, string? title = null) => new(message, title, true, false);
     public static ProjectTreeNodeMessage AsWarning(string message, string? title = null) => new(message, title, false, true);

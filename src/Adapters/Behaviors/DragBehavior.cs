@@ -12,7 +12,7 @@ namespace BrariTix.Infrastructure.Adapters.Behaviors;
 public class DragBehavior : ContextDragBehavior
 {
     private Point _dragStartPoint;
-    private PointerEventArgs _triggerEvent;
+    private PointerPressedEventArgs _triggerEvent;
     private bool _lock;
     private bool _captured;
 
@@ -39,10 +39,10 @@ public class DragBehavior : ContextDragBehavior
 
 
     [ExcludeFromCodeCoverage]
-    private static async Task DoDragDrop(PointerEventArgs triggerEvent, object value)
+    private static async Task DoDragDrop(PointerPressedEventArgs triggerEvent, object value)
     {
-        var dragData = new DataObject();
-        dragData.Set(ContextDropBehaviorBase.DataFormat, value);
+        var dragData = new DataTransfer();
+        dragData.Add(DataTransferItem.Create(DataFormat.CreateInProcessFormat<object>(ContextDropBehaviorBase.ContextDataTransferFormat.Identifier), value));
 
         var allowedEffects = DragDropEffects.None;
 
@@ -69,7 +69,7 @@ public class DragBehavior : ContextDragBehavior
             }
         }
 
-        await Avalonia.Input.DragDrop.DoDragDrop(triggerEvent, dragData, allowedEffects);
+        await Avalonia.Input.DragDrop.DoDragDropAsync(triggerEvent, dragData, allowedEffects);
     }
 
     private void Released()

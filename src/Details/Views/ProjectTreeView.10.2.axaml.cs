@@ -10,15 +10,11 @@ using Avalonia.Media;
 using Avalonia.Styling;
 using Avalonia.Svg;
 using BrariTix.Infrastructure.Adapters.Presenters;
-using BrariTix.Infrastructure.Intefaces.Drivers.MainWindow;
 
 namespace BrariTix.Infrastructure.Details.Views
 {
 	public partial class ProjectTreeView : UserControl
 	{
-		public ProjectTreeView()
-			=> InitializeComponent();
-
 		private Control CreateModbusSlaveDeviceItem()
 		{
 			var userControlAncestor = new RelativeSource(RelativeSourceMode.FindAncestor)
@@ -52,12 +48,12 @@ namespace BrariTix.Infrastructure.Details.Views
 			{
 				Source = SvgSource.Load("avares://BrariTix.Infrastructure/Assets/ProjectTree_ModbusSlaveDevice.svg", null)
 			};
-			block.Bind(EditableBlock.ErrorMessageProperty, new Binding("ErrorMessage"));
-			block.Bind(EditableBlock.DisplayTextProperty, new Binding("DisplayText"));
+			block.Bind(EditableBlock.ErrorMessageProperty, new Binding("NodeMessage.Message"));
+			block.Bind(EditableBlock.DisplayTextProperty, new Binding("Name"));
 			block.Bind(EditableBlock.IsEditingProperty, new Binding("IsEditing") { Mode = BindingMode.TwoWay });
 
 			var editor = new TextBox();
-			editor.Bind(TextBox.TextProperty, new Binding("EditingName"));
+			editor.Bind(TextBox.TextProperty, new Binding("EditableName"));
 			block.EditableControl = editor;
 
 			var original = new StackPanel();
@@ -65,7 +61,7 @@ namespace BrariTix.Infrastructure.Details.Views
 
 			var border = new Border();
 			border.BindClass("WavyUnderlineError",
-				new Binding("ErrorMessage") { Converter = StringConverters.IsNotNullOrEmpty },
+				new Binding("NodeMessage.Message") { Converter = StringConverters.IsNotNullOrEmpty },
 				null);
 
 			var nameText = new TextBlock();
@@ -77,7 +73,7 @@ namespace BrariTix.Infrastructure.Details.Views
 
 			var menu = new ContextMenu();
 			menu.BindClass("UnavailableComponent", new Binding("IsUnavailable"), null);
-			menu.Bind(ItemsControl.ItemsSourceProperty, new Binding("ContextMenuItems"));
+			menu.Bind(ItemsControl.ItemsSourceProperty, new Binding("MenuItems"));
 			block.ContextMenu = menu;
 
 			return block;

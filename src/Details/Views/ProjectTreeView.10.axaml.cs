@@ -2,7 +2,7 @@
  * Builds in code the visual for one project tree item: an EditableBlock whose data bindings
  * resolve against the tree node, apart from the rename commands, which come from the enclosing
  * UserControl's DataContext. In display mode a StackPanel shows the caption inside a Border that
- * gets an error class. In edit mode a TextBox edits the node's EditedName. IsUnavailable drives a
+ * gets an error class. In edit mode a TextBox edits the node's EditableName. IsUnavailable drives a
  * style class, tooltip enablement and the context menu's class.
  */
 using Avalonia.Markup.Xaml;
@@ -26,12 +26,12 @@ public partial class ProjectTreeView : UserControl
 
         // The item's own DataContext is the tree node, so the commands are looked up on the
         // nearest UserControl's DataContext.
-        block.Bind(EditableBlock.CommitChangesCommandProperty, new Binding("DataContext.CommitRenameCommand")
+        block.Bind(EditableBlock.CommitChangesCommandProperty, new Binding("DataContext.CommitChangesCommand")
         {
             RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(UserControl) },
             FallbackValue = "?"
         });
-        block.Bind(EditableBlock.CancelChangesCommandProperty, new Binding("DataContext.CancelRenameCommand")
+        block.Bind(EditableBlock.CancelChangesCommandProperty, new Binding("DataContext.CancelChangesCommand")
         {
             RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(UserControl) },
             FallbackValue = "?"
@@ -44,7 +44,7 @@ public partial class ProjectTreeView : UserControl
         });
         // If the resource is missing or is not an IValueConverter, `as` yields null and the
         // binding runs with no converter.
-        block.Bind(EditableBlock.ImageProperty, new Binding("ImageInfo.Data")
+        block.Bind(EditableBlock.ImageProperty, new Binding("IconMessage.Type")
         {
             Converter = this.FindResource("FunctionBlockImageConverter") as IValueConverter
         });
@@ -52,17 +52,17 @@ public partial class ProjectTreeView : UserControl
         // The tooltip service is enabled only while IsUnavailable is true.
         block.Bind(ToolTip.ServiceEnabledProperty, new Binding("IsUnavailable"));
         block.Bind(EditableBlock.DisplayTextProperty, new Binding("Name"));
-        block.Bind(EditableBlock.ErrorMessageProperty, new Binding("Validation.ErrorMessage"));
+        block.Bind(EditableBlock.ErrorMessageProperty, new Binding("NodeMessage.Message"));
         block.ErrorSeverity = ToolTipSeverity.Error;
         // TwoWay lets the block write the end of editing back to the node.
         block.Bind(EditableBlock.IsEditingProperty, new Binding("IsEditing") { Mode = BindingMode.TwoWay });
         block.ImageErrorSeverity = ToolTipSeverity.Warning;
-        block.Bind(EditableBlock.ImageErrorMessageProperty, new Binding("ImageInfo.ErrorMessage"));
-        block.Bind(EditableBlock.ImageErrorTitleProperty, new Binding("ImageInfo.ErrorTitle"));
+        block.Bind(EditableBlock.ImageErrorMessageProperty, new Binding("IconMessage.Message"));
+        block.Bind(EditableBlock.ImageErrorTitleProperty, new Binding("IconMessage.Title"));
 
         var editor = new TextBox();
         block.EditableControl = editor;
-        editor.Bind(TextBox.TextProperty, new Binding("EditedName"));
+        editor.Bind(TextBox.TextProperty, new Binding("EditableName"));
 
         var original = new StackPanel();
         block.OriginalControl = original;
@@ -71,20 +71,20 @@ public partial class ProjectTreeView : UserControl
         var underline = new Border();
         original.Children.Add(underline);
         // The class is applied only when ErrorMessage is neither null nor empty.
-        underline.BindClass("WavyUnderlineError", new Binding("Validation.ErrorMessage")
+        underline.BindClass("WavyUnderlineError", new Binding("NodeMessage.Message")
         {
             Converter = StringConverters.IsNotNullOrEmpty
         }, null);
 
         var caption = new TextBlock();
         underline.Child = caption;
-        caption.Bind(TextBlock.TextProperty, new Binding("DisplayName"));
+        caption.Bind(TextBlock.TextProperty, new Binding("Name"));
 
         var menu = new ContextMenu();
         block.ContextMenu = menu;
         // The menu carries the same class so that styles can tell unavailable items apart.
         menu.BindClass("UnavailableComponent", new Binding("IsUnavailable"), null);
-        menu.Bind(ItemsControl.ItemsSourceProperty, new Binding("ContextMenuItems"));
+        menu.Bind(ItemsControl.ItemsSourceProperty, new Binding("MenuItems"));
 
         return block;
     }

@@ -43,7 +43,7 @@ public partial class ProjectTreeView : UserControl {
 				new SvgImageExtension("../../Assets/Device.svg").ProvideValue(serviceProvider));
 
 			// Both classes and the tooltip follow the same flag, so an unavailable device is
-			// styled and shows Error.Message as an error tooltip only while IsUnavailable is true.
+			// styled and shows NodeMessage.Message as an error tooltip only while IsUnavailable is true.
 			block.BindClass("UnavailableComponent", new Binding("IsUnavailable"), null);
 			block.BindClass("WithError", new Binding("IsUnavailable"), null);
 			block.Bind(ToolTip.ServiceEnabledProperty, new Binding("IsUnavailable"));
@@ -51,7 +51,7 @@ public partial class ProjectTreeView : UserControl {
 			block.Bind(EditableBlock.DisplayTextProperty, new Binding("Name"));
 			block.IsEditing = false;
 			block.ErrorSeverity = ToolTipSeverity.Error;
-			block.Bind(EditableBlock.ErrorMessageProperty, new Binding("Error.Message"));
+			block.Bind(EditableBlock.ErrorMessageProperty, new Binding("NodeMessage.Message"));
 
 			// The non-editing control shows DisplayName, while DisplayTextProperty binds Name, so
 			// the two texts can differ.
@@ -62,7 +62,7 @@ public partial class ProjectTreeView : UserControl {
 			var contextMenu = new ContextMenu();
 			block.ContextMenu = contextMenu;
 			contextMenu.BindClass("UnavailableComponent", new Binding("IsUnavailable"), null);
-			contextMenu.Bind(ItemsControl.ItemsSourceProperty, new Binding("ContextMenuItems"));
+			contextMenu.Bind(ItemsControl.ItemsSourceProperty, new Binding("MenuItems"));
 
 			return block;
 		}
@@ -77,7 +77,7 @@ public partial class ProjectTreeView : UserControl {
 
 			var contextMenu = new ContextMenu();
 			panel.ContextMenu = contextMenu;
-			contextMenu.Bind(ItemsControl.ItemsSourceProperty, new Binding("ContextMenuItems"));
+			contextMenu.Bind(ItemsControl.ItemsSourceProperty, new Binding("MenuItems"));
 
 			var icon = new Image();
 			panel.Children.Add(icon);

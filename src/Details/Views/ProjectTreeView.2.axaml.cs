@@ -1,7 +1,7 @@
 /*
  * Builds, in code, each project tree entry as a horizontal row holding an icon and a name, with
  * all content coming from bindings on the row's data context. Both the error styling and the
- * tooltip hinge on whether ErrorInfo.Message is non-empty. IsUnavailable drives the classes on the
+ * tooltip hinge on whether NodeMessage.Message is non-empty. IsUnavailable drives the classes on the
  * icon and the context menu.
  */
 using System;
@@ -14,12 +14,7 @@ using Avalonia.Layout;
 using Avalonia.Media;
 using Avalonia.Media.Immutable;
 using FunctionalProgramming;
-using BrariTix.Domain.ProjectTree.ViewModel;
-using BrariTix.Infrastructure.Details.Styles;
 using BrariTix.Infrastructure.DI;
-using BrariTix.Messages.ExtensionsBridge;
-using BrariTix.Messages.OnlineMode;
-using BrariTix.Messages.Themes;
 namespace BrariTix.Infrastructure.Details.Views;
 
 public partial class ProjectTreeView : UserControl
@@ -38,27 +33,27 @@ public partial class ProjectTreeView : UserControl
         };
         panel.Classes.Add("ArrowToolTip");
         panel.BindClass("WithError",
-            new Binding("ErrorInfo.Message") { Converter = StringConverters.IsNotNullOrEmpty }, null);
+            new Binding("NodeMessage.Message") { Converter = StringConverters.IsNotNullOrEmpty }, null);
         ToolTip.SetPlacement(panel, PlacementMode.RightEdgeAlignedTop);
         // The tip is always attached below, but it only shows when a message exists, so error-free
         // entries show no tooltip.
         panel.Bind(ToolTip.ServiceEnabledProperty,
-            new Binding("ErrorInfo.Message") { Converter = StringConverters.IsNotNullOrEmpty });
+            new Binding("NodeMessage.Message") { Converter = StringConverters.IsNotNullOrEmpty });
 
         var contextMenu = new ContextMenu();
         panel.ContextMenu = contextMenu;
-        // The menu items come from the entry's ContextMenuItems, and the class lets styles treat
+        // The menu items come from the entry's MenuItems, and the class lets styles treat
         // menus of unavailable entries differently.
         contextMenu.BindClass("UnavailableComponent", new Binding("IsUnavailable"), null);
-        contextMenu.Bind(ItemsControl.ItemsSourceProperty, new Binding("ContextMenuItems"));
+        contextMenu.Bind(ItemsControl.ItemsSourceProperty, new Binding("MenuItems"));
 
         var toolTip = new ArrowToolTip
         {
             Severity = ToolTipSeverity.Error
         };
         ToolTip.SetTip(panel, toolTip);
-        toolTip.Bind(ArrowToolTip.TextProperty, new Binding("ErrorInfo.Message"));
-        toolTip.Bind(ArrowToolTip.HeaderTextProperty, new Binding("ErrorInfo.Header"));
+        toolTip.Bind(ArrowToolTip.TextProperty, new Binding("NodeMessage.Message"));
+        toolTip.Bind(ArrowToolTip.HeaderTextProperty, new Binding("NodeMessage.Title"));
 
         var icon = new Image();
         panel.Children.Add(icon);

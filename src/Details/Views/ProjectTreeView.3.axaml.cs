@@ -11,7 +11,7 @@ using Avalonia.Data;
 using Avalonia.Data.Converters;
 using Avalonia.Styling;
 using Avalonia.Xaml.Interactivity;
-using BrariTix.Infrastructure.Details.Behaviors;
+using BrariTix.Infrastructure.Adapters.Behaviors;
 
 namespace BrariTix.Infrastructure.Details.Views;
 
@@ -46,16 +46,16 @@ public partial class ProjectTreeView : UserControl
 
         editableBlock.Bind(EditableBlock.DisplayTextProperty, new Binding("Name"));
         // This binding is two-way, so the block entering or leaving edit mode writes back into
-        // IsEditingBegins, and setting it from the model starts an edit.
-        editableBlock.Bind(EditableBlock.IsEditingProperty, new Binding("IsEditingBegins") { Mode = BindingMode.TwoWay });
-        editableBlock.Bind(EditableBlock.ErrorMessageProperty, new Binding("NameValidation.ErrorMessage"));
+        // IsEditing, and setting it from the model starts an edit.
+        editableBlock.Bind(EditableBlock.IsEditingProperty, new Binding("IsEditing") { Mode = BindingMode.TwoWay });
+        editableBlock.Bind(EditableBlock.ErrorMessageProperty, new Binding("NodeMessage.Message"));
 
         editableBlock.ErrorSeverity = ToolTipSeverity.Error;
         editableBlock.ImageErrorSeverity = ToolTipSeverity.Warning;
 
-        editableBlock.Bind(EditableBlock.ImageErrorMessageProperty, new Binding("AdditionalInfo.ErrorMessage"));
-        editableBlock.Bind(EditableBlock.ImageErrorTitleProperty, new Binding("AdditionalInfo.Name"));
-        // The converter gets the entry's Kind and a flag that is true only when the AdditionalInfo
+        editableBlock.Bind(EditableBlock.ImageErrorMessageProperty, new Binding("IconMessage.Message"));
+        editableBlock.Bind(EditableBlock.ImageErrorTitleProperty, new Binding("IconMessage.Title"));
+        // The converter gets the entry's IsLinkedToTask and a flag that is true only when the IconMessage
         // error message is non-empty. For example, a message of "" gives false. If the resource is
         // missing, the `as` cast leaves the converter null.
         editableBlock.Bind(EditableBlock.ImageProperty, new MultiBinding
@@ -63,19 +63,19 @@ public partial class ProjectTreeView : UserControl
             Converter = this.FindResource("ProgramImageConverter") as IMultiValueConverter,
             Bindings =
             {
-                new Binding("Kind"),
-                new Binding("AdditionalInfo.ErrorMessage") { Converter = StringConverters.IsNotNullOrEmpty }
+                new Binding("IsLinkedToTask"),
+                new Binding("IconMessage.Message") { Converter = StringConverters.IsNotNullOrEmpty }
             }
         });
 
         var dragBehavior = new DragBehavior();
-        // The "!" path negates IsEditingBegins, so dragging is off while the name is being edited.
-        dragBehavior.Bind(StyledElementBehavior.IsEnabledProperty, new Binding("!IsEditingBegins"));
+        // The "!" path negates IsEditing, so dragging is off while the name is being edited.
+        dragBehavior.Bind(StyledElementBehavior.IsEnabledProperty, new Binding("!IsEditing"));
         Interaction.GetBehaviors(editableBlock).Add(dragBehavior);
 
         var textBox = new TextBox();
         editableBlock.EditableControl = textBox;
-        textBox.Bind(TextBox.TextProperty, new Binding("DisplayText"));
+        textBox.Bind(TextBox.TextProperty, new Binding("EditableName"));
 
         var stackPanel = new StackPanel();
         editableBlock.OriginalControl = stackPanel;
@@ -84,17 +84,17 @@ public partial class ProjectTreeView : UserControl
         var border = new Border();
         stackPanel.Children.Add(border);
         // Adds the wavy underline only while name validation reports a non-empty message.
-        border.BindClass("WavyUnderlineError", new Binding("NameValidation.ErrorMessage") { Converter = StringConverters.IsNotNullOrEmpty }, null);
+        border.BindClass("WavyUnderlineError", new Binding("NodeMessage.Message") { Converter = StringConverters.IsNotNullOrEmpty }, null);
 
         var textBlock = new TextBlock();
         border.Child = textBlock;
-        textBlock.Bind(TextBlock.TextProperty, new Binding("DisplayText"));
+        textBlock.Bind(TextBlock.TextProperty, new Binding("Name"));
 
         var contextMenu = new ContextMenu();
         editableBlock.ContextMenu = contextMenu;
         contextMenu.BindClass("UnavailableComponent", new Binding("IsUnavailable"), null);
         // Each entry supplies its own menu items, so the menu differs per entry.
-        contextMenu.Bind(ItemsControl.ItemsSourceProperty, new Binding("ContextMenuItems"));
+        contextMenu.Bind(ItemsControl.ItemsSourceProperty, new Binding("MenuItems"));
 
         return editableBlock;
     }

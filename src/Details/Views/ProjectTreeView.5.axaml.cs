@@ -20,17 +20,6 @@ namespace BrariTix.Infrastructure.Details.Views;
 
 public partial class ProjectTreeView : UserControl
 {
-    #region Construtor
-
-    public ProjectTreeView()
-    {
-        // Creates the control's contents from the paired XAML, so nothing declared there exists
-        // until this call has run.
-        AvaloniaXamlLoader.Load(this);
-    }
-
-    #endregion
-
     #region Templates
 
     private static Control CreateCommunicationItem()

@@ -12,17 +12,7 @@ using Avalonia.LogicalTree;
 using Avalonia.Styling;
 using Avalonia.Svg;
 using Avalonia.VisualTree;
-using EditorModule.MessageSystem;
-using FluentValidation.Results;
-using BrariTix.Functional;
 using BrariTix.Infrastructure.Adapters.Presenters;
-using BrariTix.Infrastructure.Dialogs;
-using BrariTix.Infrastructure.Messages;
-using BrariTix.Infrastructure.Models;
-using BrariTix.Infrastructure.Models.ProjectTree;
-using ProjectTree.Messages;
-using Utilities.Extensions;
-using static ProjectTree.Messages.EditableTextBlockMessages;
 using EditableBlock = Alta.Themes.Controls.EditableBlock;
 using TreeView = Avalonia.Controls.TreeView;
 using TreeViewItem = Avalonia.Controls.TreeViewItem;
@@ -32,8 +22,6 @@ namespace BrariTix.Infrastructure.Details.Views;
 
 public partial class ProjectTreeView : UserControl
 {
-    private static readonly Uri ViewBaseUri = new Uri("avares://BrariTix.Infrastructure/Details/Views/ProjectTreeView.axaml");
-
     private static RelativeSource AncestorOf(Type ancestorType)
     {
         return new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = ancestorType };
@@ -43,12 +31,12 @@ public partial class ProjectTreeView : UserControl
     {
         var block = new EditableBlock();
 
-        block.Bind(EditableBlock.CommitChangesCommandProperty, new Binding("DataContext.CommitRenameCommand")
+        block.Bind(EditableBlock.CommitChangesCommandProperty, new Binding("DataContext.CommitChangesCommand")
         {
             RelativeSource = AncestorOf(typeof(UserControl)),
             FallbackValue = "?"
         });
-        block.Bind(EditableBlock.CancelChangesCommandProperty, new Binding("DataContext.CancelRenameCommand")
+        block.Bind(EditableBlock.CancelChangesCommandProperty, new Binding("DataContext.CancelChangesCommand")
         {
             RelativeSource = AncestorOf(typeof(UserControl)),
             FallbackValue = "?"
@@ -62,7 +50,7 @@ public partial class ProjectTreeView : UserControl
             Source = SvgSource.Load("../../Assets/ProjectTree_Modbus.svg", ViewBaseUri)
         });
         block.Bind(EditableBlock.DisplayTextProperty, new Binding("DisplayName"));
-        block.Bind(EditableBlock.ErrorMessageProperty, new Binding("ErrorMessage"));
+        block.Bind(EditableBlock.ErrorMessageProperty, new Binding("NodeMessage.Message"));
         block.Bind(EditableBlock.IsEditingProperty, new Binding("IsEditing") { Mode = BindingMode.TwoWay });
 
         var editBox = new TextBox();
@@ -74,7 +62,7 @@ public partial class ProjectTreeView : UserControl
             Theme = this.FindResource("ControlWithTooltip") as ControlTheme
         };
         var errorBorder = new Border();
-        errorBorder.BindClass("WavyUnderlineError", new Binding("ErrorMessage")
+        errorBorder.BindClass("WavyUnderlineError", new Binding("NodeMessage.Message")
         {
             Converter = StringConverters.IsNotNullOrEmpty
         }, null);
@@ -86,7 +74,7 @@ public partial class ProjectTreeView : UserControl
 
         var contextMenu = new ContextMenu();
         contextMenu.BindClass("UnavailableComponent", new Binding("IsUnavailable"), null);
-        contextMenu.Bind(ItemsControl.ItemsSourceProperty, new Binding("ContextMenuItems"));
+        contextMenu.Bind(ItemsControl.ItemsSourceProperty, new Binding("MenuItems"));
         block.ContextMenu = contextMenu;
 
         return block;

@@ -17,7 +17,6 @@ using Avalonia.Interactivity;
 using Avalonia.Styling;
 using BrariTix.Infrastructure.Adapters.Presenters;
 using BrariTix.Infrastructure.Adapters.ViewModels;
-using BrariTix.Infrastructure.Views;
 using System;
 
 namespace BrariTix.Infrastructure.Details.Views;
@@ -28,8 +27,8 @@ namespace BrariTix.Infrastructure.Details.Views;
 public partial class ProjectTreeView : UserControl
 {
 	// Resolve tree item interface.
-	internal static IProjectTreeItemViewModel? ResolveItem(StyledElement? control, bool strict = true) =>
-		(control as TreeViewItem)?.DataContext is not IProjectTreeItemViewModel viewModel
+	internal static ViewModelBase? ResolveItem(StyledElement? control, bool strict = true) =>
+		(control as TreeViewItem)?.DataContext is not ViewModelBase viewModel
 			? (strict ? throw new ArgumentException("Invalid control.") : null)
 			: viewModel;
 
@@ -37,12 +36,12 @@ public partial class ProjectTreeView : UserControl
 	Control BuildItemBlock()
 	{
 		var block = new EditableBlock();
-		block.Bind(EditableBlock.CommitChangesCommandProperty, new Binding("DataContext.CommitRenameCommand")
+		block.Bind(EditableBlock.CommitChangesCommandProperty, new Binding("DataContext.CommitChangesCommand")
 		{
 			RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(UserControl) },
 			FallbackValue = "?",
 		});
-		block.Bind(EditableBlock.CancelChangesCommandProperty, new Binding("DataContext.CancelRenameCommand")
+		block.Bind(EditableBlock.CancelChangesCommandProperty, new Binding("DataContext.CancelChangesCommand")
 		{
 			RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(UserControl) },
 			FallbackValue = "?",
@@ -53,7 +52,7 @@ public partial class ProjectTreeView : UserControl
 			RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(TreeViewItem) },
 		});
 		// The icon is chosen from the function kind through a converter found in resources.
-		block.Bind(EditableBlock.ImageProperty, new Binding("Function.Kind")
+		block.Bind(EditableBlock.ImageProperty, new Binding("IconMessage.Type")
 		{
 			Converter = this.FindResource("FunctionImageConverter") as IValueConverter,
 		});
@@ -62,20 +61,20 @@ public partial class ProjectTreeView : UserControl
 		// show no tooltip.
 		block.Bind(ToolTip.ServiceEnabledProperty, new Binding("IsUnavailable"));
 		block.Bind(EditableBlock.DisplayTextProperty, new Binding("DisplayName"));
-		block.Bind(EditableBlock.ErrorMessageProperty, new Binding("Validation.ErrorMessage"));
+		block.Bind(EditableBlock.ErrorMessageProperty, new Binding("NodeMessage.Message"));
 		block.ErrorSeverity = ToolTipSeverity.Error;
 		// Two-way, so that entering or leaving edit mode in the block writes back to IsEditing and
 		// the item can also switch editing on or off.
 		block.Bind(EditableBlock.IsEditingProperty, new Binding("IsEditing") { Mode = BindingMode.TwoWay });
 		block.ImageErrorSeverity = ToolTipSeverity.Warning;
-		block.Bind(EditableBlock.ImageErrorMessageProperty, new Binding("Function.ErrorMessage"));
-		block.Bind(EditableBlock.ImageErrorTitleProperty, new Binding("Function.ErrorTitle"));
+		block.Bind(EditableBlock.ImageErrorMessageProperty, new Binding("IconMessage.Message"));
+		block.Bind(EditableBlock.ImageErrorTitleProperty, new Binding("IconMessage.Title"));
 
 		// Editor shown while renaming.
 		var textBox = new TextBox();
 		block.EditableControl = textBox;
-		// Typing goes into EditedName, kept apart from Name, which the read-only text shows.
-		textBox.Bind(TextBox.TextProperty, new Binding("EditedName"));
+		// Typing goes into EditableName, kept apart from Name, which the read-only text shows.
+		textBox.Bind(TextBox.TextProperty, new Binding("EditableName"));
 
 		// Content shown while not renaming.
 		var stackPanel = new StackPanel();
@@ -84,7 +83,7 @@ public partial class ProjectTreeView : UserControl
 		var border = new Border();
 		stackPanel.Children.Add(border);
 		// The wavy underline class is set only while the validation message is non-empty.
-		border.BindClass("WavyUnderlineError", new Binding("Validation.ErrorMessage") { Converter = StringConverters.IsNotNullOrEmpty }, null);
+		border.BindClass("WavyUnderlineError", new Binding("NodeMessage.Message") { Converter = StringConverters.IsNotNullOrEmpty }, null);
 		var textBlock = new TextBlock();
 		border.Child = textBlock;
 		textBlock.Bind(TextBlock.TextProperty, new Binding("Name"));
@@ -93,8 +92,8 @@ public partial class ProjectTreeView : UserControl
 		var contextMenu = new ContextMenu();
 		block.ContextMenu = contextMenu;
 		contextMenu.BindClass("UnavailableComponent", new Binding("IsUnavailable"), null);
-		// Entries come from each item's own ContextMenuItems.
-		contextMenu.Bind(ItemsControl.ItemsSourceProperty, new Binding("ContextMenuItems"));
+		// Entries come from each item's own MenuItems.
+		contextMenu.Bind(ItemsControl.ItemsSourceProperty, new Binding("MenuItems"));
 
 		return block;
 	}

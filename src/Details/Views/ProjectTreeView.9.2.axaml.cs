@@ -1,5 +1,6 @@
 using System;
 using Alta.Themes.Controls;
+using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Data;
 using Avalonia.Data.Converters;
@@ -28,22 +29,22 @@ public partial class ProjectTreeView : UserControl
         {
             RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(TreeViewItem) }
         });
-        editableBlock.Bind(EditableBlock.ImageProperty, new Binding("Image")
+        editableBlock.Bind(EditableBlock.ImageProperty, new Binding("IconMessage.Message")
         {
             Converter = (IValueConverter)new StaticResourceExtension("UartImageConverter").ProvideValue(serviceProvider)
         });
-        editableBlock.Bind(EditableBlock.DisplayTextProperty, new Binding("DisplayText"));
+        editableBlock.Bind(EditableBlock.DisplayTextProperty, new Binding("Name"));
         editableBlock.Bind(EditableBlock.IsEditingProperty, new Binding("IsEditing")
         {
             Mode = BindingMode.TwoWay
         });
-        editableBlock.Bind(EditableBlock.ErrorMessageProperty, new Binding("ErrorMessage"));
-        editableBlock.Bind(EditableBlock.ImageErrorMessageProperty, new Binding("Image"));
+        editableBlock.Bind(EditableBlock.ErrorMessageProperty, new Binding("NodeMessage.Message"));
+        editableBlock.Bind(EditableBlock.ImageErrorMessageProperty, new Binding("IconMessage.Message"));
         editableBlock.Bind(EditableBlock.ImageErrorTitleProperty, new Binding("Name"));
 
         var textBox = new TextBox();
         editableBlock.EditableControl = textBox;
-        textBox.Bind(TextBox.TextProperty, new Binding("EditingText"));
+        textBox.Bind(TextBox.TextProperty, new Binding("EditableName"));
 
         var stackPanel = new StackPanel();
         editableBlock.OriginalControl = stackPanel;
@@ -51,18 +52,18 @@ public partial class ProjectTreeView : UserControl
 
         var border = new Border();
         stackPanel.Children.Add(border);
-        border.BindClass("WavyUnderlineError", new Binding("ErrorMessage")
+        border.BindClass("WavyUnderlineError", new Binding("NodeMessage.Message")
         {
             Converter = StringConverters.IsNotNullOrEmpty
         }, null);
 
         var textBlock = new TextBlock();
         border.Child = textBlock;
-        textBlock.Bind(TextBlock.TextProperty, new Binding("Text"));
+        textBlock.Bind(TextBlock.TextProperty, new Binding("Name"));
 
         var contextMenu = new ContextMenu();
         editableBlock.ContextMenu = contextMenu;
-        contextMenu.BindClass("UnavailableComponent", new Binding("ContextItem"), null);
+        contextMenu.BindClass("UnavailableComponent", new Binding("IsUnavailable"), null);
         contextMenu.Bind(ItemsControl.ItemsSourceProperty, new Binding("MenuItems"));
 
         return editableBlock;

@@ -2,11 +2,12 @@
  * Builds, in code, the control that shows one project-tree node: an EditableBlock that switches
  * between a label and a text box for renaming. Most properties bind to the node's own view model.
  * The commit and cancel commands come from the enclosing UserControl's DataContext and receive the
- * node as their parameter. Validation errors drive both a tooltip and a wavy-underline class, and
+ * node as their parameter. Node errors drive both a tooltip and a wavy-underline class, and
  * an unavailable flag marks the block and its context menu.
  */
 using System;
 using Alta.Themes.Controls;
+using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Data;
 using Avalonia.Data.Converters;
@@ -29,12 +30,12 @@ namespace BrariTix.Infrastructure.Details.Views
 
             // The commands live on the tree's view model, reached through the nearest ancestor
             // UserControl, so every node binds to the same commands.
-            block.Bind(EditableBlock.CommitChangesCommandProperty, new Binding("DataContext.CommitRenameCommand")
+            block.Bind(EditableBlock.CommitChangesCommandProperty, new Binding("DataContext.CommitChangesCommand")
             {
                 RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(UserControl) },
                 FallbackValue = "?"
             });
-            block.Bind(EditableBlock.CancelChangesCommandProperty, new Binding("DataContext.CancelRenameCommand")
+            block.Bind(EditableBlock.CancelChangesCommandProperty, new Binding("DataContext.CancelChangesCommand")
             {
                 RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(UserControl) },
                 FallbackValue = "?"
@@ -48,12 +49,12 @@ namespace BrariTix.Infrastructure.Details.Views
             block.SetValue(EditableBlock.ImageProperty, new SvgImage { Source = SvgSource.Load("../../Assets/Device.svg", ViewBaseUri) });
             block.BindClass("UnavailableComponent", new Binding("IsUnavailable"), null);
             // The tooltip is enabled only when the error message is non-null and non-empty.
-            block.Bind(ToolTip.ServiceEnabledProperty, new Binding("Validation.ErrorMessage")
+            block.Bind(ToolTip.ServiceEnabledProperty, new Binding("NodeMessage.Message")
             {
                 Converter = StringConverters.IsNotNullOrEmpty
             });
             block.Bind(EditableBlock.DisplayTextProperty, new Binding("Name"));
-            block.Bind(EditableBlock.ErrorMessageProperty, new Binding("Validation.ErrorMessage"));
+            block.Bind(EditableBlock.ErrorMessageProperty, new Binding("NodeMessage.Message"));
             block.ErrorSeverity = ToolTipSeverity.Error;
             // TwoWay lets the node start editing by setting IsEditing, and lets changes made by
             // the block flow back to the node.
@@ -61,9 +62,9 @@ namespace BrariTix.Infrastructure.Details.Views
 
             var editor = new TextBox();
             block.EditableControl = editor;
-            // Typed text goes to EditName while the label shows DisplayName, so the text being
+            // Typed text goes to EditableName while the label shows Name, so the text being
             // edited stays apart from the shown name.
-            editor.Bind(TextBox.TextProperty, new Binding("EditName"));
+            editor.Bind(TextBox.TextProperty, new Binding("EditableName"));
 
             var panel = new StackPanel();
             block.OriginalControl = panel;
@@ -71,19 +72,19 @@ namespace BrariTix.Infrastructure.Details.Views
             panel.Theme = this.FindResource("ControlWithTooltip") as ControlTheme;
             var border = new Border();
             panel.Children.Add(border);
-            border.BindClass("WavyUnderlineError", new Binding("Validation.ErrorMessage")
+            border.BindClass("WavyUnderlineError", new Binding("NodeMessage.Message")
             {
                 Converter = StringConverters.IsNotNullOrEmpty
             }, null);
             var label = new TextBlock();
             border.Child = label;
-            label.Bind(TextBlock.TextProperty, new Binding("DisplayName"));
+            label.Bind(TextBlock.TextProperty, new Binding("Name"));
 
             var menu = new ContextMenu();
             block.ContextMenu = menu;
             menu.BindClass("UnavailableComponent", new Binding("IsUnavailable"), null);
             // Each node supplies its own menu items.
-            menu.Bind(ItemsControl.ItemsSourceProperty, new Binding("ContextMenuItems"));
+            menu.Bind(ItemsControl.ItemsSourceProperty, new Binding("MenuItems"));
 
             return block;
         }

@@ -1,8 +1,8 @@
 /*
  * Builds in code the visual for one program unit entry in the project tree: a horizontal row
  * holding a 20-pixel icon and the name, all bound to properties of the entry's data context.
- * Error.Text drives both the WithError style class and an error tooltip, IsUnavailable picks style
- * classes for the icon and context menu, and ContextMenuItems fills the menu.
+ * NodeMessage.Message drives both the WithError style class and an error tooltip, IsUnavailable picks style
+ * classes for the icon and context menu, and MenuItems fills the menu.
  */
 using System;
 using Alta.Themes.Controls;
@@ -18,11 +18,6 @@ namespace BrariTix.Infrastructure.Details.Views
 {
     public partial class ProjectTreeView : UserControl
     {
-        public ProjectTreeView()
-        {
-            InitializeComponent();
-        }
-
         private static Control BuildPouItem()
         {
             // The transparent brush makes empty parts of the row respond to the pointer, so
@@ -33,22 +28,22 @@ namespace BrariTix.Infrastructure.Details.Views
                 Background = new ImmutableSolidColorBrush(Colors.Transparent)
             };
             panel.Classes.Add("ArrowToolTip");
-            panel.BindClass("WithError", new Binding("Error.Text") { Converter = StringConverters.IsNotNullOrEmpty }, null);
+            panel.BindClass("WithError", new Binding("NodeMessage.Message") { Converter = StringConverters.IsNotNullOrEmpty }, null);
             ToolTip.SetPlacement(panel, PlacementMode.RightEdgeAlignedBottom);
-            // The tooltip is enabled only while Error.Text is non-empty, so entries without an
+            // The tooltip is enabled only while NodeMessage.Message is non-empty, so entries without an
             // error show no empty tooltip.
-            panel.Bind(ToolTip.ServiceEnabledProperty, new Binding("Error.Text") { Converter = StringConverters.IsNotNullOrEmpty });
+            panel.Bind(ToolTip.ServiceEnabledProperty, new Binding("NodeMessage.Message") { Converter = StringConverters.IsNotNullOrEmpty });
 
             var contextMenu = new ContextMenu();
             panel.ContextMenu = contextMenu;
             contextMenu.BindClass("UnavailableComponent", new Binding("IsUnavailable"), null);
-            contextMenu.Bind(ItemsControl.ItemsSourceProperty, new Binding("ContextMenuItems"));
+            contextMenu.Bind(ItemsControl.ItemsSourceProperty, new Binding("MenuItems"));
 
             var toolTip = new ArrowToolTip();
             ToolTip.SetTip(panel, toolTip);
             toolTip.Severity = ToolTipSeverity.Error;
-            toolTip.Bind(ArrowToolTip.TextProperty, new Binding("Error.Text"));
-            toolTip.Bind(ArrowToolTip.HeaderTextProperty, new Binding("Error.Header"));
+            toolTip.Bind(ArrowToolTip.TextProperty, new Binding("NodeMessage.Message"));
+            toolTip.Bind(ArrowToolTip.HeaderTextProperty, new Binding("NodeMessage.Title"));
 
             var icon = new Image();
             panel.Children.Add(icon);

@@ -1,14 +1,13 @@
 /*
  * Builds, in code, one device row of the project tree: a dock panel with a status image, the name,
- * an underlined description and a context menu. Every binding reads the row's own data context
+ * an underlined description (the device's model) and a context menu. Every binding reads the row's own data context
  * except the menu commands, which climb the logical tree to the enclosing user control's data
- * context. One value, Error.Message, drives the row class, the underline class and whether the
+ * context. One value, NodeMessage.Message, drives the row class, the underline class and whether the
  * tooltip shows. The FindResource calls need this control's resources to hold the two named
  * converters.
  */
 using System.Linq;
 using Alta.Themes.Controls;
-using Alta.ViewModel.Contract;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Data;
@@ -19,7 +18,6 @@ using Avalonia.Media;
 using Avalonia.Media.Immutable;
 using Avalonia.Styling;
 using Avalonia.Svg;
-using BrariTix.Components;
 using BrariTix.Infrastructure.Adapters.Presenters;
 
 namespace BrariTix.Infrastructure.Details.Views;
@@ -36,7 +34,7 @@ public partial class ProjectTreeView : UserControl
             HorizontalAlignment = HorizontalAlignment.Stretch,
             LastChildFill = true
         };
-        // The row gets the WithError class only while Error.Message is a non-empty string, so a
+        // The row gets the WithError class only while NodeMessage.Message is a non-empty string, so a
         // null or empty message leaves it off.
         panel.BindClass("WithError", HasErrorBinding(), null);
         panel.ContextMenu = CreateDeviceContextMenu();
@@ -78,7 +76,7 @@ public partial class ProjectTreeView : UserControl
         };
         // The command comes from the presenter. The parameter is the tree item's data context,
         // which tells the command which device the menu was opened on.
-        settingsItem.Bind(MenuItem.CommandProperty, PresenterCommandBinding("OpenDeviceConnectionSettingsCommand"));
+        settingsItem.Bind(MenuItem.CommandProperty, PresenterCommandBinding("EditDeviceConnectionSettingsCommand"));
         settingsItem.Bind(MenuItem.CommandParameterProperty, TreeItemContextBinding());
         menu.Items.Add(settingsItem);
 
@@ -165,14 +163,14 @@ public partial class ProjectTreeView : UserControl
         {
             Severity = ToolTipSeverity.Error
         };
-        tip.Bind(ArrowToolTip.TextProperty, new Binding("Error.Message"));
+        tip.Bind(ArrowToolTip.TextProperty, new Binding("NodeMessage.Message"));
         ToolTip.SetTip(border, tip);
 
         var text = new TextBlock
         {
             HorizontalAlignment = HorizontalAlignment.Stretch
         };
-        text.Bind(TextBlock.TextProperty, new Binding("Description"));
+        text.Bind(TextBlock.TextProperty, new Binding("DisplayName"));
         border.Child = text;
 
         return border;
@@ -182,7 +180,7 @@ public partial class ProjectTreeView : UserControl
     /// Returns a new binding on each call for each of its three targets. It yields true only for a
     /// non-empty message, for example "" gives false.
     /// </summary>
-    private static Binding HasErrorBinding() => new Binding("Error.Message")
+    private static Binding HasErrorBinding() => new Binding("NodeMessage.Message")
     {
         Converter = StringConverters.IsNotNullOrEmpty
     };

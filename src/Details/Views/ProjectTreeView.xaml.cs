@@ -36,12 +36,12 @@ public partial class ProjectTreeView : UserControl
             // FindAncestor with AncestorType UserControl walks up to the nearest enclosing
             // UserControl, so all nodes share one set of commands rather than each task carrying
             // its own.
-            editableBlock.Bind(EditableBlock.CommitChangesCommandProperty, new Binding("DataContext.CommitChanges")
+            editableBlock.Bind(EditableBlock.CommitChangesCommandProperty, new Binding("DataContext.CommitChangesCommand")
             {
                 RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(UserControl) },
                 FallbackValue = "?"
             });
-            editableBlock.Bind(EditableBlock.CancelChangesCommandProperty, new Binding("DataContext.CancelChanges")
+            editableBlock.Bind(EditableBlock.CancelChangesCommandProperty, new Binding("DataContext.CancelChangesCommand")
             {
                 RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(UserControl) },
                 FallbackValue = "?"
@@ -64,7 +64,7 @@ public partial class ProjectTreeView : UserControl
             {
                 Mode = BindingMode.TwoWay
             });
-            editableBlock.Bind(EditableBlock.ErrorMessageProperty, new Binding("Error.Message"));
+            editableBlock.Bind(EditableBlock.ErrorMessageProperty, new Binding("NodeMessage.Message"));
             editableBlock.ErrorSeverity = ToolTipSeverity.Error;
 
             // The converter receives its values in order: the online-mode flag first, then
@@ -83,8 +83,8 @@ public partial class ProjectTreeView : UserControl
 
             TextBox textBox = new TextBox();
             editableBlock.EditableControl = textBox;
-            // TextBox.Text binds two-way by default, so typed text flows into NewName.
-            textBox.Bind(TextBox.TextProperty, new Binding("NewName"));
+            // TextBox.Text binds two-way by default, so typed text flows into EditableName.
+            textBox.Bind(TextBox.TextProperty, new Binding("EditableName"));
 
             StackPanel stackPanel = new StackPanel();
             editableBlock.OriginalControl = stackPanel;
@@ -112,18 +112,16 @@ public partial class ProjectTreeView : UserControl
 
             Border border = new Border();
             stackPanel.Children.Add(border);
-            // The underline class applies whenever Error.Message is non-empty, whether or not the
+            // The underline class applies whenever NodeMessage.Message is non-empty, whether or not the
             // task is unavailable.
-            border.BindClass("WavyUnderlineError", new Binding("Error.Message")
+            border.BindClass("WavyUnderlineError", new Binding("NodeMessage.Message")
             {
                 Converter = StringConverters.IsNotNullOrEmpty
             }, null);
 
             TextBlock textBlock = new TextBlock();
             border.Child = textBlock;
-            // The display text comes from DisplayName, while the block's DisplayText comes from
-            // Name.
-            textBlock.Bind(TextBlock.TextProperty, new Binding("DisplayName"));
+            textBlock.Bind(TextBlock.TextProperty, new Binding("Name"));
 
             ContextMenu contextMenu = new ContextMenu();
             editableBlock.ContextMenu = contextMenu;

@@ -6,6 +6,7 @@ namespace BrariTix.Infrastructure.Adapters.ViewModels.ProjectTree;
 
 public interface IProjectTreeDraggableItem
 {
+    string GhostItemName { get; }
 }
 
 public interface IProjectTreeDroppableNode

@@ -14,4 +14,6 @@ public sealed class ProgramViewModel : PouComponentViewModel, IProjectTreeDragga
 
     public bool IsLinkedToTask { get => _isLinkedToTask; set => SetProperty(ref _isLinkedToTask, value); }
     private bool _isLinkedToTask;
+
+    public string GhostItemName => Name;
 }
