@@ -1,6 +1,6 @@
 /*
  * The project jobs end to end: opening a project file rebuilds the tree from it, editing the tree
- * changes the model and Save writes it, through the main window and tree presenters as the
+ * (and dropping a program between a task's links) changes the model and Save writes it, through the main window and tree presenters as the
  * composition root joins them with the back-end stand-ins.
  */
 using Avalonia.Headless.XUnit;
@@ -14,6 +14,12 @@ using BrariTix.Infrastructure.Settings;
 using System.Collections.Immutable;
 using Ninject;
 using Xunit;
+using Avalonia;
+using Avalonia.Input;
+using Avalonia.VisualTree;
+using Avalonia.Xaml.Interactivity;
+using Avalonia.Xaml.Interactions.DragAndDrop;
+using Avalonia.Headless;
 
 namespace BrariTix.Infrastructure.Tests;
 
@@ -92,5 +98,39 @@ public sealed class ProjectJobsTests
         Assert.Equal(["Fast", "Task_1"], saved["task"]);
         Assert.Equal(["Fast>Main"], saved["link"]);
         Assert.Empty(saved["function"]);
+    }
+
+    [AvaloniaFact]
+    public async Task Dropping_a_program_between_a_tasks_links_links_it_there_and_save_keeps_the_order()
+    {
+        using var ui = new Ui();
+        var window = ui.Kernel.Get<MainWindow>();
+        window.Show();
+        var presenter = ui.Kernel.Get<MainPresenter>();
+        var tree = ui.Kernel.Get<ProjectTreePresenter>();
+        var file = await Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "program=Main", "program=Spare", "program=Extra",
+            "task=Fast", "link=Fast>Main", "link=Fast>Spare"));
+        await Ui.Until(() => All<ProgramLinkViewModel>(tree.ViewModel.Items).Count() == 2 && presenter.CanSaveProject);
+        await Ui.Until(() => window.GetVisualDescendants().OfType<Avalonia.Controls.TreeViewItem>().Any(i => i.DataContext is ProgramLinkViewModel { Name: "Spare" }));
+
+        window.CaptureRenderedFrame(); // lays out and renders the tree, so the handler's hit test finds the row
+        var view = window.GetVisualDescendants().OfType<Details.Views.Controls.ProjectTree>().Single();
+        var spare = view.GetVisualDescendants().OfType<Avalonia.Controls.TreeViewItem>().Single(i => i.DataContext is ProgramLinkViewModel { Name: "Spare" });
+        var extra = All<ProgramViewModel>(tree.ViewModel.Items).Single(p => p.Name == "Extra");
+        var data = new DataTransfer();
+        data.Add(DataTransferItem.Create(DataFormat.CreateInProcessFormat<object>(ContextDropBehaviorBase.ContextDataTransferFormat.Identifier), (object)extra));
+        var upperHalfOfSpare = spare.TranslatePoint(new Point(spare.Bounds.Width / 2, spare.Bounds.Height / 4), view)!.Value;
+        var drop = new DragEventArgs(DragDrop.DropEvent, data, view, upperHalfOfSpare, KeyModifiers.None) { DragEffects = DragDropEffects.Move, Source = view };
+        var handler = Interaction.GetBehaviors(view).OfType<ContextDropBehavior>().Single().Handler!;
+
+        Assert.True(handler.Execute(view, drop, null, tree, null));
+
+        var fast = All<TaskViewModel>(tree.ViewModel.Items).Single();
+        await Ui.Until(() => fast.Items.Count == 3);
+        Assert.Equal(["Main", "Extra", "Spare"], fast.Items.Cast<ProgramLinkViewModel>().Select(l => l.Name));
+        await presenter.OnSaveProject();
+        await Ui.Until(() => !presenter.ViewModel.Title.EndsWith('*'));
+        var saved = System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, List<string>>>(File.ReadAllText(file))!;
+        Assert.Equal(["Fast>Main", "Fast>Extra", "Fast>Spare"], saved["link"]);
     }
 }

@@ -212,6 +212,10 @@ internal sealed class StandInLinkProgramToTaskOrchestratorFactory(StandInProject
 
     public IOrchestrator CreateForLinkByDragAndDrop(LinkProgramToTaskContext context, string programInstanceName) => new StandInScenario(async () =>
     {
+        // The links at and after the drop position move one order down, last first.
+        var shifted = project.Component(context.TaskComponentUId) is { Key: "task" } task ? project.Links(task.Name) : [];
+        for (var order = shifted.Count - 1; order >= context.Order; order--)
+            await context.Presenter.Send(new UpdateProgramLinkOrder(context.TaskComponentUId, shifted[order], order, order + 1));
         Link(context, [programInstanceName]);
         await context.Presenter.Send(new LinkProgramToTask(context.TaskComponentUId, programInstanceName, context.Order));
         context.Header.Complete();
