@@ -125,9 +125,10 @@ public sealed class ProjectJobsTests
 
         Assert.True(handler.Execute(view, drop, null, tree, null));
 
-        var fast = All<TaskViewModel>(tree.ViewModel.Items).Single();
-        await Ui.Until(() => fast.Items.Count == 3);
-        Assert.Equal(["Main", "Extra", "Spare"], fast.Items.Cast<ProgramLinkViewModel>().Select(l => l.Name));
+        IEnumerable<string> shownLinks() => view.GetVisualDescendants().OfType<Avalonia.Controls.TreeViewItem>()
+            .Select(i => i.DataContext).OfType<ProgramLinkViewModel>().Select(l => l.Name);
+        await Ui.Until(() => shownLinks().Count() == 3);
+        Assert.Equal(["Main", "Extra", "Spare"], shownLinks());
         await presenter.OnSaveProject();
         await Ui.Until(() => !presenter.ViewModel.Title.EndsWith('*'));
         var saved = System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, List<string>>>(File.ReadAllText(file))!;
