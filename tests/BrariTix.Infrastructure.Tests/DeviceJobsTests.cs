@@ -179,6 +179,23 @@ public class DeviceJobsTests
     }
 
     /// <summary>Opens a project file with the given lines, as File > Open does, and waits until it may be built.</summary>
+    [AvaloniaFact]
+    public async Task The_device_row_menu_connects_and_then_offers_to_disconnect()
+    {
+        using var ui = new Ui();
+        var window = Show(ui);
+        var presenter = await Opened(ui, Model);
+        await Ui.Until(() => window.GetVisualDescendants().OfType<DockPanel>().Any(p => p.DataContext is Adapters.ViewModels.ProjectTree.DeviceViewModel));
+        var row = window.GetVisualDescendants().OfType<DockPanel>().First(p => p.DataContext is Adapters.ViewModels.ProjectTree.DeviceViewModel);
+        row.ContextMenu!.Open(row);
+        var connection = row.ContextMenu.Items.OfType<MenuItem>().First();
+        Assert.Equal("Connect", connection.Header);
+
+        connection.Command!.Execute(connection.CommandParameter);
+
+        await Ui.Until(() => presenter.ViewModel.ConnectionStatus == ConnectionStatus.Connected && Equals(connection.Header, "Disconnect"));
+    }
+
     private static async Task<MainPresenter> Opened(Ui ui, string[] lines)
     {
         var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Line" + PathExtensions.ProjectFileExtension);

@@ -26,11 +26,6 @@ public partial class ProjectTreeView : UserControl
 {
 	private static readonly Uri AssetsBaseUri = new("avares://BrariTix.Infrastructure/Details/Views/ProjectTreeView.axaml");
 
-	public ProjectTreeView()
-	{
-		InitializeComponent();
-	}
-
 	private Control BuildDeviceTreeItem()
 	{
 		var panel = new DockPanel

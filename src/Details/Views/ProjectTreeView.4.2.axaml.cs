@@ -13,11 +13,6 @@ namespace BrariTix.Infrastructure.Details.Views;
 /// </summary>
 public partial class ProjectTreeView : UserControl
 {
-    public ProjectTreeView()
-    {
-        InitializeComponent();
-    }
-
     private Control BuildTaskNode()
     {
         var block = new EditableBlock();
