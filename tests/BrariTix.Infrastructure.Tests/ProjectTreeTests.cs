@@ -272,6 +272,25 @@ public sealed class ProjectTreeViewTests
     }
 
     [AvaloniaFact]
+    public async Task A_warning_on_a_function_turns_its_icon_to_the_warning_image_with_the_message_as_tip()
+    {
+        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        var tree = await ProjectTreeTests.Project(kernel);
+        var view = new Details.Views.ProjectTreeView { DataContext = tree };
+        new Avalonia.Controls.Window { Content = view }.Show();
+        await ProjectTreeTests.Settle();
+        var converter = (Adapters.Converters.TreeViewItemImageConverter)view.Resources["FunctionImageConverter"]!;
+        var function = view.GetVisualDescendants().OfType<Alta.Themes.Controls.EditableBlock>().Single(b => b.DataContext is FunctionViewModel);
+        Assert.Same(converter.DefaultImage, function.Image);
+
+        await tree.Send(UpdateProjectTreeItemIcon.WithWarning(ProjectTreeTests.Function1, "Name differs from the file", "Sync"));
+        await ProjectTreeTests.Settle();
+
+        Assert.Same(converter.WarningImage, function.Image);
+        Assert.Equal(("Name differs from the file", "Sync"), (function.ImageErrorMessage, function.ImageErrorTitle));
+    }
+
+    [AvaloniaFact]
     public void The_confirmation_dialog_answers_yes_with_the_dont_ask_again_box()
     {
         var presenter = new ConfirmActionPresenter(new ConfirmActionViewModel { Message = "Remove the component 'Add'?" });
