@@ -90,6 +90,8 @@ internal static partial class CompositionRoot
         kernel.Bind<StandInDevice>().ToSelf().InSingletonScope();
         kernel.Bind<DeviceServices>().ToSelf().InSingletonScope();
         kernel.Bind<EditorModule.MessageSystem.PluginCompositionRoot>().To<ConnectionSettingsEditor>().InSingletonScope();
+        kernel.Bind<StandInEditors>().ToSelf().InSingletonScope();
+        kernel.Bind<EditorModule.MessageSystem.ExtensionPluginCompositionRoot>().ToMethod(ctx => ctx.Kernel.Get<StandInEditors>());
         kernel.Bind<IAgent<SaveProject>, IAgent<BuildProject>, IAgent<WriteProjectToDevice>>().To<ProjectServices>().InSingletonScope();
         kernel.Bind<ICreateProjectOrchestratorFactory>().ToMethod(ctx => new CreateProjectOrchestratorFactory(ctx.Kernel.Get<StandInProject>(), ctx.Kernel.Get<IMessageBus>(), () => ctx.Kernel.Get<ProjectTreePresenter>())).InSingletonScope();
         kernel.Bind<IOpenProjectOrchestratorFactory>().ToMethod(ctx => new OpenProjectOrchestratorFactory(ctx.Kernel.Get<StandInProject>(), ctx.Kernel.Get<IMessageBus>(), () => ctx.Kernel.Get<ProjectTreePresenter>())).InSingletonScope();
@@ -98,7 +100,7 @@ internal static partial class CompositionRoot
         kernel.Bind<IShowDebuggerLocationService>().To<ShowDebuggerLocationService>().InSingletonScope();
         kernel.Bind<IRemoveAllBreakpointsServiceFactory>().To<RemoveAllBreakpointsServiceFactory>().InSingletonScope();
         kernel.Bind<IRollbackComponentChangesService>().To<RollbackComponentChangesService>().InSingletonScope();
-        kernel.Bind<CloseMainViewService>().ToMethod(ctx => new CloseMainViewService(ctx.Kernel.Get<CustomDocumentDock>())).InSingletonScope();
+        kernel.Bind<CloseMainViewService>().ToMethod(ctx => new CloseMainViewService(ctx.Kernel.Get<CustomDocumentDock>(), ctx.Kernel.Get<StandInProject>())).InSingletonScope();
         kernel.Bind<CodeGenerationStateAggregator>()
               .ToMethod(ctx => new CodeGenerationStateAggregator(() => ctx.Kernel.Get<MainPresenter>()))
               .InSingletonScope();

@@ -32,7 +32,7 @@ internal static partial class CompositionRoot
             Avalonia.Application.Current?.DataTemplates.Add(
                 new FuncDataTemplate<ProjectTreePresenter>((tree, _) => new ProjectTreeView { DataContext = tree }));
             if (ctx.Kernel.Get<IMessageBus>() is InProcessMessageBus bus)
-                bus.Connect(new StandInEditorEndPoint(() => TreeAgent(ctx.Kernel, InjectingAgentType.CustomDocumentDock)));
+                bus.Connect(new StandInEditorEndPoint(() => TreeAgent(ctx.Kernel, InjectingAgentType.CustomDocumentDock), ctx.Kernel.Get<Stubs.Backend.StandInEditors>()));
         });
         kernel.Bind<Tool>().ToMethod(ctx => ctx.Kernel.Get<ProjectTreePresenter>()).Named("ProjectTree");
         kernel.Bind<IAgent>().ToMethod(ctx => ctx.Kernel.Get<ProjectTreePresenter>())

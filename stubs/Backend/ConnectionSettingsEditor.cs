@@ -17,11 +17,9 @@ internal sealed class ConnectionSettingsEditor(StandInDevice device) : PluginCom
 
     public override IEnumerable<IDocumentFactoryV2> GetDocumentFactoryV2() => [this];
 
-    public Task<IDockable?> CreateDocument(Guid componentUId) =>
-        Task.FromResult<IDockable?>(new SettingsTab(componentUId) { Title = "Connection settings", DocumentUrn = Urn, Context = "Device address: " + device.Address });
-
-    private sealed class SettingsTab(Guid uniqueId) : TabDocument(uniqueId)
+    public Task<IDockable?> CreateDocument(Guid componentUId)
     {
-        public override bool IsModified() => false;
+        EditorTab.AddTemplate();
+        return Task.FromResult<IDockable?>(new EditorTab(componentUId, "Connection settings", "Device address: " + device.Address, true) { DocumentUrn = Urn });
     }
 }

@@ -2,9 +2,9 @@
  * Stand-ins for the application back end's create-project and open-project scenarios. Creating
  * writes the project file with the wizard's choice; opening reads it back. Each tells the main
  * window how it ended (title, then ProjectCreationEnded or ProjectCreationFailed), empties the
- * project tree and announces the project's device, its task manager, POU folder, tasks, POUs and
- * program links of the model to it, reports a
- * failure to the output pane over the bus, and completes the coordinator's header.
+ * project tree and announces the project's device, its task manager, POU folder, communications
+ * folder, and the model's tasks, POUs, communications and program links to it, reports a failure
+ * to the output pane over the bus, and completes the coordinator's header.
  */
 using AgentModel.Contract;
 using AgentModel.Messages;
@@ -72,27 +72,36 @@ internal sealed class Scenario(Action work, StandInProject project, IMessageBus 
     {
         var device = StandInProject.IdOf("device");
         var taskManager = StandInProject.IdOf("task manager");
+        var communications = StandInProject.IdOf("communications");
         var modification = project.Values("modification").FirstOrDefault() ?? string.Empty;
         await bus.Send(new DeviceAddedEvent(device, "PLC", modification, new Urn(new Nid("device"), "plc"), ConnectionSettingsEditor.Urn, StandInProject.IdOf("connection settings")));
-        await bus.Send(new TaskManagerAddedEvent(taskManager, "Tasks", [new ConnectableComponentData("Task", new Urn(new Nid("device"), "task"))], new Urn(new Nid("device"), "task_manager"), device));
+        await bus.Send(new TaskManagerAddedEvent(taskManager, "Tasks", [new ConnectableComponentData("Task", UrnOf("task"))], new Urn(new Nid("device"), "task_manager"), device));
         await bus.Send(new PouAddedEvent(StandInProject.IdOf("pou"), device, "POU",
             [new ConnectableComponentData("Program", UrnOf("program")), new ConnectableComponentData("Function", UrnOf("function")),
              new ConnectableComponentData("Function block", UrnOf("functionBlock"))]));
-        // The tree takes a communication component only in place of its adding placeholder, so the
-        // model's communications are kept and saved but not announced on opening.
-        foreach (var key in new[] { "task", "program", "function", "functionBlock" })
+        await bus.Send(new ComponentAddedEvent(new CommunicationsComponent(communications, "Communications", "Communications", UrnOf("communications"), "Communications",
+            [new ConnectableComponentData("Modbus TCP master", UrnOf("tcpMaster")), new ConnectableComponentData("TCP server", UrnOf("tcpServer")),
+             new ConnectableComponentData("UART", UrnOf("uart"))], device)));
+        foreach (var name in project.Values("task"))
+        {
+            await bus.Send(new TaskAddedEvent(StandInProject.IdOf(name), name, name, UrnOf("task"), taskManager));
+        }
+        foreach (var key in new[] { "program", "function", "functionBlock" })
         {
             foreach (var name in project.Values(key))
             {
-                var id = StandInProject.IdOf(name);
-                var urn = UrnOf(key);
-                await bus.Send(key switch
-                {
-                    "task" => new TaskAddedEvent(id, name, name, urn, taskManager),
-                    "program" => new PouComponentAddedEvent(new ProgramComponent(id, name, name, urn, name)),
-                    "function" => new PouComponentAddedEvent(new FunctionComponent(id, name, name, urn, name)),
-                    _ => new PouComponentAddedEvent(new FunctionBlockComponent(id, name, name, urn, name))
-                });
+                await bus.Send(new PouComponentAddedEvent(ComponentOf(key, StandInProject.IdOf(name), name, name)));
+            }
+        }
+        // The tree takes communications in place of an opening placeholder under their parent.
+        foreach (var key in new[] { "tcpMaster", "tcpServer", "uart", "slave" })
+        {
+            foreach (var entry in project.Values(key))
+            {
+                var name = StandInProject.NameIn(key, entry);
+                var parent = key == "slave" ? StandInProject.IdOf(entry.Split('>')[0]) : communications;
+                await bus.Send(new ComponentOpeningStartedEvent(StandInProject.IdOf(name), parent, name, UrnOf(key)));
+                await bus.Send(new ComponentOpenedEvent(ComponentOf(key, StandInProject.IdOf(name), name, name)));
             }
         }
         foreach (var task in project.Values("task"))
@@ -104,6 +113,19 @@ internal sealed class Scenario(Action work, StandInProject project, IMessageBus 
             }
         }
     }
+
+    /// <summary>The component of the model's key, as the tree takes it when it is added or opened.</summary>
+    public static ProjectComponent ComponentOf(string key, Guid id, string name, string displayName) => key switch
+    {
+        "task" => new TaskComponent(id, name, displayName, UrnOf(key), name),
+        "program" => new ProgramComponent(id, name, displayName, UrnOf(key), name),
+        "function" => new FunctionComponent(id, name, displayName, UrnOf(key), name),
+        "functionBlock" => new FunctionBlockComponent(id, name, displayName, UrnOf(key), name),
+        "tcpServer" => new TcpServerComponent(id, name, displayName, UrnOf(key), name),
+        "uart" => new UartComponent(id, name, displayName, UrnOf(key), name),
+        "slave" => new SlaveDeviceComponent(id, name, displayName, UrnOf(key), name),
+        _ => new TcpMasterComponent(id, name, displayName, UrnOf(key), name, [new ConnectableComponentData("Slave device", UrnOf("slave"))])
+    };
 
     /// <summary>The plug-in a component of the model's key is made by.</summary>
     public static Urn UrnOf(string key) => new(new Nid("plugin"), key switch

@@ -1,7 +1,8 @@
 /*
- * Stand-ins for the application back end's session services: the close-main-view service (asks
- * the document dock for modified tabs; each is offered for saving through ShowSaveChangesView and
- * the close is cancelled, otherwise the program shuts down), the code-generation state aggregator
+ * Stand-ins for the application back end's session services: the close-main-view service (with
+ * modified tabs or a modified project, offers each modified tab for saving, then asks whether to
+ * save the project: yes saves it and no leaves it, and the program shuts down unless the answer
+ * was none or a tab is still modified, which cancels the close), the code-generation state aggregator
  * (the main window may build once the back end reports code generation ready), the disconnect
  * service (stops the device polling, leaves online mode, then tells the main window the device is
  * disconnected), the updates agent (compares the program's version with the first version line of
@@ -14,6 +15,7 @@ using AgentModel.Contract;
 using Application;
 using Application.Messages;
 using Application.Messages.DocumentDock;
+using Application.Messages.Headers;
 using Application.RemoveBreakpointsSaga;
 using BrariTix.Infrastructure.Settings;
 using BrariTix.Infrastructure.Adapters.Messages;
@@ -29,27 +31,47 @@ using UniformResourceName;
 
 namespace BrariTix.Infrastructure.Stubs.Backend;
 
-internal sealed class CloseMainViewService(IReplyAgent documentDock) : IAgent
+internal sealed class CloseMainViewService(IReplyAgent documentDock, StandInProject project) : IAgent
 {
+    private CloseApplication? _closing;
+
     public string? Name => nameof(CloseMainViewService);
 
     public async Task Send(object message)
     {
-        if (message is not CloseApplication close)
+        switch (message)
         {
-            throw new UnhandledMessageException(Name, message);
+            case CloseApplication close:
+                var unsaved = await documentDock.Ask<FList<TabData>>(new GetAllUnsavedTabs());
+                if (!unsaved.Any() && !project.IsModified)
+                {
+                    await close.OnShutdown();
+                    return;
+                }
+                _closing = close;
+                foreach (var tab in unsaved)
+                {
+                    await close.Sender.Send(new ShowSaveChangesView(tab.UniqueId, tab.DocumentUrn));
+                }
+                // The main window answers in order, so the project is asked about after its tabs.
+                await close.Sender.Send(new ShowMessageView<ProjectPreviousSavingHeader>(Properties.Resources.SaveChangesMessageBoxMessage, this, new ProjectPreviousSavingHeader()));
+                return;
+            case ShowMessageViewResult<ProjectPreviousSavingHeader> answer when _closing is { } closing:
+                _closing = null;
+                if (answer.Result is null || (await documentDock.Ask<FList<TabData>>(new GetAllUnsavedTabs())).Any())
+                {
+                    await answer.Sender.Send(new ClosingCancelled());
+                    return;
+                }
+                if (answer.Result == true && project.IsModified)
+                {
+                    project.Save();
+                }
+                await closing.OnShutdown();
+                return;
+            default:
+                throw new UnhandledMessageException(Name, message);
         }
-        var unsaved = await documentDock.Ask<FList<TabData>>(new GetAllUnsavedTabs());
-        if (!unsaved.Any())
-        {
-            await close.OnShutdown();
-            return;
-        }
-        foreach (var tab in unsaved)
-        {
-            await close.Sender.Send(new ShowSaveChangesView(tab.UniqueId, tab.DocumentUrn));
-        }
-        await close.Sender.Send(new ClosingCancelled());
     }
 
     public StopWaiting Stop() => new(Task.CompletedTask);

@@ -4,8 +4,9 @@
  * writes it to the project file on Save. The project file is plain JSON: an object whose keys each
  * hold a list of strings — target, targetFile, modification, author, and the model: program,
  * function, functionBlock, task, link ("Task>Program", in execution order), tcpMaster, tcpServer,
- * uart, slave, and what the device gets with the program: breakpoint ("Program:line[:off]"),
- * force and prepare ("Variable:value"). A change marks the title modified; Save clears the mark.
+ * uart, slave ("Master>Slave"), library, the text of each component ("text:Name", one line each),
+ * and what the device gets with the program: breakpoint ("Program:line[:off]"), force and prepare
+ * ("Variable:value"). A change marks the title modified; Save clears the mark.
  */
 using System.Security.Cryptography;
 using System.Text;
@@ -23,6 +24,9 @@ internal sealed class StandInProject(Func<IAgent> mainWindow)
     public string? FileName { get; private set; }
 
     public string Name => Path.GetFileNameWithoutExtension(FileName) ?? string.Empty;
+
+    /// <summary>Whether the model holds changes that Save has not written.</summary>
+    public bool IsModified { get; private set; }
 
     /// <summary>The keys of the model that name components, each announced to the tree on opening.</summary>
     public static readonly string[] ComponentKeys = ["task", "program", "function", "functionBlock", "tcpMaster", "tcpServer", "uart", "slave"];
@@ -59,6 +63,7 @@ internal sealed class StandInProject(Func<IAgent> mainWindow)
     public void Save()
     {
         Write();
+        IsModified = false;
         _ = mainWindow().Send(new UpdateTitle(Name, false));
     }
 
@@ -71,40 +76,47 @@ internal sealed class StandInProject(Func<IAgent> mainWindow)
     /// <summary>The kind and name of the component with the id, if the model holds it.</summary>
     public (string Key, string Name)? Component(Guid id) => _ids.TryGetValue(id, out var component) ? component : null;
 
-    public void Add(Guid id, string key, string name)
+    /// <summary>Adds a component; a slave device is kept with the Modbus master it is added to.</summary>
+    public void Add(Guid id, string key, string name, Guid parent)
     {
-        List(key).Add(name);
+        List(key).Add(key == "slave" ? Component(parent)?.Name + ">" + name : name);
         _ids[id] = (key, name);
         Modified();
     }
 
+    /// <summary>Renames the component, its links or slaves, and its text (names are unique in a project).</summary>
     public void Rename(Guid id, string newName)
     {
         if (Component(id) is not var (key, name)) return;
-        var list = List(key);
-        list[list.IndexOf(name)] = newName;
-        _ids[id] = (key, newName);
-        if (key is "task" or "program")
+        foreach (var list in new[] { key, "link", "slave" }.Distinct().Select(List))
         {
-            var links = List("link");
-            for (var i = 0; i < links.Count; i++)
-            {
-                var parts = links[i].Split('>', 2);
-                if (key == "task" && parts[0] == name) links[i] = newName + ">" + parts[1];
-                if (key == "program" && parts[1] == name) links[i] = parts[0] + ">" + newName;
-            }
+            for (var i = 0; i < list.Count; i++) list[i] = string.Join('>', list[i].Split('>').Select(part => part == name ? newName : part));
         }
+        if (_values.Remove("text:" + name, out var text)) _values["text:" + newName] = text;
+        _ids[id] = (key, newName);
         Modified();
     }
 
+    /// <summary>Removes the component and its text; a task takes its links along, a Modbus master its slaves.</summary>
     public void Remove(Guid id)
     {
         if (Component(id) is not var (key, name)) return;
-        List(key).Remove(name);
+        List(key).RemoveAll(entry => NameIn(key, entry) == name);
+        _values.Remove("text:" + name);
         _ids.Remove(id);
-        if (key == "task") List("link").RemoveAll(link => link.StartsWith(name + ">", StringComparison.Ordinal));
+        if (key is "task" or "tcpMaster") List(key == "task" ? "link" : "slave").RemoveAll(entry => entry.StartsWith(name + ">", StringComparison.Ordinal));
         Modified();
     }
+
+    /// <summary>Replaces the values of the key, as an editor saves them.</summary>
+    public void SetValues(string key, IEnumerable<string> values)
+    {
+        _values[key] = values.ToList();
+        Modified();
+    }
+
+    /// <summary>The component's name in an entry of the key: a slave's entry names its master first.</summary>
+    public static string NameIn(string key, string entry) => key == "slave" ? entry[(entry.IndexOf('>') + 1)..] : entry;
 
     /// <summary>The programs the task runs, in execution order (0 first).</summary>
     public List<string> Links(string task) =>
@@ -127,16 +139,21 @@ internal sealed class StandInProject(Func<IAgent> mainWindow)
         _ids.Clear();
         foreach (var key in ComponentKeys)
         {
-            foreach (var name in Values(key)) _ids[IdOf(name)] = (key, name);
+            foreach (var name in Values(key).Select(entry => NameIn(key, entry))) _ids[IdOf(name)] = (key, name);
         }
         FileName = fileName;
+        IsModified = false;
     }
 
     private void Write()
     {
         var fileName = FileName ?? throw new InvalidOperationException("No project is open.");
-        File.WriteAllText(fileName, JsonSerializer.Serialize(_values, new JsonSerializerOptions { WriteIndented = true }));
+        File.WriteAllText(fileName, JsonSerializer.Serialize(_values, new JsonSerializerOptions { WriteIndented = true, Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
     }
 
-    private void Modified() => _ = mainWindow().Send(new UpdateTitle(Name, true));
+    private void Modified()
+    {
+        IsModified = true;
+        _ = mainWindow().Send(new UpdateTitle(Name, true));
+    }
 }

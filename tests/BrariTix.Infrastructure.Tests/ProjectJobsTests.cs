@@ -14,6 +14,12 @@ using BrariTix.Infrastructure.Settings;
 using System.Collections.Immutable;
 using Ninject;
 using Xunit;
+using Avalonia.Controls;
+using Avalonia.VisualTree;
+using BrariTix.Infrastructure.Adapters;
+using BrariTix.Infrastructure.Details;
+using EditorModule.MessageSystem;
+using Application.Messages.MainPresenter;
 
 namespace BrariTix.Infrastructure.Tests;
 
@@ -56,6 +62,7 @@ public sealed class ProjectJobsTests
         using var ui = new Ui();
         var window = ui.Kernel.Get<MainWindow>();
         window.Show();
+        ui.Opened.Clear();
         var presenter = ui.Kernel.Get<MainPresenter>();
 
         await Opened(ui, presenter, "target=1");
@@ -92,5 +99,61 @@ public sealed class ProjectJobsTests
         Assert.Equal(["Fast", "Task_1"], saved["task"]);
         Assert.Equal(["Fast>Main"], saved["link"]);
         Assert.Empty(saved["function"]);
+    }
+
+    [AvaloniaFact]
+    public async Task Editing_a_component_opens_its_tab_and_closing_it_saves_the_text_into_the_project()
+    {
+        using var ui = new Ui();
+        var window = ui.Kernel.Get<MainWindow>();
+        window.Show();
+        ui.Opened.Clear();
+        var presenter = ui.Kernel.Get<MainPresenter>();
+        var tree = ui.Kernel.Get<ProjectTreePresenter>();
+        var documents = ui.Kernel.Get<CustomDocumentDock>();
+        var file = await Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "program=Main", "text:Main=PROGRAM Main"));
+        await Ui.Until(() => All<ProgramViewModel>(tree.ViewModel.Items).Any());
+
+        tree.EditProjectComponentCommand.Execute(All<ProgramViewModel>(tree.ViewModel.Items).Single());
+        await Ui.Until(() => documents.VisibleDockables?.OfType<TabDocument>().Any() == true);
+        var tab = documents.VisibleDockables!.OfType<TabDocument>().Single();
+        await Ui.Until(() =>
+        {
+            Avalonia.Headless.AvaloniaHeadlessPlatform.ForceRenderTimerTick();
+            return window.GetVisualDescendants().OfType<TextBox>().Any(box => box.Text == "PROGRAM Main");
+        });
+        var editor = window.GetVisualDescendants().OfType<TextBox>().Single(box => box.Text == "PROGRAM Main");
+        editor.Text = "PROGRAM Main\nx := 1;";
+        Assert.Equal("Main*", tab.Title);
+        ui.Kernel.Get<DockFactory>().CloseDockable(tab);
+        var question = await ui.Window<Window>();
+        var yes = question.GetVisualDescendants().OfType<Button>().First(b => b.GetVisualDescendants().OfType<TextBlock>().Any(t => t.Text == "Yes"));
+        yes.Command!.Execute(yes.CommandParameter);
+
+        await Ui.Until(() => !documents.VisibleDockables!.Contains(tab) && presenter.ViewModel.Title.EndsWith('*'));
+        await presenter.OnSaveProject();
+        await Ui.Until(() => File.ReadAllText(file).Contains("x := 1;"));
+    }
+
+    [AvaloniaFact]
+    public async Task Closing_with_a_modified_project_asks_to_save_it_then_the_program_ends()
+    {
+        using var ui = new Ui();
+        var presenter = ui.Kernel.Get<MainPresenter>();
+        presenter.MessageView.Register(_ => Task.FromResult<bool?>(true));
+        var tree = ui.Kernel.Get<ProjectTreePresenter>();
+        var file = await Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "program=Main"));
+        await Ui.Until(() => All<ProgramViewModel>(tree.ViewModel.Items).Any());
+        var program = All<ProgramViewModel>(tree.ViewModel.Items).Single();
+        program.EditableName = "Pump";
+        tree.CommitChangesCommand.Execute(program);
+        await Ui.Until(() => presenter.ViewModel.Title.EndsWith('*'));
+        var ended = false;
+
+        await ui.Kernel.GetAll<AgentModel.Contract.IAgent>().Single(agent => agent is Stubs.Backend.CloseMainViewService)
+            .Send(new CloseApplication(presenter, () => Task.FromResult(ended = true)));
+
+        await Ui.Until(() => ended);
+        Assert.Contains("\"Pump\"", File.ReadAllText(file));
     }
 }

@@ -1,20 +1,25 @@
 /*
  * Stand-ins for what the project tree talks to outside the tree: the editor module on the message
- * bus (opens a component's document as a tab of the document dock, and ends the scenario whose
- * tab was brought forward).
+ * bus (opens a component's document as a tab of the document dock, ends the scenario whose tab
+ * was brought forward, and saves a tab when the plug-ins' or extensions' bridge is asked to).
  */
 using AgentModel.Contract;
 using Application.Messages;
 using EditorModule.MessageSystem;
 using MessageBus;
+using BrariTix.Infrastructure.Stubs.Backend;
 using ProjectTree.Messages.Events;
 
 namespace BrariTix.Stubs.Backend.ProjectTree;
 
 internal sealed class StandInEditorEndPoint : MessageEndPoint
 {
-    public StandInEditorEndPoint(Func<IAgent> documentDock)
+    public StandInEditorEndPoint(Func<IAgent> documentDock, StandInEditors editors)
     {
+        RegisterCommandHandler<PluginsBridge.Messages.Commands.SaveComponentCommand>(c =>
+            c.Header.ResultChannel!.Send(new PluginsBridge.Messages.CommandResults.SaveComponentResult(!editors.Save(c.ComponentUId))));
+        RegisterCommandHandler<ExtensionsBridge.Messages.Commands.SaveComponentCommand>(c =>
+            c.ResultChannel.Send(new ExtensionsBridge.Messages.CommandResults.SaveComponentResult(!editors.Save(c.ComponentUId))));
         RegisterCommandHandler<OpenDocument>(c =>
             documentDock().Send(new ActivateOrOpenTab(c.ComponentUId, c.PluginUrn, _ => Task.CompletedTask)));
         RegisterEventHandler<DocumentTabActived>(e =>

@@ -53,7 +53,7 @@ internal sealed class StandInAddNewComponentOrchestratorFactory(StandInProject p
                 case CommitAdding commit:
                     _name = string.IsNullOrWhiteSpace(commit.Name) ? TemplateName() : commit.Name;
                     await context.Presenter.Send(NodeMessage());
-                    project.Add(_newComponentUId, Key(), _name);
+                    project.Add(_newComponentUId, Key(), _name, context.ParentComponentUId);
                     break;
                 case CancelAdding:
                     await context.Presenter.Send(new RemoveComponentFromTree(_newComponentUId));
@@ -88,17 +88,13 @@ internal sealed class StandInAddNewComponentOrchestratorFactory(StandInProject p
         private object NodeMessage()
         {
             var urn = context.PluginUrn ?? new Urn(new Nid("plugin"), "component");
-            var kind = urn.ToString().ToLowerInvariant();
-            return kind switch
+            return Key() switch
             {
-                _ when kind.Contains("task") => new AddTaskToTree(_newComponentUId, _name, context.TemplateName, urn, context.ParentComponentUId),
-                _ when kind.Contains("program") => new AddPouComponentToTree(_newComponentUId, _name, context.TemplateName, urn, PouType.Program, _name),
-                _ when kind.Contains("function_block") || kind.Contains("functionblock") => new AddPouComponentToTree(_newComponentUId, _name, context.TemplateName, urn, PouType.FunctionBlock, _name),
-                _ when kind.Contains("function") => new AddPouComponentToTree(_newComponentUId, _name, context.TemplateName, urn, PouType.Function, _name),
-                _ when kind.Contains("tcp_server") => new ComponentAddedEvent(new TcpServerComponent(_newComponentUId, _name, context.TemplateName, urn, _name)),
-                _ when kind.Contains("uart") => new ComponentAddedEvent(new UartComponent(_newComponentUId, _name, context.TemplateName, urn, _name)),
-                _ when kind.Contains("slave") => new ComponentAddedEvent(new SlaveDeviceComponent(_newComponentUId, _name, context.TemplateName, urn, _name)),
-                _ => new ComponentAddedEvent(new TcpMasterComponent(_newComponentUId, _name, context.TemplateName, urn, _name, []))
+                "task" => new AddTaskToTree(_newComponentUId, _name, context.TemplateName, urn, context.ParentComponentUId),
+                "program" => new AddPouComponentToTree(_newComponentUId, _name, context.TemplateName, urn, PouType.Program, _name),
+                "functionBlock" => new AddPouComponentToTree(_newComponentUId, _name, context.TemplateName, urn, PouType.FunctionBlock, _name),
+                "function" => new AddPouComponentToTree(_newComponentUId, _name, context.TemplateName, urn, PouType.Function, _name),
+                var key => new ComponentAddedEvent(Scenario.ComponentOf(key, _newComponentUId, _name, context.TemplateName))
             };
         }
     }

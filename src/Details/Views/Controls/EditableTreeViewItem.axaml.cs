@@ -20,15 +20,15 @@ public class EditableTreeViewItem : TreeViewItem
     protected override Type StyleKeyOverride => typeof(TreeViewItem);
 
 
-    public static readonly AttachedProperty<ICommand> EditCommandProperty = AvaloniaProperty.RegisterAttached<ProjectTree, AvaloniaObject, ICommand>("EditCommand");
+    public static readonly AttachedProperty<ICommand> EditCommandProperty = AvaloniaProperty.RegisterAttached<ProjectTree, AvaloniaObject, ICommand>("EditCommand", inherits: true);
     public static ICommand GetRenameCommand(Control element) => element.GetValue<ICommand>(RenameCommandProperty);
     public static void SetRenameCommand(Control element, ICommand value) => element.SetValue(RenameCommandProperty, value);
 
-    public static readonly AttachedProperty<ICommand> RemoveCommandProperty = AvaloniaProperty.RegisterAttached<ProjectTree, AvaloniaObject, ICommand>("RemoveCommand");
+    public static readonly AttachedProperty<ICommand> RemoveCommandProperty = AvaloniaProperty.RegisterAttached<ProjectTree, AvaloniaObject, ICommand>("RemoveCommand", inherits: true);
     public static ICommand GetRemoveCommand(Control element) => element.GetValue<ICommand>(RemoveCommandProperty);
     public static void SetRemoveCommand(Control element, ICommand value) => element.SetValue(RemoveCommandProperty, value);
 
-    public static readonly AttachedProperty<ICommand> RenameCommandProperty = AvaloniaProperty.RegisterAttached<ProjectTree, AvaloniaObject, ICommand>("RenameCommand");
+    public static readonly AttachedProperty<ICommand> RenameCommandProperty = AvaloniaProperty.RegisterAttached<ProjectTree, AvaloniaObject, ICommand>("RenameCommand", inherits: true);
     public static ICommand GetEditCommand(Control element) => element.GetValue<ICommand>(EditCommandProperty);
     public static void SetEditCommand(Control element, ICommand value) => element.SetValue(EditCommandProperty, value);
 

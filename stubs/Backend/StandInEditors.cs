@@ -1,0 +1,110 @@
+/*
+ * Stand-in for the editor plug-ins and the library manager extension: every component kind of the
+ * project model, and the library manager, gets a tab factory. A tab is titled with the component's
+ * name and holds a plain editor of its text, which the project model keeps under "text:<name>"
+ * (the library manager edits the model's "library" list, one library per line). Editing marks the
+ * tab modified (title "*"); saving puts the text into the model, which marks the project modified.
+ */
+using Avalonia.Controls;
+using Avalonia.Controls.Templates;
+using Avalonia.Data;
+using Avalonia.Media;
+using Dock.Model.Core;
+using EditorModule.MessageSystem;
+using UniformResourceName;
+
+namespace BrariTix.Infrastructure.Stubs.Backend;
+
+internal sealed class StandInEditors : ExtensionPluginCompositionRoot
+{
+    public static readonly Urn LibraryManagerUrn = new(LibraryManagerExtension.LibraryManagerNid, "library_manager.extension");
+
+    private readonly StandInProject _project;
+    private readonly Dictionary<Guid, EditorTab> _tabs = [];
+
+    public StandInEditors(StandInProject project)
+    {
+        _project = project;
+        EditorTab.AddTemplate();
+    }
+
+    public override Nid NamespaceIdentifier { get; } = new("plugin");
+
+    public override IEnumerable<IDocumentFactoryV2> GetDocumentFactory() =>
+        StandInProject.ComponentKeys.Select(key => new Factory(Scenario.UrnOf(key), this)).Append(new Factory(LibraryManagerUrn, this));
+
+    /// <summary>Puts the text of the component's open tab into the model; false when no tab of it is open.</summary>
+    public bool Save(Guid componentUId)
+    {
+        if (!_tabs.TryGetValue(componentUId, out var tab)) return false;
+        _project.SetValues(KeyOf(componentUId), tab.Text.Split('\n'));
+        tab.MarkSaved();
+        return true;
+    }
+
+    private string KeyOf(Guid componentUId) => _project.Component(componentUId) is var (_, name) ? "text:" + name : "library";
+
+    private IDockable Open(Guid componentUId, Urn urn)
+    {
+        var name = _project.Component(componentUId)?.Name ?? Properties.Resources.ProjectTreeItem_LibraryManager;
+        return _tabs[componentUId] = new EditorTab(componentUId, name, string.Join('\n', _project.Values(KeyOf(componentUId)))) { DocumentUrn = urn };
+    }
+
+    private sealed class Factory(Urn urn, StandInEditors editors) : IDocumentFactoryV2
+    {
+        public Urn DocumentUrn => urn;
+
+        public Task<IDockable?> CreateDocument(Guid componentUId) => Task.FromResult<IDockable?>(editors.Open(componentUId, urn));
+    }
+}
+
+/// <summary>A tab of a stand-in editor: a plain text editor, read-only where nothing can be saved.</summary>
+internal sealed class EditorTab : TabDocument
+{
+    private readonly string _name;
+    private string _saved;
+    private string _text;
+
+    public EditorTab(Guid uniqueId, string name, string text, bool isReadOnly = false) : base(uniqueId)
+    {
+        _name = name;
+        _saved = _text = text;
+        IsReadOnly = isReadOnly;
+        Title = name;
+    }
+
+    public bool IsReadOnly { get; }
+
+    public string Text
+    {
+        get => _text;
+        set
+        {
+            SetProperty(ref _text, value);
+            Title = _name + (IsModified() ? "*" : string.Empty);
+        }
+    }
+
+    public override bool IsModified() => _text != _saved;
+
+    public void MarkSaved()
+    {
+        _saved = _text;
+        Title = _name;
+    }
+
+    /// <summary>Shows the tabs in the document dock; added once to the application's templates.</summary>
+    public static void AddTemplate()
+    {
+        if (Avalonia.Application.Current is { } application && !application.DataTemplates.OfType<FuncDataTemplate<EditorTab>>().Any())
+        {
+            application.DataTemplates.Add(new FuncDataTemplate<EditorTab>((tab, _) => new TextBox
+            {
+                AcceptsReturn = true,
+                IsReadOnly = tab?.IsReadOnly ?? true,
+                FontFamily = new FontFamily("monospace"),
+                [!TextBox.TextProperty] = new Binding(nameof(Text)) { Mode = BindingMode.TwoWay }
+            }));
+        }
+    }
+}
