@@ -44,7 +44,8 @@ public sealed class ProjectJobsTests
         ui.Kernel.Get<MainWindow>().Show();
         var presenter = ui.Kernel.Get<MainPresenter>();
         var tree = ui.Kernel.Get<ProjectTreePresenter>();
-        var project = Ui.ProjectJson("target=" + Guid.Empty, "program=Main", "function=Add", "task=Fast", "link=Fast>Main");
+        var project = Ui.ProjectJson("target=" + Guid.Empty, "program=Main", "function=Add", "task=Fast", "link=Fast>Main",
+            "tcpMaster=Modbus1", "slave=Modbus1>Pump", "uart=Uart1");
 
         await Opened(ui, presenter, project);
         await Opened(ui, presenter, project);
@@ -54,6 +55,9 @@ public sealed class ProjectJobsTests
         Assert.Equal(["Fast"], All<TaskViewModel>(tree.ViewModel.Items).Select(t => t.Name));
         Assert.Equal(["Add", "Main"], All<PouComponentViewModel>(tree.ViewModel.Items).Select(p => p.Name).Order());
         Assert.Equal("Main", Assert.Single(All<ProgramLinkViewModel>(tree.ViewModel.Items)).Name);
+        var communications = All<CommunicationViewModel>(tree.ViewModel.Items).Single();
+        Assert.Equal(["Modbus1", "Uart1"], communications.Items.OfType<NewProjectTreeItemViewModel>().Select(c => c.Name).Order());
+        Assert.Equal("Pump", Assert.Single(All<Adapters.ViewModels.ProjectTree.ModbusMaster.SlaveDeviceViewModel>(communications.Items)).Name);
     }
 
     [AvaloniaFact]
