@@ -1,7 +1,8 @@
 /*
- * Stand-ins for the application back end's create-project and open-project scenarios. Creating
- * writes the project file with the wizard's choice; opening reads it back. Each tells the main
- * window how it ended (title, then ProjectCreationEnded or ProjectCreationFailed), empties the
+ * Stand-ins for the application back end's create-project and open-project scenarios. When the
+ * open project holds unsaved changes, each first has the main window ask whether to save them (no
+ * answer cancels). Creating writes the project file with the wizard's choice; opening reads it
+ * back. Each tells the main window how it ended (title, then ProjectCreationEnded or ProjectCreationFailed), empties the
  * project tree and announces the project's device, its task manager, POU folder, communications
  * folder, and the model's tasks, POUs, communications and program links to it, reports a failure
  * to the output pane over the bus, and completes the coordinator's header.
@@ -9,6 +10,8 @@
 using AgentModel.Contract;
 using AgentModel.Messages;
 using Application;
+using Application.Messages;
+using Application.Messages.Headers;
 using Application.Messages.MainPresenter;
 using BrariTix.Infrastructure.Adapters.Messages;
 using BrariTix.Messages.Commands;
@@ -41,12 +44,28 @@ internal sealed class OpenProjectOrchestratorFactory(StandInProject project, IMe
         new Scenario(() => project.Open(context.FileName), project, bus, tree, context.ReplyTo, context.Header);
 }
 
-internal sealed class Scenario(Action work, StandInProject project, IMessageBus bus, Func<IAgent> tree, IAgent replyTo, CompletionHeader header) : IOrchestrator
+internal sealed class Scenario(Action work, StandInProject project, IMessageBus bus, Func<IAgent> tree, IAgent replyTo, CompletionHeader header) : IOrchestrator, IAgent
 {
+    private readonly TaskCompletionSource<bool?> _saveAnswer = new();
+
+    public string? Name => nameof(Scenario);
+
     public async Task Start()
     {
         try
         {
+            if (project.IsModified)
+            {
+                // The main window asks whether to save the project that is open; no answer cancels.
+                await replyTo.Send(new ShowMessageView<ProjectPreviousSavingHeader>(Properties.Resources.SaveChangesMessageBoxMessage, this, new ProjectPreviousSavingHeader()));
+                var answer = await _saveAnswer.Task;
+                if (answer is null)
+                {
+                    await replyTo.Send(new ProjectCreationCancelled());
+                    return;
+                }
+                if (answer == true) project.Save();
+            }
             await bus.Send(new ProjectCreationStartedEvent());
             work();
             var emptied = new TaskCompletionSource();
@@ -113,6 +132,14 @@ internal sealed class Scenario(Action work, StandInProject project, IMessageBus 
             }
         }
     }
+
+    public Task Send(object message)
+    {
+        _saveAnswer.TrySetResult((message as ShowMessageViewResult<ProjectPreviousSavingHeader>)?.Result);
+        return Task.CompletedTask;
+    }
+
+    public StopWaiting Stop() => new(Task.CompletedTask);
 
     /// <summary>The component of the model's key, as the tree takes it when it is added or opened.</summary>
     public static ProjectComponent ComponentOf(string key, Guid id, string name, string displayName) => key switch

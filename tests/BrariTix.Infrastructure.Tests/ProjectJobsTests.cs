@@ -160,4 +160,27 @@ public sealed class ProjectJobsTests
         await Ui.Until(() => ended);
         Assert.Contains("\"Pump\"", File.ReadAllText(file));
     }
+
+    [AvaloniaFact]
+    public async Task Opening_another_project_over_unsaved_changes_asks_first_and_no_answer_keeps_the_open_one()
+    {
+        using var ui = new Ui();
+        var presenter = ui.Kernel.Get<MainPresenter>();
+        var answers = new Queue<bool?>([null, false]);
+        presenter.MessageView.Register(_ => Task.FromResult(answers.Dequeue()));
+        var tree = ui.Kernel.Get<ProjectTreePresenter>();
+        var file = await Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "program=Main"));
+        await Ui.Until(() => All<ProgramViewModel>(tree.ViewModel.Items).Any() && presenter.CanSaveProject);
+        tree.ConfirmActionView.Register(p => { p.HandleYes(); return Task.FromResult(p.ViewModel); });
+        tree.RemoveComponentCommand.Execute(All<ProgramViewModel>(tree.ViewModel.Items).Single());
+        await Ui.Until(() => presenter.ViewModel.Title.EndsWith('*'));
+
+        await Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "task=Fast"));
+        await Ui.Until(() => answers.Count == 1 && presenter.CanOnOpenProject(null));
+        Assert.False(All<TaskViewModel>(tree.ViewModel.Items).Any());
+        await Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "task=Fast"));
+
+        await Ui.Until(() => All<TaskViewModel>(tree.ViewModel.Items).Any());
+        Assert.Contains("Main", File.ReadAllText(file));
+    }
 }
