@@ -106,6 +106,28 @@ public sealed class ProjectJobsTests
     }
 
     [AvaloniaFact]
+    public async Task Dropping_a_linked_program_higher_in_its_task_reorders_the_links_and_unlinking_closes_the_gap()
+    {
+        using var ui = new Ui();
+        var presenter = ui.Kernel.Get<MainPresenter>();
+        var tree = ui.Kernel.Get<ProjectTreePresenter>();
+        tree.ConfirmActionView.Register(p => { p.HandleYes(); return Task.FromResult(p.ViewModel); });
+        var file = await Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "program=Main", "program=Spare", "program=Idle", "task=Fast",
+            "link=Fast>Main", "link=Fast>Idle", "link=Fast>Spare"));
+        await Ui.Until(() => All<ProgramLinkViewModel>(tree.ViewModel.Items).Count() == 3);
+        var task = All<TaskViewModel>(tree.ViewModel.Items).Single();
+        string Links() => string.Join(" ", task.Items.OfType<ProgramLinkViewModel>().Select(l => l.Order + l.Name));
+
+        tree.OnProjectTreeItemDroppedOnPosition(All<ProgramViewModel>(tree.ViewModel.Items).Single(p => p.Name == "Spare"), task, 0);
+        await Ui.Until(() => Links() == "0Spare 1Main 2Idle");
+        tree.RemoveComponentCommand.Execute(task.Items.OfType<ProgramLinkViewModel>().First());
+        await Ui.Until(() => Links() == "0Main 1Idle");
+
+        await presenter.OnSaveProject();
+        await Ui.Until(() => File.ReadAllText(file).Contains("\"Fast>Main\",\n    \"Fast>Idle\""));
+    }
+
+    [AvaloniaFact]
     public async Task Editing_a_component_opens_its_tab_and_closing_it_saves_the_text_into_the_project()
     {
         using var ui = new Ui();

@@ -137,13 +137,16 @@ internal sealed class StandInRemoveComponentOrchestratorFactory(StandInProject p
     public IOrchestrator ConfigureForProgramLink(Guid taskComponentUId, IRemoveComponentService service) =>
         Confirmed(service, () =>
         {
-            if (project.Component(taskComponentUId) is { Key: "task" } task)
+            var links = project.Component(taskComponentUId) is { Key: "task" } task ? project.Links(task.Name) : [];
+            var order = service.Context.LinkOrder;
+            if (order < links.Count)
             {
-                var links = project.Links(task.Name);
-                if (service.Context.LinkOrder < links.Count) links.RemoveAt(service.Context.LinkOrder);
-                project.SetLinks(task.Name, links);
+                links.RemoveAt(order);
+                project.SetLinks(project.Component(taskComponentUId)!.Value.Name, links);
             }
-            return new UnlinkProgramFromTask(taskComponentUId, service.Context.LinkName!, service.Context.LinkOrder);
+            // The links after the removed one move up.
+            return new object[] { new UnlinkProgramFromTask(taskComponentUId, service.Context.LinkName!, order) }
+                .Concat(links.Skip(order).Select((link, i) => new UpdateProgramLinkOrder(taskComponentUId, link, order + i + 1, order + i))).ToArray();
         });
     public IOrchestrator ConfigureForConfigurator(IRemoveComponentService service) =>
         Confirmed(service, () => new ComponentRemovedEvent(service.Context.ComponentUId));
@@ -172,44 +175,54 @@ internal sealed class StandInRemoveComponentOrchestratorFactory(StandInProject p
 
     /// <summary>
     /// Takes the component out of the model, then announces the removal on the bus (the adapter
-    /// closes the component's tab and tells the tree); an unlinking goes to the tree itself.
+    /// closes the component's tab and tells the tree); an unlinking, with the orders of the links after it, goes to the tree itself.
     /// </summary>
-    private Task Removed(IRemoveComponentService service, Func<object> removal)
+    private async Task Removed(IRemoveComponentService service, Func<object> removal)
     {
         project.Remove(service.Context.ComponentUId);
         var message = removal();
-        return message is UnlinkProgramFromTask ? service.Presenter.Send(message) : bus.Send(message);
+        if (message is object[] unlinking)
+        {
+            foreach (var treeMessage in unlinking) await service.Presenter.Send(treeMessage);
+            return;
+        }
+        await bus.Send(message);
     }
 
     private sealed record Service(RemoveComponentContext Context, IAgent Presenter) : IRemoveComponentService;
 }
 
-/// <summary>Links programs to a task at the orders following the given one.</summary>
+/// <summary>
+/// Links programs to a task at the orders following the given one. A program the task runs already
+/// moves to that order rather than running twice, so dropping a linked program elsewhere in its
+/// task reorders the links; every link whose order changed is moved in the tree.
+/// </summary>
 internal sealed class StandInLinkProgramToTaskOrchestratorFactory(StandInProject project) : ILinkProgramToTaskOrchestratorFactory
 {
-    /// <summary>Puts the programs into the task's links of the model at the given order.</summary>
-    private void Link(LinkProgramToTaskContext context, IEnumerable<string> programs)
+    private async Task Link(LinkProgramToTaskContext context, IReadOnlyList<string> programs)
     {
         if (project.Component(context.TaskComponentUId) is not { Key: "task" } task) return;
-        var links = project.Links(task.Name);
-        links.InsertRange(Math.Clamp(context.Order, 0, links.Count), programs);
-        project.SetLinks(task.Name, links);
+        var before = project.Links(task.Name);
+        var after = before.Where(link => !programs.Contains(link)).ToList();
+        var order = context.Order - before.Take(context.Order).Count(programs.Contains);
+        after.InsertRange(Math.Clamp(order, 0, after.Count), programs);
+        project.SetLinks(task.Name, after);
+        foreach (var (link, oldOrder) in before.Select((link, i) => (link, i)).Where(moved => after.IndexOf(moved.link) != moved.i))
+            await context.Presenter.Send(new UpdateProgramLinkOrder(context.TaskComponentUId, link, oldOrder, after.IndexOf(link)));
+        foreach (var program in programs.Where(program => !before.Contains(program)))
+            await context.Presenter.Send(new LinkProgramToTask(context.TaskComponentUId, program, after.IndexOf(program)));
     }
 
     public IOrchestrator CreateWithProgramSelection(LinkProgramToTaskContext context, string taskName) => new StandInScenario(() =>
         context.Presenter.Send(new ShowSelectProgramView(taskName, async names =>
         {
-            Link(context, names);
-            var order = context.Order;
-            foreach (var name in names)
-                await context.Presenter.Send(new LinkProgramToTask(context.TaskComponentUId, name, order++));
+            await Link(context, names.ToList());
             context.Header.Complete();
         })));
 
     public IOrchestrator CreateForLinkByDragAndDrop(LinkProgramToTaskContext context, string programInstanceName) => new StandInScenario(async () =>
     {
-        Link(context, [programInstanceName]);
-        await context.Presenter.Send(new LinkProgramToTask(context.TaskComponentUId, programInstanceName, context.Order));
+        await Link(context, [programInstanceName]);
         context.Header.Complete();
     });
 }
