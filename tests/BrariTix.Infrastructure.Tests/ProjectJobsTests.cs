@@ -16,10 +16,15 @@ using Ninject;
 using Xunit;
 using Avalonia;
 using Avalonia.Input;
-using Avalonia.VisualTree;
 using Avalonia.Xaml.Interactivity;
 using Avalonia.Xaml.Interactions.DragAndDrop;
 using Avalonia.Headless;
+using Avalonia.Controls;
+using Avalonia.VisualTree;
+using BrariTix.Infrastructure.Adapters;
+using BrariTix.Infrastructure.Details;
+using EditorModule.MessageSystem;
+using Application.Messages.MainPresenter;
 
 namespace BrariTix.Infrastructure.Tests;
 
@@ -44,7 +49,8 @@ public sealed class ProjectJobsTests
         ui.Kernel.Get<MainWindow>().Show();
         var presenter = ui.Kernel.Get<MainPresenter>();
         var tree = ui.Kernel.Get<ProjectTreePresenter>();
-        var project = Ui.ProjectJson("target=" + Guid.Empty, "program=Main", "function=Add", "task=Fast", "link=Fast>Main");
+        var project = Ui.ProjectJson("target=" + Guid.Empty, "program=Main", "function=Add", "task=Fast", "link=Fast>Main",
+            "tcpMaster=Modbus1", "slave=Modbus1>Pump", "uart=Uart1");
 
         await Opened(ui, presenter, project);
         await Opened(ui, presenter, project);
@@ -54,6 +60,9 @@ public sealed class ProjectJobsTests
         Assert.Equal(["Fast"], All<TaskViewModel>(tree.ViewModel.Items).Select(t => t.Name));
         Assert.Equal(["Add", "Main"], All<PouComponentViewModel>(tree.ViewModel.Items).Select(p => p.Name).Order());
         Assert.Equal("Main", Assert.Single(All<ProgramLinkViewModel>(tree.ViewModel.Items)).Name);
+        var communications = All<CommunicationViewModel>(tree.ViewModel.Items).Single();
+        Assert.Equal(["Modbus1", "Uart1"], communications.Items.OfType<NewProjectTreeItemViewModel>().Select(c => c.Name).Order());
+        Assert.Equal("Pump", Assert.Single(All<Adapters.ViewModels.ProjectTree.ModbusMaster.SlaveDeviceViewModel>(communications.Items)).Name);
     }
 
     [AvaloniaFact]
@@ -62,6 +71,7 @@ public sealed class ProjectJobsTests
         using var ui = new Ui();
         var window = ui.Kernel.Get<MainWindow>();
         window.Show();
+        ui.Opened.Clear();
         var presenter = ui.Kernel.Get<MainPresenter>();
 
         await Opened(ui, presenter, "target=1");
@@ -98,6 +108,107 @@ public sealed class ProjectJobsTests
         Assert.Equal(["Fast", "Task_1"], saved["task"]);
         Assert.Equal(["Fast>Main"], saved["link"]);
         Assert.Empty(saved["function"]);
+    }
+
+    [AvaloniaFact]
+    public async Task Dropping_a_linked_program_higher_in_its_task_reorders_the_links_and_unlinking_closes_the_gap()
+    {
+        using var ui = new Ui();
+        var presenter = ui.Kernel.Get<MainPresenter>();
+        var tree = ui.Kernel.Get<ProjectTreePresenter>();
+        tree.ConfirmActionView.Register(p => { p.HandleYes(); return Task.FromResult(p.ViewModel); });
+        var file = await Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "program=Main", "program=Spare", "program=Idle", "task=Fast",
+            "link=Fast>Main", "link=Fast>Idle", "link=Fast>Spare"));
+        await Ui.Until(() => All<ProgramLinkViewModel>(tree.ViewModel.Items).Count() == 3);
+        var task = All<TaskViewModel>(tree.ViewModel.Items).Single();
+        string Links() => string.Join(" ", task.Items.OfType<ProgramLinkViewModel>().Select(l => l.Order + l.Name));
+
+        tree.OnProjectTreeItemDroppedOnPosition(All<ProgramViewModel>(tree.ViewModel.Items).Single(p => p.Name == "Spare"), task, 0);
+        await Ui.Until(() => Links() == "0Spare 1Main 2Idle");
+        tree.RemoveComponentCommand.Execute(task.Items.OfType<ProgramLinkViewModel>().First());
+        await Ui.Until(() => Links() == "0Main 1Idle");
+
+        await presenter.OnSaveProject();
+        await Ui.Until(() => File.ReadAllText(file).Contains("\"Fast>Main\",\n    \"Fast>Idle\""));
+    }
+
+    [AvaloniaFact]
+    public async Task Editing_a_component_opens_its_tab_and_closing_it_saves_the_text_into_the_project()
+    {
+        using var ui = new Ui();
+        var window = ui.Kernel.Get<MainWindow>();
+        window.Show();
+        ui.Opened.Clear();
+        var presenter = ui.Kernel.Get<MainPresenter>();
+        var tree = ui.Kernel.Get<ProjectTreePresenter>();
+        var documents = ui.Kernel.Get<CustomDocumentDock>();
+        var file = await Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "program=Main", "text:Main=PROGRAM Main"));
+        await Ui.Until(() => All<ProgramViewModel>(tree.ViewModel.Items).Any());
+
+        tree.EditProjectComponentCommand.Execute(All<ProgramViewModel>(tree.ViewModel.Items).Single());
+        await Ui.Until(() => documents.VisibleDockables?.OfType<TabDocument>().Any() == true);
+        var tab = documents.VisibleDockables!.OfType<TabDocument>().Single();
+        await Ui.Until(() =>
+        {
+            Avalonia.Headless.AvaloniaHeadlessPlatform.ForceRenderTimerTick();
+            return window.GetVisualDescendants().OfType<TextBox>().Any(box => box.Text == "PROGRAM Main");
+        });
+        var editor = window.GetVisualDescendants().OfType<TextBox>().Single(box => box.Text == "PROGRAM Main");
+        editor.Text = "PROGRAM Main\nx := 1;";
+        Assert.Equal("Main*", tab.Title);
+        ui.Kernel.Get<DockFactory>().CloseDockable(tab);
+        var question = await ui.Window<Window>();
+        var yes = question.GetVisualDescendants().OfType<Button>().First(b => b.GetVisualDescendants().OfType<TextBlock>().Any(t => t.Text == "Yes"));
+        yes.Command!.Execute(yes.CommandParameter);
+
+        await Ui.Until(() => !documents.VisibleDockables!.Contains(tab) && presenter.ViewModel.Title.EndsWith('*'));
+        await presenter.OnSaveProject();
+        await Ui.Until(() => File.ReadAllText(file).Contains("x := 1;"));
+    }
+
+    [AvaloniaFact]
+    public async Task Closing_with_a_modified_project_asks_to_save_it_then_the_program_ends()
+    {
+        using var ui = new Ui();
+        var presenter = ui.Kernel.Get<MainPresenter>();
+        presenter.MessageView.Register(_ => Task.FromResult<bool?>(true));
+        var tree = ui.Kernel.Get<ProjectTreePresenter>();
+        var file = await Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "program=Main"));
+        await Ui.Until(() => All<ProgramViewModel>(tree.ViewModel.Items).Any());
+        var program = All<ProgramViewModel>(tree.ViewModel.Items).Single();
+        program.EditableName = "Pump";
+        tree.CommitChangesCommand.Execute(program);
+        await Ui.Until(() => presenter.ViewModel.Title.EndsWith('*'));
+        var ended = false;
+
+        await ui.Kernel.GetAll<AgentModel.Contract.IAgent>().Single(agent => agent is Stubs.Backend.CloseMainViewService)
+            .Send(new CloseApplication(presenter, () => Task.FromResult(ended = true)));
+
+        await Ui.Until(() => ended);
+        Assert.Contains("\"Pump\"", File.ReadAllText(file));
+    }
+
+    [AvaloniaFact]
+    public async Task Opening_another_project_over_unsaved_changes_asks_first_and_no_answer_keeps_the_open_one()
+    {
+        using var ui = new Ui();
+        var presenter = ui.Kernel.Get<MainPresenter>();
+        var answers = new Queue<bool?>([null, false]);
+        presenter.MessageView.Register(_ => Task.FromResult(answers.Dequeue()));
+        var tree = ui.Kernel.Get<ProjectTreePresenter>();
+        var file = await Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "program=Main"));
+        await Ui.Until(() => All<ProgramViewModel>(tree.ViewModel.Items).Any() && presenter.CanSaveProject);
+        tree.ConfirmActionView.Register(p => { p.HandleYes(); return Task.FromResult(p.ViewModel); });
+        tree.RemoveComponentCommand.Execute(All<ProgramViewModel>(tree.ViewModel.Items).Single());
+        await Ui.Until(() => presenter.ViewModel.Title.EndsWith('*'));
+
+        await Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "task=Fast"));
+        await Ui.Until(() => answers.Count == 1 && presenter.CanOnOpenProject(null));
+        Assert.False(All<TaskViewModel>(tree.ViewModel.Items).Any());
+        await Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "task=Fast"));
+
+        await Ui.Until(() => All<TaskViewModel>(tree.ViewModel.Items).Any());
+        Assert.Contains("Main", File.ReadAllText(file));
     }
 
     [AvaloniaFact]
