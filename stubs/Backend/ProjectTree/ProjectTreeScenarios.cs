@@ -201,12 +201,12 @@ internal sealed class StandInLinkProgramToTaskOrchestratorFactory(StandInProject
 {
     private async Task Link(LinkProgramToTaskContext context, IReadOnlyList<string> programs)
     {
-        if (project.Component(context.TaskComponentUId) is not { Key: "task" } task) return;
-        var before = project.Links(task.Name);
+        var task = project.Component(context.TaskComponentUId) is { Key: "task" } component ? component.Name : null;
+        var before = task is null ? [] : project.Links(task);
         var after = before.Where(link => !programs.Contains(link)).ToList();
         var order = context.Order - before.Take(context.Order).Count(programs.Contains);
         after.InsertRange(Math.Clamp(order, 0, after.Count), programs);
-        project.SetLinks(task.Name, after);
+        if (task is not null) project.SetLinks(task, after);
         foreach (var (link, oldOrder) in before.Select((link, i) => (link, i)).Where(moved => after.IndexOf(moved.link) != moved.i))
             await context.Presenter.Send(new UpdateProgramLinkOrder(context.TaskComponentUId, link, oldOrder, after.IndexOf(link)));
         foreach (var program in programs.Where(program => !before.Contains(program)))
