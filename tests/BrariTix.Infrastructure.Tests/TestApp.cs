@@ -15,8 +15,4 @@ public static class TestApp
 {
     public static AppBuilder BuildAvaloniaApp() =>
         AppBuilder.Configure<App>().UseSkia().UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false });
-
-    /// <summary>The device stand-in listens on a free loopback port, so tests never meet a running program.</summary>
-    [System.Runtime.CompilerServices.ModuleInitializer]
-    internal static void UseAFreeDevicePort() => Environment.SetEnvironmentVariable("BRARITIX_DEVICE", "127.0.0.1:0");
 }

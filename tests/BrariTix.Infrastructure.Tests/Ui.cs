@@ -18,6 +18,8 @@ internal sealed class Ui : IDisposable
 
     public Ui()
     {
+        // The device stand-in listens on a free loopback port, so tests never meet a running program.
+        Environment.SetEnvironmentVariable("BRARITIX_DEVICE", "127.0.0.1:0");
         Kernel = CompositionRoot.Create(new CommandLineArguments([]));
         _subscription = Avalonia.Controls.Window.WindowOpenedEvent.AddClassHandler<Avalonia.Controls.Window>((window, _) => Opened.Add(window));
     }
