@@ -6,7 +6,6 @@ using System.Collections.Immutable;
 using AgentModel;
 using AgentModel.Contract;
 using Translator = BrariTix.Infrastructure.Adapters.LanguageServer.Translator;
-using BrariTix.Infrastructure.DI;
 using BrariTix.Infrastructure.Properties;
 using BrariTix.Infrastructure.Settings;
 using EditorModule.MessageSystem;
@@ -30,7 +29,7 @@ public sealed class LanguageServerTests : IDisposable
 
     private LanguageServerTests(string[] arguments)
     {
-        _kernel = CompositionRoot.Create(new CommandLineArguments(arguments));
+        _kernel = Ui.CreateKernel(arguments);
         _kernel.Rebind<IAgent<Exception>>().ToConstant(Collect(_errors));
         _kernel.Rebind<IAgent<LogMessage>>().ToConstant(Collect(_log, (LogMessage m) => string.Join(" ", m.Arguments)));
     }

@@ -2,7 +2,6 @@ using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
 using BrariTix.Infrastructure.Details;
 using BrariTix.Infrastructure.Details.Views;
-using BrariTix.Infrastructure.DI;
 using Dock.Avalonia.Controls;
 using Dock.Model.Core;
 using Dock.Model.Mvvm.Controls;
@@ -17,7 +16,7 @@ public class MainWindowTests
     [AvaloniaFact]
     public void Main_window_shows_the_tree_documents_output_and_properties_panes()
     {
-        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        using var kernel = Ui.CreateKernel();
         var window = kernel.Get<MainWindow>();
         window.Show();
 
@@ -30,7 +29,7 @@ public class MainWindowTests
     [AvaloniaFact]
     public void A_tab_stays_open_when_a_closing_handler_cancels()
     {
-        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        using var kernel = Ui.CreateKernel();
         var factory = kernel.Get<DockFactory>();
         var layout = factory.CreateLayout();
         factory.InitLayout(layout);

@@ -11,7 +11,6 @@ using BrariTix.Infrastructure.Adapters.Presenters;
 using BrariTix.Infrastructure.Adapters.Validators;
 using BrariTix.Infrastructure.Adapters.ViewModels;
 using BrariTix.Infrastructure.Adapters.ViewModels.ProjectTree;
-using BrariTix.Infrastructure.DI;
 using FunctionalProgramming;
 using System.Collections.Immutable;
 using Ninject;
@@ -61,7 +60,7 @@ public sealed class ProjectTreeTests
     [AvaloniaFact]
     public async Task The_tree_shows_the_device_with_its_parts_sorted()
     {
-        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        using var kernel = Ui.CreateKernel();
         var tree = await Project(kernel);
 
         var device = Assert.IsType<DeviceViewModel>(Assert.Single(tree.ViewModel.Items));
@@ -72,7 +71,7 @@ public sealed class ProjectTreeTests
     [AvaloniaFact]
     public async Task Rename_in_place_refuses_bad_names_restores_on_escape_and_commits_on_enter()
     {
-        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        using var kernel = Ui.CreateKernel();
         var tree = await Project(kernel);
         var main = Node<ProgramViewModel>(tree, _ => true);
 
@@ -95,7 +94,7 @@ public sealed class ProjectTreeTests
     [AvaloniaFact]
     public async Task Adding_from_a_container_menu_opens_a_placeholder_with_a_free_name_and_commits_it()
     {
-        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        using var kernel = Ui.CreateKernel();
         var tree = await Project(kernel);
         var taskManager = Node<TaskManagerViewModel>(tree, _ => true);
 
@@ -112,7 +111,7 @@ public sealed class ProjectTreeTests
     [AvaloniaFact]
     public async Task Remove_asks_for_confirmation_and_the_node_goes()
     {
-        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        using var kernel = Ui.CreateKernel();
         var tree = await Project(kernel);
         var asked = new List<string>();
         tree.ConfirmActionView.Register(p => { asked.Add(p.ViewModel.Message); p.HandleYes(); return Task.FromResult(p.ViewModel); });
@@ -129,7 +128,7 @@ public sealed class ProjectTreeTests
     [AvaloniaFact]
     public async Task Programs_chosen_in_the_dialog_are_linked_reordered_and_marked_in_error()
     {
-        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        using var kernel = Ui.CreateKernel();
         var tree = await Project(kernel);
         tree.ProgramLinkAddingView.Register(p => Task.FromResult(p.AddingViewModel.Programs.Where(r => r.Name == "Main").ToImmutableArray()));
         var task = Node<TaskViewModel>(tree, _ => true);
@@ -149,7 +148,7 @@ public sealed class ProjectTreeTests
     [AvaloniaFact]
     public async Task Edit_opens_the_component_library_manager_and_connection_settings_tabs()
     {
-        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        using var kernel = Ui.CreateKernel();
         // The tree's document-dock agent is replaced by one that records what the tree asks it.
         var key = typeof(InjectAgentAttribute).FullName!;
         foreach (var binding in kernel.GetBindings(typeof(AgentModel.Contract.IAgent))
@@ -175,7 +174,7 @@ public sealed class ProjectTreeTests
     [AvaloniaFact]
     public async Task Online_mode_disables_editing_and_shows_task_state_and_unavailable_components()
     {
-        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        using var kernel = Ui.CreateKernel();
         var tree = await Project(kernel);
         var task = Node<TaskViewModel>(tree, _ => true);
 
@@ -193,7 +192,7 @@ public sealed class ProjectTreeTests
     [AvaloniaFact]
     public async Task The_configurator_device_selection_returns_the_chosen_device()
     {
-        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        using var kernel = Ui.CreateKernel();
         var tree = kernel.Get<ProjectTreePresenter>();
         var second = Guid.NewGuid();
         await tree.Send(new AddConfiguratorDeviceToTree(Guid.NewGuid(), "Panel1", "Panel", U("configurator")));
@@ -250,14 +249,12 @@ public sealed class ProjectTreeViewTests
     [AvaloniaFact]
     public async Task The_view_shows_the_tree_the_messages_build()
     {
-        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        using var kernel = Ui.CreateKernel();
         var tree = await ProjectTreeTests.Project(kernel);
         var window = new Avalonia.Controls.Window { Width = 360, Height = 300, Content = new Details.Views.ProjectTreeView { DataContext = tree } };
         window.Show();
         await ProjectTreeTests.Settle();
 
-        var frame = window.CaptureRenderedFrame();
-        frame?.Save(Path.Combine(Path.GetTempPath(), "project-tree.png"));
         var texts = window.GetVisualDescendants().OfType<Avalonia.Controls.TextBlock>().Select(t => t.Text).ToArray();
         Assert.Contains("Plc", texts);
         Assert.Contains("Fast", texts);
@@ -267,14 +264,13 @@ public sealed class ProjectTreeViewTests
         var main = tree.ViewModel.Items.OfType<DeviceViewModel>().Single().Items.OfType<PouViewModel>().Single().Items.OfType<ProgramViewModel>().Single();
         tree.RenameComponentCommand.Execute(main);
         await ProjectTreeTests.Settle();
-        window.CaptureRenderedFrame()?.Save(Path.Combine(Path.GetTempPath(), "project-tree-rename.png"));
         Assert.Contains(window.GetVisualDescendants().OfType<Avalonia.Controls.TextBox>(), box => box.Text == "Main");
     }
 
     [AvaloniaFact]
     public async Task A_warning_on_a_function_turns_its_icon_to_the_warning_image_with_the_message_as_tip()
     {
-        using var kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        using var kernel = Ui.CreateKernel();
         var tree = await ProjectTreeTests.Project(kernel);
         var view = new Details.Views.ProjectTreeView { DataContext = tree };
         new Avalonia.Controls.Window { Content = view }.Show();
@@ -296,7 +292,6 @@ public sealed class ProjectTreeViewTests
         var presenter = new ConfirmActionPresenter(new ConfirmActionViewModel { Message = "Remove the component 'Add'?" });
         var dialog = Details.Views.ProjectTreeDialogs.Confirm(presenter);
         dialog.Show();
-        dialog.CaptureRenderedFrame()?.Save(Path.Combine(Path.GetTempPath(), "project-tree-confirm.png"));
 
         dialog.GetVisualDescendants().OfType<Avalonia.Controls.CheckBox>().Single().IsChecked = true;
         dialog.GetVisualDescendants().OfType<Avalonia.Controls.Button>().First(b => Equals(b.Content, "Yes"))

@@ -18,13 +18,18 @@ internal sealed class Ui : IDisposable
 
     public Ui()
     {
-        // The device stand-in listens on a free loopback port, so tests never meet a running program.
-        Environment.SetEnvironmentVariable("BRARITIX_DEVICE", "127.0.0.1:0");
-        Kernel = CompositionRoot.Create(new CommandLineArguments([]));
+        Kernel = CreateKernel();
         _subscription = Avalonia.Controls.Window.WindowOpenedEvent.AddClassHandler<Avalonia.Controls.Window>((window, _) => Opened.Add(window));
     }
 
     public IKernel Kernel { get; }
+
+    /// <summary>The program's kernel, its device stand-in on a free loopback port, so tests never meet a running program.</summary>
+    public static IKernel CreateKernel(params string[] arguments)
+    {
+        Environment.SetEnvironmentVariable("BRARITIX_DEVICE", "127.0.0.1:0");
+        return CompositionRoot.Create(new CommandLineArguments(arguments));
+    }
 
     public List<Avalonia.Controls.Window> Opened { get; } = [];
 
