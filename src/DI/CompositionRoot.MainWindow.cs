@@ -54,7 +54,7 @@ internal static partial class CompositionRoot
             // The adapter needs the presenter's agent, so the bus is joined once the presenter exists.
             var bus = ctx.Kernel.Get<InProcessMessageBus>();
             bus.Connect(ctx.Kernel.Get<MessageAdapter>());
-            bus.Connect(new TargetsService(bus, Path.Combine(AppContext.BaseDirectory, "targets.txt")));
+            bus.Connect(new TargetsService(bus, TargetsService.FileName));
             bus.Connect(ctx.Kernel.Get<DeviceServices>());
             presenter.Send(new LoadTarget());
         });

@@ -45,7 +45,7 @@ internal static partial class CompositionRoot
         kernel.Bind<ISyncComponentNameOrchestratorFactory>().To<StandInSyncComponentNameOrchestratorFactory>().InSingletonScope();
         kernel.Bind<IImportTagsOrchestratorFactory>().To<StandInImportTagsOrchestratorFactory>().InSingletonScope();
         kernel.Bind<IChangeFileNameByComponentNameServiceFactory>().ToMethod(ctx =>
-            new StandInChangeFileNameByComponentNameServiceFactory(() => ctx.Kernel.Get<ProjectTreePresenter>())).InSingletonScope();
+            new StandInChangeFileNameByComponentNameServiceFactory(() => ctx.Kernel.Get<ProjectTreePresenter>(), ctx.Kernel.Get<Stubs.Backend.StandInProject>())).InSingletonScope();
     }
 
     private static IAgent TreeAgent(IKernel kernel, InjectingAgentType type) =>

@@ -105,7 +105,7 @@ internal sealed class DeviceServices : MessageEndPoint, IDisposable
             {
                 return;
             }
-            catch (Exception exception) when (exception is System.Net.Sockets.SocketException or IOException)
+            catch (Exception exception) when (exception is System.Net.Sockets.SocketException or IOException or FormatException)
             {
                 if (!token.IsCancellationRequested)
                 {
@@ -155,7 +155,7 @@ internal sealed class DeviceServices : MessageEndPoint, IDisposable
             return Task.CompletedTask;
         }
         Suspension = stops[_nextBreakpoint++ % stops.Count];
-        return _bus.Send(new DebuggerSuspendedEvent(StandInProject.IdOf(Suspension.Value.Task)));
+        return _bus.Send(new DebuggerSuspendedEvent(StandInProject.IdOf("task", Suspension.Value.Task)));
     }
 
     private async Task Step<TResult>(MessageBus.MessageHeaders.IResultChannel<TResult>? channel, Func<bool, TResult> result, bool stopAgain)
@@ -178,10 +178,6 @@ internal sealed class DeviceServices : MessageEndPoint, IDisposable
 
     private async Task WritePreparedValues(WriteAllPreparedValuesCommand command)
     {
-        foreach (var (variable, value) in _device.Prepared)
-        {
-            _device.Values[variable] = value;
-        }
         _device.Prepared.Clear();
         await _bus.Send(new AllPreparedValuesWrittenEvent());
         await Reply(command.Header.ResultChannel, new WriteAllPreparedValuesResult(!_online));

@@ -2,10 +2,11 @@
  * Stand-ins for the application back end's create-project and open-project scenarios. When the
  * open project holds unsaved changes, each first has the main window ask whether to save them (no
  * answer cancels). Creating writes the project file with the wizard's choice; opening reads it
- * back. Each tells the main window how it ended (title, then ProjectCreationEnded or ProjectCreationFailed), empties the
- * project tree and announces the project's device, its task manager, POU folder, communications
- * folder, and the model's tasks, POUs, communications and program links to it, reports a failure
- * to the output pane over the bus, and completes the coordinator's header.
+ * back. Each tells the main window how it ended (title, then ProjectCreationEnded or ProjectCreationFailed; a file
+ * refused while a project is open ends in ProjectCreationCancelled and leaves that project open), empties the
+ * project tree and announces the project's device (with its modification's name from targets.txt), its task manager,
+ * POU folder, communications folder, and the model's tasks, POUs, communications and program links to it, reports a
+ * failure to the output pane over the bus, and completes the coordinator's header.
  */
 using AgentModel.Contract;
 using AgentModel.Messages;
@@ -52,6 +53,7 @@ internal sealed class Scenario(Action work, StandInProject project, IMessageBus 
 
     public async Task Start()
     {
+        var refused = true;
         try
         {
             if (project.IsModified)
@@ -66,8 +68,9 @@ internal sealed class Scenario(Action work, StandInProject project, IMessageBus 
                 }
                 if (answer == true) project.Save();
             }
-            await bus.Send(new ProjectCreationStartedEvent());
             work();
+            refused = false;
+            await bus.Send(new ProjectCreationStartedEvent());
             var emptied = new TaskCompletionSource();
             await tree().Send(new ResetTree(emptied.SetResult));
             await emptied.Task;
@@ -76,9 +79,10 @@ internal sealed class Scenario(Action work, StandInProject project, IMessageBus 
             await replyTo.Send(new ProjectCreationEnded());
             await bus.Send(new CodeGenerationInitializedEvent());
         }
-        catch (Exception exception) when (exception is IOException or UnauthorizedAccessException or InvalidDataException or ArgumentException or NotSupportedException)
+        catch (Exception exception)
         {
-            await replyTo.Send(new ProjectCreationFailed());
+            // A file refused before anything changed leaves the open project as it was.
+            await replyTo.Send(refused && project.FileName is not null ? new ProjectCreationCancelled() : new ProjectCreationFailed());
             await bus.Send(new AddMessageToFooter(exception.Message, exception));
         }
         finally
@@ -89,13 +93,15 @@ internal sealed class Scenario(Action work, StandInProject project, IMessageBus 
 
     private async Task Announce()
     {
-        var device = StandInProject.IdOf("device");
-        var taskManager = StandInProject.IdOf("task manager");
-        var communications = StandInProject.IdOf("communications");
+        var device = StandInProject.IdOf("device", "");
+        var taskManager = StandInProject.IdOf("taskManager", "");
+        var communications = StandInProject.IdOf("communications", "");
+        var target = TargetsService.Read(TargetsService.FileName).FirstOrDefault(t => t.UniqueId.ToString().Equals(project.Values("target").FirstOrDefault(), StringComparison.OrdinalIgnoreCase));
         var modification = project.Values("modification").FirstOrDefault() ?? string.Empty;
-        await bus.Send(new DeviceAddedEvent(device, "PLC", modification, new Urn(new Nid("device"), "plc"), ConnectionSettingsEditor.Urn, StandInProject.IdOf("connection settings")));
+        modification = target?.Modifications.FirstOrDefault(m => m.Id == modification)?.DisplayName ?? modification;
+        await bus.Send(new DeviceAddedEvent(device, "PLC", modification, new Urn(new Nid("device"), "plc"), ConnectionSettingsEditor.Urn, StandInProject.IdOf("connectionSettings", "")));
         await bus.Send(new TaskManagerAddedEvent(taskManager, "Tasks", [new ConnectableComponentData("Task", UrnOf("task"))], new Urn(new Nid("device"), "task_manager"), device));
-        await bus.Send(new PouAddedEvent(StandInProject.IdOf("pou"), device, "POU",
+        await bus.Send(new PouAddedEvent(StandInProject.IdOf("pou", ""), device, "POU",
             [new ConnectableComponentData("Program", UrnOf("program")), new ConnectableComponentData("Function", UrnOf("function")),
              new ConnectableComponentData("Function block", UrnOf("functionBlock"))]));
         await bus.Send(new ComponentAddedEvent(new CommunicationsComponent(communications, "Communications", "Communications", UrnOf("communications"), "Communications",
@@ -103,13 +109,13 @@ internal sealed class Scenario(Action work, StandInProject project, IMessageBus 
              new ConnectableComponentData("UART", UrnOf("uart"))], device)));
         foreach (var name in project.Values("task"))
         {
-            await bus.Send(new TaskAddedEvent(StandInProject.IdOf(name), name, name, UrnOf("task"), taskManager));
+            await bus.Send(new TaskAddedEvent(StandInProject.IdOf("task", name), name, name, UrnOf("task"), taskManager));
         }
         foreach (var key in new[] { "program", "function", "functionBlock" })
         {
             foreach (var name in project.Values(key))
             {
-                await bus.Send(new PouComponentAddedEvent(ComponentOf(key, StandInProject.IdOf(name), name, name)));
+                await bus.Send(new PouComponentAddedEvent(ComponentOf(key, StandInProject.IdOf(key, name), name, name)));
             }
         }
         // The tree takes communications in place of an opening placeholder under their parent.
@@ -118,9 +124,9 @@ internal sealed class Scenario(Action work, StandInProject project, IMessageBus 
             foreach (var entry in project.Values(key))
             {
                 var name = StandInProject.NameIn(key, entry);
-                var parent = key == "slave" ? StandInProject.IdOf(entry.Split('>')[0]) : communications;
-                await bus.Send(new ComponentOpeningStartedEvent(StandInProject.IdOf(name), parent, name, UrnOf(key)));
-                await bus.Send(new ComponentOpenedEvent(ComponentOf(key, StandInProject.IdOf(name), name, name)));
+                var parent = key == "slave" ? StandInProject.IdOf("tcpMaster", entry.Split('>')[0]) : communications;
+                await bus.Send(new ComponentOpeningStartedEvent(StandInProject.IdOf(key, name), parent, name, UrnOf(key)));
+                await bus.Send(new ComponentOpenedEvent(ComponentOf(key, StandInProject.IdOf(key, name), name, name)));
             }
         }
         foreach (var task in project.Values("task"))
@@ -128,7 +134,7 @@ internal sealed class Scenario(Action work, StandInProject project, IMessageBus 
             var order = 0;
             foreach (var program in project.Links(task))
             {
-                await bus.Send(new ProgramLinkedToTaskEvent(StandInProject.IdOf(task), program, order++));
+                await bus.Send(new ProgramLinkedToTaskEvent(StandInProject.IdOf("task", task), program, order++));
             }
         }
     }

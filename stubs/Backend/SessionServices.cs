@@ -8,7 +8,8 @@
  * disconnected), the updates agent (compares the program's version with the first version line of
  * the update feed, the local file the UpdateFeed setting names, updates.txt beside the program by
  * default), the debugger-location service (reports where the device stand-in's debugger stopped),
- * the breakpoint remover (clears the device's breakpoints) and the change rollback.
+ * the breakpoint remover (clears the device's breakpoints) and the change rollback (puts the component's
+ * open tab back to the text the model holds).
  */
 using AgentModel;
 using AgentModel.Contract;
@@ -148,7 +149,11 @@ internal sealed class RemoveAllBreakpointsServiceFactory(IMessageBus bus, Device
     }
 }
 
-internal sealed class RollbackComponentChangesService : IRollbackComponentChangesService
+internal sealed class RollbackComponentChangesService(StandInEditors editors) : IRollbackComponentChangesService
 {
-    public Task RollbackComponentChanges(Guid componentUId, Urn documentUrn, Func<Task> onRolledBack) => onRolledBack();
+    public Task RollbackComponentChanges(Guid componentUId, Urn documentUrn, Func<Task> onRolledBack)
+    {
+        editors.Rollback(componentUId);
+        return onRolledBack();
+    }
 }

@@ -1,6 +1,7 @@
 /*
  * Stand-in for the PLC device: listens inside the program on the address of the Device setting
- * (host:port, 127.0.0.1:50200 by default; port 0 takes a free one) and answers one request a
+ * (host:port, 127.0.0.1:50200 by default; port 0 takes a free one; an address it cannot listen on
+ * leaves it unstarted, so connecting to that address fails as a lost connection) and answers one request a
  * connection: "STATUS" gives RUNNING or STOPPED, "WRITE <bytes>" followed by the image the
  * compiler stand-in made loads that image and starts it. It keeps what the online mode works on:
  * the tasks and programs the image runs, its breakpoints, forced variables and prepared values.
@@ -14,20 +15,29 @@ namespace BrariTix.Infrastructure.Stubs.Backend;
 
 internal sealed class StandInDevice : IDisposable
 {
-    private readonly TcpListener _listener;
+    private readonly TcpListener? _listener;
+    private readonly string _address;
     private readonly CancellationTokenSource _stop = new();
     private string[]? _image;
 
     public StandInDevice(ProgramSettings settings)
     {
-        var parts = settings.Get("Device", "127.0.0.1:50200").Split(':');
-        _listener = new TcpListener(IPAddress.Parse(parts[0]), int.Parse(parts[1]));
-        _listener.Start();
-        _ = Serve();
+        _address = settings.Get("Device", "127.0.0.1:50200");
+        try
+        {
+            var parts = _address.Split(':');
+            _listener = new TcpListener(IPAddress.Parse(parts[0]), int.Parse(parts[1]));
+            _listener.Start();
+            _ = Serve();
+        }
+        catch (Exception exception) when (exception is FormatException or SocketException)
+        {
+            _listener = null;
+        }
     }
 
-    /// <summary>The address the device answers on, as host:port.</summary>
-    public string Address => _listener.LocalEndpoint.ToString()!;
+    /// <summary>The address the device answers on, as host:port: the setting's while it is unstarted.</summary>
+    public string Address => _listener?.LocalEndpoint.ToString() ?? _address;
 
     public bool IsRunning => _image is not null;
 
@@ -38,7 +48,6 @@ internal sealed class StandInDevice : IDisposable
     public List<(string Program, int Line, bool Enabled)> Breakpoints { get; } = [];
     public Dictionary<string, string> Forced { get; } = [];
     public Dictionary<string, string> Prepared { get; } = [];
-    public Dictionary<string, string> Values { get; } = [];
 
     /// <summary>Raised after a new image is loaded.</summary>
     public event Action? Loaded;
@@ -70,7 +79,7 @@ internal sealed class StandInDevice : IDisposable
         {
             try
             {
-                using var client = await _listener.AcceptTcpClientAsync(_stop.Token);
+                using var client = await _listener!.AcceptTcpClientAsync(_stop.Token);
                 var stream = client.GetStream();
                 var request = await ReadLine(stream);
                 if (request.StartsWith("WRITE ", StringComparison.Ordinal))
@@ -127,6 +136,6 @@ internal sealed class StandInDevice : IDisposable
     public void Dispose()
     {
         _stop.Cancel();
-        _listener.Stop();
+        _listener?.Stop();
     }
 }

@@ -42,6 +42,12 @@ internal sealed class StandInEditors : ExtensionPluginCompositionRoot
         return true;
     }
 
+    /// <summary>Drops the changes of the component's open tab: its text goes back to what the model holds.</summary>
+    public void Rollback(Guid componentUId)
+    {
+        if (_tabs.Remove(componentUId, out var tab)) tab.Text = string.Join('\n', _project.Values(KeyOf(componentUId)));
+    }
+
     private string KeyOf(Guid componentUId) => _project.Component(componentUId) is var (_, name) ? "text:" + name : "library";
 
     private IDockable Open(Guid componentUId, Urn urn)

@@ -38,8 +38,9 @@ internal sealed class StandInProject(Func<IAgent> mainWindow)
             throw new IOException($"The project file {fileName} exists already.");
         }
         Directory.CreateDirectory(Path.GetDirectoryName(fileName)!);
-        Load(fileName, values.ToDictionary(pair => pair.Key, pair => new List<string> { pair.Value }));
-        Write();
+        var created = values.ToDictionary(pair => pair.Key, pair => new List<string> { pair.Value });
+        Write(fileName, created);
+        Load(fileName, created);
     }
 
     public void Open(string fileName)
@@ -57,6 +58,10 @@ internal sealed class StandInProject(Func<IAgent> mainWindow)
         {
             throw new InvalidDataException($"{fileName} is not a project file: it names no target.");
         }
+        if (values.FirstOrDefault(pair => pair.Value is null || pair.Value.Any(entry => entry is null || pair.Key is "link" or "slave" && entry.Split('>') is not [{ Length: > 0 }, { Length: > 0 }])).Key is { } malformed)
+        {
+            throw new InvalidDataException($"{fileName} is not a project file: an entry of {malformed} is malformed.");
+        }
         Load(fileName, values);
     }
 
@@ -70,11 +75,14 @@ internal sealed class StandInProject(Func<IAgent> mainWindow)
     /// <summary>The values of the key, in order; empty when no project is open.</summary>
     public IReadOnlyList<string> Values(string key) => _values.TryGetValue(key, out var list) ? list.ToList() : [];
 
-    /// <summary>The id a component of the model goes by: the same name always gives the same id.</summary>
-    public static Guid IdOf(string name) => new(MD5.HashData(Encoding.UTF8.GetBytes(name)));
+    /// <summary>The id a component of the model goes by: the same kind and name always give the same id.</summary>
+    public static Guid IdOf(string key, string name) => new(MD5.HashData(Encoding.UTF8.GetBytes(key + ">" + name)));
 
     /// <summary>The kind and name of the component with the id, if the model holds it.</summary>
     public (string Key, string Name)? Component(Guid id) => _ids.TryGetValue(id, out var component) ? component : null;
+
+    /// <summary>The id of the model's component of the kind and name: IdOf for one the file held, the tree's for one added since.</summary>
+    public Guid Id(string key, string name) => _ids.FirstOrDefault(pair => pair.Value == (key, name)).Key;
 
     /// <summary>Adds a component; a slave device is kept with the Modbus master it is added to.</summary>
     public void Add(Guid id, string key, string name, Guid parent)
@@ -139,17 +147,16 @@ internal sealed class StandInProject(Func<IAgent> mainWindow)
         _ids.Clear();
         foreach (var key in ComponentKeys)
         {
-            foreach (var name in Values(key).Select(entry => NameIn(key, entry))) _ids[IdOf(name)] = (key, name);
+            foreach (var name in Values(key).Select(entry => NameIn(key, entry))) _ids[IdOf(key, name)] = (key, name);
         }
         FileName = fileName;
         IsModified = false;
     }
 
-    private void Write()
-    {
-        var fileName = FileName ?? throw new InvalidOperationException("No project is open.");
-        File.WriteAllText(fileName, JsonSerializer.Serialize(_values, new JsonSerializerOptions { WriteIndented = true, Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
-    }
+    private void Write() => Write(FileName ?? throw new InvalidOperationException("No project is open."), _values);
+
+    private static void Write(string fileName, Dictionary<string, List<string>> values) =>
+        File.WriteAllText(fileName, JsonSerializer.Serialize(values, new JsonSerializerOptions { WriteIndented = true, Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
 
     private void Modified()
     {

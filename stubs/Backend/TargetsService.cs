@@ -13,6 +13,9 @@ namespace BrariTix.Infrastructure.Stubs.Backend;
 
 internal sealed class TargetsService : MessageEndPoint
 {
+    /// <summary>targets.txt beside the program.</summary>
+    public static readonly string FileName = Path.Combine(AppContext.BaseDirectory, "targets.txt");
+
     private readonly IMessageBus _bus;
     private readonly string _fileName;
 
@@ -20,12 +23,12 @@ internal sealed class TargetsService : MessageEndPoint
     {
         _bus = bus;
         _fileName = fileName;
-        RegisterCommandHandler<LoadTargetsCommand>(_ => _bus.Send(new TargetsLoadedEvent(Read())));
+        RegisterCommandHandler<LoadTargetsCommand>(_ => _bus.Send(new TargetsLoadedEvent(Read(_fileName))));
     }
 
-    internal ImmutableArray<TargetData> Read() =>
-        File.Exists(_fileName)
-            ? File.ReadAllLines(_fileName)
+    internal static ImmutableArray<TargetData> Read(string fileName) =>
+        File.Exists(fileName)
+            ? File.ReadAllLines(fileName)
                   .Where(line => !string.IsNullOrWhiteSpace(line) && !line.StartsWith('#'))
                   .Select(line => line.Split(';'))
                   .Select(parts => new TargetData(Guid.Parse(parts[0]), parts[1], parts[2],

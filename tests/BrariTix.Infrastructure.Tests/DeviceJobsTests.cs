@@ -20,7 +20,8 @@ namespace BrariTix.Infrastructure.Tests;
 public class DeviceJobsTests
 {
     private static readonly string[] Model =
-        ["target=" + Guid.Empty, "program=Main", "program=Spare", "task=Fast", "task=Idle", "link=Fast>Main"];
+        ["target=" + Guid.Empty, "program=Main", "program=Spare", "task=Fast", "task=Idle", "link=Fast>Main",
+         "text:Main=PROGRAM Main", "text:Main=VAR x : INT; END_VAR", "text:Main=x := x + 1;", "text:Main=END_PROGRAM", "text:Spare=PROGRAM Spare", "text:Spare=END_PROGRAM"];
 
     [AvaloniaFact]
     public async Task The_wizard_lists_the_targets_and_their_modifications_from_the_data_file()
@@ -39,15 +40,15 @@ public class DeviceJobsTests
     {
         using var ui = new Ui();
         var window = Show(ui);
-        var presenter = await Opened(ui, Model);
+        var presenter = await Opened(ui, [.. Model.Where(line => !line.StartsWith("text:Spare")), "text:Spare=PROGRAM Spare", "text:Spare=THIS IS NOT VALID := := ;", "text:Spare=END_PROGRAM"]);
 
         await presenter.StartBuilding();
         Assert.False(presenter.CanStartBuilding(null));
         await Ui.Until(() => presenter.CanStartBuilding(null));
 
-        Assert.Equal(["Building Line...", "Compiling Line: 2 program(s), 2 task(s).", "Program Main: compiled.", "Program Spare: compiled.",
+        Assert.Equal(["Building Line...", "Compiling Line: 2 program(s), 2 task(s).", "Program Main: compiled.", "Error: program Spare, line 2: := expected before 'IS'.",
                       "Task Fast: runs Main.", "Warning: task Idle runs no program.", "Warning: program Spare is linked to no task; it will not run.",
-                      "Build succeeded: 2 program(s) in 2 task(s), 2 warning(s)."], Lines(window));
+                      "Build failed: 1 error(s), 2 warning(s)."], Lines(window));
     }
 
     [AvaloniaFact]
@@ -96,6 +97,17 @@ public class DeviceJobsTests
 
         await presenter.OnDisconnect();
         await Ui.Until(() => presenter.ViewModel.ConnectionStatus == ConnectionStatus.Disconnected);
+
+        // A busy Device setting leaves the stand-in unstarted at that address: connecting there fails as a lost connection.
+        var busy = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        busy.Start();
+        var address = busy.LocalEndpoint.ToString()!;
+        using var unstarted = new Ui();
+        Environment.SetEnvironmentVariable("BRARITIX_DEVICE", address);
+        var other = unstarted.Kernel.Get<MainPresenter>();
+        busy.Stop();
+        await Connected(unstarted, other, ConnectionStatus.Offline);
+        Assert.Equal(address, other.ViewModel.DeviceIpAddress);
 
         // The tree's connection settings ask the dock for the device's settings editor.
         var documents = ui.Kernel.Get<CustomDocumentDock>();
@@ -214,10 +226,10 @@ public class DeviceJobsTests
     }
 
     /// <summary>The tree's Connect sends this command for its device.</summary>
-    private static async Task Connected(Ui ui, MainPresenter presenter)
+    private static async Task Connected(Ui ui, MainPresenter presenter, ConnectionStatus status = ConnectionStatus.Connected)
     {
         await ui.Kernel.Get<MessageBus.IMessageBus>().Send(new PluginsBridge.Messages.Commands.ConnectToDeviceCommand(Guid.NewGuid(), new UniformResourceName.Urn(new UniformResourceName.Nid("device"), "settings")));
-        await Ui.Until(() => presenter.ViewModel.ConnectionStatus == ConnectionStatus.Connected);
+        await Ui.Until(() => presenter.ViewModel.ConnectionStatus == status);
     }
 
     private static async Task<MainPresenter> Online(Ui ui, string[] lines)

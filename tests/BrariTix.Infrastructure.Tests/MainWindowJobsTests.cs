@@ -172,18 +172,22 @@ public class MainWindowJobsTests
     }
 
     [AvaloniaFact]
-    public async Task An_update_notification_runs_its_action_on_yes()
+    public async Task An_update_notification_runs_its_action_on_yes_and_either_button_closes_it()
     {
         using var ui = new Ui();
         var window = Show(ui);
         var accepted = false;
 
-        await ui.Kernel.Get<MainPresenter>().Send(new UpdatesDiscovered("Version 2 is out", "Update", () => Task.FromResult(accepted = true)));
-
-        await Ui.Until(() => window.GetVisualDescendants().OfType<YesNoNotificationView>().Any());
-        var yes = window.GetVisualDescendants().OfType<YesNoNotificationView>().Single().FindControl<Button>("YesButton")!;
-        yes.Command!.Execute(null);
-        await Ui.Until(() => accepted);
+        foreach (var button in new[] { "NoButton", "YesButton" })
+        {
+            await ui.Kernel.Get<MainPresenter>().Send(new UpdatesDiscovered("Version 2 is out", "Update", () => Task.FromResult(accepted = true)));
+            await Ui.Until(() => window.GetVisualDescendants().OfType<YesNoNotificationView>().Any());
+            var card = window.GetVisualDescendants().OfType<NotificationCard>().Single(c => c.GetVisualDescendants().OfType<YesNoNotificationView>().Any());
+            ((Avalonia.Automation.Provider.IInvokeProvider)Avalonia.Automation.Peers.ControlAutomationPeer.CreatePeerForElement(card.GetVisualDescendants().OfType<YesNoNotificationView>().Single().FindControl<Button>(button)!)).Invoke();
+            await Ui.Until(() => card.IsClosing || card.IsClosed);
+            Assert.Equal(button == "YesButton", accepted);
+            await Ui.Until(() => !window.GetVisualDescendants().OfType<YesNoNotificationView>().Any());
+        }
     }
 
     [AvaloniaFact]

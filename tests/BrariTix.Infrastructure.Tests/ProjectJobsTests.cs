@@ -49,24 +49,24 @@ public sealed class ProjectJobsTests
         ui.Kernel.Get<MainWindow>().Show();
         var presenter = ui.Kernel.Get<MainPresenter>();
         var tree = ui.Kernel.Get<ProjectTreePresenter>();
-        var project = Ui.ProjectJson("target=" + Guid.Empty, "program=Main", "function=Add", "task=Fast", "link=Fast>Main",
-            "tcpMaster=Modbus1", "slave=Modbus1>Pump", "uart=Uart1");
+        var project = Ui.ProjectJson("target=6f1c2b1e-3d7a-4c55-9a0e-0c1d2e3f4a51", "modification=m2", "program=Main", "function=Add", "task=Fast", "link=Fast>Main",
+            "tcpMaster=Fast", "slave=Fast>Pump", "uart=Uart1");
 
         await Opened(ui, presenter, project);
         await Opened(ui, presenter, project);
 
         await Ui.Until(() => All<ProgramLinkViewModel>(tree.ViewModel.Items).Any() && presenter.CanSaveProject);
-        Assert.IsType<DeviceViewModel>(Assert.Single(tree.ViewModel.Items));
+        Assert.Equal("PLC-100 with Ethernet", Assert.IsType<DeviceViewModel>(Assert.Single(tree.ViewModel.Items)).DisplayName);
         Assert.Equal(["Fast"], All<TaskViewModel>(tree.ViewModel.Items).Select(t => t.Name));
         Assert.Equal(["Add", "Main"], All<PouComponentViewModel>(tree.ViewModel.Items).Select(p => p.Name).Order());
         Assert.Equal("Main", Assert.Single(All<ProgramLinkViewModel>(tree.ViewModel.Items)).Name);
         var communications = All<CommunicationViewModel>(tree.ViewModel.Items).Single();
-        Assert.Equal(["Modbus1", "Uart1"], communications.Items.OfType<NewProjectTreeItemViewModel>().Select(c => c.Name).Order());
+        Assert.Equal(["Fast", "Uart1"], communications.Items.OfType<NewProjectTreeItemViewModel>().Select(c => c.Name).Order());
         Assert.Equal("Pump", Assert.Single(All<Adapters.ViewModels.ProjectTree.ModbusMaster.SlaveDeviceViewModel>(communications.Items)).Name);
     }
 
     [AvaloniaFact]
-    public async Task A_file_that_is_no_project_ends_in_a_message_and_leaves_save_off()
+    public async Task A_file_that_is_no_project_ends_in_a_message_and_leaves_save_off_or_the_open_project_as_it_was()
     {
         using var ui = new Ui();
         var window = ui.Kernel.Get<MainWindow>();
@@ -79,6 +79,14 @@ public sealed class ProjectJobsTests
         await Ui.Until(() => presenter.CanOnCreateNewProject(null));
         Assert.False(presenter.CanSaveProject);
         Assert.DoesNotContain("Pump", window.Title);
+
+        await Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "task=Fast"));
+        await Ui.Until(() => presenter.CanSaveProject);
+        await Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "task=Slow", "link=Slow"));
+        await Ui.Until(() => ui.Kernel.Get<OutputPresenter>().InlineCollection.OfType<Avalonia.Controls.Documents.Run>().Any(r => r.Text!.Contains("malformed")));
+        await Ui.Until(() => presenter.CanOnOpenProject(null));
+        Assert.True(presenter.CanSaveProject && presenter.CanOnEditConnectionSettings(null));
+        Assert.Equal("Fast", Assert.Single(All<TaskViewModel>(ui.Kernel.Get<ProjectTreePresenter>().ViewModel.Items)).Name);
     }
 
     [AvaloniaFact]
@@ -95,6 +103,7 @@ public sealed class ProjectJobsTests
         var taskManager = All<TaskManagerViewModel>(tree.ViewModel.Items).Single();
         taskManager.MenuItems[0].Command!.Execute(taskManager.MenuItems[0].CommandParameter);
         await Ui.Until(() => taskManager.Items.OfType<AddingViewModel>().Any());
+        taskManager.Items.OfType<AddingViewModel>().Single().EditableName = "Slow";
         tree.CommitChangesCommand.Execute(taskManager.Items.OfType<AddingViewModel>().Single());
         tree.AddProgramLinkToTask.Execute(All<TaskViewModel>(tree.ViewModel.Items).Single(t => t.Name == "Fast"));
         tree.RemoveComponentCommand.Execute(All<FunctionViewModel>(tree.ViewModel.Items).Single());
@@ -105,7 +114,7 @@ public sealed class ProjectJobsTests
 
         await Ui.Until(() => presenter.ViewModel.Title == Resources.AppTitle + " - Pump");
         var saved = System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, List<string>>>(File.ReadAllText(file))!;
-        Assert.Equal(["Fast", "Task_1"], saved["task"]);
+        Assert.Equal(["Fast", "Slow"], saved["task"]);
         Assert.Equal(["Fast>Main"], saved["link"]);
         Assert.Empty(saved["function"]);
     }
@@ -126,14 +135,14 @@ public sealed class ProjectJobsTests
         tree.OnProjectTreeItemDroppedOnPosition(All<ProgramViewModel>(tree.ViewModel.Items).Single(p => p.Name == "Spare"), task, 0);
         await Ui.Until(() => Links() == "0Spare 1Main 2Idle");
         tree.RemoveComponentCommand.Execute(task.Items.OfType<ProgramLinkViewModel>().First());
-        await Ui.Until(() => Links() == "0Main 1Idle");
+        await Ui.Until(() => Links() == "0Main 1Idle" && !All<ProgramViewModel>(tree.ViewModel.Items).Single(p => p.Name == "Spare").IsLinkedToTask);
 
         await presenter.OnSaveProject();
         await Ui.Until(() => File.ReadAllText(file).Contains("\"Fast>Main\",\n    \"Fast>Idle\""));
     }
 
     [AvaloniaFact]
-    public async Task Editing_a_component_opens_its_tab_and_closing_it_saves_the_text_into_the_project()
+    public async Task Editing_a_component_opens_its_tab_and_closing_it_drops_or_saves_the_text_into_the_project()
     {
         using var ui = new Ui();
         var window = ui.Kernel.Get<MainWindow>();
@@ -145,23 +154,28 @@ public sealed class ProjectJobsTests
         var file = await Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "program=Main", "text:Main=PROGRAM Main"));
         await Ui.Until(() => All<ProgramViewModel>(tree.ViewModel.Items).Any());
 
-        tree.EditProjectComponentCommand.Execute(All<ProgramViewModel>(tree.ViewModel.Items).Single());
-        await Ui.Until(() => documents.VisibleDockables?.OfType<TabDocument>().Any() == true);
-        var tab = documents.VisibleDockables!.OfType<TabDocument>().Single();
-        await Ui.Until(() =>
+        // No drops the tab's changes (rolled back to the model's text); Yes saves them into the model.
+        foreach (var answer in new[] { "No", "Yes" })
         {
-            Avalonia.Headless.AvaloniaHeadlessPlatform.ForceRenderTimerTick();
-            return window.GetVisualDescendants().OfType<TextBox>().Any(box => box.Text == "PROGRAM Main");
-        });
-        var editor = window.GetVisualDescendants().OfType<TextBox>().Single(box => box.Text == "PROGRAM Main");
-        editor.Text = "PROGRAM Main\nx := 1;";
-        Assert.Equal("Main*", tab.Title);
-        ui.Kernel.Get<DockFactory>().CloseDockable(tab);
-        var question = await ui.Window<Window>();
-        var yes = question.GetVisualDescendants().OfType<Button>().First(b => b.GetVisualDescendants().OfType<TextBlock>().Any(t => t.Text == "Yes"));
-        yes.Command!.Execute(yes.CommandParameter);
+            tree.EditProjectComponentCommand.Execute(All<ProgramViewModel>(tree.ViewModel.Items).Single());
+            await Ui.Until(() => documents.VisibleDockables?.OfType<TabDocument>().Any() == true);
+            var tab = documents.VisibleDockables!.OfType<TabDocument>().Single();
+            await Ui.Until(() =>
+            {
+                Avalonia.Headless.AvaloniaHeadlessPlatform.ForceRenderTimerTick();
+                return window.GetVisualDescendants().OfType<TextBox>().Any(box => box.Text == "PROGRAM Main");
+            });
+            var editor = window.GetVisualDescendants().OfType<TextBox>().Single(box => box.Text == "PROGRAM Main");
+            editor.Text = "PROGRAM Main\nx := 1;";
+            Assert.Equal("Main*", tab.Title);
+            ui.Kernel.Get<DockFactory>().CloseDockable(tab);
+            var question = await ui.Window<Window>();
+            var button = question.GetVisualDescendants().OfType<Button>().First(b => b.GetVisualDescendants().OfType<TextBlock>().Any(t => t.Text == answer));
+            button.Command!.Execute(button.CommandParameter);
 
-        await Ui.Until(() => !documents.VisibleDockables!.Contains(tab) && presenter.ViewModel.Title.EndsWith('*'));
+            await Ui.Until(() => !documents.VisibleDockables!.Contains(tab) && presenter.ViewModel.Title.EndsWith('*') == (answer == "Yes"));
+            Assert.False(tab.IsModified());
+        }
         await presenter.OnSaveProject();
         await Ui.Until(() => File.ReadAllText(file).Contains("x := 1;"));
     }

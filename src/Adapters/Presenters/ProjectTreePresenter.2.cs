@@ -180,7 +180,7 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
             var service = Some(_removeComponentOrchestratorFactory.Create(new(removing.ToConfirmationKey(), removing.ToDialogMessage(), header, removing.ProjectComponentUId), this));
 
             // Having no DeviceViewModel in the tree raises InvalidOperationException. The lookup
-            // takes the first device.
+            // goes through SingleOrDefault, so it expects at most one device.
             var orchestrator = service.Bind(service =>
                 FindViewModelFromRoot<DeviceViewModel>(_ => true)
                     .ThrowIfNone<InvalidOperationException>()
@@ -209,7 +209,8 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
             var service = Some(_removeComponentOrchestratorFactory.Create(new(programLink.ToConfirmationKey(), programLink.ToDialogMessage(), header, default, programLink.Name, programLink.Order), this));
 
             // The owning task is the one whose direct Items contain a link equal to programLink.
-            // No such task raises InvalidOperationException; the first matching task is taken.
+            // No such task raises InvalidOperationException, and more than one matching task is
+            // outside what SingleOrDefault expects.
             var orchestrator = service.Bind(service =>
                 FindViewModel(ViewModel.Items, (TaskViewModel task) => task.Items.OfType<ProgramLinkViewModel>().Any(l => Equals(l, programLink)))
                 .ThrowIfNone<InvalidOperationException>()
@@ -267,11 +268,11 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
             FindViewModels<T>(ViewModel.Items, predicate);
 
         /// <summary>
-        /// Returns the first match in tree order, so a predicate that several nodes meet (a second
-        /// device, say) yields the first of them.
+        /// Returns one match through SingleOrDefault, so callers rely on the predicate selecting at
+        /// most one view model.
         /// </summary>
         private static Option<T> FindViewModel<T>(IEnumerable<ViewModelBase> seed, Func<T, bool> predicate) =>
-            GetNestedViewModelsFrom<T>(seed).FirstOrDefault(predicate);
+            GetNestedViewModelsFrom<T>(seed).SingleOrDefault(predicate);
 
         /// <summary>
         /// Where is deferred, so the tree is walked again each time the result is enumerated.

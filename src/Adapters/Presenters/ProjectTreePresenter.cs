@@ -201,8 +201,8 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
         /// A null parameter becomes InvalidOperationException. The switch arms are tested in order,
         /// so a type that matches both of the first two arms takes the first. A renamed tree item
         /// starts the rename orchestrator through the coordinator, keyed by its component id, and
-        /// the outcome is then mapped to Ok. An AddingViewModel sends CommitAdding with the typed
-        /// name to the stored orchestrator. Any
+        /// the outcome is then mapped to Ok. An AddingViewModel sends
+        /// CommitAdding to the stored orchestrator. Any
         /// other type fails with NotSupportedException. Every failure ends at the error handler.
         /// </summary>
         private Task OnCommitChanges(
@@ -219,10 +219,10 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
                                 [viewModel.ProjectComponentUId])
                                 .Then(() => Prelude.Ok(Unit.Default))
                         ,
-                        AddingViewModel adding =>
+                        AddingViewModel =>
                             _addingComponentOrchestrator
                                 .ToResult(() => new InvalidOperationException())
-                                .Tap(agent => agent.Send(new CommitAdding(adding.EditableName)))
+                                .Tap(agent => agent.Send(new CommitAdding()))
                                 .Map<IAgent, Unit>(_ => Unit.Default),
                         _ => Task.FromResult(Prelude.Failure<Unit>(new NotSupportedException()))
                     })

@@ -1,6 +1,6 @@
 /*
  * Builds the scenario that adds a component under a container of the project tree: it asks the
- * tree for a placeholder, then waits for CommitAdding (with the typed name) or CancelAdding.
+ * tree for a placeholder, then waits for CommitAdding or CancelAdding.
  */
 using AgentModel.Contract;
 using AgentModel.Messages;
@@ -16,6 +16,6 @@ public interface IAddNewComponentOrchestratorFactory
 public sealed record AddNewComponentContext(IAgent Presenter, CompletionHeader Header, Guid ParentComponentUId,
     string TemplateName = "", Urn? PluginUrn = null);
 
-public sealed record CommitAdding(string? Name = null);
+public sealed record CommitAdding;
 
 public sealed record CancelAdding;

@@ -2,7 +2,8 @@
  * Stand-in for the application back end's project tree scenarios (adding, renaming, removing,
  * linking, name syncing, tag import). Each scenario works on its inputs: it talks to the tree
  * presenter with the same messages the back end sends, keeps the change in the project model of
- * the project stand-in (added, renamed and removed components, program links), and completes the
+ * the project stand-in (added, renamed and removed components, program links, component texts), tells
+ * the tree after a link, unlink or removal whether each program is linked from a task, and completes the
  * CompletionHeader it was handed when it ends. The real back end is not part of this program.
  */
 using AgentModel.Contract;
@@ -12,6 +13,10 @@ using Application.AddNewComponentSaga;
 using Application.LinkProgramToTaskSaga;
 using Application.Messages.ProjectTree;
 using BrariTix.Infrastructure.Adapters.Messages.ProjectTree;
+using BrariTix.Infrastructure.Adapters.Presenters;
+using BrariTix.Infrastructure.Adapters.ViewModels;
+using BrariTix.Infrastructure.Adapters.ViewModels.ProjectTree;
+using BrariTix.Messages.Commands;
 using ProjectTree.Messages;
 using ProjectTree.Messages.Events;
 using ProjectTree.Messages.ModbusMaster;
@@ -27,7 +32,8 @@ internal sealed class StandInScenario(Func<Task> start) : IOrchestrator
 }
 
 /// <summary>
-/// Adds a component: asks the tree for a placeholder, then on CommitAdding sends the node for the
+/// Adds a component: asks the tree for a placeholder, then on CommitAdding sends the node, named as
+/// typed into the placeholder the tree holds, for the
 /// kind of component named by the plug-in (task, program, function, function block, Modbus, TCP
 /// server, UART, slave device); on CancelAdding it removes the placeholder.
 /// </summary>
@@ -50,8 +56,9 @@ internal sealed class StandInAddNewComponentOrchestratorFactory(StandInProject p
         {
             switch (message)
             {
-                case CommitAdding commit:
-                    _name = string.IsNullOrWhiteSpace(commit.Name) ? TemplateName() : commit.Name;
+                case CommitAdding:
+                    var typed = TypedName((context.Presenter as ProjectTreePresenter)?.ViewModel.Items ?? []);
+                    _name = string.IsNullOrWhiteSpace(typed) ? TemplateName() : typed;
                     await context.Presenter.Send(NodeMessage());
                     project.Add(_newComponentUId, Key(), _name, context.ParentComponentUId);
                     break;
@@ -66,6 +73,10 @@ internal sealed class StandInAddNewComponentOrchestratorFactory(StandInProject p
         }
 
         public StopWaiting Stop() => new(Task.CompletedTask);
+
+        private string? TypedName(IEnumerable<ViewModelBase> items) =>
+            items.OfType<AddingViewModel>().FirstOrDefault(adding => adding.ProjectComponentUId == _newComponentUId)?.EditableName
+            ?? items.OfType<IComponentContainer>().Select(container => TypedName(container.Items)).FirstOrDefault(name => name is not null);
 
         private string TemplateName() => new string(context.TemplateName.Where(char.IsLetterOrDigit).ToArray()) is { Length: > 0 } t ? t : "Component";
 
@@ -184,9 +195,9 @@ internal sealed class StandInRemoveComponentOrchestratorFactory(StandInProject p
         if (message is object[] unlinking)
         {
             foreach (var treeMessage in unlinking) await service.Presenter.Send(treeMessage);
-            return;
         }
-        await bus.Send(message);
+        else await bus.Send(message);
+        await StandInLinkProgramToTaskOrchestratorFactory.ProgramStates(project, bus);
     }
 
     private sealed record Service(RemoveComponentContext Context, IAgent Presenter) : IRemoveComponentService;
@@ -197,8 +208,15 @@ internal sealed class StandInRemoveComponentOrchestratorFactory(StandInProject p
 /// moves to that order rather than running twice, so dropping a linked program elsewhere in its
 /// task reorders the links; every link whose order changed is moved in the tree.
 /// </summary>
-internal sealed class StandInLinkProgramToTaskOrchestratorFactory(StandInProject project) : ILinkProgramToTaskOrchestratorFactory
+internal sealed class StandInLinkProgramToTaskOrchestratorFactory(StandInProject project, MessageBus.IMessageBus bus) : ILinkProgramToTaskOrchestratorFactory
 {
+    /// <summary>Tells the tree, from the model, whether each program is linked from a task.</summary>
+    public static async Task ProgramStates(StandInProject project, MessageBus.IMessageBus bus)
+    {
+        foreach (var program in project.Values("program"))
+            await bus.Send(new ProgramStateChangedEvent(project.Id("program", program), project.Values("link").Any(link => link.EndsWith(">" + program, StringComparison.Ordinal))));
+    }
+
     private async Task Link(LinkProgramToTaskContext context, IReadOnlyList<string> programs)
     {
         var task = project.Component(context.TaskComponentUId) is { Key: "task" } component ? component.Name : null;
@@ -211,6 +229,7 @@ internal sealed class StandInLinkProgramToTaskOrchestratorFactory(StandInProject
             await context.Presenter.Send(new UpdateProgramLinkOrder(context.TaskComponentUId, link, oldOrder, after.IndexOf(link)));
         foreach (var program in programs.Where(program => !before.Contains(program)))
             await context.Presenter.Send(new LinkProgramToTask(context.TaskComponentUId, program, after.IndexOf(program)));
+        await ProgramStates(project, bus);
     }
 
     public IOrchestrator CreateWithProgramSelection(LinkProgramToTaskContext context, string taskName) => new StandInScenario(() =>
@@ -227,24 +246,33 @@ internal sealed class StandInLinkProgramToTaskOrchestratorFactory(StandInProject
     });
 }
 
-/// <summary>Renames the component's file after the name in the tree.</summary>
-internal sealed class StandInSyncComponentNameOrchestratorFactory : ISyncComponentNameOrchestratorFactory
+/// <summary>
+/// Renames the component's file after the name in the tree: the declaration that opens its text in the
+/// model (PROGRAM, FUNCTION or FUNCTION_BLOCK and a name) takes the tree's name.
+/// </summary>
+internal sealed class StandInSyncComponentNameOrchestratorFactory(StandInProject project) : ISyncComponentNameOrchestratorFactory
 {
+    private static readonly System.Text.RegularExpressions.Regex Declaration =
+        new(@"\b(PROGRAM|FUNCTION_BLOCK|FUNCTION)\s+\w+", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+
     public IOrchestrator Create(SyncComponentNameContext context) => new StandInScenario(async () =>
     {
+        if (project.Component(context.ComponentUId) is var (_, name) && project.Values("text:" + name) is { Count: > 0 } text)
+            project.SetValues("text:" + name, Declaration.Replace(string.Join('\n', text), "${1} " + context.Name, 1).Split('\n'));
         await context.Presenter.Send(new UpdateComponentInstanceName(context.ComponentUId, context.Name));
         await context.Presenter.Send(new MarkComponentNameAsSynced(context.ComponentUId));
         context.Header.Complete();
     });
 }
 
-/// <summary>Renames the component after its file, unless another component has that name.</summary>
-internal sealed class StandInChangeFileNameByComponentNameServiceFactory(Func<IAgent> presenter) : IChangeFileNameByComponentNameServiceFactory
+/// <summary>Renames the component, in the model and the tree, after its file, unless another component has that name.</summary>
+internal sealed class StandInChangeFileNameByComponentNameServiceFactory(Func<IAgent> presenter, StandInProject project) : IChangeFileNameByComponentNameServiceFactory
 {
     public IOrchestrator Create(ChangeFileNameContext context) => new StandInScenario(async () =>
     {
         if (!context.AllNames.Any(n => string.Equals(n, context.InstanceName, StringComparison.OrdinalIgnoreCase)))
         {
+            project.Rename(context.ComponentUId, context.InstanceName);
             await presenter().Send(new UpdateComponentName(context.InstanceName, context.ComponentUId));
             await presenter().Send(new MarkComponentNameAsSynced(context.ComponentUId));
         }
@@ -253,13 +281,22 @@ internal sealed class StandInChangeFileNameByComponentNameServiceFactory(Func<IA
     });
 }
 
-/// <summary>Imports tags: the user picks the configurator device to import from.</summary>
-internal sealed class StandInImportTagsOrchestratorFactory : IImportTagsOrchestratorFactory
+/// <summary>
+/// Imports tags: the user picks the configurator device to import from, and its tags (the lines of its
+/// text in the model) that the slave device's text lacks are added to it.
+/// </summary>
+internal sealed class StandInImportTagsOrchestratorFactory(StandInProject project, MessageBus.IMessageBus bus) : IImportTagsOrchestratorFactory
 {
     public IOrchestrator Create(ImportTagsContext context) => new StandInScenario(() =>
-        context.Presenter.Send(new ShowConfiguratorDeviceSelectionView(_ =>
+        context.Presenter.Send(new ShowConfiguratorDeviceSelectionView(async chosen =>
         {
+            if (chosen.Select(project.Component).FirstOrDefault() is var (_, device) && project.Component(context.ComponentUId) is var (_, slave))
+            {
+                var tags = project.Values("text:" + slave);
+                var imported = project.Values("text:" + device).Where(tag => !tags.Contains(tag)).ToList();
+                project.SetValues("text:" + slave, tags.Concat(imported));
+                await bus.Send(new AddMessageToFooter($"Imported {imported.Count} tag(s) of {device} into {slave}."));
+            }
             context.Header.Complete();
-            return Task.CompletedTask;
         })));
 }
