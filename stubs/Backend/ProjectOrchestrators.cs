@@ -4,7 +4,7 @@
  * answer cancels). Creating writes the project file with the wizard's choice; opening reads it
  * back. Each tells the main window how it ended (title, then ProjectCreationEnded or ProjectCreationFailed), empties the
  * project tree and announces the project's device, its task manager, POU folder, communications
- * folder, and the model's tasks, POUs, communications and program links to it, reports a failure
+ * folder, and the model's tasks, POUs, communications, program links and configurator devices to it, reports a failure
  * to the output pane over the bus, and completes the coordinator's header.
  */
 using AgentModel.Contract;
@@ -130,6 +130,10 @@ internal sealed class Scenario(Action work, StandInProject project, IMessageBus 
             {
                 await bus.Send(new ProgramLinkedToTaskEvent(StandInProject.IdOf(task), program, order++));
             }
+        }
+        foreach (var name in project.Values("configurator"))
+        {
+            await bus.Send(new ConfiguratorDeviceAddedEvent(StandInProject.IdOf(name), name, StandInConfigurator.DisplayName, StandInConfigurator.DeviceUrn));
         }
     }
 

@@ -1,8 +1,10 @@
 /*
  * Stand-in for the editor plug-ins and the library manager extension: every component kind of the
- * project model, and the library manager, gets a tab factory. A tab is titled with the component's
- * name and holds a plain editor of its text, which the project model keeps under "text:<name>"
- * (the library manager edits the model's "library" list, one library per line). Editing marks the
+ * project model but the configurator's devices, the library manager, the device and the task
+ * manager get a tab factory. A tab is titled with the component's name and holds a plain editor of
+ * its text, which the project model keeps under "text:<name>" (the library manager edits the
+ * model's "library" list, one library per line; the device's tab shows its target and
+ * modification, the task manager's its tasks, read-only). Editing marks the
  * tab modified (title "*"); saving puts the text into the model, which marks the project modified.
  */
 using Avalonia.Controls;
@@ -18,6 +20,7 @@ namespace BrariTix.Infrastructure.Stubs.Backend;
 internal sealed class StandInEditors : ExtensionPluginCompositionRoot
 {
     public static readonly Urn LibraryManagerUrn = new(LibraryManagerExtension.LibraryManagerNid, "library_manager.extension");
+    public static readonly Urn DeviceUrn = new(new Nid("device"), "plc"), TaskManagerUrn = new(new Nid("device"), "task_manager");
 
     private readonly StandInProject _project;
     private readonly Dictionary<Guid, EditorTab> _tabs = [];
@@ -31,7 +34,8 @@ internal sealed class StandInEditors : ExtensionPluginCompositionRoot
     public override Nid NamespaceIdentifier { get; } = new("plugin");
 
     public override IEnumerable<IDocumentFactoryV2> GetDocumentFactory() =>
-        StandInProject.ComponentKeys.Select(key => new Factory(Scenario.UrnOf(key), this)).Append(new Factory(LibraryManagerUrn, this));
+        StandInProject.ComponentKeys.Where(key => key != "configurator").Select(key => new Factory(Scenario.UrnOf(key), this)).Append(new Factory(LibraryManagerUrn, this))
+            .Append(new Factory(DeviceUrn, this)).Append(new Factory(TaskManagerUrn, this));
 
     /// <summary>Puts the text of the component's open tab into the model; false when no tab of it is open.</summary>
     public bool Save(Guid componentUId)
@@ -46,6 +50,11 @@ internal sealed class StandInEditors : ExtensionPluginCompositionRoot
 
     private IDockable Open(Guid componentUId, Urn urn)
     {
+        // The device's and the task manager's tabs show what the model holds of them, read-only.
+        if (urn == DeviceUrn)
+            return new EditorTab(componentUId, "PLC", $"Target: {_project.Values("target").FirstOrDefault()}\nModification: {_project.Values("modification").FirstOrDefault()}", true) { DocumentUrn = urn };
+        if (urn == TaskManagerUrn)
+            return new EditorTab(componentUId, "Tasks", string.Join('\n', _project.Values("task")), true) { DocumentUrn = urn };
         var name = _project.Component(componentUId)?.Name ?? Properties.Resources.ProjectTreeItem_LibraryManager;
         return _tabs[componentUId] = new EditorTab(componentUId, name, string.Join('\n', _project.Values(KeyOf(componentUId)))) { DocumentUrn = urn };
     }

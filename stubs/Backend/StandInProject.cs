@@ -4,7 +4,8 @@
  * writes it to the project file on Save. The project file is plain JSON: an object whose keys each
  * hold a list of strings — target, targetFile, modification, author, and the model: program,
  * function, functionBlock, task, link ("Task>Program", in execution order), tcpMaster, tcpServer,
- * uart, slave ("Master>Slave"), library, the text of each component ("text:Name", one line each),
+ * uart, slave ("Master>Slave"), configurator (the configurator devices' names), library, the text
+ * of each component ("text:Name", one line each),
  * and what the device gets with the program: breakpoint ("Program:line[:off]"), force and prepare
  * ("Variable:value"). A change marks the title modified; Save clears the mark.
  */
@@ -29,7 +30,7 @@ internal sealed class StandInProject(Func<IAgent> mainWindow)
     public bool IsModified { get; private set; }
 
     /// <summary>The keys of the model that name components, each announced to the tree on opening.</summary>
-    public static readonly string[] ComponentKeys = ["task", "program", "function", "functionBlock", "tcpMaster", "tcpServer", "uart", "slave"];
+    public static readonly string[] ComponentKeys = ["task", "program", "function", "functionBlock", "tcpMaster", "tcpServer", "uart", "slave", "configurator"];
 
     public void Create(string fileName, IReadOnlyDictionary<string, string> values)
     {
@@ -88,11 +89,12 @@ internal sealed class StandInProject(Func<IAgent> mainWindow)
     public void Rename(Guid id, string newName)
     {
         if (Component(id) is not var (key, name)) return;
-        foreach (var list in new[] { key, "link", "slave" }.Distinct().Select(List))
+        // A configurator device's name is its own: no link, slave or text goes by it.
+        foreach (var list in (key == "configurator" ? [key] : new[] { key, "link", "slave" }).Distinct().Select(List))
         {
             for (var i = 0; i < list.Count; i++) list[i] = string.Join('>', list[i].Split('>').Select(part => part == name ? newName : part));
         }
-        if (_values.Remove("text:" + name, out var text)) _values["text:" + newName] = text;
+        if (key != "configurator" && _values.Remove("text:" + name, out var text)) _values["text:" + newName] = text;
         _ids[id] = (key, newName);
         Modified();
     }
@@ -102,7 +104,7 @@ internal sealed class StandInProject(Func<IAgent> mainWindow)
     {
         if (Component(id) is not var (key, name)) return;
         List(key).RemoveAll(entry => NameIn(key, entry) == name);
-        _values.Remove("text:" + name);
+        if (key != "configurator") _values.Remove("text:" + name);
         _ids.Remove(id);
         if (key is "task" or "tcpMaster") List(key == "task" ? "link" : "slave").RemoveAll(entry => entry.StartsWith(name + ">", StringComparison.Ordinal));
         Modified();

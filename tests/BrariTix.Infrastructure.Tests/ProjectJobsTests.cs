@@ -34,7 +34,7 @@ public sealed class ProjectJobsTests
         items.SelectMany(item => (item is T t ? [t] : Array.Empty<T>())
             .Concat(item is IComponentContainer c ? All<T>(c.Items) : []));
 
-    private static async Task<string> Opened(Ui ui, MainPresenter presenter, string content)
+    internal static async Task<string> Opened(Ui ui, MainPresenter presenter, string content)
     {
         var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Pump" + PathExtensions.ProjectFileExtension);
         await File.WriteAllTextAsync(file, content);

@@ -17,6 +17,7 @@ using Ninject;
 using UniformResourceName;
 using Avalonia.Headless;
 using Avalonia.VisualTree;
+using Avalonia.Controls;
 using Xunit;
 
 namespace BrariTix.Infrastructure.Tests;
@@ -69,10 +70,13 @@ public sealed class ProjectTreeTests
         Assert.Equal("Fast", Assert.IsType<TaskViewModel>(Assert.Single(Node<TaskManagerViewModel>(tree, _ => true).Items)).Name);
     }
     [AvaloniaFact]
-    public async Task Rename_in_place_refuses_bad_names_restores_on_escape_and_commits_on_enter()
+    public async Task Rename_in_place_refuses_bad_names_restores_on_escape_and_commits_on_enter_with_the_links()
     {
-        using var kernel = Ui.CreateKernel();
-        var tree = await Project(kernel);
+        using var ui = new Ui();
+        var tree = ui.Kernel.Get<ProjectTreePresenter>();
+        await ProjectJobsTests.Opened(ui, ui.Kernel.Get<MainPresenter>(),
+            Ui.ProjectJson("target=" + Guid.Empty, "program=Main", "function=Add", "task=Fast", "link=Fast>Main"));
+        await Ui.Until(() => All<ProgramLinkViewModel>(tree.ViewModel.Items).Any());
         var main = Node<ProgramViewModel>(tree, _ => true);
 
         tree.RenameComponentCommand.Execute(main);
@@ -87,8 +91,8 @@ public sealed class ProjectTreeTests
         tree.RenameComponentCommand.Execute(main);
         main.EditableName = "Motor";
         tree.CommitChangesCommand.Execute(main);
-        await Settle();
-        Assert.Equal(("Motor", false), (main.Name, main.IsEditing));
+        await Ui.Until(() => !main.IsEditing);
+        Assert.Equal(("Motor", "Motor"), (main.Name, Node<ProgramLinkViewModel>(tree, _ => true).Name));
     }
 
     [AvaloniaFact]
@@ -108,33 +112,61 @@ public sealed class ProjectTreeTests
         Assert.Equal(["Fast", "Task_1"], taskManager.Items.Cast<TaskViewModel>().Select(t => t.Name));
     }
 
-    [AvaloniaFact]
-    public async Task Remove_asks_for_confirmation_and_the_node_goes()
+    /// <summary>The tree in a window, as the program shows it: its dialogs are joined to that window.</summary>
+    private static async Task<Window> Shown(Ui ui, ProjectTreePresenter tree)
     {
-        using var kernel = Ui.CreateKernel();
-        var tree = await Project(kernel);
-        var asked = new List<string>();
-        tree.ConfirmActionView.Register(p => { asked.Add(p.ViewModel.Message); p.HandleYes(); return Task.FromResult(p.ViewModel); });
-        var function = Node<FunctionViewModel>(tree, _ => true);
+        new Window { Content = new Details.Views.ProjectTreeView { DataContext = tree } }.Show();
+        await Ui.Until(() => ui.Opened.Count == 1);
+        return ui.Opened[0];
+    }
+
+    /// <summary>The dialog the tree shows over its window.</summary>
+    private static async Task<Window> Dialog(Ui ui)
+    {
+        await Ui.Until(() => ui.Opened.Count == 2);
+        return ui.Opened[1];
+    }
+
+    private static void Click(Window dialog, string text) =>
+        Ui.Find<Button>(dialog, b => Equals(b.Content, text)).RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+
+    [AvaloniaFact]
+    public async Task Remove_asks_in_the_dialog_and_after_dont_ask_again_removes_the_next_of_its_kind_at_once()
+    {
+        using var ui = new Ui();
+        var tree = await Project(ui.Kernel);
+        await Shown(ui, tree);
+        await tree.Send(new AddPouComponentToTree(Guid.NewGuid(), "Sub", "Function", U("function"), PouType.Function, "Sub"));
+        var pou = Node<PouViewModel>(tree, _ => true);
 
         Assert.False(tree.RemoveComponentCommand.CanExecute(Node<DeviceViewModel>(tree, _ => true)));
-        kernel.Get<MainPresenter>(); // joins the adapter that hands the back end's removal to the tree
-        tree.RemoveComponentCommand.Execute(function);
-        await Ui.Until(() => !Node<PouViewModel>(tree, _ => true).Items.Contains(function));
+        ui.Kernel.Get<MainPresenter>(); // joins the adapter that hands the back end's removal to the tree
+        tree.RemoveComponentCommand.Execute(Node<FunctionViewModel>(tree, f => f.Name == "Add"));
+        var dialog = await Dialog(ui);
+        Ui.Find<TextBlock>(dialog, t => t.Text == "Remove the component 'Add'?");
+        Ui.Find<CheckBox>(dialog, _ => true).IsChecked = true;
+        Click(dialog, "Yes");
+        await Ui.Until(() => pou.Items.OfType<FunctionViewModel>().Select(f => f.Name).SequenceEqual(["Sub"]));
+        tree.RemoveComponentCommand.Execute(Node<FunctionViewModel>(tree, _ => true));
+        await Ui.Until(() => !pou.Items.OfType<FunctionViewModel>().Any());
 
-        Assert.Equal(["Remove the component 'Add'?"], asked);
+        Assert.Equal((2, false), (ui.Opened.Count, dialog.IsVisible));
     }
 
     [AvaloniaFact]
     public async Task Programs_chosen_in_the_dialog_are_linked_reordered_and_marked_in_error()
     {
-        using var kernel = Ui.CreateKernel();
-        var tree = await Project(kernel);
-        tree.ProgramLinkAddingView.Register(p => Task.FromResult(p.AddingViewModel.Programs.Where(r => r.Name == "Main").ToImmutableArray()));
+        using var ui = new Ui();
+        var tree = await Project(ui.Kernel);
+        await Shown(ui, tree);
         var task = Node<TaskViewModel>(tree, _ => true);
 
         tree.AddProgramLinkToTask.Execute(task);
-        await Settle();
+        var dialog = await Dialog(ui);
+        var programs = Ui.Find<ListBox>(dialog, _ => true);
+        programs.SelectedItems!.Add(programs.Items.Cast<Adapters.ViewModels.ProgramLinkAdding.ProgramViewModel>().Single(r => r.Name == "Main"));
+        Click(dialog, "OK");
+        await Ui.Until(() => task.Items.Count == 1);
         await tree.Send(new LinkProgramToTask(Task1, "Add", 1));
         await tree.Send(new UpdateProgramLinkOrder(Task1, "Main", 0, 2));
         await tree.Send(new UpdateProgramLinkError(Task1, 2, "Missing", "Error", "Main", [.. "<svg xmlns=\"http://www.w3.org/2000/svg\"/>"u8]));
@@ -190,20 +222,37 @@ public sealed class ProjectTreeTests
     }
 
     [AvaloniaFact]
-    public async Task The_configurator_device_selection_returns_the_chosen_device()
+    public async Task A_device_added_in_the_configurators_tab_joins_the_tree_and_the_project_and_is_offered_for_import()
     {
-        using var kernel = Ui.CreateKernel();
-        var tree = kernel.Get<ProjectTreePresenter>();
-        var second = Guid.NewGuid();
-        await tree.Send(new AddConfiguratorDeviceToTree(Guid.NewGuid(), "Panel1", "Panel", U("configurator")));
-        await tree.Send(new AddConfiguratorDeviceToTree(second, "Panel2", "Panel", U("configurator")));
-        tree.ConfiguratorDeviceSelectionView.Register(p => { p.SelectedItem = p.Devices[1]; return Task.FromResult<Option<ConfiguratorDeviceViewModel>>(p.SelectedItem); });
+        using var ui = new Ui();
+        var window = ui.Kernel.Get<Details.Views.MainWindow>();
+        window.Show();
+        var presenter = ui.Kernel.Get<MainPresenter>();
+        var tree = ui.Kernel.Get<ProjectTreePresenter>();
+        var file = await ProjectJobsTests.Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "program=Main"));
+        var menu = Ui.Find<MenuItem>(window, m => Equals(m.Header, "Add device from _configurator"));
+        await Ui.Until(() => menu.IsEffectivelyEnabled);
+
+        Ui.Click(menu);
+        await Ui.Until(() =>
+        {
+            AvaloniaHeadlessPlatform.ForceRenderTimerTick();
+            return window.GetVisualDescendants().OfType<Button>().Any(b => Equals(b.Content, "Add"));
+        });
+        var add = window.GetVisualDescendants().OfType<Button>().Single(b => Equals(b.Content, "Add"));
+        ((StackPanel)add.Parent!).Children.OfType<TextBox>().Single().Text = "Panel 1";
+        add.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+        await Ui.Until(() => All<ConfiguratorDeviceViewModel>(tree.ViewModel.Items).Any());
+        var device = All<ConfiguratorDeviceViewModel>(tree.ViewModel.Items).Single();
         Option<Guid> chosen = default;
+        _ = tree.Send(new ShowConfiguratorDeviceSelectionView(id => { chosen = id; return Task.CompletedTask; }));
+        var selection = await ui.Window<Details.Views.ConfiguratorDeviceSelectionWindow>();
+        Ui.Find<Button>(selection, b => Equals(b.Content, "Import")).Command!.Execute(null);
+        await Ui.Until(() => chosen.Any());
+        await presenter.OnSaveProject();
 
-        await tree.Send(new ShowConfiguratorDeviceSelectionView(id => { chosen = id; return Task.CompletedTask; }));
-        await Settle();
-
-        Assert.Equal(Prelude.Some(second), chosen);
+        Assert.Equal(("Panel 1", Prelude.Some(device.ProjectComponentUId)), (device.Name, chosen));
+        await Ui.Until(() => File.ReadAllText(file).Contains("\"configurator\": [\n    \"Panel 1\""));
     }
 
     [Fact]
@@ -285,19 +334,4 @@ public sealed class ProjectTreeViewTests
         Assert.Same(converter.WarningImage, function.Image);
         Assert.Equal(("Name differs from the file", "Sync"), (function.ImageErrorMessage, function.ImageErrorTitle));
     }
-
-    [AvaloniaFact]
-    public void The_confirmation_dialog_answers_yes_with_the_dont_ask_again_box()
-    {
-        var presenter = new ConfirmActionPresenter(new ConfirmActionViewModel { Message = "Remove the component 'Add'?" });
-        var dialog = Details.Views.ProjectTreeDialogs.Confirm(presenter);
-        dialog.Show();
-
-        dialog.GetVisualDescendants().OfType<Avalonia.Controls.CheckBox>().Single().IsChecked = true;
-        dialog.GetVisualDescendants().OfType<Avalonia.Controls.Button>().First(b => Equals(b.Content, "Yes"))
-            .RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Avalonia.Controls.Button.ClickEvent));
-
-        Assert.Equal((true, true), (presenter.ViewModel.DialogResult, presenter.ViewModel.IsNotNeedConfirmation));
-    }
-
 }

@@ -65,7 +65,7 @@ internal static class ProjectTreeDialogs
         ask.IsCheckedChanged += (_, _) => p.ViewModel.IsNotNeedConfirmation = ask.IsChecked == true;
         var body = new StackPanel { Spacing = 12, Children = { new TextBlock { Text = p.ViewModel.Message, TextWrapping = Avalonia.Media.TextWrapping.Wrap }, ask } };
         var dialog = Dialog(R.AppTitle, body, Button(R.MessageBoxButton_Yes, p.HandleYes), Button(R.MessageBoxButton_No, p.HandleNo));
-        dialog.Closing += (_, _) => p.CloseViewCommand.Execute(p.ViewModel);
+        dialog.Closing += (_, e) => { if (!e.IsProgrammatic) p.HandleNo(); };
         return dialog;
     }
 
@@ -77,7 +77,7 @@ internal static class ProjectTreeDialogs
             Text = row.LinkedTaskNames.Count == 0 ? row.Name : $"{row.Name}  ({string.Join(", ", row.LinkedTaskNames)})"
         });
         var dialog = Dialog(p.AddingViewModel.Title, list, Button(R.MessageBoxButton_Ok, () => p.OnSave(list.SelectedItems!)), Button(R.MessageBoxButton_Cancel, p.OnCancel));
-        dialog.Closing += (_, _) => p.OnCancel();
+        dialog.Closing += (_, e) => { if (!e.IsProgrammatic) p.OnCancel(); };
         return dialog;
     }
 

@@ -100,13 +100,21 @@ internal sealed class StandInAddNewComponentOrchestratorFactory(StandInProject p
     }
 }
 
-/// <summary>Renames a component: the tree gets the new name and leaves edit mode.</summary>
+/// <summary>Renames a component: the tree gets the new name, a program's links under their tasks too, and leaves edit mode.</summary>
 internal sealed class StandInRenameComponentOrchestratorFactory(StandInProject project) : IRenameComponentOrchestratorFactory
 {
     public IOrchestrator Create(RenameComponentContext context) => new StandInScenario(async () =>
     {
+        var old = project.Component(context.ComponentUId) is ("program", var name) ? name : null;
+        var links = project.Values("task").SelectMany(task => project.Links(task).Select((program, order) => (task, program, order)))
+            .Where(link => link.program == old).ToList();
         project.Rename(context.ComponentUId, context.NewName);
         await context.Presenter.Send(new UpdateComponentName(context.NewName, context.ComponentUId));
+        foreach (var (task, _, order) in links)
+        {
+            await context.Presenter.Send(new UnlinkProgramFromTask(StandInProject.IdOf(task), old!, order));
+            await context.Presenter.Send(new LinkProgramToTask(StandInProject.IdOf(task), context.NewName, order));
+        }
         await context.Presenter.Send(new CancelNameEditing(context.ComponentUId));
         context.Header.Complete();
     });
