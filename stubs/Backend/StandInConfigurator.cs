@@ -42,7 +42,7 @@ internal sealed class StandInConfigurator(StandInProject project, IMessageBus bu
     {
         var check = new ProjectTreeItemNameValidator().ConfiguratorDeviceValidation(name, project.Values("configurator"));
         if (check != System.ComponentModel.DataAnnotations.ValidationResult.Success) return check?.ErrorMessage;
-        var id = StandInProject.IdOf(name);
+        var id = Guid.NewGuid();
         project.Add(id, "configurator", name, Guid.Empty);
         _ = bus.Send(new ConfiguratorDeviceAddedEvent(id, name, DisplayName, DeviceUrn));
         return null;

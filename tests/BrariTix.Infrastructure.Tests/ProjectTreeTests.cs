@@ -92,7 +92,7 @@ public sealed class ProjectTreeTests
         main.EditableName = "Motor";
         tree.CommitChangesCommand.Execute(main);
         await Ui.Until(() => !main.IsEditing);
-        Assert.Equal(("Motor", "Motor"), (main.Name, Node<ProgramLinkViewModel>(tree, _ => true).Name));
+        Assert.Equal(("Motor", "Motor", "Motor"), (main.Name, main.InstanceName, Node<ProgramLinkViewModel>(tree, _ => true).Name));
     }
 
     [AvaloniaFact]

@@ -1,8 +1,8 @@
 /*
  * The dialogs the project tree shows: the removal confirmation with its "don't ask again" box,
  * the selection of programs to link to a task and a message box, built in code, and the
- * configurator device selection window. Each closes through its presenter's CloseViewCommand; the
- * tree view registers them with the presenter's ViewRegistrators while it is shown in a window.
+ * configurator device selection window. Each closes through its presenter's CloseViewCommand (the
+ * window's close button answers as its No or Cancel); the tree view registers them with the presenter's ViewRegistrators while it is shown in a window.
  */
 using System.Collections.Immutable;
 using Application.Messages;
@@ -25,7 +25,7 @@ internal static class ProjectTreeDialogs
         {
             tree.ConfirmActionView.Register(p => Show(owner, p.CloseViewCommand, Confirm(p))),
             tree.ProgramLinkAddingView.Register(p => Show(owner, p.CloseViewCommand, SelectPrograms(p))),
-            tree.ConfiguratorDeviceSelectionView.Register(p => Show(owner, p.CloseViewCommand, new ConfiguratorDeviceSelectionWindow(p))),
+            tree.ConfiguratorDeviceSelectionView.Register(p => Show(owner, p.CloseViewCommand, Cancelled(new ConfiguratorDeviceSelectionWindow(p), p.OnCancel))),
             tree.MessageView.Register(data => ShowMessage(owner, data)),
         };
         return AgentModel.Disposable.Create(() => Array.ForEach(registrations, r => r.Dispose()));
@@ -59,14 +59,20 @@ internal static class ProjectTreeDialogs
         return button;
     }
 
+    /// <summary>The window's close button answers as the dialog's cancel does; a dialog the presenter closed answers no more.</summary>
+    private static Window Cancelled(Window dialog, Action cancel)
+    {
+        dialog.Closing += (_, e) => { if (!e.IsProgrammatic) cancel(); };
+        return dialog;
+    }
+
     internal static Window Confirm(ConfirmActionPresenter p)
     {
         var ask = new CheckBox { Content = "Don't ask again", IsChecked = p.ViewModel.IsNotNeedConfirmation };
         ask.IsCheckedChanged += (_, _) => p.ViewModel.IsNotNeedConfirmation = ask.IsChecked == true;
         var body = new StackPanel { Spacing = 12, Children = { new TextBlock { Text = p.ViewModel.Message, TextWrapping = Avalonia.Media.TextWrapping.Wrap }, ask } };
         var dialog = Dialog(R.AppTitle, body, Button(R.MessageBoxButton_Yes, p.HandleYes), Button(R.MessageBoxButton_No, p.HandleNo));
-        dialog.Closing += (_, e) => { if (!e.IsProgrammatic) p.HandleNo(); };
-        return dialog;
+        return Cancelled(dialog, p.HandleNo);
     }
 
     internal static Window SelectPrograms(ProgramLinkAddingPresenter p)
@@ -77,8 +83,7 @@ internal static class ProjectTreeDialogs
             Text = row.LinkedTaskNames.Count == 0 ? row.Name : $"{row.Name}  ({string.Join(", ", row.LinkedTaskNames)})"
         });
         var dialog = Dialog(p.AddingViewModel.Title, list, Button(R.MessageBoxButton_Ok, () => p.OnSave(list.SelectedItems!)), Button(R.MessageBoxButton_Cancel, p.OnCancel));
-        dialog.Closing += (_, e) => { if (!e.IsProgrammatic) p.OnCancel(); };
-        return dialog;
+        return Cancelled(dialog, p.OnCancel);
     }
 
     private static async Task<bool?> ShowMessage(Window owner, MessageData data)

@@ -100,7 +100,10 @@ internal sealed class StandInAddNewComponentOrchestratorFactory(StandInProject p
     }
 }
 
-/// <summary>Renames a component: the tree gets the new name, a program's links under their tasks too, and leaves edit mode.</summary>
+/// <summary>
+/// Renames a component: the tree gets the new name, as the name of a POU's file too (the model keeps its text by name),
+/// a program's links under their tasks, and leaves edit mode.
+/// </summary>
 internal sealed class StandInRenameComponentOrchestratorFactory(StandInProject project) : IRenameComponentOrchestratorFactory
 {
     public IOrchestrator Create(RenameComponentContext context) => new StandInScenario(async () =>
@@ -110,6 +113,7 @@ internal sealed class StandInRenameComponentOrchestratorFactory(StandInProject p
             .Where(link => link.program == old).ToList();
         project.Rename(context.ComponentUId, context.NewName);
         await context.Presenter.Send(new UpdateComponentName(context.NewName, context.ComponentUId));
+        await context.Presenter.Send(new UpdateComponentInstanceName(context.ComponentUId, context.NewName));
         foreach (var (task, _, order) in links)
         {
             await context.Presenter.Send(new UnlinkProgramFromTask(StandInProject.IdOf(task), old!, order));
