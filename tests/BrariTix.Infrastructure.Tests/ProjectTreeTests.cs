@@ -1,6 +1,6 @@
 /*
  * The project tree's jobs, run through the presenter as the composition root joins it with the
- * back-end stand-ins, and the rules of the name validator and the instance-name generator.
+ * back-end stand-ins (its dialogs answered as the tree view's window shows them), and the rules of the name validator and the instance-name generator.
  */
 using Application.Messages.ProjectTree;
 using Avalonia.Headless.XUnit;
