@@ -5,8 +5,8 @@
  * back. Each tells the main window how it ended (title, then ProjectCreationEnded or ProjectCreationFailed; a file
  * refused while a project is open ends in ProjectCreationCancelled and leaves that project open), empties the
  * project tree and announces the project's device (with its modification's name from targets.txt), its task manager,
- * POU folder, communications folder, and the model's tasks, POUs, communications and program links to it, reports a
- * failure to the output pane over the bus, and completes the coordinator's header.
+ * POU folder, communications folder, and the model's tasks, POUs, communications, program links and configurator
+ * devices to it, reports a failure to the output pane over the bus, and completes the coordinator's header.
  */
 using AgentModel.Contract;
 using AgentModel.Messages;
@@ -136,6 +136,10 @@ internal sealed class Scenario(Action work, StandInProject project, IMessageBus 
             {
                 await bus.Send(new ProgramLinkedToTaskEvent(StandInProject.IdOf("task", task), program, order++));
             }
+        }
+        foreach (var name in project.Values("configurator"))
+        {
+            await bus.Send(new ConfiguratorDeviceAddedEvent(StandInProject.IdOf("configurator", name), name, StandInConfigurator.DisplayName, StandInConfigurator.DeviceUrn));
         }
     }
 
