@@ -1,7 +1,9 @@
 /*
  * The language-server client: the runner that starts the server process, the proxy that talks to
  * it, and the gateway the editors and the message adapter use. The proxy is sent Initialize when
- * it is created and Stop when the kernel is disposed.
+ * it is created (in the program, once the work in hand on the UI thread has joined the message
+ * adapter to the bus, so that a server that fails at once is reported) and Stop when the kernel is
+ * disposed.
  */
 using System.Collections.Immutable;
 using System.Diagnostics;
@@ -30,16 +32,29 @@ internal static partial class CompositionRoot
         kernel.Bind<IJoinCommandLineArguments>().To<JoinCommandLineArguments>().InSingletonScope();
         kernel.Bind<IRunLanguageServerProcess>().To<RunLanguageServerProcess>().InSingletonScope();
         kernel.Bind<IAgent<ILanguageServerMessage>, Proxy>().To<Proxy>().InSingletonScope()
-            .OnActivation((context, proxy) => proxy.Send(new Initialize(
+            .OnActivation((context, proxy) => AfterWorkInHand(() => proxy.Send(new Initialize(
                 PathExtensions.DefaultProjectPath,
                 EditorTokenTypes,
                 legend => context.Kernel.Get<IAgent<LogMessage>>().Send(new LogMessage(
-                    "The language server colours {TokenTypes}", string.Join(", ", legend.SemanticTokenTypes))))))
+                    "The language server colours {TokenTypes}", string.Join(", ", legend.SemanticTokenTypes)))))))
             .OnDeactivation(proxy =>
             {
                 proxy.Send(new Stop());
                 proxy.Stop().CompletionTask.Wait();
             });
         kernel.Bind<ILanguageServerGateway>().To<Gateway>().InSingletonScope();
+    }
+
+    /// <summary>Posts the action to the current synchronization context, or runs it at once where there is none.</summary>
+    private static void AfterWorkInHand(Action action)
+    {
+        if (SynchronizationContext.Current is { } context)
+        {
+            context.Post(_ => action(), null);
+        }
+        else
+        {
+            action();
+        }
     }
 }

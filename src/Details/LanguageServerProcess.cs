@@ -1,7 +1,8 @@
 /*
  * A running language server. Messages go to its standard input and come from its standard output
  * as JSON-RPC bodies behind a "Content-Length" header; each response and notification it sends is
- * handed to the proxy. An exit that Stop did not ask for goes to the error handler.
+ * handed to the proxy. An exit that Stop did not ask for, or output that cannot be read, goes to the
+ * proxy as ServerFailed.
  */
 using System.Diagnostics;
 using System.Text;
@@ -16,19 +17,16 @@ internal sealed class LanguageServerProcess : ILanguageServerProcess
 {
     private readonly Process _process;
     private readonly IAgent<ILanguageServerMessage> _proxy;
-    private readonly IAgent<Exception> _errorHandler;
     private readonly IAgent<LogMessage>? _trafficLog;
     private readonly object _writeGate = new();
     private volatile bool _isStopping;
 
     public LanguageServerProcess(Process process,
                                  IAgent<ILanguageServerMessage> proxy,
-                                 IAgent<Exception> errorHandler,
                                  IAgent<LogMessage>? trafficLog)
     {
         _process = process;
         _proxy = proxy;
-        _errorHandler = errorHandler;
         _trafficLog = trafficLog;
         _process.ErrorDataReceived += (_, args) => Log("Language server: {Line}", args.Data);
         _process.BeginErrorReadLine();
@@ -84,14 +82,15 @@ internal sealed class LanguageServerProcess : ILanguageServerProcess
         }
         catch (Exception exception) when (!_isStopping)
         {
-            await _errorHandler.Send(exception);
+            await _proxy.Send(new ServerFailed(exception));
+            return;
         }
 
         if (!_isStopping)
         {
             await _process.WaitForExitAsync();
-            await _errorHandler.Send(new InvalidOperationException(
-                $"The language server exited with code {_process.ExitCode}."));
+            await _proxy.Send(new ServerFailed(new InvalidOperationException(
+                $"The language server exited with code {_process.ExitCode}.")));
         }
     }
 

@@ -18,21 +18,18 @@ internal sealed class RunLanguageServerProcess : IRunLanguageServerProcess
     private readonly CommandLineArguments _arguments;
     private readonly IJoinCommandLineArguments _joinArguments;
     private readonly IFileSystemManager _fileSystemManager;
-    private readonly IAgent<Exception> _errorHandler;
     private readonly IAgent<LogMessage> _logAgent;
 
     public RunLanguageServerProcess(ProgramSettings settings,
                                     CommandLineArguments arguments,
                                     IJoinCommandLineArguments joinArguments,
                                     IFileSystemManager fileSystemManager,
-                                    IAgent<Exception> errorHandler,
                                     IAgent<LogMessage> logAgent)
     {
         _settings = settings;
         _arguments = arguments;
         _joinArguments = joinArguments;
         _fileSystemManager = fileSystemManager;
-        _errorHandler = errorHandler;
         _logAgent = logAgent;
     }
 
@@ -57,6 +54,6 @@ internal sealed class RunLanguageServerProcess : IRunLanguageServerProcess
             StandardErrorEncoding = Encoding.UTF8
         }) ?? throw new InvalidOperationException("The language server did not start.");
 
-        return new LanguageServerProcess(process, self, _errorHandler, _arguments.IsWithLspLog ? _logAgent : null);
+        return new LanguageServerProcess(process, self, _arguments.IsWithLspLog ? _logAgent : null);
     }
 }

@@ -11,6 +11,8 @@ using BrariTix.Infrastructure.Settings;
 using EditorModule.MessageSystem;
 using LanguageServerGateway.Contract;
 using LanguageServerProxy.Messages;
+using BrariTix.Messages.Events;
+using MessageBus;
 using Ninject;
 using Xunit;
 using Wire = BrariTix.Infrastructure.Adapters.LanguageServer.Messages;
@@ -57,7 +59,10 @@ public sealed class LanguageServerTests : IDisposable
 
         await logged._kernel.Get<ILanguageServerGateway>().GetCompletion(Channel, "counter.", 8);
 
-        Assert.Contains(logged._log, line => line.Contains("\"triggerKind\":2,\"triggerCharacter\":\".\""));
+        lock (logged._log)
+        {
+            Assert.Contains(logged._log, line => line.Contains("\"triggerKind\":2,\"triggerCharacter\":\".\""));
+        }
     }
 
     [Fact]
@@ -109,15 +114,29 @@ public sealed class LanguageServerTests : IDisposable
     [Theory]
     [InlineData("missing-language-server")]
     [InlineData("/bin/true")]
-    public async Task A_server_that_cannot_start_or_exits_reaches_the_error_handler_and_fails_the_caller(string server)
+    [InlineData("kill")]
+    public async Task A_server_that_cannot_start_exits_or_is_killed_is_reported_on_the_bus_and_fails_the_caller(string server)
     {
-        _kernel.Rebind<ProgramSettings>().ToConstant(new ProgramSettings(new Dictionary<string, string>
+        var failures = new List<LanguageServerFailedEvent>();
+        _kernel.Get<InProcessMessageBus>().Connect(new Failures(failures));
+        if (server != "kill")
         {
-            ["LanguageServerPath"] = server
-        }));
+            _kernel.Rebind<ProgramSettings>().ToConstant(new ProgramSettings(new Dictionary<string, string>
+            {
+                ["LanguageServerPath"] = server
+            }));
+        }
+        var gateway = _kernel.Get<ILanguageServerGateway>();
+        if (server == "kill")
+        {
+            await gateway.GetCompletion(Channel, "x", 1);
+            Assert.Single(ChildProcesses()).Kill();
+            Assert.True(SpinWait.SpinUntil(() => failures.Count > 0, 10000));
+        }
 
-        await Assert.ThrowsAsync<TimeoutException>(() => _kernel.Get<ILanguageServerGateway>().GetCompletion(Channel, "x", 1));
-        Assert.NotEmpty(_errors);
+        var failure = await Assert.ThrowsAnyAsync<Exception>(() => gateway.GetCompletion(Channel, "y", 1));
+        Assert.Equal(failure.Message, Assert.Single(failures).ErrorMessage);
+        Assert.Empty(_errors);
     }
 
     [Theory]
@@ -159,6 +178,16 @@ public sealed class LanguageServerTests : IDisposable
 
             return Task.CompletedTask;
         });
+
+    private sealed class Failures : MessageEndPoint
+    {
+        public Failures(List<LanguageServerFailedEvent> into) =>
+            RegisterEventHandler<LanguageServerFailedEvent>(failure =>
+            {
+                into.Add(failure);
+                return Task.CompletedTask;
+            });
+    }
 
     /// <summary>The stand-in servers this test process started (Linux: read from /proc).</summary>
     private static IEnumerable<System.Diagnostics.Process> ChildProcesses() =>

@@ -19,9 +19,6 @@ internal sealed class LanguageServerGateway : ILanguageServerGateway
     private readonly Func<ChannelLocation, string> _createUri;
     private readonly Dictionary<ChannelLocation, string> _registeredEditors = [];
 
-    /// <summary>How long a caller waits for the server's completion list before its task fails.</summary>
-    private static readonly TimeSpan CompletionTimeout = TimeSpan.FromSeconds(5);
-
     public LanguageServerGateway(IAgent<ILanguageServerMessage> languageServer)
     {
         _languageServer = languageServer;
@@ -56,14 +53,15 @@ internal sealed class LanguageServerGateway : ILanguageServerGateway
                                         {
                                             tuple.Item2.SetResult(items);
                                         }));
-                                    })));
+                                    },
+                                    exception => tuple.Item2.TrySetException(exception))));
                         })
                     .MatchError(exception => TaskEx.Return(Prelude.Some(Unit.Default).Tap(_ =>
                         {
                             tuple.Item2.SetException(exception);
                         })))
             )
-            .Match(tuple => tuple.Item2.Task.WaitAsync(CompletionTimeout).Select(items => items.Select(Translator.From).ToImmutableArray()),
+            .Match(tuple => tuple.Item2.Task.Select(items => items.Select(Translator.From).ToImmutableArray()),
                 () => throw new InvalidOperationException());
     }
 

@@ -11,6 +11,8 @@ using LanguageServerProxy.Messages;
 using LanguageServerProxy.Messages.Completion;
 using BrariTix.Infrastructure.Adapters.LanguageServer.Messages;
 using BrariTix.Infrastructure.Details;
+using BrariTix.Messages.Events;
+using MessageBus;
 using CompletionItem = LanguageServerProxy.Messages.Completion.CompletionItem;
 
 namespace BrariTix.Infrastructure.Adapters.LanguageServer;
@@ -23,20 +25,25 @@ internal class LanguageServerProxy : BaseAgent<ILanguageServerMessage>, ISyncAge
     private readonly ISyncAgent<ILanguageServerMessage> _syncAgent;
     private readonly Dictionary<string, int> _documentVersions = new();
     private readonly Dictionary<int, Func<ResponseMessage, Task>> _requestActions = new();
+    private readonly Dictionary<int, Action<Exception>> _requestFailures = new();
+    private readonly IMessageBus _messageBus;
     private MessageStash<ILanguageServerMessage> _messageStash;
     private Option<ILanguageServerProcess> _languageServerProcess = Prelude.None;
     private int _requestId;
     private Func<string, string> _createUri;
     private bool _isInitialized;
     private ImmutableArray<string> _completionTriggerCharacters = ImmutableArray<string>.Empty;
+    private Exception _failure;
 
     public LanguageServerProxy(IAgent<Exception> errorHandler,
         IAgent<LogMessage> loAgent,
-        IRunLanguageServerProcess runLanguageServerProcess)
+        IRunLanguageServerProcess runLanguageServerProcess,
+        IMessageBus messageBus)
         : base(errorHandler, loAgent)
     {
         _errorHandler = errorHandler;
         _runLanguageServerProcess = runLanguageServerProcess;
+        _messageBus = messageBus;
         _syncAgent = Agent.StartSync<ILanguageServerMessage>(
             Name,
             message => Self.Send(message),
@@ -48,6 +55,7 @@ internal class LanguageServerProxy : BaseAgent<ILanguageServerMessage>, ISyncAge
 
         RegisterHandler<ResponseMessage>(Handle);
         RegisterHandler<NotificationMessage>(Handle);
+        RegisterHandler<ServerFailed>(Handle);
         RegisterHandler<ILanguageServerMessage>(Handle);
     }
 
@@ -77,7 +85,11 @@ internal class LanguageServerProxy : BaseAgent<ILanguageServerMessage>, ISyncAge
             .OrElse(() => throw new InvalidOperationException())
             .Tap(action => Prelude.TryCatch(() => action.Invoke(response))
                 .OnFailure(exception => _errorHandler.Send(exception))
-                .Finally(() => _requestActions.Remove(response.Id)))
+                .Finally(() =>
+                {
+                    _requestActions.Remove(response.Id);
+                    _requestFailures.Remove(response.Id);
+                }))
             .Ignore();
     }
 
@@ -85,11 +97,46 @@ internal class LanguageServerProxy : BaseAgent<ILanguageServerMessage>, ISyncAge
     {
         return message switch
         {
-            Initialize initialize => Handle(initialize),
+            Initialize initialize => Start(initialize),
             StopV2 stopV2 => Handle(stopV2),
             Stop stop => Handle(stop),
+            RequestCompletionListV2 request when _failure != null => Prelude.Some(request).Tap(r => r.OnFailed?.Invoke(_failure)).AsTask(),
+            _ when _failure != null => Task.CompletedTask,
             _ => Prelude.Some(message).Tap(mes => _messageStash.Stash(mes)).AsTask()
         };
+    }
+
+    /// <summary>A server that cannot be started fails as one that exits does.</summary>
+    private async Task Start(Initialize initialize)
+    {
+        try
+        {
+            await Handle(initialize);
+        }
+        catch (Exception exception)
+        {
+            await Self.Send(new ServerFailed(exception));
+        }
+    }
+
+    /// <summary>
+    /// Drops the process, its documents and requests as Stop does, fails the callers that wait
+    /// for an answer (and those that ask later) and tells the bus; a second failure is not told again.
+    /// </summary>
+    private async Task Handle(ServerFailed failed)
+    {
+        if (_failure != null)
+        {
+            return;
+        }
+
+        _failure = failed.Exception;
+        var waiting = _requestFailures.Values.ToList();
+        var stashed = _messageStash;
+        await Handle(new Stop());
+        waiting.ForEach(fail => fail(_failure));
+        await stashed.UnstashAllTo(Self);
+        await _messageBus.Send(new LanguageServerFailedEvent(_failure.Message, "Language server"));
     }
 
     private Task Handle(Initialize c)
@@ -214,6 +261,7 @@ internal class LanguageServerProxy : BaseAgent<ILanguageServerMessage>, ISyncAge
             .Tap(_ => _createUri = Memoization.Memoize<string, string>(CreateUriPath))
             .Tap(_ => _languageServerProcess = Prelude.None)
             .Tap(_ => _requestActions.Clear())
+            .Tap(_ => _requestFailures.Clear())
             .Tap(_ => _requestId = 0)
             .Tap(_ => _documentVersions.Clear())
             .Tap(process => process.Stop())
@@ -282,7 +330,8 @@ internal class LanguageServerProxy : BaseAgent<ILanguageServerMessage>, ISyncAge
                                 new TextDocumentIdentifier(c.Uri),
                                 new Messages.Position { Line = c.LineNumber, Character = c.Offset },
                                 context)),
-                        HandleCompletionResponse(c.OnCompletionReceived)));
+                        HandleCompletionResponse(c.OnCompletionReceived),
+                        c.OnFailed));
             },
             () => throw new InvalidOperationException())
             .Ignore();
@@ -369,9 +418,15 @@ internal class LanguageServerProxy : BaseAgent<ILanguageServerMessage>, ISyncAge
     private Task SendRequest(
         ILanguageServerProcess process,
         RequestMessage message,
-        Func<ResponseMessage, Task> handleResponseAction)
+        Func<ResponseMessage, Task> handleResponseAction,
+        Action<Exception> onFailed = null)
     {
         _requestActions.Add(message.Id, handleResponseAction);
+        if (onFailed != null)
+        {
+            _requestFailures.Add(message.Id, onFailed);
+        }
+
         return process.SendMessage(message);
     }
 

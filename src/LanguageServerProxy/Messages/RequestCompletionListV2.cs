@@ -1,4 +1,4 @@
-/* Asks for the completion list at a place in a document; the items come back through OnCompletionReceived. */
+/* Asks for the completion list at a place in a document; the items come back through OnCompletionReceived, a failure of the server through OnFailed. */
 using System.Collections.Immutable;
 using LanguageServerProxy.Messages.Completion;
 
@@ -9,4 +9,5 @@ public sealed record RequestCompletionListV2(
     uint LineNumber,
     char LastCharacterBeforeCaret,
     string Uri,
-    Func<ImmutableArray<CompletionItem>, Task> OnCompletionReceived) : ILanguageServerMessage;
+    Func<ImmutableArray<CompletionItem>, Task> OnCompletionReceived,
+    Action<Exception>? OnFailed = null) : ILanguageServerMessage;
