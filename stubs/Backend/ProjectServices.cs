@@ -3,7 +3,8 @@
  * the project file; build runs the compiler stand-in on the project with the cancellation agent's
  * token and reports to the output pane; writing builds first and then sends the image to the
  * device stand-in over loopback (its address comes from the Device setting), reporting what
- * happened. Each ends with the event the main window waits for.
+ * happened, with the progress window open while the image goes to the device and a message box
+ * when the project could not be written. Each ends with the event the main window waits for.
  */
 using System.Net.Sockets;
 using System.Text;
@@ -66,17 +67,26 @@ internal sealed class ProjectServices : IAgent<SaveProject>, IAgent<BuildProject
 
     private async Task Write(WriteProjectToDevice _)
     {
+        var token = _cancellation.Token;
+        var operation = Guid.NewGuid();
+        string? failure = "The project was not written to the device: its build failed.";
         try
         {
             if (await BuildCore() is { } image)
             {
-                await WriteCore(image);
+                await _bus.Send(new ShowOperationProgressWindowCommand(operation, $"Writing {_project.Name} to the device at {_device.Address}..."));
+                failure = await WriteCore(image);
             }
         }
         finally
         {
+            await _bus.Send(new CloseOperationProgressWindowCommand(operation));
             await _bus.Send(new ProjectBuildingCompletedEvent());
             await _bus.Send(new ProjectToDeviceWritingCompletedEvent());
+        }
+        if (failure is not null && !token.IsCancellationRequested)
+        {
+            await _bus.Send(new ShowMessageViewCommand(failure, MessageIcon.Error, "Write to device"));
         }
     }
 
@@ -100,7 +110,8 @@ internal sealed class ProjectServices : IAgent<SaveProject>, IAgent<BuildProject
         }
     }
 
-    private async Task WriteCore(string[] image)
+    /// <summary>Sends the image to the device; the failure to tell the user, or null when the device took it.</summary>
+    private async Task<string?> WriteCore(string[] image)
     {
         var address = _device.Address;
         try
@@ -108,13 +119,14 @@ internal sealed class ProjectServices : IAgent<SaveProject>, IAgent<BuildProject
             var bytes = Encoding.UTF8.GetBytes(string.Join('\n', image) + "\n");
             await _bus.Send(new AddMessageToFooter($"Writing {bytes.Length} bytes to the device at {address}..."));
             var answer = await StandInDevice.Request(address, "WRITE " + bytes.Length, bytes);
-            await _bus.Send(new AddMessageToFooter(answer.StartsWith("OK", StringComparison.Ordinal)
-                ? $"Written to the device at {address}; it runs {answer[2..].Trim()} program link(s)."
-                : $"The device at {address} refused the program: {answer}"));
+            var refusal = answer.StartsWith("OK", StringComparison.Ordinal) ? null : $"The device at {address} refused the program: {answer}";
+            await _bus.Send(new AddMessageToFooter(refusal ?? $"Written to the device at {address}; it runs {answer[2..].Trim()} program link(s)."));
+            return refusal;
         }
         catch (Exception exception) when (exception is SocketException or IOException or OperationCanceledException or FormatException)
         {
             await _bus.Send(new AddMessageToFooter($"Writing to the device at {address} failed.", exception));
+            return $"Writing to the device at {address} failed: {exception.Message}";
         }
     }
 }

@@ -66,7 +66,7 @@ public class DeviceJobsTests
     }
 
     [AvaloniaFact]
-    public async Task Write_sends_the_built_program_to_the_device_and_gives_the_buttons_back()
+    public async Task Write_sends_the_built_program_to_the_device_with_the_progress_window_and_gives_the_buttons_back()
     {
         using var ui = new Ui();
         var window = Show(ui);
@@ -76,6 +76,9 @@ public class DeviceJobsTests
 
         Assert.Matches(@"^Written to the device at 127\.0\.0\.1:\d+; it runs 1 program link\(s\)\.$", Lines(window).Last());
         Assert.True(presenter.CanStartBuilding(null));
+        var progress = Assert.Single(ui.Opened.OfType<OperationProgressWindow>());
+        Assert.False(progress.IsVisible);
+        Assert.Matches(@"^Writing Line to the device at 127\.0\.0\.1:\d+\.\.\.$", ((OperationProgressPresenter)progress.DataContext!).ViewModel.Message);
     }
 
     [AvaloniaFact]

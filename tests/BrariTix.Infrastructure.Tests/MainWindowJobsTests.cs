@@ -153,11 +153,11 @@ public class MainWindowJobsTests
         using var ui = new Ui();
         Show(ui);
 
-        await ui.Kernel.Get<IMessageBus>().Send(new ShowMessageViewCommand("The device is busy", MessageIcon.Warning, "Device"));
+        await ui.Kernel.Get<MainPresenter>().WriteToDevice();
 
         var box = await ui.Window<Window>();
-        Assert.Equal("Device", box.Title);
-        Assert.True(Shows(box, "The device is busy"));
+        Assert.Equal("Write to device", box.Title);
+        Assert.True(Shows(box, "The project was not written to the device: its build failed."));
     }
 
     [AvaloniaFact]
