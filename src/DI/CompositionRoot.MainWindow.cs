@@ -4,8 +4,7 @@
  * pickers, the component list service, and the back-end stand-ins under stubs/Backend. Agents that
  * constructors ask for with [InjectAgent] are bound with that agent kind as metadata. The device
  * stand-in and the device services are created with the main presenter and joined to the bus. The project
- * tree's agent and pane and the language-server gateway belong to other parts; until those are
- * bound, stand-ins take their place.
+ * tree's agent and pane and the language-server gateway are bound by the other parts.
  */
 using AgentModel.Contract;
 using AgentModel.Implementations;
@@ -17,7 +16,6 @@ using BrariTix.Infrastructure.Adapters;
 using BrariTix.Infrastructure.Adapters.Messages.Targets;
 using BrariTix.Infrastructure.Adapters.Presenters;
 using BrariTix.Infrastructure.Details;
-using BrariTix.Infrastructure.Properties;
 using BrariTix.Infrastructure.Settings;
 using BrariTix.Infrastructure.Stubs.Backend;
 using Dock.Model.Mvvm.Controls;
@@ -66,7 +64,7 @@ internal static partial class CompositionRoot
         kernel.Bind<CustomDocumentDock>().ToSelf().InSingletonScope();
         kernel.Bind<ShowOpenFileDialogPresenter>().ToSelf().InSingletonScope();
         kernel.Bind<DockFactory>().ToMethod(ctx => new DockFactory(
-            ctx.Kernel.TryGet<Tool>("ProjectTree") ?? new Tool { Id = "Devices", Title = Resources.DevicesTabTitle },
+            ctx.Kernel.Get<Tool>("ProjectTree"),
             ctx.Kernel.Get<CustomDocumentDock>(),
             ctx.Kernel.Get<OutputPresenter>(),
             ctx.Kernel.Get<PropertiesPresenter>())).InSingletonScope();
@@ -128,7 +126,4 @@ internal static partial class CompositionRoot
 
     private static void Agent<T>(IKernel kernel, InjectingAgentType agentType) where T : IAgent =>
         kernel.Bind<IAgent>().ToMethod(ctx => ctx.Kernel.Get<T>()).WithMetadata(AgentKey, agentType);
-
-    private static bool IsAgent(Ninject.Planning.Bindings.IBindingMetadata metadata, InjectingAgentType agentType) =>
-        metadata.Has(AgentKey) && metadata.Get<InjectingAgentType>(AgentKey) == agentType;
 }

@@ -21,8 +21,6 @@ namespace BrariTix.Infrastructure.DI;
 
 internal static partial class CompositionRoot
 {
-    private static readonly string TreeAgentKey = typeof(InjectAgentAttribute).FullName!;
-
     static partial void BindProjectTree(IKernel kernel)
     {
         kernel.Bind<ProjectTreeItemNameValidator>().ToSelf().InSingletonScope();
@@ -36,7 +34,7 @@ internal static partial class CompositionRoot
         });
         kernel.Bind<Tool>().ToMethod(ctx => ctx.Kernel.Get<ProjectTreePresenter>()).Named("ProjectTree");
         kernel.Bind<IAgent>().ToMethod(ctx => ctx.Kernel.Get<ProjectTreePresenter>())
-            .WithMetadata(TreeAgentKey, InjectingAgentType.ProjectTreePresenter);
+            .WithMetadata(AgentKey, InjectingAgentType.ProjectTreePresenter);
 
         kernel.Bind<IAddNewComponentOrchestratorFactory>().To<StandInAddNewComponentOrchestratorFactory>().InSingletonScope();
         kernel.Bind<IRenameComponentOrchestratorFactory>().To<StandInRenameComponentOrchestratorFactory>().InSingletonScope();
@@ -52,5 +50,5 @@ internal static partial class CompositionRoot
         kernel.GetAll<IAgent>(metadata => IsTreeAgent(metadata, type)).First();
 
     private static bool IsTreeAgent(Ninject.Planning.Bindings.IBindingMetadata metadata, InjectingAgentType type) =>
-        metadata.Has(TreeAgentKey) && metadata.Get<InjectingAgentType>(TreeAgentKey) == type;
+        metadata.Has(AgentKey) && metadata.Get<InjectingAgentType>(AgentKey) == type;
 }

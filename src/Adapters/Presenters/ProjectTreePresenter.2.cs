@@ -43,7 +43,6 @@ using Application;
 using System.Diagnostics.CodeAnalysis;
 using Application.LinkProgramToTaskSaga;
 using AgentModel.Implementations.Saga;
-using IOrchestrator = Application.IOrchestrator;
 
 namespace BrariTix.Infrastructure.Adapters.Presenters
 {
