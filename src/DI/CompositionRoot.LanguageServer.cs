@@ -32,11 +32,16 @@ internal static partial class CompositionRoot
         kernel.Bind<IJoinCommandLineArguments>().To<JoinCommandLineArguments>().InSingletonScope();
         kernel.Bind<IRunLanguageServerProcess>().To<RunLanguageServerProcess>().InSingletonScope();
         kernel.Bind<IAgent<ILanguageServerMessage>, Proxy>().To<Proxy>().InSingletonScope()
-            .OnActivation((context, proxy) => AfterWorkInHand(() => proxy.Send(new Initialize(
-                PathExtensions.DefaultProjectPath,
-                EditorTokenTypes,
-                legend => context.Kernel.Get<IAgent<LogMessage>>().Send(new LogMessage(
-                    "The language server colours {TokenTypes}", string.Join(", ", legend.SemanticTokenTypes)))))))
+            .OnActivation((context, proxy) =>
+            {
+                // Resolved here, not when the server answers: the answer may come while the kernel is being disposed.
+                var log = context.Kernel.Get<IAgent<LogMessage>>();
+                AfterWorkInHand(() => proxy.Send(new Initialize(
+                    PathExtensions.DefaultProjectPath,
+                    EditorTokenTypes,
+                    legend => log.Send(new LogMessage(
+                        "The language server colours {TokenTypes}", string.Join(", ", legend.SemanticTokenTypes))))));
+            })
             .OnDeactivation(proxy =>
             {
                 proxy.Send(new Stop());

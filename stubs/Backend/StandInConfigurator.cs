@@ -3,7 +3,7 @@
  * online, one found by its service button, an offline one) each add a device the user names,
  * checked as the tree checks a configurator device's name. The device goes into the project
  * model's "configurator" list, so Save writes it and Open announces it again, and onto the bus as
- * ConfiguratorDeviceAddedEvent, which puts it into the tree. A device's own tab shows its name.
+ * ConfiguratorDeviceAddedEvent, which puts it into the tree. A device's own tab (StandInEditors) edits its tags.
  */
 using Avalonia.Controls;
 using Avalonia.Controls.Templates;
@@ -33,9 +33,7 @@ internal sealed class StandInConfigurator(StandInProject project, IMessageBus bu
     public override Nid NamespaceIdentifier => ConfiguratorExtension.ConfiguratorV2Nid;
 
     public override IEnumerable<IDocumentFactoryV2> GetDocumentFactory() =>
-        AddingTabs.Select(tab => new Factory(new(NamespaceIdentifier, tab.Nss), (_, urn) => new AddingTab(tab.Title, this) { DocumentUrn = urn }))
-            .Append(new Factory(DeviceUrn, (id, urn) => new EditorTab(id, project.Component(id)?.Name ?? DisplayName,
-                DisplayName + ": " + project.Component(id)?.Name, true) { DocumentUrn = urn }));
+        AddingTabs.Select(tab => new Factory(new(NamespaceIdentifier, tab.Nss), (_, urn) => new AddingTab(tab.Title, this) { DocumentUrn = urn }));
 
     /// <summary>Adds the named device; the reason it was refused, or null.</summary>
     public string? Add(string name)

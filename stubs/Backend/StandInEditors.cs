@@ -1,8 +1,8 @@
 /*
  * Stand-in for the editor plug-ins and the library manager extension: every component kind of the
- * project model but the configurator's devices, the library manager, the device and the task
- * manager get a tab factory. A tab is titled with the component's name and holds a plain editor of
- * its text, which the project model keeps under "text:<name>" (the library manager edits the
+ * project model, the library manager, the device and the task manager get a tab factory. A tab is
+ * titled with the component's name and holds a plain editor of its text, which the project model
+ * keeps under "text:<name>" (a configurator device's tags under "tags:<name>"; the library manager edits the
  * model's "library" list, one library per line; the device's tab shows its target and
  * modification, the task manager's its tasks, read-only). Editing marks the
  * tab modified (title "*"); saving puts the text into the model, which marks the project modified.
@@ -34,7 +34,7 @@ internal sealed class StandInEditors : ExtensionPluginCompositionRoot
     public override Nid NamespaceIdentifier { get; } = new("plugin");
 
     public override IEnumerable<IDocumentFactoryV2> GetDocumentFactory() =>
-        StandInProject.ComponentKeys.Where(key => key != "configurator").Select(key => new Factory(Scenario.UrnOf(key), this)).Append(new Factory(LibraryManagerUrn, this))
+        StandInProject.ComponentKeys.Select(key => new Factory(key == "configurator" ? StandInConfigurator.DeviceUrn : Scenario.UrnOf(key), this)).Append(new Factory(LibraryManagerUrn, this))
             .Append(new Factory(DeviceUrn, this)).Append(new Factory(TaskManagerUrn, this));
 
     /// <summary>Puts the text of the component's open tab into the model; false when no tab of it is open.</summary>
@@ -52,7 +52,7 @@ internal sealed class StandInEditors : ExtensionPluginCompositionRoot
         if (_tabs.Remove(componentUId, out var tab)) tab.Text = string.Join('\n', _project.Values(KeyOf(componentUId)));
     }
 
-    private string KeyOf(Guid componentUId) => _project.Component(componentUId) is var (_, name) ? "text:" + name : "library";
+    private string KeyOf(Guid componentUId) => _project.Component(componentUId) is var (key, name) ? StandInProject.TextKey(key, name) : "library";
 
     private IDockable Open(Guid componentUId, Urn urn)
     {

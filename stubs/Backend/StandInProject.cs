@@ -5,7 +5,7 @@
  * hold a list of strings — target, targetFile, modification, author, and the model: program,
  * function, functionBlock, task, link ("Task>Program", in execution order), tcpMaster, tcpServer,
  * uart, slave ("Master>Slave"), configurator (the configurator devices' names), library, the text
- * of each component ("text:Name", one line each),
+ * of each component ("text:Name", one line each; a configurator device's tags "tags:Name"),
  * and what the device gets with the program: breakpoint ("Program:line[:off]"), force and prepare
  * ("Variable:value"). A change marks the title modified; Save clears the mark.
  */
@@ -102,7 +102,7 @@ internal sealed class StandInProject(Func<IAgent> mainWindow)
         {
             for (var i = 0; i < list.Count; i++) list[i] = string.Join('>', list[i].Split('>').Select(part => part == name ? newName : part));
         }
-        if (key != "configurator" && _values.Remove("text:" + name, out var text)) _values["text:" + newName] = text;
+        if (_values.Remove(TextKey(key, name), out var text)) _values[TextKey(key, newName)] = text;
         _ids[id] = (key, newName);
         Modified();
     }
@@ -112,7 +112,7 @@ internal sealed class StandInProject(Func<IAgent> mainWindow)
     {
         if (Component(id) is not var (key, name)) return;
         List(key).RemoveAll(entry => NameIn(key, entry) == name);
-        if (key != "configurator") _values.Remove("text:" + name);
+        _values.Remove(TextKey(key, name));
         _ids.Remove(id);
         if (key is "task" or "tcpMaster") List(key == "task" ? "link" : "slave").RemoveAll(entry => entry.StartsWith(name + ">", StringComparison.Ordinal));
         Modified();
@@ -124,6 +124,9 @@ internal sealed class StandInProject(Func<IAgent> mainWindow)
         _values[key] = values.ToList();
         Modified();
     }
+
+    /// <summary>The key of the component's text: a configurator device's tags go by their own key.</summary>
+    public static string TextKey(string key, string name) => (key == "configurator" ? "tags:" : "text:") + name;
 
     /// <summary>The component's name in an entry of the key: a slave's entry names its master first.</summary>
     public static string NameIn(string key, string entry) => key == "slave" ? entry[(entry.IndexOf('>') + 1)..] : entry;

@@ -247,7 +247,7 @@ public class DeviceJobsTests
         return presenter;
     }
 
-    private static string[] Lines(Window window)
+    internal static string[] Lines(Window window)
     {
         window.UpdateLayout();
         return window.GetVisualDescendants().OfType<SelectableTextBlock>().First(t => t.Name == "Text")

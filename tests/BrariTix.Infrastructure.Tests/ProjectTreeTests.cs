@@ -11,6 +11,7 @@ using BrariTix.Infrastructure.Adapters.Presenters;
 using BrariTix.Infrastructure.Adapters.Validators;
 using BrariTix.Infrastructure.Adapters.ViewModels;
 using BrariTix.Infrastructure.Adapters.ViewModels.ProjectTree;
+using BrariTix.Infrastructure.Adapters.ViewModels.ProjectTree.ModbusMaster;
 using FunctionalProgramming;
 using System.Collections.Immutable;
 using Ninject;
@@ -222,14 +223,15 @@ public sealed class ProjectTreeTests
     }
 
     [AvaloniaFact]
-    public async Task A_device_added_in_the_configurators_tab_joins_the_tree_and_the_project_and_is_offered_for_import()
+    public async Task A_device_added_in_the_configurators_tab_joins_the_tree_and_the_project_and_a_slave_imports_a_devices_tags()
     {
         using var ui = new Ui();
         var window = ui.Kernel.Get<Details.Views.MainWindow>();
         window.Show();
         var presenter = ui.Kernel.Get<MainPresenter>();
         var tree = ui.Kernel.Get<ProjectTreePresenter>();
-        var file = await ProjectJobsTests.Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "program=Main"));
+        var file = await ProjectJobsTests.Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "tcpMaster=Modbus1", "slave=Modbus1>Pump",
+            "configurator=Panel 0", "tags:Panel 0=Speed"));
         var menu = Ui.Find<MenuItem>(window, m => Equals(m.Header, "Add device from _configurator"));
         await Ui.Until(() => menu.IsEffectivelyEnabled);
 
@@ -242,17 +244,18 @@ public sealed class ProjectTreeTests
         var add = window.GetVisualDescendants().OfType<Button>().Single(b => Equals(b.Content, "Add"));
         ((StackPanel)add.Parent!).Children.OfType<TextBox>().Single().Text = "Panel 1";
         add.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
-        await Ui.Until(() => All<ConfiguratorDeviceViewModel>(tree.ViewModel.Items).Any());
-        var device = All<ConfiguratorDeviceViewModel>(tree.ViewModel.Items).Single();
-        Option<Guid> chosen = default;
-        _ = tree.Send(new ShowConfiguratorDeviceSelectionView(id => { chosen = id; return Task.CompletedTask; }));
+        await Ui.Until(() => All<ConfiguratorDeviceViewModel>(tree.ViewModel.Items).Count() == 2);
+        var import = All<SlaveDeviceViewModel>(tree.ViewModel.Items).Single().MenuItems.Last();
+        import.Command!.Execute(import.CommandParameter);
         var selection = await ui.Window<Details.Views.ConfiguratorDeviceSelectionWindow>();
+        var devices = Ui.Find<ListBox>(selection, _ => true);
+        devices.SelectedItem = devices.Items.OfType<ConfiguratorDeviceViewModel>().Single(d => d.Name == "Panel 0");
         Ui.Find<Button>(selection, b => Equals(b.Content, "Import")).Command!.Execute(null);
-        await Ui.Until(() => chosen.Any());
+        await Ui.Until(() => DeviceJobsTests.Lines(window).Contains("Imported 1 tag(s) of Panel 0 into Pump."));
         await presenter.OnSaveProject();
 
-        Assert.Equal(("Panel 1", Prelude.Some(device.ProjectComponentUId)), (device.Name, chosen));
-        await Ui.Until(() => File.ReadAllText(file).Contains("\"configurator\": [\n    \"Panel 1\""));
+        await Ui.Until(() => File.ReadAllText(file).Contains("\"configurator\": [\n    \"Panel 0\",\n    \"Panel 1\""));
+        Assert.Contains("\"text:Pump\": [\n    \"Speed\"", File.ReadAllText(file));
     }
 
     [Fact]

@@ -294,18 +294,18 @@ internal sealed class StandInChangeFileNameByComponentNameServiceFactory(Func<IA
 }
 
 /// <summary>
-/// Imports tags: the user picks the configurator device to import from, and its tags (the lines of its
-/// text in the model) that the slave device's text lacks are added to it.
+/// Imports tags: the user picks the configurator device to import from, and its tags (the lines its
+/// tab keeps in the model) that the slave device's text lacks are added to it.
 /// </summary>
 internal sealed class StandInImportTagsOrchestratorFactory(StandInProject project, MessageBus.IMessageBus bus) : IImportTagsOrchestratorFactory
 {
     public IOrchestrator Create(ImportTagsContext context) => new StandInScenario(() =>
         context.Presenter.Send(new ShowConfiguratorDeviceSelectionView(async chosen =>
         {
-            if (chosen.Select(project.Component).FirstOrDefault() is var (_, device) && project.Component(context.ComponentUId) is var (_, slave))
+            if (chosen.Select(project.Component).FirstOrDefault() is ("configurator", var device) && project.Component(context.ComponentUId) is var (_, slave))
             {
                 var tags = project.Values("text:" + slave);
-                var imported = project.Values("text:" + device).Where(tag => !tags.Contains(tag)).ToList();
+                var imported = project.Values(StandInProject.TextKey("configurator", device)).Where(tag => !tags.Contains(tag)).ToList();
                 project.SetValues("text:" + slave, tags.Concat(imported));
                 await bus.Send(new AddMessageToFooter($"Imported {imported.Count} tag(s) of {device} into {slave}."));
             }
