@@ -86,13 +86,14 @@ class MessageAdapter : MessageEndPoint
         RegisterCommandHandler<ShowNotificationCommand>(Handle);
         RegisterCommandHandler<ShowOperationProgressWindowCommand>(Handle);
         RegisterCommandHandler<CloseOperationProgressWindowCommand>(Handle);
-        // The four device events move the shared connection status through NotConnected,
+        // The device events move the shared connection status through NotConnected,
         // Connecting, Online and Offline. Each of their handlers updates the main window and the
         // project tree together.
         RegisterEventHandler<DeviceConnectedEvent>(Handle);
         RegisterEventHandler<DeviceConnectionLostEvent>(Handle);
         RegisterEventHandler<StartPollingFailedEvent>(Handle);
         RegisterEventHandler<DevicePollingStartedEvent>(Handle);
+        RegisterEventHandler<DevicePollingPausedEvent>(Handle);
         RegisterEventHandler<CodeGenerationInitializedEvent>(Handle);
         RegisterEventHandler<ProjectBuildingCompletedEvent>(Handle);
         RegisterEventHandler<ProjectToDeviceWritingCompletedEvent>(Handle);
@@ -238,6 +239,12 @@ class MessageAdapter : MessageEndPoint
                 ev.IsApplicationRunning ? Task.CompletedTask : _mainPresenter.Send(new Messages.DisableOnlineMode()),
                 _mainPresenter.Send(new Messages.UpdateDeviceViewModel(ConnectionStatus.Online, ev.IpAddress, ev.IsApplicationRunning)),
                 _projectTreePresenter.Send(new Application.Messages.ProjectTree.UpdateDeviceConnectionStatus(ConnectionStatus.Online))
+            );
+
+        Task Handle(DevicePollingPausedEvent ev) =>
+            Task.WhenAll(
+                _mainPresenter.Send(new Messages.UpdateDeviceViewModel(ConnectionStatus.NotConnected, Application.Properties.Resources.DeviceIdentification_DeviceNotDefined, false)),
+                _projectTreePresenter.Send(new Application.Messages.ProjectTree.UpdateDeviceConnectionStatus(ConnectionStatus.NotConnected))
             );
 
         /// <summary>

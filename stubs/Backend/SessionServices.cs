@@ -4,11 +4,12 @@
  * save the project: yes saves it and no leaves it, and the program shuts down unless the answer
  * was none or a tab is still modified, which cancels the close), the code-generation state aggregator
  * (the main window may build once the back end reports code generation ready), the disconnect
- * service (stops the device polling, leaves online mode, then tells the main window the device is
- * disconnected), the updates agent (compares the program's version with the first version line of
- * the update feed, the local file the UpdateFeed setting names, updates.txt beside the program by
- * default), the debugger-location service (reports where the device stand-in's debugger stopped),
- * the breakpoint remover (clears the device's breakpoints) and the change rollback.
+ * service (stops the device polling, leaves online mode, then raises DevicePollingPausedEvent, which
+ * the message adapter turns into the disconnected state of the main window and of the tree's device),
+ * the updates agent (compares the program's version with the first version line of the update feed,
+ * the local file the UpdateFeed setting names, updates.txt beside the program by default), the
+ * debugger-location service (reports where the device stand-in's debugger stopped), the breakpoint
+ * remover (clears the device's breakpoints) and the change rollback.
  */
 using AgentModel;
 using AgentModel.Contract;
@@ -100,7 +101,7 @@ internal sealed class DisconnectDeviceService(IMessageBus bus, DeviceServices de
         {
             await replyTo.Send(new Application.Messages.MainPresenter.DisableOnlineMode());
         }
-        await replyTo.Send(new Adapters.Messages.UpdateDeviceViewModel(ConnectionStatus.Disconnected, string.Empty));
+        await bus.Send(new DeviceCommunication.Messages.Events.DevicePollingPausedEvent());
         await bus.Send(new AddMessageToFooter("Disconnected from the device."));
     }
 }

@@ -180,7 +180,7 @@ public class DeviceJobsTests
 
     /// <summary>Opens a project file with the given lines, as File > Open does, and waits until it may be built.</summary>
     [AvaloniaFact]
-    public async Task The_device_row_menu_connects_and_then_offers_to_disconnect()
+    public async Task The_device_row_menu_connects_and_then_offers_to_disconnect_until_the_device_is_disconnected()
     {
         using var ui = new Ui();
         var window = Show(ui);
@@ -194,6 +194,9 @@ public class DeviceJobsTests
         connection.Command!.Execute(connection.CommandParameter);
 
         await Ui.Until(() => presenter.ViewModel.ConnectionStatus == ConnectionStatus.Connected && Equals(connection.Header, "Disconnect"));
+
+        await presenter.OnDisconnect();
+        await Ui.Until(() => Equals(connection.Header, "Connect"));
     }
 
     private static async Task<MainPresenter> Opened(Ui ui, string[] lines)
