@@ -93,6 +93,11 @@ public class MainWindowJobsTests
 
         _ = ui.Kernel.Get<MainPresenter>().OnCreateNewProject();
         var view = await ui.Window<NewProjectWindow>();
+        var page = Ui.Find<NewProjectSettingsPage>(view, _ => true);
+        await Ui.Until(() => page.FileNameBox.IsFocused);
+        page.PathBox.Focus();
+        page.PathBox.Text = "Line";
+        await Ui.Until(() => settings.GetErrors("Path").Cast<string>().SequenceEqual([Resources.NewProject_Errors_SavePathContainsInvalidCharacters]));
         settings.FileName = "";
         settings.UpdateErrors();
         Assert.Equal([Resources.NewProject_Errors_ProjectNameCannotBeEmpty], settings.GetErrors("FileName").Cast<string>());
@@ -100,7 +105,7 @@ public class MainWindowJobsTests
         settings.UpdateErrors();
         Assert.Equal([Resources.NewProject_Errors_ContainsInvalidCharacters], settings.GetErrors("FileName").Cast<string>());
         settings.FileName = "Line1";
-        wizard.SettingsPresenter.OpenFolderDialogCommand.Execute(Ui.Find<NewProjectSettingsPage>(view, _ => true));
+        wizard.SettingsPresenter.OpenFolderDialogCommand.Execute(page);
         await Ui.Until(() => settings.Path == Path.Combine(folder, "Line1"));
         Assert.False(settings.HasErrors);
 

@@ -3,6 +3,7 @@
  * calling control's top-level storage provider and rebuilds the path as the chosen folder plus the
  * current file name. The other command rewrites the file-name part of the path after the name is
  * edited. Both commands end by re-running validation on the view model.
+ * A third command only re-runs the validation; the page runs it when a box is edited.
  */
 using System.Windows.Input;
 using Avalonia.Controls;
@@ -22,12 +23,15 @@ public class NewProjectSettingsPresenter : Tool
     public ICommand OpenFolderDialogCommand { get; }
     public ICommand? UpdateProjectPathCommand { get; }
 
+    public ICommand UpdateErrorsCommand { get; }
+
     public NewProjectSettingsPresenter(NewProjectSettingsViewModel viewModel, IShowOpenFolderDialog showOpenFolderDialog)
     {
         ViewModel = viewModel;
         _showOpenFolderDialog = showOpenFolderDialog;
         OpenFolderDialogCommand = new AsyncRelayCommand<UserControl>(HandleOpenFolderDialog);
         UpdateProjectPathCommand = new AsyncRelayCommand(HandleUpdateProjectPath);
+        UpdateErrorsCommand = new AsyncRelayCommand(HandleUpdateErrors);
     }
 
     private async Task HandleOpenFolderDialog(UserControl userControl)
@@ -47,6 +51,12 @@ public class NewProjectSettingsPresenter : Tool
             ViewModel.Path = Path.Combine(selectedFolder, ViewModel.FileName);
         }
         ViewModel.UpdateErrors();
+    }
+
+    private Task HandleUpdateErrors()
+    {
+        ViewModel.UpdateErrors();
+        return Task.CompletedTask;
     }
 
     private Task HandleUpdateProjectPath()

@@ -1,7 +1,7 @@
 /*
- * The wizard's settings page: project name, folder (typed or picked) and author. Editing the name
- * re-checks it and carries it into the folder's last part; editing the folder re-checks it. The
- * checks' messages show under the boxes.
+ * The wizard's settings page: project name, folder (typed or picked) and author. The name box has
+ * the focus when the wizard opens. Editing the name re-checks it and carries it into the folder's
+ * last part; editing the folder re-checks it. The checks' messages show under the boxes.
  */
 using Avalonia.Controls;
 using BrariTix.Infrastructure.Adapters.Presenters;
@@ -19,7 +19,7 @@ public partial class NewProjectSettingsPage : UserControl
     {
         if (DataContext is NewProjectSettingsPresenter presenter && FileNameBox.IsKeyboardFocusWithin)
         {
-            presenter.ViewModel.UpdateErrors();
+            presenter.UpdateErrorsCommand.Execute(null);
             presenter.UpdateProjectPathCommand?.Execute(null);
         }
     }
@@ -28,7 +28,7 @@ public partial class NewProjectSettingsPage : UserControl
     {
         if (DataContext is NewProjectSettingsPresenter presenter && PathBox.IsKeyboardFocusWithin)
         {
-            presenter.ViewModel.UpdateErrors();
+            presenter.UpdateErrorsCommand.Execute(null);
         }
     }
 }
