@@ -74,7 +74,8 @@ internal static class ProjectTreeDialogs
         var list = new ListBox { SelectionMode = SelectionMode.Multiple, ItemsSource = p.AddingViewModel.Programs };
         list.ItemTemplate = new Avalonia.Controls.Templates.FuncDataTemplate<ProgramRow>((row, _) => new TextBlock
         {
-            Text = row.LinkedTaskNames.Count == 0 ? row.Name : $"{row.Name}  ({string.Join(", ", row.LinkedTaskNames)})"
+            Text = new Adapters.Converters.LinkedTaskNamesToStringConverter().Convert(row.LinkedTaskNames, typeof(string), null,
+                System.Globalization.CultureInfo.CurrentCulture) is string { Length: > 0 } tasks ? $"{row.Name}  ({tasks})" : row.Name
         });
         var dialog = Dialog(p.AddingViewModel.Title, list, Button(R.MessageBoxButton_Ok, () => p.OnSave(list.SelectedItems!)), Button(R.MessageBoxButton_Cancel, p.OnCancel));
         dialog.Closing += (_, _) => p.OnCancel();
