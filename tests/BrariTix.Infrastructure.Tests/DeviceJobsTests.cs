@@ -110,7 +110,7 @@ public class DeviceJobsTests
         Show(ui);
         var presenter = await Online(ui, Model);
 
-        await presenter.OnEnableOnlineMode();
+        await presenter.OnSwitchOnlineMode();
 
         await Ui.Until(() => !presenter.IsOnlineModeEnabled);
         Assert.True(presenter.CanOnCreateNewProject(null));
@@ -228,8 +228,8 @@ public class DeviceJobsTests
         var presenter = await Opened(ui, lines);
         await Written(presenter);
         await Connected(ui, presenter);
-        await Ui.Until(() => presenter.CanOnEnableOnlineMode(null));
-        await presenter.OnEnableOnlineMode();
+        await Ui.Until(() => presenter.CanOnSwitchOnlineMode(null));
+        await presenter.OnSwitchOnlineMode();
         await Ui.Until(() => presenter.IsOnlineModeEnabled);
         Assert.False(presenter.CanOnCreateNewProject(null));
         return presenter;

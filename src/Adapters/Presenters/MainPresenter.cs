@@ -72,7 +72,7 @@ namespace BrariTix.Infrastructure.Adapters.Presenters;
 /// Implements the agent interfaces by forwarding every Send and Post to its own internal agents, so
 /// outside callers and internal callbacks feed one message queue.
 /// </summary>
-public partial class MainPresenter : ObservableObject, IAgent, ISyncAgent, IAgent<ProjectFileSelected>
+public class MainPresenter : ObservableObject, IAgent, ISyncAgent, IAgent<ProjectFileSelected>
 {
 	private readonly IAgent _closeMainViewService;
 	private readonly NewProjectPresenter _newProjectPresenter;
