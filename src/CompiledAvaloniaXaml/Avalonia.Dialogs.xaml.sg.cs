@@ -29,8 +29,8 @@ namespace CompiledAvaloniaXaml {
             /// </summary>
             public static object BuildTemplate(IServiceProvider serviceProvider) {
                 // A null provider, or one that supplies no INameScope, falls back to a new
-                // NameScope. All Register calls and ElementName lookups below then use that same
-                // instance.
+                // NameScope. All Register calls below then use that same instance; ElementName
+                // lookups go to the name scope the bound element finds itself in.
                 var nameScope = serviceProvider?.GetService(typeof(INameScope)) as INameScope ?? new NameScope();
 
                 // The validation-errors control is the outermost element, so error display wraps
@@ -95,7 +95,7 @@ namespace CompiledAvaloniaXaml {
                 floatingWatermark.Bind(TextBlock.FontSizeProperty, new TemplateBinding(TemplatedControl.FontSizeProperty));
                 floatingWatermark.SetValue(Visual.IsVisibleProperty, false, BindingPriority.Template);
                 floatingWatermark.Bind(TextBlock.TextProperty, new TemplateBinding(TextBox.WatermarkProperty));
-                floatingWatermark.SetValue(DockPanel.DockProperty, Dock.Top, BindingPriority.Template);
+                floatingWatermark.SetValue(DockPanel.DockProperty, Avalonia.Controls.Dock.Top, BindingPriority.Template);
 
                 // Read-only display of the text, trimmed with an ellipsis when it does not fit.
                 var textControl = new TextBlock { Name = "PART_TextControl" };
@@ -109,10 +109,9 @@ namespace CompiledAvaloniaXaml {
                 textControl.Bind(Layoutable.VerticalAlignmentProperty, new TemplateBinding(TextBox.VerticalContentAlignmentProperty));
                 // Shown exactly when PART_TextPresenter is hidden, because BoolConverters.Not
                 // inverts its visibility. That presenter is created further down, so the lookup
-                // goes through the weakly held name scope rather than a direct reference.
+                // goes by name rather than through a direct reference.
                 textControl.Bind(Visual.IsVisibleProperty, new Binding(nameof(Visual.IsVisible)) {
                     ElementName = "PART_TextPresenter",
-                    NameScope = new WeakReference<INameScope?>(nameScope),
                     Converter = BoolConverters.Not
                 });
 
@@ -160,7 +159,6 @@ namespace CompiledAvaloniaXaml {
                         new Binding(nameof(TextPresenter.Text)) {
                             // Refers by name to the text presenter added below in the same panel.
                             ElementName = "PART_TextPresenter",
-                            NameScope = new WeakReference<INameScope?>(nameScope),
                             Converter = StringConverters.IsNullOrEmpty
                         },
                         new Binding(nameof(TextBox.Text)) {

@@ -43,14 +43,15 @@ public sealed class ProjectJobsTests
     }
 
     [AvaloniaFact]
-    public async Task Opening_a_project_rebuilds_the_tree_from_its_model_and_once_only()
+    public async Task Opening_a_project_rebuilds_the_tree_from_its_model_and_once_only_and_draws_its_nodes()
     {
         using var ui = new Ui();
-        ui.Kernel.Get<MainWindow>().Show();
+        var window = ui.Kernel.Get<MainWindow>();
+        window.Show();
         var presenter = ui.Kernel.Get<MainPresenter>();
         var tree = ui.Kernel.Get<ProjectTreePresenter>();
         var project = Ui.ProjectJson("target=" + Guid.Empty, "program=Main", "function=Add", "task=Fast", "link=Fast>Main",
-            "tcpMaster=Modbus1", "slave=Modbus1>Pump", "uart=Uart1");
+            "tcpMaster=Modbus1", "slave=Modbus1>Pump", "uart=Uart1", "tcpServer=Link1");
 
         await Opened(ui, presenter, project);
         await Opened(ui, presenter, project);
@@ -61,8 +62,14 @@ public sealed class ProjectJobsTests
         Assert.Equal(["Add", "Main"], All<PouComponentViewModel>(tree.ViewModel.Items).Select(p => p.Name).Order());
         Assert.Equal("Main", Assert.Single(All<ProgramLinkViewModel>(tree.ViewModel.Items)).Name);
         var communications = All<CommunicationViewModel>(tree.ViewModel.Items).Single();
-        Assert.Equal(["Modbus1", "Uart1"], communications.Items.OfType<NewProjectTreeItemViewModel>().Select(c => c.Name).Order());
+        Assert.Equal(["Link1", "Modbus1", "Uart1"], communications.Items.OfType<NewProjectTreeItemViewModel>().Select(c => c.Name).Order());
         Assert.Equal("Pump", Assert.Single(All<Adapters.ViewModels.ProjectTree.ModbusMaster.SlaveDeviceViewModel>(communications.Items)).Name);
+        await Ui.Until(() => window.GetVisualDescendants().OfType<Alta.Themes.Controls.EditableBlock>().Any(b => b.DataContext is TcpServerViewModel));
+        var server = window.GetVisualDescendants().OfType<Alta.Themes.Controls.EditableBlock>().Single(b => b.DataContext is TcpServerViewModel);
+        Assert.Equal(("Link1", "Link1"), (server.DisplayText, server.OriginalControl!.GetVisualDescendants().OfType<TextBlock>().Single().Text));
+        Assert.NotNull(server.Image);
+        server.ContextMenu!.Open(server);
+        Assert.NotEmpty(server.ContextMenu.Items);
     }
 
     [AvaloniaFact]

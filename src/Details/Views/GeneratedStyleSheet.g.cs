@@ -13,11 +13,11 @@ namespace BrariTix.Infrastructure.Details.Views {
                 public static object Build_24(IServiceProvider serviceProvider) {
                     var block = new EditableBlock();
 
-                    block.Bind(EditableBlock.CommitChangesCommandProperty, new Binding("DataContext.CommitChanges") {
+                    block.Bind(EditableBlock.CommitChangesCommandProperty, new Binding("DataContext.CommitChangesCommand") {
                         RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { Tree = TreeType.Logical, AncestorType = typeof(UserControl) },
                         FallbackValue = "?"
                     });
-                    block.Bind(EditableBlock.CancelChangesCommandProperty, new Binding("DataContext.CancelChanges") {
+                    block.Bind(EditableBlock.CancelChangesCommandProperty, new Binding("DataContext.CancelChangesCommand") {
                         RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { Tree = TreeType.Logical, AncestorType = typeof(UserControl) },
                         FallbackValue = "?"
                     });
@@ -27,13 +27,14 @@ namespace BrariTix.Infrastructure.Details.Views {
 
                     block.SetValue(EditableBlock.ImageProperty, new SvgImageExtension("../../Assets/ProjectTree_TcpServer.svg").ProvideValue(serviceProvider));
 
-                    block.Bind(EditableBlock.DisplayTextProperty, new Binding("DisplayText"));
-                    block.Bind(EditableBlock.ErrorMessageProperty, new Binding("ErrorMessage"));
+                    block.Bind(EditableBlock.DisplayTextProperty, new Binding("Name"));
+                    block.Bind(EditableBlock.ErrorMessageProperty, new Binding("NodeMessage.Message"));
+                    block.ErrorSeverity = ToolTipSeverity.Error;
                     block.Bind(EditableBlock.IsEditingProperty, new Binding("IsEditing") { Mode = BindingMode.TwoWay });
 
                     var textBox = new TextBox();
                     block.EditableControl = textBox;
-                    textBox.Bind(TextBox.TextProperty, new Binding("DisplayText"));
+                    textBox.Bind(TextBox.TextProperty, new Binding("EditableName"));
 
                     var panel = new StackPanel();
                     block.OriginalControl = panel;
@@ -41,16 +42,16 @@ namespace BrariTix.Infrastructure.Details.Views {
 
                     var border = new Border();
                     panel.Children.Add(border);
-                    border.BindClass("WavyUnderlineError", new Binding("ErrorMessage") { Converter = StringConverters.IsNotNullOrEmpty }, null);
+                    border.BindClass("WavyUnderlineError", new Binding("NodeMessage.Message") { Converter = StringConverters.IsNotNullOrEmpty }, null);
 
                     var textBlock = new TextBlock();
                     border.Child = textBlock;
-                    textBlock.Bind(TextBlock.TextProperty, new Binding("ErrorMessage"));
+                    textBlock.Bind(TextBlock.TextProperty, new Binding("Name"));
 
                     var contextMenu = new ContextMenu();
                     block.ContextMenu = contextMenu;
                     contextMenu.BindClass("UnavailableComponent", new Binding("IsUnavailable"), null);
-                    contextMenu.Bind(ItemsControl.ItemsSourceProperty, new Binding("BasicCommands"));
+                    contextMenu.Bind(ItemsControl.ItemsSourceProperty, new Binding("MenuItems"));
 
                     return block;
                 }

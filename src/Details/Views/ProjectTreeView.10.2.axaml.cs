@@ -49,6 +49,7 @@ namespace BrariTix.Infrastructure.Details.Views
 				Source = SvgSource.Load("avares://BrariTix.Infrastructure/Assets/ProjectTree_ModbusSlaveDevice.svg", null)
 			};
 			block.Bind(EditableBlock.ErrorMessageProperty, new Binding("NodeMessage.Message"));
+			block.ErrorSeverity = ToolTipSeverity.Error;
 			block.Bind(EditableBlock.DisplayTextProperty, new Binding("Name"));
 			block.Bind(EditableBlock.IsEditingProperty, new Binding("IsEditing") { Mode = BindingMode.TwoWay });
 

@@ -7,11 +7,7 @@ using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml;
 using Avalonia.Styling;
 using MsBox.Avalonia;
-using BrariTix.Commands;
-using BrariTix.Factories;
 using BrariTix.Infrastructure.Adapters.Presenters;
-using BrariTix.Infrastructure.ProjectTree;
-using BrariTix.ProjectTree;
 
 namespace BrariTix.Infrastructure.Details.Views;
 

@@ -1,5 +1,4 @@
 using System.Linq;
-using Application.Contracts;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.Primitives;
@@ -13,10 +12,7 @@ using Avalonia.Media.Immutable;
 using Avalonia.Styling;
 using Avalonia.Svg;
 using AvaloniaEdit.Utils;
-using DeviceCommunication.Contracts.Entities;
-using BrariTix.Framework;
 using BrariTix.Infrastructure.Adapters.Presenters;
-using BrariTix.Infrastructure.Adapters.Presenters.TreeItems;
 using BrariTix.Infrastructure.Properties;
 using System;
 

@@ -1,4 +1,5 @@
 using Alta.Themes.Controls;
+using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.Templates;
 using Avalonia.Data;

@@ -91,7 +91,7 @@ namespace BrariTix.Infrastructure.Details.Views
                 panel.Children.Add(name);
 
                 var signature = new TextBlock();
-                DockPanel.SetDock(signature, Dock.Right);
+                DockPanel.SetDock(signature, Avalonia.Controls.Dock.Right);
                 signature.Bind(TextBlock.TextProperty, new Binding("Signature"));
                 signature.VerticalAlignment = VerticalAlignment.Center;
                 signature.Margin = new Thickness(10, 0, 15, 0);

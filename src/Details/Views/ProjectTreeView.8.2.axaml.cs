@@ -51,6 +51,7 @@ public partial class ProjectTreeView : UserControl
         });
         block.Bind(EditableBlock.DisplayTextProperty, new Binding("DisplayName"));
         block.Bind(EditableBlock.ErrorMessageProperty, new Binding("NodeMessage.Message"));
+        block.ErrorSeverity = ToolTipSeverity.Error;
         block.Bind(EditableBlock.IsEditingProperty, new Binding("IsEditing") { Mode = BindingMode.TwoWay });
 
         var editBox = new TextBox();

@@ -39,8 +39,10 @@ public partial class ProjectTreeView : UserControl
             Mode = BindingMode.TwoWay
         });
         editableBlock.Bind(EditableBlock.ErrorMessageProperty, new Binding("NodeMessage.Message"));
+        editableBlock.ErrorSeverity = ToolTipSeverity.Error;
+        editableBlock.ImageErrorSeverity = ToolTipSeverity.Error;
         editableBlock.Bind(EditableBlock.ImageErrorMessageProperty, new Binding("IconMessage.Message"));
-        editableBlock.Bind(EditableBlock.ImageErrorTitleProperty, new Binding("Name"));
+        editableBlock.Bind(EditableBlock.ImageErrorTitleProperty, new Binding("IconMessage.Title"));
 
         var textBox = new TextBox();
         editableBlock.EditableControl = textBox;
