@@ -125,7 +125,7 @@ public class DeviceJobsTests
         Show(ui);
         var presenter = await Online(ui, Model);
 
-        await presenter.OnEnableOnlineMode();
+        await presenter.OnSwitchOnlineMode();
 
         await Ui.Until(() => !presenter.IsOnlineModeEnabled);
         Assert.True(presenter.CanOnCreateNewProject(null));
@@ -195,7 +195,7 @@ public class DeviceJobsTests
 
     /// <summary>Opens a project file with the given lines, as File > Open does, and waits until it may be built.</summary>
     [AvaloniaFact]
-    public async Task The_device_row_menu_connects_and_then_offers_to_disconnect()
+    public async Task The_device_row_menu_connects_and_then_offers_to_disconnect_until_the_device_is_disconnected()
     {
         using var ui = new Ui();
         var window = Show(ui);
@@ -209,6 +209,9 @@ public class DeviceJobsTests
         connection.Command!.Execute(connection.CommandParameter);
 
         await Ui.Until(() => presenter.ViewModel.ConnectionStatus == ConnectionStatus.Connected && Equals(connection.Header, "Disconnect"));
+
+        await presenter.OnDisconnect();
+        await Ui.Until(() => Equals(connection.Header, "Connect"));
     }
 
     private static async Task<MainPresenter> Opened(Ui ui, string[] lines)
@@ -240,8 +243,8 @@ public class DeviceJobsTests
         var presenter = await Opened(ui, lines);
         await Written(presenter);
         await Connected(ui, presenter);
-        await Ui.Until(() => presenter.CanOnEnableOnlineMode(null));
-        await presenter.OnEnableOnlineMode();
+        await Ui.Until(() => presenter.CanOnSwitchOnlineMode(null));
+        await presenter.OnSwitchOnlineMode();
         await Ui.Until(() => presenter.IsOnlineModeEnabled);
         Assert.False(presenter.CanOnCreateNewProject(null));
         return presenter;
