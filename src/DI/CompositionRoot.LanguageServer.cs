@@ -28,7 +28,6 @@ internal static partial class CompositionRoot
     static partial void BindLanguageServer(IKernel kernel)
     {
         kernel.Bind<IFileSystemManager>().To<FileSystemManager>().InSingletonScope();
-        kernel.Bind<IRunProcess>().To<RunProcess>().InSingletonScope();
         kernel.Bind<IJoinCommandLineArguments>().To<JoinCommandLineArguments>().InSingletonScope();
         kernel.Bind<IRunLanguageServerProcess>().To<RunLanguageServerProcess>().InSingletonScope();
         kernel.Bind<IAgent<ILanguageServerMessage>, Proxy>().To<Proxy>().InSingletonScope()

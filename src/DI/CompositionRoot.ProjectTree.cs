@@ -10,9 +10,9 @@ using Application.AddNewComponentSaga;
 using Application.LinkProgramToTaskSaga;
 using BrariTix.Infrastructure.Adapters.Presenters;
 using BrariTix.Infrastructure.Adapters.Validators;
-using BrariTix.Stubs.Backend.ProjectTree;
 using Avalonia.Controls.Templates;
 using BrariTix.Infrastructure.Details.Views;
+using BrariTix.Infrastructure.Stubs.Backend;
 using Dock.Model.Mvvm.Controls;
 using MessageBus;
 using Ninject;
@@ -30,7 +30,7 @@ internal static partial class CompositionRoot
             Avalonia.Application.Current?.DataTemplates.Add(
                 new FuncDataTemplate<ProjectTreePresenter>((tree, _) => new ProjectTreeView { DataContext = tree }));
             if (ctx.Kernel.Get<IMessageBus>() is InProcessMessageBus bus)
-                bus.Connect(new StandInEditorEndPoint(() => TreeAgent(ctx.Kernel, InjectingAgentType.CustomDocumentDock), ctx.Kernel.Get<Stubs.Backend.StandInEditors>()));
+                bus.Connect(new StandInEditorEndPoint(() => TreeAgent(ctx.Kernel, InjectingAgentType.CustomDocumentDock), ctx.Kernel.Get<StandInEditors>()));
         });
         kernel.Bind<Tool>().ToMethod(ctx => ctx.Kernel.Get<ProjectTreePresenter>()).Named("ProjectTree");
         kernel.Bind<IAgent>().ToMethod(ctx => ctx.Kernel.Get<ProjectTreePresenter>())
@@ -43,7 +43,7 @@ internal static partial class CompositionRoot
         kernel.Bind<ISyncComponentNameOrchestratorFactory>().To<StandInSyncComponentNameOrchestratorFactory>().InSingletonScope();
         kernel.Bind<IImportTagsOrchestratorFactory>().To<StandInImportTagsOrchestratorFactory>().InSingletonScope();
         kernel.Bind<IChangeFileNameByComponentNameServiceFactory>().ToMethod(ctx =>
-            new StandInChangeFileNameByComponentNameServiceFactory(() => ctx.Kernel.Get<ProjectTreePresenter>(), ctx.Kernel.Get<Stubs.Backend.StandInProject>())).InSingletonScope();
+            new StandInChangeFileNameByComponentNameServiceFactory(() => ctx.Kernel.Get<ProjectTreePresenter>(), ctx.Kernel.Get<StandInProject>())).InSingletonScope();
     }
 
     private static IAgent TreeAgent(IKernel kernel, InjectingAgentType type) =>

@@ -19,19 +19,6 @@ public static class Prelude
 
     public static Result<T> Failure<T>(Exception exception) => Result<T>.Failure(exception);
 
-    public static Result<Unit> TryCatch(Action action)
-    {
-        try
-        {
-            action();
-            return Ok(Unit.Default);
-        }
-        catch (Exception exception)
-        {
-            return Failure<Unit>(exception);
-        }
-    }
-
     /// <summary>Runs the function and awaits its task; an exception thrown before or while it runs becomes a failure.</summary>
     public static async Task<Result<Unit>> TryCatch(Func<Task> action)
     {

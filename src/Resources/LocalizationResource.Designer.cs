@@ -1,7 +1,7 @@
 using System.Reflection;
 using System.Resources;
 
-namespace BrariTix.Infrastructure.Properties;
+namespace BrariTix.Infrastructure.Resources;
 
 internal class LocalizationResource
 {

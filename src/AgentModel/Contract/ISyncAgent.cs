@@ -14,6 +14,4 @@ public interface ISyncAgent
 public interface ISyncAgent<TMessage>
 {
     void Post(TMessage message);
-
-    StopWaiting Stop();
 }

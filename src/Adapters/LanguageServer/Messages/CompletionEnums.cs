@@ -4,8 +4,7 @@ namespace BrariTix.Infrastructure.Adapters.LanguageServer.Messages;
 internal enum CompletionTriggerKind
 {
     Invoked = 1,
-    TriggerCharacter = 2,
-    TriggerForIncompleteCompletions = 3
+    TriggerCharacter = 2
 }
 
 internal enum CompletionItemKind

@@ -6,7 +6,6 @@ namespace BrariTix.Messages.Commands;
 public enum MessageIcon
 {
     None,
-    Information,
     Warning,
     Error
 }

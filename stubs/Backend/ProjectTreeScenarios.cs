@@ -21,9 +21,8 @@ using ProjectTree.Messages;
 using ProjectTree.Messages.Events;
 using ProjectTree.Messages.ModbusMaster;
 using UniformResourceName;
-using BrariTix.Infrastructure.Stubs.Backend;
 
-namespace BrariTix.Stubs.Backend.ProjectTree;
+namespace BrariTix.Infrastructure.Stubs.Backend;
 
 /// <summary>A scenario that runs a function when started.</summary>
 internal sealed class StandInScenario(Func<Task> start) : IOrchestrator

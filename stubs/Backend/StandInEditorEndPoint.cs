@@ -1,16 +1,15 @@
 /*
- * Stand-ins for what the project tree talks to outside the tree: the editor module on the message
- * bus (opens a component's document as a tab of the document dock, ends the scenario whose tab
- * was brought forward, and saves a tab when the plug-ins' or extensions' bridge is asked to).
+ * Stand-in for the editor module's end point on the message bus: opens a component's document as a
+ * tab of the document dock, ends the scenario whose tab was brought forward, and saves a tab when
+ * the plug-ins' or extensions' bridge is asked to.
  */
 using AgentModel.Contract;
 using Application.Messages;
 using EditorModule.MessageSystem;
 using MessageBus;
-using BrariTix.Infrastructure.Stubs.Backend;
 using ProjectTree.Messages.Events;
 
-namespace BrariTix.Stubs.Backend.ProjectTree;
+namespace BrariTix.Infrastructure.Stubs.Backend;
 
 internal sealed class StandInEditorEndPoint : MessageEndPoint
 {
