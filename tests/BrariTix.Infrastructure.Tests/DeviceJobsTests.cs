@@ -36,15 +36,18 @@ public class DeviceJobsTests
     }
 
     [AvaloniaFact]
-    public async Task Build_reports_each_program_task_and_link_and_is_off_until_it_completes()
+    public async Task Build_clears_the_output_reports_each_program_task_and_link_and_is_off_until_it_completes()
     {
         using var ui = new Ui();
         var window = Show(ui);
         var presenter = await Opened(ui, [.. Model.Where(line => !line.StartsWith("text:Spare")), "text:Spare=PROGRAM Spare", "text:Spare=THIS IS NOT VALID := := ;", "text:Spare=END_PROGRAM"]);
 
-        await presenter.StartBuilding();
-        Assert.False(presenter.CanStartBuilding(null));
-        await Ui.Until(() => presenter.CanStartBuilding(null));
+        for (var build = 0; build < 2; build++) // the second shows only its own lines
+        {
+            await presenter.StartBuilding();
+            Assert.False(presenter.CanStartBuilding(null));
+            await Ui.Until(() => presenter.CanStartBuilding(null));
+        }
 
         Assert.Equal(["Building Line...", "Compiling Line: 2 program(s), 2 task(s).", "Program Main: compiled.", "Error: program Spare, line 2: := expected before 'IS'.",
                       "Task Fast: runs Main.", "Warning: task Idle runs no program.", "Warning: program Spare is linked to no task; it will not run.",
@@ -56,7 +59,7 @@ public class DeviceJobsTests
     {
         using var ui = new Ui();
         var window = Show(ui);
-        var presenter = await Opened(ui, Model);
+        var presenter = await Opened(ui, [.. Model, .. Enumerable.Range(1, 20).Select(i => $"program=P{i}")]); // long enough to stop under load
 
         await presenter.StartBuilding();
         await Ui.Until(() => Lines(window).Contains("Program Main: compiled."));
@@ -94,7 +97,7 @@ public class DeviceJobsTests
             if (e.PropertyName == nameof(presenter.ViewModel.ConnectionStatus)) seen.Add(presenter.ViewModel.ConnectionStatus);
         };
 
-        await Connected(ui, presenter);
+        await Connected(presenter);
         Assert.Equal([ConnectionStatus.Connecting, ConnectionStatus.Connected], seen);
         Assert.Matches(@"^127\.0\.0\.1:\d+$", presenter.ViewModel.DeviceIpAddress);
 
@@ -107,14 +110,22 @@ public class DeviceJobsTests
         var address = busy.LocalEndpoint.ToString()!;
         using var unstarted = new Ui();
         Environment.SetEnvironmentVariable("BRARITIX_DEVICE", address);
-        var other = unstarted.Kernel.Get<MainPresenter>();
+        var other = await Opened(unstarted, Model);
         busy.Stop();
-        await Connected(unstarted, other, ConnectionStatus.Offline);
+        await Connected(other, ConnectionStatus.Offline);
         Assert.Equal(address, other.ViewModel.DeviceIpAddress);
+    }
 
-        // The tree's connection settings ask the dock for the device's settings editor.
+    [AvaloniaFact]
+    public async Task Connection_settings_in_the_device_menu_open_the_devices_settings_tab()
+    {
+        using var ui = new Ui();
+        var window = Show(ui);
+        await Opened(ui, Model);
         var documents = ui.Kernel.Get<CustomDocumentDock>();
-        await documents.Send(new ActivateOrOpenTab(Guid.NewGuid(), Stubs.Backend.ConnectionSettingsEditor.Urn, _ => Task.CompletedTask));
+
+        Ui.Click(Ui.Find<MenuItem>(window, m => Equals(m.Header, "Connection _settings")));
+
         await Ui.Until(() => documents.VisibleDockables?.Any(tab => tab.Title == "Connection settings") == true);
     }
 
@@ -132,7 +143,7 @@ public class DeviceJobsTests
     }
 
     [AvaloniaFact]
-    public async Task A_breakpoint_suspends_the_task_and_the_debug_actions_step_locate_and_remove()
+    public async Task A_breakpoint_suspends_the_task_and_the_debug_actions_step_continue_locate_and_remove()
     {
         using var ui = new Ui();
         var window = Show(ui);
@@ -141,9 +152,14 @@ public class DeviceJobsTests
 
         await presenter.OnShowActiveDebuggerTab();
         await Ui.Until(() => Lines(window).Contains("The debugger stopped in program Main at line 12 (task Fast)."));
-        await presenter.OnExecuteStepOver();
+        foreach (var step in new Func<Task>[] { presenter.OnExecuteStepOver, presenter.OnExecuteStepInto, presenter.OnExecuteStepOut })
+        {
+            await step();
+            await Ui.Until(() => !presenter.IsDebugSuspended);
+            await Ui.Until(() => presenter.IsDebugSuspended);
+        }
+        await presenter.OnContinueExecuting();
         await Ui.Until(() => !presenter.IsDebugSuspended);
-        await Ui.Until(() => presenter.IsDebugSuspended);
         await presenter.OnRemoveAllBreakpoints();
 
         await Ui.Until(() => !presenter.ViewModel.IsBreakpointsExist);
@@ -228,10 +244,9 @@ public class DeviceJobsTests
         await Ui.Until(() => presenter.CanWriteToDevice(null));
     }
 
-    /// <summary>The tree's Connect sends this command for its device.</summary>
-    private static async Task Connected(Ui ui, MainPresenter presenter, ConnectionStatus status = ConnectionStatus.Connected)
+    private static async Task Connected(MainPresenter presenter, ConnectionStatus status = ConnectionStatus.Connected)
     {
-        await ui.Kernel.Get<MessageBus.IMessageBus>().Send(new PluginsBridge.Messages.Commands.ConnectToDeviceCommand(Guid.NewGuid(), new UniformResourceName.Urn(new UniformResourceName.Nid("device"), "settings")));
+        await presenter.OnConnect();
         await Ui.Until(() => presenter.ViewModel.ConnectionStatus == status);
     }
 
@@ -239,7 +254,7 @@ public class DeviceJobsTests
     {
         var presenter = await Opened(ui, lines);
         await Written(presenter);
-        await Connected(ui, presenter);
+        await Connected(presenter);
         await Ui.Until(() => presenter.CanOnEnableOnlineMode(null));
         await presenter.OnEnableOnlineMode();
         await Ui.Until(() => presenter.IsOnlineModeEnabled);

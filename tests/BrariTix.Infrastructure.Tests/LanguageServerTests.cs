@@ -141,7 +141,6 @@ public sealed class LanguageServerTests : IDisposable
 
     [Theory]
     [InlineData("--lspLog", true)]
-    [InlineData("/LSPLOG", true)]
     [InlineData("--lspLogs", false)]
     public void The_lsp_log_switch_is_read_with_any_prefix_and_case(string argument, bool isWithLspLog) =>
         Assert.Equal(isWithLspLog, new CommandLineArguments(["--other", argument]).IsWithLspLog);

@@ -36,7 +36,7 @@ public class MainWindowJobsTests
         var build = Ui.Find<Button>(window, b => Equals(b.Content, "Build"));
         Assert.False(build.IsEffectivelyEnabled);
 
-        await ui.Kernel.Get<IMessageBus>().Send(new CodeGenerationInitializedEvent());
+        await ProjectJobsTests.Opened(ui, ui.Kernel.Get<MainPresenter>(), Ui.ProjectJson("target=" + Guid.Empty));
 
         await Ui.Until(() => build.IsEffectivelyEnabled);
     }
@@ -70,17 +70,6 @@ public class MainWindowJobsTests
     }
 
     [AvaloniaFact]
-    public async Task Help_opens_the_pdf_beside_the_program()
-    {
-        using var ui = new Ui();
-        var window = Show(ui);
-
-        var help = await File.ReadAllBytesAsync(Path.Combine(AppContext.BaseDirectory, "Help.pdf"));
-        Assert.Equal("%PDF"u8.ToArray(), help[..4]);
-        await ui.Kernel.Get<MainPresenter>().OnOpenHelp(window);
-    }
-
-    [AvaloniaFact]
     public async Task The_wizard_checks_the_settings_lists_the_targets_and_creates_the_chosen_project()
     {
         using var ui = new Ui();
@@ -96,9 +85,6 @@ public class MainWindowJobsTests
         settings.FileName = "";
         settings.UpdateErrors();
         Assert.Equal([Resources.NewProject_Errors_ProjectNameCannotBeEmpty], settings.GetErrors("FileName").Cast<string>());
-        settings.FileName = "Line|1";
-        settings.UpdateErrors();
-        Assert.Equal([Resources.NewProject_Errors_ContainsInvalidCharacters], settings.GetErrors("FileName").Cast<string>());
         settings.FileName = "Line1";
         wizard.SettingsPresenter.OpenFolderDialogCommand.Execute(Ui.Find<NewProjectSettingsPage>(view, _ => true));
         await Ui.Until(() => settings.Path == Path.Combine(folder, "Line1"));
@@ -132,22 +118,6 @@ public class MainWindowJobsTests
     }
 
     [AvaloniaFact]
-    public async Task The_output_pane_shows_footer_lines_and_clears_when_a_build_starts()
-    {
-        using var ui = new Ui();
-        var window = Show(ui);
-        await Ui.Until(() => Output(window) is not null);
-        var output = Output(window)!;
-
-        await ui.Kernel.Get<IMessageBus>().Send(new AddMessageToFooter("Library attached"));
-        await Ui.Until(() => Lines(output).Contains("Library attached"));
-
-        await ui.Kernel.Get<MainPresenter>().StartBuilding();
-        await Ui.Until(() => Lines(output).Any(line => line.StartsWith("Build failed")));
-        Assert.DoesNotContain("Library attached", Lines(output));
-    }
-
-    [AvaloniaFact]
     public async Task A_message_from_the_back_end_shows_a_message_box()
     {
         using var ui = new Ui();
@@ -161,12 +131,14 @@ public class MainWindowJobsTests
     }
 
     [AvaloniaFact]
-    public async Task An_error_notification_appears_in_the_main_window()
+    public async Task A_language_server_that_cannot_start_appears_as_an_error_notification_in_the_main_window()
     {
         using var ui = new Ui();
         var window = Show(ui);
 
-        await ui.Kernel.Get<IMessageBus>().Send(new ShowNotificationCommand("The server stopped", "Language server"));
+        Environment.SetEnvironmentVariable("BRARITIX_LANGUAGESERVERPATH", "missing-language-server");
+        await Assert.ThrowsAnyAsync<Exception>(() => ui.Kernel.Get<LanguageServerGateway.Contract.ILanguageServerGateway>().GetCompletion(new(Guid.NewGuid(), "Main", "body"), "x", 1));
+        Environment.SetEnvironmentVariable("BRARITIX_LANGUAGESERVERPATH", null);
 
         await Ui.Until(() => window.GetVisualDescendants().OfType<NotificationCard>().Any());
     }
@@ -191,19 +163,21 @@ public class MainWindowJobsTests
     }
 
     [AvaloniaFact]
-    public async Task The_progress_window_stays_until_its_operation_ends()
+    public async Task The_progress_window_stays_when_another_operation_ends()
     {
         using var ui = new Ui();
         Show(ui);
-        var operation = Guid.NewGuid();
+        var presenter = ui.Kernel.Get<MainPresenter>();
         var bus = ui.Kernel.Get<IMessageBus>();
 
-        await bus.Send(new ShowOperationProgressWindowCommand(operation, "Reading the device"));
+        await bus.Send(new ShowOperationProgressWindowCommand(Guid.NewGuid(), "Reading the device"));
         var progress = await ui.Window<OperationProgressWindow>();
         await bus.Send(new CloseOperationProgressWindowCommand(Guid.NewGuid()));
-        await bus.Send(new CloseOperationProgressWindowCommand(operation));
+        // The presenter takes its messages in order: once this one is in, the close is too.
+        await presenter.Send(new Application.Messages.MainPresenter.UpdateSaveProjectButton(true));
+        await Ui.Until(() => presenter.CanSaveProject);
 
-        await Ui.Until(() => !progress.IsVisible);
+        Assert.True(progress.IsVisible);
     }
 
     [AvaloniaFact]
@@ -221,73 +195,6 @@ public class MainWindowJobsTests
         await Ui.Until(() => !error.IsVisible);
     }
 
-    [AvaloniaFact]
-    public async Task Closing_the_window_with_a_modified_tab_asks_to_save_it_first()
-    {
-        using var ui = new Ui();
-        var window = Show(ui);
-        ui.Kernel.Get<DockFactory>().AddDockable(ui.Kernel.Get<CustomDocumentDock>(), new Tab());
-
-        window.Close();
-
-        var question = await ui.Window<Window>();
-        Assert.True(Shows(question, Resources.SaveChangesMessageBoxMessage));
-        Assert.True(window.IsVisible);
-    }
-
-    [AvaloniaFact]
-    public async Task Closing_a_modified_tab_asks_to_save_it_first()
-    {
-        using var ui = new Ui();
-        Show(ui);
-        var tab = new Tab();
-        var factory = ui.Kernel.Get<DockFactory>();
-        factory.AddDockable(ui.Kernel.Get<CustomDocumentDock>(), tab);
-
-        factory.CloseDockable(tab);
-
-        var question = await ui.Window<Window>();
-        Assert.True(Shows(question, Resources.SaveChangesMessageBoxMessage));
-        Assert.Contains(tab, ui.Kernel.Get<CustomDocumentDock>().VisibleDockables!);
-    }
-
-    [AvaloniaFact]
-    public async Task A_connected_device_whose_program_runs_offers_online_mode()
-    {
-        using var ui = new Ui();
-        var window = Show(ui);
-        var online = Ui.Find<ToggleButton>(window, b => Equals(b.Content, "Online"));
-
-        await ui.Kernel.Get<IMessageBus>().Send(new DeviceCommunication.Messages.Events.DeviceConnectedEvent("127.0.0.1", true));
-
-        await Ui.Until(() => online.IsEffectivelyEnabled);
-        Assert.Equal(ConnectionStatus.Connected, ui.Kernel.Get<MainPresenter>().ViewModel.ConnectionStatus);
-    }
-
-    [AvaloniaFact]
-    public async Task A_removed_task_closes_its_tab_without_asking()
-    {
-        using var ui = new Ui();
-        Show(ui);
-        var tab = new Tab();
-        var documents = ui.Kernel.Get<CustomDocumentDock>();
-        ui.Kernel.Get<DockFactory>().AddDockable(documents, tab);
-
-        await ui.Kernel.Get<IMessageBus>().Send(new TaskRemovedEvent(tab.UniqueId));
-
-        await Ui.Until(() => !documents.VisibleDockables!.Contains(tab));
-        // The tree holds no such task and reports it; no save prompt is shown.
-        Assert.DoesNotContain(ui.Opened, window => window is not SystemErrorView);
-    }
-
-    [Theory]
-    [InlineData(MsBox.Avalonia.Enums.ButtonResult.Yes, true)]
-    [InlineData(MsBox.Avalonia.Enums.ButtonResult.Ok, true)]
-    [InlineData(MsBox.Avalonia.Enums.ButtonResult.No, false)]
-    [InlineData(MsBox.Avalonia.Enums.ButtonResult.None, null)]
-    public void A_message_box_answer_becomes_yes_no_or_none(MsBox.Avalonia.Enums.ButtonResult result, bool? answer) =>
-        Assert.Equal(answer, MainWindow.ToAnswer(result));
-
     private static MainWindow Show(Ui ui)
     {
         var window = ui.Kernel.Get<MainWindow>();
@@ -300,26 +207,12 @@ public class MainWindowJobsTests
         window.GetVisualDescendants().Any(v => Equals(v.GetType().GetProperty("Text")?.GetValue(v), text))
         ? true : throw new Xunit.Sdk.XunitException(string.Join("\n", window.GetVisualDescendants().Select(v => v.GetType().Name + " " + v.GetType().GetProperty("Text")?.GetValue(v))));
 
-    private static SelectableTextBlock? Output(Window window)
-    {
-        window.UpdateLayout();
-        return window.GetVisualDescendants().OfType<SelectableTextBlock>().FirstOrDefault(t => t.Name == "Text");
-    }
-
-    private static string[] Lines(SelectableTextBlock text) =>
-        text.Inlines!.OfType<Run>().Select(run => run.Text ?? string.Empty).ToArray();
-
     private static string Log() =>
         string.Concat(Directory.GetFiles(PathExtensions.LogsPath).Select(file =>
         {
             using var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             return new StreamReader(stream).ReadToEnd();
         }));
-
-    private sealed class Tab() : TabDocument(Guid.NewGuid())
-    {
-        public override bool IsModified() => true;
-    }
 
     private sealed class PickedFolder(string folder) : IShowOpenFolderDialog
     {

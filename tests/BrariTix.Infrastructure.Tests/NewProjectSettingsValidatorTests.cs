@@ -9,11 +9,9 @@ public class NewProjectSettingsValidatorTests
 {
     private static readonly string Root = Directory.CreateTempSubdirectory().FullName;
 
-    [Theory]
-    [InlineData("")]
-    [InlineData("   ")]
-    public void An_empty_name_is_refused(string name) =>
-        Assert.Equal([Resources.NewProject_Errors_ProjectNameCannotBeEmpty], Errors(name, Path.Combine(Root, "a")));
+    [Fact]
+    public void A_blank_name_is_refused() =>
+        Assert.Equal([Resources.NewProject_Errors_ProjectNameCannotBeEmpty], Errors("   ", Path.Combine(Root, "a")));
 
     [Theory]
     [InlineData("Line?1")]

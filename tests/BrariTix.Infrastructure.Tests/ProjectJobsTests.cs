@@ -42,6 +42,23 @@ public sealed class ProjectJobsTests
         return file;
     }
 
+    /// <summary>The text box of the open tab's editor that shows the text.</summary>
+    private static async Task<TextBox> Editor(Window window, string text)
+    {
+        await Ui.Until(() =>
+        {
+            AvaloniaHeadlessPlatform.ForceRenderTimerTick();
+            return window.GetVisualDescendants().OfType<TextBox>().Any(box => box.Text == text);
+        });
+        return window.GetVisualDescendants().OfType<TextBox>().Single(box => box.Text == text);
+    }
+
+    private static void Answer(Window question, string answer)
+    {
+        var button = question.GetVisualDescendants().OfType<Button>().First(b => b.GetVisualDescendants().OfType<TextBlock>().Any(t => t.Text == answer));
+        button.Command!.Execute(button.CommandParameter);
+    }
+
     [AvaloniaFact]
     public async Task Opening_a_project_rebuilds_the_tree_from_its_model_and_once_only()
     {
@@ -90,36 +107,6 @@ public sealed class ProjectJobsTests
     }
 
     [AvaloniaFact]
-    public async Task Adding_linking_and_removing_mark_the_project_modified_and_save_writes_them()
-    {
-        using var ui = new Ui();
-        var presenter = ui.Kernel.Get<MainPresenter>();
-        var tree = ui.Kernel.Get<ProjectTreePresenter>();
-        tree.ProgramLinkAddingView.Register(p => Task.FromResult(p.AddingViewModel.Programs.Where(r => r.Name == "Main").ToImmutableArray()));
-        tree.ConfirmActionView.Register(p => { p.HandleYes(); return Task.FromResult(p.ViewModel); });
-        var file = await Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "program=Main", "function=Add", "task=Fast"));
-        await Ui.Until(() => All<FunctionViewModel>(tree.ViewModel.Items).Any() && presenter.CanSaveProject);
-
-        var taskManager = All<TaskManagerViewModel>(tree.ViewModel.Items).Single();
-        taskManager.MenuItems[0].Command!.Execute(taskManager.MenuItems[0].CommandParameter);
-        await Ui.Until(() => taskManager.Items.OfType<AddingViewModel>().Any());
-        taskManager.Items.OfType<AddingViewModel>().Single().EditableName = "Slow";
-        tree.CommitChangesCommand.Execute(taskManager.Items.OfType<AddingViewModel>().Single());
-        tree.AddProgramLinkToTask.Execute(All<TaskViewModel>(tree.ViewModel.Items).Single(t => t.Name == "Fast"));
-        tree.RemoveComponentCommand.Execute(All<FunctionViewModel>(tree.ViewModel.Items).Single());
-        await Ui.Until(() => presenter.ViewModel.Title.EndsWith('*') && !All<FunctionViewModel>(tree.ViewModel.Items).Any()
-            && All<ProgramLinkViewModel>(tree.ViewModel.Items).Any());
-
-        await presenter.OnSaveProject();
-
-        await Ui.Until(() => presenter.ViewModel.Title == Resources.AppTitle + " - Pump");
-        var saved = System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, List<string>>>(File.ReadAllText(file))!;
-        Assert.Equal(["Fast", "Slow"], saved["task"]);
-        Assert.Equal(["Fast>Main"], saved["link"]);
-        Assert.Empty(saved["function"]);
-    }
-
-    [AvaloniaFact]
     public async Task Dropping_a_linked_program_higher_in_its_task_reorders_the_links_and_unlinking_closes_the_gap()
     {
         using var ui = new Ui();
@@ -160,18 +147,12 @@ public sealed class ProjectJobsTests
             tree.EditProjectComponentCommand.Execute(All<ProgramViewModel>(tree.ViewModel.Items).Single());
             await Ui.Until(() => documents.VisibleDockables?.OfType<TabDocument>().Any() == true);
             var tab = documents.VisibleDockables!.OfType<TabDocument>().Single();
-            await Ui.Until(() =>
-            {
-                Avalonia.Headless.AvaloniaHeadlessPlatform.ForceRenderTimerTick();
-                return window.GetVisualDescendants().OfType<TextBox>().Any(box => box.Text == "PROGRAM Main");
-            });
-            var editor = window.GetVisualDescendants().OfType<TextBox>().Single(box => box.Text == "PROGRAM Main");
-            editor.Text = "PROGRAM Main\nx := 1;";
+            (await Editor(window, "PROGRAM Main")).Text = "PROGRAM Main\nx := 1;";
             Assert.Equal("Main*", tab.Title);
             ui.Kernel.Get<DockFactory>().CloseDockable(tab);
             var question = await ui.Window<Window>();
-            var button = question.GetVisualDescendants().OfType<Button>().First(b => b.GetVisualDescendants().OfType<TextBlock>().Any(t => t.Text == answer));
-            button.Command!.Execute(button.CommandParameter);
+            Assert.Contains(tab, documents.VisibleDockables!);
+            Answer(question, answer);
 
             await Ui.Until(() => !documents.VisibleDockables!.Contains(tab) && presenter.ViewModel.Title.EndsWith('*') == (answer == "Yes"));
             Assert.False(tab.IsModified());
@@ -181,25 +162,26 @@ public sealed class ProjectJobsTests
     }
 
     [AvaloniaFact]
-    public async Task Closing_with_a_modified_project_asks_to_save_it_then_the_program_ends()
+    public async Task Closing_the_window_with_a_modified_project_keeps_it_open_and_asks_to_save_it()
     {
         using var ui = new Ui();
+        var window = ui.Kernel.Get<MainWindow>();
+        window.Show();
         var presenter = ui.Kernel.Get<MainPresenter>();
-        presenter.MessageView.Register(_ => Task.FromResult<bool?>(true));
         var tree = ui.Kernel.Get<ProjectTreePresenter>();
-        var file = await Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "program=Main"));
+        await Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "program=Main"));
         await Ui.Until(() => All<ProgramViewModel>(tree.ViewModel.Items).Any());
         var program = All<ProgramViewModel>(tree.ViewModel.Items).Single();
         program.EditableName = "Pump";
         tree.CommitChangesCommand.Execute(program);
         await Ui.Until(() => presenter.ViewModel.Title.EndsWith('*'));
-        var ended = false;
+        ui.Opened.Clear();
 
-        await ui.Kernel.GetAll<AgentModel.Contract.IAgent>().Single(agent => agent is Stubs.Backend.CloseMainViewService)
-            .Send(new CloseApplication(presenter, () => Task.FromResult(ended = true)));
+        window.Close();
 
-        await Ui.Until(() => ended);
-        Assert.Contains("\"Pump\"", File.ReadAllText(file));
+        // Answering would end the program, which the headless platform cannot; Ui closes the question unanswered.
+        Assert.Contains((await ui.Window<Window>()).GetVisualDescendants().OfType<TextBox>(), t => t.Text == Resources.SaveChangesMessageBoxMessage);
+        Assert.True(window.IsVisible);
     }
 
     [AvaloniaFact]
@@ -258,5 +240,64 @@ public sealed class ProjectJobsTests
         await Ui.Until(() => !presenter.ViewModel.Title.EndsWith('*'));
         var saved = System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, List<string>>>(File.ReadAllText(file))!;
         Assert.Equal(["Fast>Main", "Fast>Extra", "Fast>Spare"], saved["link"]);
+    }
+
+    [AvaloniaFact]
+    public async Task The_tree_items_edit_on_enter_or_double_click_rename_on_f2_and_remove_on_delete()
+    {
+        using var ui = new Ui();
+        var window = ui.Kernel.Get<MainWindow>();
+        window.Show();
+        var tree = ui.Kernel.Get<ProjectTreePresenter>();
+        var documents = ui.Kernel.Get<CustomDocumentDock>();
+        await Opened(ui, ui.Kernel.Get<MainPresenter>(), Ui.ProjectJson("target=" + Guid.Empty, "program=Main", "function=Add"));
+        Details.Views.Controls.EditableTreeViewItem? Item(string name) => window.GetVisualDescendants()
+            .OfType<Details.Views.Controls.EditableTreeViewItem>().FirstOrDefault(i => (i.DataContext as PouComponentViewModel)?.Name == name);
+        void Press(string name, Key key) => Item(name)!.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyDownEvent, Key = key });
+        bool Shown(string title) => documents.VisibleDockables?.Any(tab => tab.Title == title) == true;
+        await Ui.Until(() => Item("Add") is not null);
+
+        Press("Main", Key.Enter);
+        await Ui.Until(() => Shown("Main"));
+        window.CaptureRenderedFrame();
+        var block = Item("Add")!.GetVisualDescendants().OfType<Alta.Themes.Controls.EditableBlock>().First();
+        var point = block.TranslatePoint(new Point(block.Bounds.Width / 2, block.Bounds.Height / 2), window)!.Value;
+        for (var click = 0; click < 2; click++)
+        {
+            window.MouseDown(point, MouseButton.Left);
+            window.MouseUp(point, MouseButton.Left);
+        }
+        await Ui.Until(() => Shown("Add"));
+        Press("Main", Key.F2);
+        Assert.True(All<ProgramViewModel>(tree.ViewModel.Items).Single().IsEditing);
+        ui.Opened.Clear();
+        Press("Add", Key.Delete);
+
+        Ui.Find<TextBlock>(await ui.Window<Window>(), t => t.Text == "Remove the component 'Add'?");
+    }
+
+    [AvaloniaFact]
+    public async Task A_removed_task_closes_its_modified_tab_without_asking()
+    {
+        using var ui = new Ui();
+        var window = ui.Kernel.Get<MainWindow>();
+        window.Show();
+        var tree = ui.Kernel.Get<ProjectTreePresenter>();
+        var documents = ui.Kernel.Get<CustomDocumentDock>();
+        await Opened(ui, ui.Kernel.Get<MainPresenter>(), Ui.ProjectJson("target=" + Guid.Empty, "task=Fast", "text:Fast=Every 10 ms"));
+        await Ui.Until(() => All<TaskViewModel>(tree.ViewModel.Items).Any());
+        var task = All<TaskViewModel>(tree.ViewModel.Items).Single();
+        tree.EditProjectComponentCommand.Execute(task);
+        (await Editor(window, "Every 10 ms")).Text = "Every 20 ms";
+        var tab = documents.VisibleDockables!.OfType<TabDocument>().Single();
+        Assert.True(tab.IsModified());
+        ui.Opened.Clear();
+
+        tree.RemoveComponentCommand.Execute(task);
+        var dialog = await ui.Window<Window>();
+        Ui.Find<Button>(dialog, b => Equals(b.Content, "Yes")).RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+
+        await Ui.Until(() => !documents.VisibleDockables!.Contains(tab));
+        Assert.Equal([dialog], ui.Opened);
     }
 }

@@ -96,10 +96,13 @@ public sealed class ProjectTreeTests
     }
 
     [AvaloniaFact]
-    public async Task Adding_from_a_container_menu_opens_a_placeholder_with_a_free_name_and_commits_it()
+    public async Task Adding_from_a_container_menu_opens_a_placeholder_with_a_free_name_commits_it_and_save_writes_it()
     {
-        using var kernel = Ui.CreateKernel();
-        var tree = await Project(kernel);
+        using var ui = new Ui();
+        var tree = ui.Kernel.Get<ProjectTreePresenter>();
+        var presenter = ui.Kernel.Get<MainPresenter>();
+        var file = await ProjectJobsTests.Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "task=Fast"));
+        await Ui.Until(() => All<TaskViewModel>(tree.ViewModel.Items).Any() && presenter.CanSaveProject);
         var taskManager = Node<TaskManagerViewModel>(tree, _ => true);
 
         taskManager.MenuItems[0].Command!.Execute(taskManager.MenuItems[0].CommandParameter);
@@ -108,8 +111,10 @@ public sealed class ProjectTreeTests
         Assert.Equal(("Task_1", true), (adding.EditableName, adding.IsEditing));
 
         tree.CommitChangesCommand.Execute(adding);
-        await Settle();
+        await Ui.Until(() => presenter.ViewModel.Title.EndsWith('*') && taskManager.Items.All(i => i is TaskViewModel));
         Assert.Equal(["Fast", "Task_1"], taskManager.Items.Cast<TaskViewModel>().Select(t => t.Name));
+        await presenter.OnSaveProject();
+        await Ui.Until(() => File.ReadAllText(file).Contains("\"task\": [\n    \"Fast\",\n    \"Task_1\""));
     }
 
     /// <summary>The tree in a window, as the program shows it: its dialogs are joined to that window.</summary>
@@ -180,27 +185,19 @@ public sealed class ProjectTreeTests
     [AvaloniaFact]
     public async Task Edit_opens_the_component_library_manager_and_connection_settings_tabs()
     {
-        using var kernel = Ui.CreateKernel();
-        // The tree's document-dock agent is replaced by one that records what the tree asks it.
-        var key = typeof(InjectAgentAttribute).FullName!;
-        foreach (var binding in kernel.GetBindings(typeof(AgentModel.Contract.IAgent))
-                     .Where(b => b.BindingConfiguration.Metadata.Has(key)
-                                 && b.BindingConfiguration.Metadata.Get<InjectingAgentType>(key) == InjectingAgentType.CustomDocumentDock).ToList())
-        {
-            kernel.RemoveBinding(binding);
-        }
-        var dock = new DockRecorder();
-        kernel.Bind<AgentModel.Contract.IAgent>().ToConstant(dock).WithMetadata(key, InjectingAgentType.CustomDocumentDock);
-        var tree = await Project(kernel);
-        var device = Node<DeviceViewModel>(tree, _ => true);
+        using var ui = new Ui();
+        ui.Kernel.Get<Details.Views.MainWindow>().Show();
+        var tree = ui.Kernel.Get<ProjectTreePresenter>();
+        var documents = ui.Kernel.Get<CustomDocumentDock>();
+        await ProjectJobsTests.Opened(ui, ui.Kernel.Get<MainPresenter>(), Ui.ProjectJson("target=" + Guid.Empty, "program=Main"));
+        await Ui.Until(() => All<ProgramViewModel>(tree.ViewModel.Items).Any());
 
         tree.EditProjectComponentCommand.Execute(Node<ProgramViewModel>(tree, _ => true));
         tree.EditProjectComponentCommand.Execute(Node<LibraryManagerViewModel>(tree, _ => true));
-        tree.EditDeviceConnectionSettingsCommand.Execute(device);
-        await Settle();
+        tree.EditDeviceConnectionSettingsCommand.Execute(Node<DeviceViewModel>(tree, _ => true));
 
-        Assert.Equal([Program1, Node<LibraryManagerViewModel>(tree, _ => true).ProjectComponentUId, device.ConnectionSettingsUId],
-            dock.Received.OfType<Application.Messages.ActivateOrOpenTab>().Select(t => t.ProjectComponentUId));
+        await Ui.Until(() => documents.VisibleDockables?.Count == 3);
+        Assert.Equal(["Connection settings", "Library manager", "Main"], documents.VisibleDockables!.Select(tab => tab.Title).Order());
     }
 
     [AvaloniaFact]
@@ -229,7 +226,7 @@ public sealed class ProjectTreeTests
         window.Show();
         var presenter = ui.Kernel.Get<MainPresenter>();
         var tree = ui.Kernel.Get<ProjectTreePresenter>();
-        var file = await ProjectJobsTests.Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "program=Main"));
+        var file = await ProjectJobsTests.Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "tcpMaster=Modbus1", "slave=Modbus1>Pump"));
         var menu = Ui.Find<MenuItem>(window, m => Equals(m.Header, "Add device from _configurator"));
         await Ui.Until(() => menu.IsEffectivelyEnabled);
 
@@ -243,15 +240,14 @@ public sealed class ProjectTreeTests
         ((StackPanel)add.Parent!).Children.OfType<TextBox>().Single().Text = "Panel 1";
         add.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
         await Ui.Until(() => All<ConfiguratorDeviceViewModel>(tree.ViewModel.Items).Any());
-        var device = All<ConfiguratorDeviceViewModel>(tree.ViewModel.Items).Single();
-        Option<Guid> chosen = default;
-        _ = tree.Send(new ShowConfiguratorDeviceSelectionView(id => { chosen = id; return Task.CompletedTask; }));
+        Assert.Equal("Panel 1", All<ConfiguratorDeviceViewModel>(tree.ViewModel.Items).Single().Name);
+        var slave = All<Adapters.ViewModels.ProjectTree.ModbusMaster.SlaveDeviceViewModel>(tree.ViewModel.Items).Single();
+        slave.MenuItems[^1].Command!.Execute(slave);
         var selection = await ui.Window<Details.Views.ConfiguratorDeviceSelectionWindow>();
         Ui.Find<Button>(selection, b => Equals(b.Content, "Import")).Command!.Execute(null);
-        await Ui.Until(() => chosen.Any());
+        await Ui.Until(() => ui.Kernel.Get<OutputPresenter>().InlineCollection.OfType<Avalonia.Controls.Documents.Run>().Any(r => r.Text == "Imported 0 tag(s) of Panel 1 into Pump."));
         await presenter.OnSaveProject();
 
-        Assert.Equal(("Panel 1", Prelude.Some(device.ProjectComponentUId)), (device.Name, chosen));
         await Ui.Until(() => File.ReadAllText(file).Contains("\"configurator\": [\n    \"Panel 1\""));
     }
 
@@ -274,22 +270,6 @@ public sealed class ProjectTreeTests
 
         Assert.Equal(Prelude.Some("Pump_2"), service.GenerateInstanceNameBy("Pump", ["Pump_1", "pump_3", "Motor_2"]));
         Assert.Equal(Prelude.Some("Pump_1"), service.GenerateInstanceNameBy("Pump", []));
-    }
-
-
-    private sealed class DockRecorder : AgentModel.Contract.IAgent
-    {
-        public List<object> Received { get; } = [];
-        public string? Name => nameof(DockRecorder);
-
-        public Task Send(object message)
-        {
-            Received.Add(message);
-            // As the dock does once a tab is open.
-            return message is Application.Messages.ActivateOrOpenTab tab ? tab.OnSuccess(FunctionalProgramming.Unit.Default) : Task.CompletedTask;
-        }
-
-        public AgentModel.Contract.StopWaiting Stop() => new(Task.CompletedTask);
     }
 }
 

@@ -38,7 +38,8 @@ internal sealed class Ui : IDisposable
         var clock = Stopwatch.StartNew();
         while (!condition())
         {
-            if (clock.Elapsed > TimeSpan.FromSeconds(5))
+            // Generous: a first error takes about a second to log and show alone, several times that under load.
+            if (clock.Elapsed > TimeSpan.FromSeconds(20))
             {
                 throw new TimeoutException("The condition did not come true.");
             }
