@@ -97,10 +97,13 @@ public sealed class ProjectTreeTests
     }
 
     [AvaloniaFact]
-    public async Task Adding_from_a_container_menu_opens_a_placeholder_with_a_free_name_and_commits_it()
+    public async Task Adding_from_a_container_menu_opens_a_placeholder_with_a_free_name_commits_it_and_save_writes_it()
     {
-        using var kernel = Ui.CreateKernel();
-        var tree = await Project(kernel);
+        using var ui = new Ui();
+        var tree = ui.Kernel.Get<ProjectTreePresenter>();
+        var presenter = ui.Kernel.Get<MainPresenter>();
+        var file = await ProjectJobsTests.Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "task=Fast"));
+        await Ui.Until(() => All<TaskViewModel>(tree.ViewModel.Items).Any() && presenter.CanSaveProject);
         var taskManager = Node<TaskManagerViewModel>(tree, _ => true);
 
         taskManager.MenuItems[0].Command!.Execute(taskManager.MenuItems[0].CommandParameter);
@@ -109,8 +112,10 @@ public sealed class ProjectTreeTests
         Assert.Equal(("Task_1", true), (adding.EditableName, adding.IsEditing));
 
         tree.CommitChangesCommand.Execute(adding);
-        await Settle();
+        await Ui.Until(() => presenter.ViewModel.Title.EndsWith('*') && taskManager.Items.All(i => i is TaskViewModel));
         Assert.Equal(["Fast", "Task_1"], taskManager.Items.Cast<TaskViewModel>().Select(t => t.Name));
+        await presenter.OnSaveProject();
+        await Ui.Until(() => File.ReadAllText(file).Contains("\"task\": [\n    \"Fast\",\n    \"Task_1\""));
     }
 
     /// <summary>The tree in a window, as the program shows it: its dialogs are joined to that window.</summary>
@@ -181,27 +186,19 @@ public sealed class ProjectTreeTests
     [AvaloniaFact]
     public async Task Edit_opens_the_component_library_manager_and_connection_settings_tabs()
     {
-        using var kernel = Ui.CreateKernel();
-        // The tree's document-dock agent is replaced by one that records what the tree asks it.
-        var key = typeof(InjectAgentAttribute).FullName!;
-        foreach (var binding in kernel.GetBindings(typeof(AgentModel.Contract.IAgent))
-                     .Where(b => b.BindingConfiguration.Metadata.Has(key)
-                                 && b.BindingConfiguration.Metadata.Get<InjectingAgentType>(key) == InjectingAgentType.CustomDocumentDock).ToList())
-        {
-            kernel.RemoveBinding(binding);
-        }
-        var dock = new DockRecorder();
-        kernel.Bind<AgentModel.Contract.IAgent>().ToConstant(dock).WithMetadata(key, InjectingAgentType.CustomDocumentDock);
-        var tree = await Project(kernel);
-        var device = Node<DeviceViewModel>(tree, _ => true);
+        using var ui = new Ui();
+        ui.Kernel.Get<Details.Views.MainWindow>().Show();
+        var tree = ui.Kernel.Get<ProjectTreePresenter>();
+        var documents = ui.Kernel.Get<CustomDocumentDock>();
+        await ProjectJobsTests.Opened(ui, ui.Kernel.Get<MainPresenter>(), Ui.ProjectJson("target=" + Guid.Empty, "program=Main"));
+        await Ui.Until(() => All<ProgramViewModel>(tree.ViewModel.Items).Any());
 
         tree.EditProjectComponentCommand.Execute(Node<ProgramViewModel>(tree, _ => true));
         tree.EditProjectComponentCommand.Execute(Node<LibraryManagerViewModel>(tree, _ => true));
-        tree.EditDeviceConnectionSettingsCommand.Execute(device);
-        await Settle();
+        tree.EditDeviceConnectionSettingsCommand.Execute(Node<DeviceViewModel>(tree, _ => true));
 
-        Assert.Equal([Program1, Node<LibraryManagerViewModel>(tree, _ => true).ProjectComponentUId, device.ConnectionSettingsUId],
-            dock.Received.OfType<Application.Messages.ActivateOrOpenTab>().Select(t => t.ProjectComponentUId));
+        await Ui.Until(() => documents.VisibleDockables?.Count == 3);
+        Assert.Equal(["Connection settings", "Library manager", "Main"], documents.VisibleDockables!.Select(tab => tab.Title).Order());
     }
 
     [AvaloniaFact]
@@ -277,22 +274,6 @@ public sealed class ProjectTreeTests
 
         Assert.Equal(Prelude.Some("Pump_2"), service.GenerateInstanceNameBy("Pump", ["Pump_1", "pump_3", "Motor_2"]));
         Assert.Equal(Prelude.Some("Pump_1"), service.GenerateInstanceNameBy("Pump", []));
-    }
-
-
-    private sealed class DockRecorder : AgentModel.Contract.IAgent
-    {
-        public List<object> Received { get; } = [];
-        public string? Name => nameof(DockRecorder);
-
-        public Task Send(object message)
-        {
-            Received.Add(message);
-            // As the dock does once a tab is open.
-            return message is Application.Messages.ActivateOrOpenTab tab ? tab.OnSuccess(FunctionalProgramming.Unit.Default) : Task.CompletedTask;
-        }
-
-        public AgentModel.Contract.StopWaiting Stop() => new(Task.CompletedTask);
     }
 }
 
