@@ -44,7 +44,7 @@ public partial class MainWindow : Window
     }
 
     /// <summary>Yes and OK answer true, No false, and a box closed any other way null.</summary>
-    internal static bool? ToAnswer(ButtonResult result) => result switch
+    private static bool? ToAnswer(ButtonResult result) => result switch
     {
         ButtonResult.Yes or ButtonResult.Ok => true,
         ButtonResult.No => false,
