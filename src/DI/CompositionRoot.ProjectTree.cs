@@ -42,8 +42,7 @@ internal static partial class CompositionRoot
         kernel.Bind<ILinkProgramToTaskOrchestratorFactory>().To<StandInLinkProgramToTaskOrchestratorFactory>().InSingletonScope();
         kernel.Bind<ISyncComponentNameOrchestratorFactory>().To<StandInSyncComponentNameOrchestratorFactory>().InSingletonScope();
         kernel.Bind<IImportTagsOrchestratorFactory>().To<StandInImportTagsOrchestratorFactory>().InSingletonScope();
-        kernel.Bind<IChangeFileNameByComponentNameServiceFactory>().ToMethod(ctx =>
-            new StandInChangeFileNameByComponentNameServiceFactory(() => ctx.Kernel.Get<ProjectTreePresenter>(), ctx.Kernel.Get<StandInProject>())).InSingletonScope();
+        kernel.Bind<IChangeFileNameByComponentNameServiceFactory>().To<StandInChangeFileNameByComponentNameServiceFactory>().InSingletonScope();
     }
 
     private static IAgent TreeAgent(IKernel kernel, InjectingAgentType type) =>

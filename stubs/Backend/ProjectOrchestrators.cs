@@ -6,7 +6,7 @@
  * refused while a project is open ends in ProjectCreationCancelled and leaves that project open), empties the
  * project tree and announces the project's device (with its modification's name from targets.txt), its task manager,
  * POU folder, communications folder, and the model's tasks, POUs, communications, program links and configurator
- * devices to it, reports a failure to the output pane over the bus, and completes the coordinator's header.
+ * devices to it (and a POU whose declaration differs from its name, and more than one UART), reports a failure to the output pane over the bus, and completes the coordinator's header.
  */
 using AgentModel.Contract;
 using AgentModel.Messages;
@@ -116,6 +116,7 @@ internal sealed class Scenario(Action work, StandInProject project, IMessageBus 
             foreach (var name in project.Values(key))
             {
                 await bus.Send(new PouComponentAddedEvent(ComponentOf(key, StandInProject.IdOf(key, name), name, name)));
+                await ModelEvents.NameState(project, bus, StandInProject.IdOf(key, name), (name, name));
             }
         }
         // The tree takes communications in place of an opening placeholder under their parent.
@@ -129,6 +130,7 @@ internal sealed class Scenario(Action work, StandInProject project, IMessageBus 
                 await bus.Send(new ComponentOpenedEvent(ComponentOf(key, StandInProject.IdOf(key, name), name, name)));
             }
         }
+        await ModelEvents.UartsInUse(project, bus);
         foreach (var task in project.Values("task"))
         {
             var order = 0;

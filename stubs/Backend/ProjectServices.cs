@@ -26,6 +26,7 @@ internal sealed class ProjectServices : IAgent<SaveProject>, IAgent<BuildProject
     private readonly IAgent _self;
     private readonly CancellationAgent _cancellation;
     private readonly StandInDevice _device;
+    private readonly HashSet<(string Task, string Program)> _flaggedLinks = [];
 
     public ProjectServices(StandInProject project, IMessageBus bus, IAgent<Exception> errorHandler, CancellationAgent cancellation, StandInDevice device)
     {
@@ -101,7 +102,7 @@ internal sealed class ProjectServices : IAgent<SaveProject>, IAgent<BuildProject
         }
         try
         {
-            return await StandInCompiler.Compile(_project, line => _bus.Send(new AddMessageToFooter(line)), token);
+            return await StandInCompiler.Compile(_project, line => _bus.Send(new AddMessageToFooter(line)), _bus.Send, _flaggedLinks, token);
         }
         catch (OperationCanceledException)
         {

@@ -4,7 +4,9 @@
  * presenter with the same messages the back end sends, keeps the change in the project model of
  * the project stand-in (added, renamed and removed components, program links, component texts), tells
  * the tree after a link, unlink or removal whether each program is linked from a task, and completes the
- * CompletionHeader it was handed when it ends. The real back end is not part of this program.
+ * CompletionHeader it was handed when it ends. A POU whose declaration differs from its name is reported with
+ * NameMismatchWithFileNameDetectedEvent (either sync ends it with NameMismatchWithFileNameFixedEvent), a project with more
+ * than one UART with MultipleUartUsageDetectedEvent. The real back end is not part of this program.
  */
 using AgentModel.Contract;
 using AgentModel.Messages;
@@ -36,11 +38,11 @@ internal sealed class StandInScenario(Func<Task> start) : IOrchestrator
 /// kind of component named by the plug-in (task, program, function, function block, Modbus, TCP
 /// server, UART, slave device); on CancelAdding it removes the placeholder.
 /// </summary>
-internal sealed class StandInAddNewComponentOrchestratorFactory(StandInProject project) : IAddNewComponentOrchestratorFactory
+internal sealed class StandInAddNewComponentOrchestratorFactory(StandInProject project, MessageBus.IMessageBus bus) : IAddNewComponentOrchestratorFactory
 {
-    public IOrchestrator Create(AddNewComponentContext context) => new AddingScenario(context, project);
+    public IOrchestrator Create(AddNewComponentContext context) => new AddingScenario(context, project, bus);
 
-    private sealed class AddingScenario(AddNewComponentContext context, StandInProject project) : IOrchestrator, IAgent
+    private sealed class AddingScenario(AddNewComponentContext context, StandInProject project, MessageBus.IMessageBus bus) : IOrchestrator, IAgent
     {
         private readonly Guid _newComponentUId = Guid.NewGuid();
         private string _name = "";
@@ -60,6 +62,10 @@ internal sealed class StandInAddNewComponentOrchestratorFactory(StandInProject p
                     _name = string.IsNullOrWhiteSpace(typed) ? TemplateName() : typed;
                     await context.Presenter.Send(NodeMessage());
                     project.Add(_newComponentUId, Key(), _name, context.ParentComponentUId);
+                    // A new POU's text opens and closes with its kind's keywords, under its name.
+                    if (Key() switch { "program" => "PROGRAM", "function" => "FUNCTION", "functionBlock" => "FUNCTION_BLOCK", _ => null } is { } keyword)
+                        project.SetValues("text:" + _name, [keyword + " " + _name, "END_" + keyword]);
+                    if (Key() == "uart") await ModelEvents.UartsInUse(project, bus);
                     break;
                 case CancelAdding:
                     await context.Presenter.Send(new RemoveComponentFromTree(_newComponentUId));
@@ -111,27 +117,62 @@ internal sealed class StandInAddNewComponentOrchestratorFactory(StandInProject p
 }
 
 /// <summary>
-/// Renames a component: the tree gets the new name, as the name of a POU's file too (the model keeps its text by name),
-/// a program's links under their tasks, and leaves edit mode.
+/// Renames a component: the tree gets the new name and a program's links under their tasks, and leaves edit mode. A POU's
+/// declaration keeps its name, so a POU whose text declares the old name now mismatches its name (both sync entries fix it).
 /// </summary>
-internal sealed class StandInRenameComponentOrchestratorFactory(StandInProject project) : IRenameComponentOrchestratorFactory
+internal sealed class StandInRenameComponentOrchestratorFactory(StandInProject project, MessageBus.IMessageBus bus) : IRenameComponentOrchestratorFactory
 {
     public IOrchestrator Create(RenameComponentContext context) => new StandInScenario(async () =>
     {
-        var old = project.Component(context.ComponentUId) is ("program", var name) ? name : null;
-        var links = project.Values("task").SelectMany(task => project.Links(task).Select((program, order) => (task, program, order)))
-            .Where(link => link.program == old).ToList();
-        project.Rename(context.ComponentUId, context.NewName);
+        var before = ModelEvents.Names(project, context.ComponentUId);
+        await ModelEvents.Rename(project, bus, context.ComponentUId, context.NewName);
         await context.Presenter.Send(new UpdateComponentName(context.NewName, context.ComponentUId));
-        await context.Presenter.Send(new UpdateComponentInstanceName(context.ComponentUId, context.NewName));
-        foreach (var (task, _, order) in links)
-        {
-            await context.Presenter.Send(new UnlinkProgramFromTask(project.Id("task", task), old!, order));
-            await context.Presenter.Send(new LinkProgramToTask(project.Id("task", task), context.NewName, order));
-        }
         await context.Presenter.Send(new CancelNameEditing(context.ComponentUId));
+        await ModelEvents.NameState(project, bus, context.ComponentUId, before);
         context.Header.Complete();
     });
+}
+
+/// <summary>What the back end publishes when the model's names and UARTs change.</summary>
+internal static class ModelEvents
+{
+    /// <summary>A POU's instance name (what its text declares, else its name) and its name; null for any other component.</summary>
+    public static (string Instance, string Name)? Names(StandInProject project, Guid id) =>
+        project.Component(id) is ("program" or "function" or "functionBlock", var name) ? (project.DeclaredName(name) ?? name, name) : null;
+
+    /// <summary>
+    /// Tells the tree a POU's instance name when its declaration changed, and whether it differs from the component's
+    /// name: NameMismatchWithFileNameDetectedEvent while it does, NameMismatchWithFileNameFixedEvent once it no longer does.
+    /// </summary>
+    public static async Task NameState(StandInProject project, MessageBus.IMessageBus bus, Guid id, (string Instance, string Name)? before)
+    {
+        if (before is not var (instance, name) || Names(project, id) is not var (newInstance, newName)) return;
+        if (newInstance != instance) await bus.Send(new ComponentInstanceNameChangedEvent(id, newInstance));
+        if (!Same(newInstance, newName)) await bus.Send(new NameMismatchWithFileNameDetectedEvent(id, newInstance));
+        else if (!Same(instance, name)) await bus.Send(new NameMismatchWithFileNameFixedEvent(id));
+    }
+
+    /// <summary>Renames the component in the model; a program's links under their tasks follow it in the tree.</summary>
+    public static async Task Rename(StandInProject project, MessageBus.IMessageBus bus, Guid id, string newName)
+    {
+        var old = project.Component(id) is ("program", var name) ? name : null;
+        var links = project.Values("task").SelectMany(task => project.Links(task).Select((program, order) => (task, program, order)))
+            .Where(link => link.program == old).ToList();
+        project.Rename(id, newName);
+        foreach (var (task, _, order) in links)
+        {
+            await bus.Send(new ProgramUnlinkedFromTaskEvent(project.Id("task", task), old!, order));
+            await bus.Send(new ProgramLinkedToTaskEvent(project.Id("task", task), newName, order));
+        }
+    }
+
+    /// <summary>Tells the tree when the project holds more than one UART, naming them all.</summary>
+    public static Task UartsInUse(StandInProject project, MessageBus.IMessageBus bus) =>
+        project.Values("uart") is { Count: > 1 } uarts
+            ? bus.Send(new MultipleUartUsageDetectedEvent([.. uarts.Select(uart => project.Id("uart", uart))]))
+            : Task.CompletedTask;
+
+    private static bool Same(string a, string b) => string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
 }
 
 /// <summary>
@@ -167,8 +208,8 @@ internal sealed class StandInRemoveComponentOrchestratorFactory(StandInProject p
                 project.SetLinks(project.Component(taskComponentUId)!.Value.Name, links);
             }
             // The links after the removed one move up.
-            return new object[] { new UnlinkProgramFromTask(taskComponentUId, service.Context.LinkName!, order) }
-                .Concat(links.Skip(order).Select((link, i) => new UpdateProgramLinkOrder(taskComponentUId, link, order + i + 1, order + i))).ToArray();
+            return new object[] { new ProgramUnlinkedFromTaskEvent(taskComponentUId, service.Context.LinkName!, order) }
+                .Concat(links.Skip(order).Select((link, i) => new ProgramLinkOrderChangedEvent(taskComponentUId, link, order + i + 1, order + i))).ToArray();
         });
     public IOrchestrator ConfigureForConfigurator(IRemoveComponentService service) =>
         Confirmed(service, () => new ComponentRemovedEvent(service.Context.ComponentUId));
@@ -197,17 +238,16 @@ internal sealed class StandInRemoveComponentOrchestratorFactory(StandInProject p
 
     /// <summary>
     /// Takes the component out of the model, then announces the removal on the bus (the adapter
-    /// closes the component's tab and tells the tree); an unlinking, with the orders of the links after it, goes to the tree itself.
+    /// closes the component's tab and tells the tree; an unlinking comes with the new orders of the links after it). A UART
+    /// whose removal leaves one is no longer used twice.
     /// </summary>
     private async Task Removed(IRemoveComponentService service, Func<object> removal)
     {
+        var removed = project.Component(service.Context.ComponentUId);
         project.Remove(service.Context.ComponentUId);
         var message = removal();
-        if (message is object[] unlinking)
-        {
-            foreach (var treeMessage in unlinking) await service.Presenter.Send(treeMessage);
-        }
-        else await bus.Send(message);
+        foreach (var @event in message as object[] ?? [message]) await bus.Send(@event);
+        if (removed is ("uart", _) && project.Values("uart") is [var last]) await bus.Send(new MultipleUartUsageFixedEvent(project.Id("uart", last)));
         await StandInLinkProgramToTaskOrchestratorFactory.ProgramStates(project, bus);
     }
 
@@ -261,31 +301,29 @@ internal sealed class StandInLinkProgramToTaskOrchestratorFactory(StandInProject
 /// Renames the component's file after the name in the tree: the declaration that opens its text in the
 /// model (PROGRAM, FUNCTION or FUNCTION_BLOCK and a name) takes the tree's name.
 /// </summary>
-internal sealed class StandInSyncComponentNameOrchestratorFactory(StandInProject project) : ISyncComponentNameOrchestratorFactory
+internal sealed class StandInSyncComponentNameOrchestratorFactory(StandInProject project, MessageBus.IMessageBus bus) : ISyncComponentNameOrchestratorFactory
 {
-    private static readonly System.Text.RegularExpressions.Regex Declaration =
-        new(@"\b(PROGRAM|FUNCTION_BLOCK|FUNCTION)\s+\w+", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-
     public IOrchestrator Create(SyncComponentNameContext context) => new StandInScenario(async () =>
     {
-        if (project.Component(context.ComponentUId) is var (_, name) && project.Values("text:" + name) is { Count: > 0 } text)
-            project.SetValues("text:" + name, Declaration.Replace(string.Join('\n', text), "${1} " + context.Name, 1).Split('\n'));
-        await context.Presenter.Send(new UpdateComponentInstanceName(context.ComponentUId, context.Name));
-        await context.Presenter.Send(new MarkComponentNameAsSynced(context.ComponentUId));
+        var before = ModelEvents.Names(project, context.ComponentUId);
+        if (before is var (_, name) && project.Values("text:" + name) is { Count: > 0 } text)
+            project.SetValues("text:" + name, StandInProject.Declaration.Replace(string.Join('\n', text), "${1} " + context.Name, 1).Split('\n'));
+        await ModelEvents.NameState(project, bus, context.ComponentUId, before);
         context.Header.Complete();
     });
 }
 
 /// <summary>Renames the component, in the model and the tree, after its file, unless another component has that name.</summary>
-internal sealed class StandInChangeFileNameByComponentNameServiceFactory(Func<IAgent> presenter, StandInProject project) : IChangeFileNameByComponentNameServiceFactory
+internal sealed class StandInChangeFileNameByComponentNameServiceFactory(StandInProject project, MessageBus.IMessageBus bus) : IChangeFileNameByComponentNameServiceFactory
 {
     public IOrchestrator Create(ChangeFileNameContext context) => new StandInScenario(async () =>
     {
-        if (!context.AllNames.Any(n => string.Equals(n, context.InstanceName, StringComparison.OrdinalIgnoreCase)))
+        if (!context.AllNames.Any(n => string.Equals(n, context.InstanceName, StringComparison.OrdinalIgnoreCase)) && project.Component(context.ComponentUId) is var (key, _))
         {
-            project.Rename(context.ComponentUId, context.InstanceName);
-            await presenter().Send(new UpdateComponentName(context.InstanceName, context.ComponentUId));
-            await presenter().Send(new MarkComponentNameAsSynced(context.ComponentUId));
+            var before = ModelEvents.Names(project, context.ComponentUId);
+            await ModelEvents.Rename(project, bus, context.ComponentUId, context.InstanceName);
+            await bus.Send(new ComponentNameChangedEvent(Scenario.ComponentOf(key, context.ComponentUId, context.InstanceName, context.InstanceName)));
+            await ModelEvents.NameState(project, bus, context.ComponentUId, before);
         }
 
         context.Header.Complete();

@@ -3,11 +3,17 @@
  * from tasks to programs), reporting a line for each program and task as it goes and a warning or
  * error for what does not fit (a program whose text is no PROGRAM <name> ... END_PROGRAM that parses
  * as Structured Text, a program linked to no task, a task with no program, a link to a program or
- * task the project lacks). Each unit takes a short while, so a build can be stopped; the
+ * task the project lacks). It tells the tree which programs have errors, marks each link to a program the project
+ * lacks with the error, and a link it marked before as valid once its program is back (the links it marked are kept in
+ * the set it is handed). Each unit takes a short while, so a build can be stopped; the
  * token is checked before each. The result is the image the device stand-in runs: the valid links
  * with the breakpoint, force and prepare entries of the project, or null when the build failed.
  */
+using System.Collections.Immutable;
+using System.Text;
 using System.Text.RegularExpressions;
+using BrariTix.Messages.Commands;
+using ProjectTree.Messages.Events;
 
 namespace BrariTix.Infrastructure.Stubs.Backend;
 
@@ -15,7 +21,8 @@ internal static class StandInCompiler
 {
     private static readonly TimeSpan UnitTime = TimeSpan.FromMilliseconds(300);
 
-    public static async Task<string[]?> Compile(StandInProject project, Func<string, Task> report, CancellationToken token)
+    public static async Task<string[]?> Compile(StandInProject project, Func<string, Task> report, Func<object, Task> publish,
+                                                ISet<(string Task, string Program)> flaggedLinks, CancellationToken token)
     {
         var programs = project.Values("program");
         var tasks = project.Values("task");
@@ -30,6 +37,7 @@ internal static class StandInCompiler
             var fault = TextCheck.Fault(program, string.Join('\n', project.Values("text:" + program)));
             await report(fault is null ? $"Program {program}: compiled." : $"Error: program {program}, {fault}");
             errors += fault is null ? 0 : 1;
+            await publish(new UpdateProjectComponentErrorCommand(project.Id("program", program), fault is not null));
         }
         foreach (var task in tasks)
         {
@@ -40,10 +48,20 @@ internal static class StandInCompiler
         }
         foreach (var link in links.Where(link => !tasks.Contains(link.Task) || !programs.Contains(link.Program)))
         {
-            await report(tasks.Contains(link.Task)
-                ? $"Error: task {link.Task} links program {link.Program}, which is not in the project."
-                : $"Error: the link {link.Task}>{link.Program} names no task of the project.");
+            var error = tasks.Contains(link.Task)
+                ? $"task {link.Task} links program {link.Program}, which is not in the project."
+                : $"the link {link.Task}>{link.Program} names no task of the project.";
+            await report("Error: " + error);
             errors++;
+            if (!tasks.Contains(link.Task)) continue;
+            flaggedLinks.Add(link);
+            await publish(new UpdateProgramLinkErrorCommand(project.Id("task", link.Task), project.Links(link.Task).IndexOf(link.Program), error, "Error", link.Program, LinkImage));
+        }
+        foreach (var link in flaggedLinks.Where(link => !links.Contains(link) || tasks.Contains(link.Task) && programs.Contains(link.Program)).ToList())
+        {
+            flaggedLinks.Remove(link);
+            if (links.Contains(link))
+                await publish(new ProgramLinkBecomeValidEvent(project.Id("task", link.Task), project.Links(link.Task).IndexOf(link.Program), link.Program, LinkImage));
         }
         foreach (var program in programs.Where(program => !links.Any(link => link.Program == program && tasks.Contains(link.Task))))
         {
@@ -59,6 +77,9 @@ internal static class StandInCompiler
                    .Concat(new[] { "breakpoint", "force", "prepare" }.SelectMany(key => project.Values(key).Select(value => key + "=" + value)))
                    .ToArray();
     }
+
+    /// <summary>The picture of a program link in the tree.</summary>
+    private static ImmutableArray<byte> LinkImage => [.. Encoding.UTF8.GetBytes(Properties.Resources.ProgramLinkImage)];
 
     private static async Task Unit(CancellationToken token)
     {

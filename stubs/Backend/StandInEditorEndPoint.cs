@@ -15,10 +15,10 @@ internal sealed class StandInEditorEndPoint : MessageEndPoint
 {
     public StandInEditorEndPoint(Func<IAgent> documentDock, StandInEditors editors)
     {
-        RegisterCommandHandler<PluginsBridge.Messages.Commands.SaveComponentCommand>(c =>
-            c.Header.ResultChannel!.Send(new PluginsBridge.Messages.CommandResults.SaveComponentResult(!editors.Save(c.ComponentUId))));
-        RegisterCommandHandler<ExtensionsBridge.Messages.Commands.SaveComponentCommand>(c =>
-            c.ResultChannel.Send(new ExtensionsBridge.Messages.CommandResults.SaveComponentResult(!editors.Save(c.ComponentUId))));
+        RegisterCommandHandler<PluginsBridge.Messages.Commands.SaveComponentCommand>(async c =>
+            await c.Header.ResultChannel!.Send(new PluginsBridge.Messages.CommandResults.SaveComponentResult(!await editors.Save(c.ComponentUId))));
+        RegisterCommandHandler<ExtensionsBridge.Messages.Commands.SaveComponentCommand>(async c =>
+            await c.ResultChannel.Send(new ExtensionsBridge.Messages.CommandResults.SaveComponentResult(!await editors.Save(c.ComponentUId))));
         RegisterCommandHandler<OpenDocument>(c =>
             documentDock().Send(new ActivateOrOpenTab(c.ComponentUId, c.PluginUrn, _ => Task.CompletedTask)));
         RegisterEventHandler<DocumentTabActived>(e =>

@@ -5,7 +5,9 @@
  * keeps under "text:<name>" (a configurator device's tags under "tags:<name>"; the library manager edits the
  * model's "library" list, one library per line; the device's tab shows its target and
  * modification, the task manager's its tasks, read-only). Editing marks the
- * tab modified (title "*"); saving puts the text into the model, which marks the project modified.
+ * tab modified (title "*"); saving puts the text into the model, which marks the project modified. Saving the library
+ * manager reports each library it attaches or detaches and each line that repeats an attached one (LibraryAttachmentFailedEvent);
+ * saving a POU whose declaration changed reports its instance name and whether it mismatches the POU's name.
  */
 using Avalonia.Controls;
 using Avalonia.Controls.Templates;
@@ -13,6 +15,8 @@ using Avalonia.Data;
 using Avalonia.Media;
 using Dock.Model.Core;
 using EditorModule.MessageSystem;
+using LibraryManager.Messages.Events;
+using MessageBus;
 using UniformResourceName;
 
 namespace BrariTix.Infrastructure.Stubs.Backend;
@@ -23,11 +27,13 @@ internal sealed class StandInEditors : ExtensionPluginCompositionRoot
     public static readonly Urn DeviceUrn = new(new Nid("device"), "plc"), TaskManagerUrn = new(new Nid("device"), "task_manager");
 
     private readonly StandInProject _project;
+    private readonly IMessageBus _bus;
     private readonly Dictionary<Guid, EditorTab> _tabs = [];
 
-    public StandInEditors(StandInProject project)
+    public StandInEditors(StandInProject project, IMessageBus bus)
     {
         _project = project;
+        _bus = bus;
         EditorTab.AddTemplate();
     }
 
@@ -38,12 +44,33 @@ internal sealed class StandInEditors : ExtensionPluginCompositionRoot
             .Append(new Factory(DeviceUrn, this)).Append(new Factory(TaskManagerUrn, this));
 
     /// <summary>Puts the text of the component's open tab into the model; false when no tab of it is open.</summary>
-    public bool Save(Guid componentUId)
+    public async Task<bool> Save(Guid componentUId)
     {
         if (!_tabs.TryGetValue(componentUId, out var tab)) return false;
-        _project.SetValues(KeyOf(componentUId), tab.Text.Split('\n'));
+        var before = ModelEvents.Names(_project, componentUId);
+        if (KeyOf(componentUId) is "library") await SaveLibraries(tab.Text.Split('\n'));
+        else _project.SetValues(KeyOf(componentUId), tab.Text.Split('\n'));
         tab.MarkSaved();
+        await ModelEvents.NameState(_project, _bus, componentUId, before);
         return true;
+    }
+
+    /// <summary>Keeps the libraries of the lines, each once, and reports what changed.</summary>
+    private async Task SaveLibraries(IEnumerable<string> lines)
+    {
+        var attached = _project.Values("library").Select(line => line.Trim()).Where(line => line.Length > 0).ToList();
+        var libraries = new List<string>();
+        foreach (var library in lines.Select(line => line.Trim()).Where(line => line.Length > 0))
+        {
+            if (libraries.Contains(library, StringComparer.OrdinalIgnoreCase))
+                await _bus.Send(new LibraryAttachmentFailedEvent($"Library {library} is attached already."));
+            else libraries.Add(library);
+        }
+        _project.SetValues("library", libraries);
+        foreach (var library in libraries.Except(attached, StringComparer.OrdinalIgnoreCase))
+            await _bus.Send(new LibraryAttachmentCompletedEvent($"Library {library} attached."));
+        foreach (var library in attached.Except(libraries, StringComparer.OrdinalIgnoreCase))
+            await _bus.Send(new LibraryDetachmentCompletedEvent($"Library {library} detached."));
     }
 
     /// <summary>Drops the changes of the component's open tab: its text goes back to what the model holds.</summary>

@@ -125,6 +125,14 @@ internal sealed class StandInProject(Func<IAgent> mainWindow)
         Modified();
     }
 
+    /// <summary>The declaration that opens a POU's text: PROGRAM, FUNCTION or FUNCTION_BLOCK and a name.</summary>
+    public static readonly System.Text.RegularExpressions.Regex Declaration =
+        new(@"\b(PROGRAM|FUNCTION_BLOCK|FUNCTION)\s+(\w+)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+
+    /// <summary>The name the POU's text declares; null when it has no declaration.</summary>
+    public string? DeclaredName(string name) =>
+        Declaration.Match(string.Join('\n', Values("text:" + name))) is { Success: true } match ? match.Groups[2].Value : null;
+
     /// <summary>The key of the component's text: a configurator device's tags go by their own key.</summary>
     public static string TextKey(string key, string name) => (key == "configurator" ? "tags:" : "text:") + name;
 

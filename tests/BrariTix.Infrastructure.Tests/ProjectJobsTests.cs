@@ -43,7 +43,7 @@ public sealed class ProjectJobsTests
     }
 
     /// <summary>The text box of the open tab's editor that shows the text.</summary>
-    private static async Task<TextBox> Editor(Window window, string text)
+    internal static async Task<TextBox> Editor(Window window, string text)
     {
         await Ui.Until(() =>
         {
@@ -53,7 +53,7 @@ public sealed class ProjectJobsTests
         return window.GetVisualDescendants().OfType<TextBox>().Single(box => box.Text == text);
     }
 
-    private static void Answer(Window question, string answer)
+    internal static void Answer(Window question, string answer)
     {
         var button = question.GetVisualDescendants().OfType<Button>().First(b => b.GetVisualDescendants().OfType<TextBlock>().Any(t => t.Text == answer));
         button.Command!.Execute(button.CommandParameter);

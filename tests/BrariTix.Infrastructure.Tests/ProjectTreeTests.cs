@@ -55,7 +55,7 @@ public sealed class ProjectTreeTests
 
     private static T Node<T>(ProjectTreePresenter tree, Func<T, bool> predicate) => All<T>(tree.ViewModel.Items).First(predicate);
 
-    private static IEnumerable<T> All<T>(IEnumerable<ViewModelBase> items) =>
+    internal static IEnumerable<T> All<T>(IEnumerable<ViewModelBase> items) =>
         items.SelectMany(item => (item is T t ? [t] : Array.Empty<T>())
             .Concat(item is IComponentContainer c ? All<T>(c.Items) : []));
 
