@@ -2,9 +2,11 @@
  * Stand-in for the application back end's device communication and online mode: answers the bus
  * commands for connecting, pausing the polling, entering and leaving online mode, stepping and
  * continuing, unforcing all variables and writing the prepared values, working on the device
- * stand-in. Connecting polls the device over loopback once a second and reports
- * DevicePollingStartedEvent, then DeviceConnectedEvent whenever the device's running state changes,
- * or DeviceConnectionLostEvent when it stops answering. Online mode reports the device's forced
+ * stand-in. Connecting with a Device setting the device stand-in could not start on reports
+ * ConnectionSettingsNotAppliedEvent for the device's connection settings; otherwise it polls the device over
+ * loopback once a second and reports DevicePollingStartedEvent, then DeviceConnectedEvent whenever the
+ * device's running state changes, StartPollingFailedEvent when it does not answer the first poll, or
+ * DeviceConnectionLostEvent when it stops answering after it answered. Online mode reports the device's forced
  * variables, prepared values and breakpoints; the first enabled breakpoint in a program that a task
  * runs suspends that task (DebuggerSuspendedEvent); a step resumes it and it stops again at the
  * next enabled breakpoint one scan later; continue leaves it running.
@@ -17,6 +19,7 @@ using OnlineMode.Messages.CommandResults;
 using OnlineMode.Messages.Commands;
 using OnlineMode.Messages.Events;
 using PluginsBridge.Messages.Commands;
+using PluginsBridge.Messages.Events;
 using BrariTix.Messages.Commands;
 
 namespace BrariTix.Infrastructure.Stubs.Backend;
@@ -68,6 +71,11 @@ internal sealed class DeviceServices : MessageEndPoint, IDisposable
     private async Task Connect()
     {
         Disconnect();
+        if (!_device.IsStarted)
+        {
+            await _bus.Send(new ConnectionSettingsNotAppliedEvent(StandInProject.IdOf("connectionSettings", ""), ConnectionSettingsEditor.Urn));
+            return;
+        }
         _polling = new CancellationTokenSource();
         await _bus.Send(new DevicePollingStartedEvent(_device.Address));
         _ = Poll(_polling.Token, restart: false);
@@ -110,7 +118,7 @@ internal sealed class DeviceServices : MessageEndPoint, IDisposable
                 if (!token.IsCancellationRequested)
                 {
                     Disconnect();
-                    await _bus.Send(new DeviceConnectionLostEvent(_device.Address));
+                    await _bus.Send(_running is null ? new StartPollingFailedEvent() : new DeviceConnectionLostEvent(_device.Address));
                 }
                 return;
             }

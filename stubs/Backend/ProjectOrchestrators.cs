@@ -3,8 +3,9 @@
  * open project holds unsaved changes, each first has the main window ask whether to save them (no
  * answer cancels). Creating writes the project file with the wizard's choice; opening reads it
  * back. Each tells the main window how it ended (title, then ProjectCreationEnded or ProjectCreationFailed; a file
- * refused while a project is open ends in ProjectCreationCancelled and leaves that project open), empties the
- * project tree and announces the project's device (with its modification's name from targets.txt), its task manager,
+ * refused while a project is open ends in ProjectCreationCancelled and leaves that project open). Once the file is
+ * accepted each ends the device connection, resets the main window (ResetProject) and empties the project tree,
+ * waiting for both, and announces the project's device (with its modification's name from targets.txt), its task manager,
  * POU folder, communications folder, and the model's tasks, POUs, communications, program links and configurator
  * devices to it, reports a failure to the output pane over the bus, and completes the coordinator's header.
  */
@@ -25,7 +26,7 @@ using UniformResourceName;
 
 namespace BrariTix.Infrastructure.Stubs.Backend;
 
-internal sealed class CreateProjectOrchestratorFactory(StandInProject project, IMessageBus bus, Func<IAgent> tree) : ICreateProjectOrchestratorFactory
+internal sealed class CreateProjectOrchestratorFactory(StandInProject project, IMessageBus bus, Func<IAgent> tree, DeviceServices device) : ICreateProjectOrchestratorFactory
 {
     public IOrchestrator Create(CreateProjectContext context) => new Scenario(() =>
     {
@@ -36,16 +37,16 @@ internal sealed class CreateProjectOrchestratorFactory(StandInProject project, I
             ["modification"] = context.ModificationId,
             ["author"] = context.AuthorName
         });
-    }, project, bus, tree, context.ReplyTo, context.Header);
+    }, project, bus, tree, device, context.ReplyTo, context.Header);
 }
 
-internal sealed class OpenProjectOrchestratorFactory(StandInProject project, IMessageBus bus, Func<IAgent> tree) : IOpenProjectOrchestratorFactory
+internal sealed class OpenProjectOrchestratorFactory(StandInProject project, IMessageBus bus, Func<IAgent> tree, DeviceServices device) : IOpenProjectOrchestratorFactory
 {
     public IOrchestrator Create(OpenProjectContext context) =>
-        new Scenario(() => project.Open(context.FileName), project, bus, tree, context.ReplyTo, context.Header);
+        new Scenario(() => project.Open(context.FileName), project, bus, tree, device, context.ReplyTo, context.Header);
 }
 
-internal sealed class Scenario(Action work, StandInProject project, IMessageBus bus, Func<IAgent> tree, IAgent replyTo, CompletionHeader header) : IOrchestrator, IAgent
+internal sealed class Scenario(Action work, StandInProject project, IMessageBus bus, Func<IAgent> tree, DeviceServices device, IAgent replyTo, CompletionHeader header) : IOrchestrator, IAgent
 {
     private readonly TaskCompletionSource<bool?> _saveAnswer = new();
 
@@ -71,6 +72,10 @@ internal sealed class Scenario(Action work, StandInProject project, IMessageBus 
             work();
             refused = false;
             await bus.Send(new ProjectCreationStartedEvent());
+            device.Disconnect();
+            var reset = new TaskCompletionSource();
+            await replyTo.Send(new ResetProject(() => { reset.SetResult(); return Task.CompletedTask; }));
+            await reset.Task;
             var emptied = new TaskCompletionSource();
             await tree().Send(new ResetTree(emptied.SetResult));
             await emptied.Task;

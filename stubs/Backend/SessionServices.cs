@@ -8,7 +8,8 @@
  * the message adapter turns into the disconnected state of the main window and of the tree's device),
  * the updates agent (compares the program's version with the first version line of the update feed,
  * the local file the UpdateFeed setting names, updates.txt beside the program by default), the
- * debugger-location service (reports where the device stand-in's debugger stopped), the breakpoint
+ * debugger-location service (reports where the device stand-in's debugger stopped and opens or brings forward
+ * the tab of the program it stopped in with OpenComponentEditorTabCommand), the breakpoint
  * remover (clears the device's breakpoints) and the change rollback (puts the component's open tab
  * back to the text the model holds).
  */
@@ -22,6 +23,7 @@ using Application.RemoveBreakpointsSaga;
 using BrariTix.Infrastructure.Settings;
 using BrariTix.Infrastructure.Adapters.Messages;
 using BrariTix.Infrastructure.Adapters.Messages.ProjectTree;
+using BrariTix.Messages.CommandResults;
 using BrariTix.Messages.Commands;
 using EditorModule.MessageSystem;
 using FunctionalProgramming;
@@ -128,11 +130,20 @@ internal sealed class UpdatesAgent(ProgramSettings settings) : IAgent<IUpdatesAg
     public StopWaiting Stop() => new(Task.CompletedTask);
 }
 
-internal sealed class ShowDebuggerLocationService(IMessageBus bus, DeviceServices device) : IShowDebuggerLocationService
+internal sealed class ShowDebuggerLocationService(IMessageBus bus, DeviceServices device, StandInProject project, IReturnAddress returnAddress) : IShowDebuggerLocationService
 {
-    public Task Show() => bus.Send(new AddMessageToFooter(device.Suspension is { } stop
-        ? $"The debugger stopped in program {stop.Program} at line {stop.Line} (task {stop.Task})."
-        : "The debugger is not stopped anywhere."));
+    public async Task Show()
+    {
+        var suspension = device.Suspension;
+        await bus.Send(new AddMessageToFooter(suspension is { } stop
+            ? $"The debugger stopped in program {stop.Program} at line {stop.Line} (task {stop.Task})."
+            : "The debugger is not stopped anywhere."));
+        if (suspension is { } at && project.Id("program", at.Program) is var program && program != Guid.Empty)
+        {
+            await bus.Send(new OpenComponentEditorTabCommand(program, Scenario.UrnOf("program"),
+                returnAddress.CreateHeader(returnAddress.CreateSingleMessageChannel<OpenComponentEditorTabResult>(_ => Task.CompletedTask))));
+        }
+    }
 }
 
 internal sealed class RemoveAllBreakpointsServiceFactory(IMessageBus bus, DeviceServices device) : IRemoveAllBreakpointsServiceFactory

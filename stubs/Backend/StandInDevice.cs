@@ -1,7 +1,7 @@
 /*
  * Stand-in for the PLC device: listens inside the program on the address of the Device setting
  * (host:port, 127.0.0.1:50200 by default; port 0 takes a free one; an address it cannot listen on
- * leaves it unstarted, so connecting to that address fails as a lost connection) and answers one request a
+ * leaves it unstarted, and connecting reports those connection settings as not applied) and answers one request a
  * connection: "STATUS" gives RUNNING or STOPPED, "WRITE <bytes>" followed by the image the
  * compiler stand-in made loads that image and starts it. It keeps what the online mode works on:
  * the tasks and programs the image runs, its breakpoints, forced variables and prepared values.
@@ -38,6 +38,9 @@ internal sealed class StandInDevice : IDisposable
 
     /// <summary>The address the device answers on, as host:port: the setting's while it is unstarted.</summary>
     public string Address => _listener?.LocalEndpoint.ToString() ?? _address;
+
+    /// <summary>False when the Device setting gave it no address to listen on.</summary>
+    public bool IsStarted => _listener is not null;
 
     public bool IsRunning => _image is not null;
 

@@ -103,17 +103,48 @@ public class DeviceJobsTests
 
         await presenter.OnDisconnect();
         await Ui.Until(() => presenter.ViewModel.ConnectionStatus == ConnectionStatus.Disconnected);
+    }
 
-        // A busy Device setting leaves the stand-in unstarted at that address: connecting there fails as a lost connection.
-        var busy = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        busy.Start();
-        var address = busy.LocalEndpoint.ToString()!;
-        using var unstarted = new Ui();
-        Environment.SetEnvironmentVariable("BRARITIX_DEVICE", address);
-        var other = await Opened(unstarted, Model);
-        busy.Stop();
-        await Connected(other, ConnectionStatus.Offline);
-        Assert.Equal(address, other.ViewModel.DeviceIpAddress);
+    [AvaloniaFact]
+    public async Task Connect_with_a_device_setting_the_device_cannot_use_opens_the_connection_settings_tab_and_stays_disconnected()
+    {
+        using var ui = new Ui();
+        Environment.SetEnvironmentVariable("BRARITIX_DEVICE", "999.1.1.1:1");
+        Show(ui);
+        var presenter = await Opened(ui, Model);
+        var documents = ui.Kernel.Get<CustomDocumentDock>();
+
+        await presenter.OnConnect();
+
+        await Ui.Until(() => documents.VisibleDockables?.Any(tab => tab.Title == "Connection settings") == true);
+        Assert.Equal(ConnectionStatus.Disconnected, presenter.ViewModel.ConnectionStatus);
+    }
+
+    [AvaloniaFact]
+    public async Task A_device_that_stops_answering_shows_offline_and_one_that_misses_the_first_poll_leaves_it_not_connected()
+    {
+        using var ui = new Ui();
+        Show(ui);
+        var presenter = await Opened(ui, Model);
+        await Connected(presenter);
+
+        ui.Kernel.Get<Stubs.Backend.StandInDevice>().Dispose();
+
+        await Ui.Until(() => presenter.ViewModel.ConnectionStatus == ConnectionStatus.Offline);
+        await Connected(presenter, ConnectionStatus.Disconnected);
+    }
+
+    [AvaloniaFact]
+    public async Task Opening_another_project_clears_the_connected_status()
+    {
+        using var ui = new Ui();
+        Show(ui);
+        var presenter = await Opened(ui, Model);
+        await Connected(presenter);
+
+        await Opened(ui, Model);
+
+        await Ui.Until(() => presenter.ViewModel.ConnectionStatus == ConnectionStatus.Disconnected && presenter.CanOnConnect(null));
     }
 
     [AvaloniaFact]
@@ -148,10 +179,11 @@ public class DeviceJobsTests
         using var ui = new Ui();
         var window = Show(ui);
         var presenter = await Online(ui, [.. Model, "breakpoint=Main:12"]);
+        var documents = ui.Kernel.Get<CustomDocumentDock>();
         await Ui.Until(() => presenter.IsDebugSuspended && presenter.ViewModel.IsBreakpointsExist);
 
         await presenter.OnShowActiveDebuggerTab();
-        await Ui.Until(() => Lines(window).Contains("The debugger stopped in program Main at line 12 (task Fast)."));
+        await Ui.Until(() => Lines(window).Contains("The debugger stopped in program Main at line 12 (task Fast).") && documents.ActiveDockable?.Title == "Main");
         foreach (var step in new Func<Task>[] { presenter.OnExecuteStepOver, presenter.OnExecuteStepInto, presenter.OnExecuteStepOut })
         {
             await step();

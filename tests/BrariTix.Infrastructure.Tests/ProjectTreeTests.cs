@@ -229,7 +229,7 @@ public sealed class ProjectTreeTests
         var tree = ui.Kernel.Get<ProjectTreePresenter>();
         var file = await ProjectJobsTests.Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "tcpMaster=Modbus1", "slave=Modbus1>Pump",
             "configurator=Panel 0", "tags:Panel 0=Speed"));
-        var menu = Ui.Find<MenuItem>(window, m => Equals(m.Header, "Add device from _configurator"));
+        var menu = Ui.Find<MenuItem>(window, m => Equals(m.Header, "Add device from con_figurator"));
         await Ui.Until(() => menu.IsEffectivelyEnabled);
 
         Ui.Click(menu);

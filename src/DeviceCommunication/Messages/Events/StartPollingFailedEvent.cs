@@ -1,5 +1,5 @@
 /*
- * Polling of the device could not start: no device is defined.
+ * Polling of the device could not start: the device did not answer the first poll.
  */
 namespace DeviceCommunication.Messages.Events;
 
