@@ -92,8 +92,8 @@ internal static partial class CompositionRoot
         kernel.Bind<EditorModule.MessageSystem.ExtensionPluginCompositionRoot>().ToMethod(ctx => ctx.Kernel.Get<StandInEditors>());
         kernel.Bind<EditorModule.MessageSystem.ExtensionPluginCompositionRoot>().To<StandInConfigurator>().InSingletonScope();
         kernel.Bind<IAgent<SaveProject>, IAgent<BuildProject>, IAgent<WriteProjectToDevice>>().To<ProjectServices>().InSingletonScope();
-        kernel.Bind<ICreateProjectOrchestratorFactory>().ToMethod(ctx => new CreateProjectOrchestratorFactory(ctx.Kernel.Get<StandInProject>(), ctx.Kernel.Get<IMessageBus>(), () => ctx.Kernel.Get<ProjectTreePresenter>(), ctx.Kernel.Get<DeviceServices>())).InSingletonScope();
-        kernel.Bind<IOpenProjectOrchestratorFactory>().ToMethod(ctx => new OpenProjectOrchestratorFactory(ctx.Kernel.Get<StandInProject>(), ctx.Kernel.Get<IMessageBus>(), () => ctx.Kernel.Get<ProjectTreePresenter>(), ctx.Kernel.Get<DeviceServices>())).InSingletonScope();
+        kernel.Bind<ICreateProjectOrchestratorFactory>().ToMethod(ctx => new CreateProjectOrchestratorFactory(ctx.Kernel.Get<StandInProject>(), ctx.Kernel.Get<IMessageBus>(), () => ctx.Kernel.Get<ProjectTreePresenter>(), ctx.Kernel.Get<DeviceServices>(), ctx.Kernel.Get<CustomDocumentDock>())).InSingletonScope();
+        kernel.Bind<IOpenProjectOrchestratorFactory>().ToMethod(ctx => new OpenProjectOrchestratorFactory(ctx.Kernel.Get<StandInProject>(), ctx.Kernel.Get<IMessageBus>(), () => ctx.Kernel.Get<ProjectTreePresenter>(), ctx.Kernel.Get<DeviceServices>(), ctx.Kernel.Get<CustomDocumentDock>())).InSingletonScope();
         kernel.Bind<IAgent<IUpdatesAgentMessages>>().To<UpdatesAgent>().InSingletonScope();
         kernel.Bind<IDisconnectDeviceService>().To<DisconnectDeviceService>().InSingletonScope();
         kernel.Bind<IShowDebuggerLocationService>().To<ShowDebuggerLocationService>().InSingletonScope();

@@ -1,10 +1,10 @@
 /*
  * Stand-ins for the application back end's create-project and open-project scenarios. When the
- * open project holds unsaved changes, each first has the main window ask whether to save them (no
- * answer cancels). Creating writes the project file with the wizard's choice; opening reads it
+ * open project holds unsaved changes, each first has the main window offer its modified tabs and the project
+ * for saving, as closing the main view does (no answer, or a tab still modified, cancels). Creating writes the project file with the wizard's choice; opening reads it
  * back. Each tells the main window how it ended (title, then ProjectCreationEnded or ProjectCreationFailed; a file
  * refused while a project is open ends in ProjectCreationCancelled and leaves that project open). Once the file is
- * accepted each ends the device connection, resets the main window (ResetProject) and empties the project tree,
+ * accepted each ends the device connection, closes the open tabs (CloseAllDocuments), resets the main window (ResetProject) and empties the project tree,
  * waiting for both, and announces the project's device (with its modification's name from targets.txt), its task manager,
  * POU folder, communications folder, and the model's tasks, POUs, communications, program links and configurator
  * devices to it (and a POU whose declaration differs from its name, and more than one UART), reports a failure to the output pane over the bus, and completes the coordinator's header.
@@ -26,7 +26,7 @@ using UniformResourceName;
 
 namespace BrariTix.Infrastructure.Stubs.Backend;
 
-internal sealed class CreateProjectOrchestratorFactory(StandInProject project, IMessageBus bus, Func<IAgent> tree, DeviceServices device) : ICreateProjectOrchestratorFactory
+internal sealed class CreateProjectOrchestratorFactory(StandInProject project, IMessageBus bus, Func<IAgent> tree, DeviceServices device, IReplyAgent documentDock) : ICreateProjectOrchestratorFactory
 {
     public IOrchestrator Create(CreateProjectContext context) => new Scenario(() =>
     {
@@ -37,16 +37,16 @@ internal sealed class CreateProjectOrchestratorFactory(StandInProject project, I
             ["modification"] = context.ModificationId,
             ["author"] = context.AuthorName
         });
-    }, project, bus, tree, device, context.ReplyTo, context.Header);
+    }, project, bus, tree, device, documentDock, context.ReplyTo, context.Header);
 }
 
-internal sealed class OpenProjectOrchestratorFactory(StandInProject project, IMessageBus bus, Func<IAgent> tree, DeviceServices device) : IOpenProjectOrchestratorFactory
+internal sealed class OpenProjectOrchestratorFactory(StandInProject project, IMessageBus bus, Func<IAgent> tree, DeviceServices device, IReplyAgent documentDock) : IOpenProjectOrchestratorFactory
 {
     public IOrchestrator Create(OpenProjectContext context) =>
-        new Scenario(() => project.Open(context.FileName), project, bus, tree, device, context.ReplyTo, context.Header);
+        new Scenario(() => project.Open(context.FileName), project, bus, tree, device, documentDock, context.ReplyTo, context.Header);
 }
 
-internal sealed class Scenario(Action work, StandInProject project, IMessageBus bus, Func<IAgent> tree, DeviceServices device, IAgent replyTo, CompletionHeader header) : IOrchestrator, IAgent
+internal sealed class Scenario(Action work, StandInProject project, IMessageBus bus, Func<IAgent> tree, DeviceServices device, IReplyAgent documentDock, IAgent replyTo, CompletionHeader header) : IOrchestrator, IAgent
 {
     private readonly TaskCompletionSource<bool?> _saveAnswer = new();
 
@@ -57,22 +57,19 @@ internal sealed class Scenario(Action work, StandInProject project, IMessageBus 
         var refused = true;
         try
         {
-            if (project.IsModified)
+            // The main window offers the open project's modified tabs and the project for saving; no answer cancels.
+            if (await CloseMainViewService.OfferSaving(documentDock, project, replyTo, this)
+                && !await CloseMainViewService.Settle(documentDock, project, await _saveAnswer.Task))
             {
-                // The main window asks whether to save the project that is open; no answer cancels.
-                await replyTo.Send(new ShowMessageView<ProjectPreviousSavingHeader>(Properties.Resources.SaveChangesMessageBoxMessage, this, new ProjectPreviousSavingHeader()));
-                var answer = await _saveAnswer.Task;
-                if (answer is null)
-                {
-                    await replyTo.Send(new ProjectCreationCancelled());
-                    return;
-                }
-                if (answer == true) project.Save();
+                await replyTo.Send(new ProjectCreationCancelled());
+                return;
             }
             work();
             refused = false;
             await bus.Send(new ProjectCreationStartedEvent());
             device.Disconnect();
+            // The main window closes the earlier project's tabs before it resets, and handles both in order.
+            await replyTo.Send(new CloseAllDocuments());
             var reset = new TaskCompletionSource();
             await replyTo.Send(new ResetProject(() => { reset.SetResult(); return Task.CompletedTask; }));
             await reset.Task;

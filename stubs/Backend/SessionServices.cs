@@ -46,30 +46,19 @@ internal sealed class CloseMainViewService(IReplyAgent documentDock, StandInProj
         switch (message)
         {
             case CloseApplication close:
-                var unsaved = await documentDock.Ask<FList<TabData>>(new GetAllUnsavedTabs());
-                if (!unsaved.Any() && !project.IsModified)
+                if (!await OfferSaving(documentDock, project, close.Sender, this))
                 {
                     await close.OnShutdown();
                     return;
                 }
                 _closing = close;
-                foreach (var tab in unsaved)
-                {
-                    await close.Sender.Send(new ShowSaveChangesView(tab.UniqueId, tab.DocumentUrn));
-                }
-                // The main window answers in order, so the project is asked about after its tabs.
-                await close.Sender.Send(new ShowMessageView<ProjectPreviousSavingHeader>(Properties.Resources.SaveChangesMessageBoxMessage, this, new ProjectPreviousSavingHeader()));
                 return;
             case ShowMessageViewResult<ProjectPreviousSavingHeader> answer when _closing is { } closing:
                 _closing = null;
-                if (answer.Result is null || (await documentDock.Ask<FList<TabData>>(new GetAllUnsavedTabs())).Any())
+                if (!await Settle(documentDock, project, answer.Result))
                 {
                     await answer.Sender.Send(new ClosingCancelled());
                     return;
-                }
-                if (answer.Result == true && project.IsModified)
-                {
-                    project.Save();
                 }
                 await closing.OnShutdown();
                 return;
@@ -79,6 +68,40 @@ internal sealed class CloseMainViewService(IReplyAgent documentDock, StandInProj
     }
 
     public StopWaiting Stop() => new(Task.CompletedTask);
+
+    /// <summary>
+    /// With modified tabs or a modified project, offers each modified tab for saving, then asks the main window whether
+    /// to save the project, answered to answerTo; false when nothing is unsaved.
+    /// </summary>
+    public static async Task<bool> OfferSaving(IReplyAgent documentDock, StandInProject project, IAgent mainWindow, IAgent answerTo)
+    {
+        var unsaved = await documentDock.Ask<FList<TabData>>(new GetAllUnsavedTabs());
+        if (!unsaved.Any() && !project.IsModified)
+        {
+            return false;
+        }
+        foreach (var tab in unsaved)
+        {
+            await mainWindow.Send(new ShowSaveChangesView(tab.UniqueId, tab.DocumentUrn));
+        }
+        // The main window answers in order, so the project is asked about after its tabs.
+        await mainWindow.Send(new ShowMessageView<ProjectPreviousSavingHeader>(Properties.Resources.SaveChangesMessageBoxMessage, answerTo, new ProjectPreviousSavingHeader()));
+        return true;
+    }
+
+    /// <summary>Takes the answer about the project: yes saves it; false when there was no answer or a tab is still modified.</summary>
+    public static async Task<bool> Settle(IReplyAgent documentDock, StandInProject project, bool? answer)
+    {
+        if (answer is null || (await documentDock.Ask<FList<TabData>>(new GetAllUnsavedTabs())).Any())
+        {
+            return false;
+        }
+        if (answer == true && project.IsModified)
+        {
+            project.Save();
+        }
+        return true;
+    }
 }
 
 internal sealed class CodeGenerationStateAggregator(Func<IAgent> mainPresenter) : IAgent

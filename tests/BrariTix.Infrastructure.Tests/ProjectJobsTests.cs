@@ -215,6 +215,53 @@ public sealed class ProjectJobsTests
     }
 
     [AvaloniaFact]
+    public async Task Opening_another_project_closes_the_open_projects_tabs()
+    {
+        using var ui = new Ui();
+        var presenter = ui.Kernel.Get<MainPresenter>();
+        var tree = ui.Kernel.Get<ProjectTreePresenter>();
+        var documents = ui.Kernel.Get<CustomDocumentDock>();
+        await Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "program=Main", "text:Main=PROGRAM Main"));
+        await Ui.Until(() => All<ProgramViewModel>(tree.ViewModel.Items).Any());
+        tree.EditProjectComponentCommand.Execute(All<ProgramViewModel>(tree.ViewModel.Items).Single());
+        await Ui.Until(() => documents.VisibleDockables?.OfType<TabDocument>().Any() == true);
+
+        var beta = Ui.ProjectJson("target=" + Guid.Empty, "program=Heater");
+        var file = await Opened(ui, presenter, beta);
+
+        await Ui.Until(() => All<ProgramViewModel>(tree.ViewModel.Items).Any(p => p.Name == "Heater") && presenter.CanSaveProject);
+        Assert.Empty(documents.VisibleDockables!.OfType<TabDocument>());
+        Assert.Equal(beta, File.ReadAllText(file));
+    }
+
+    [AvaloniaFact]
+    public async Task Opening_another_project_over_a_modified_tab_offers_it_for_saving_and_yes_keeps_the_edit_in_the_open_project()
+    {
+        using var ui = new Ui();
+        var window = ui.Kernel.Get<MainWindow>();
+        window.Show();
+        var presenter = ui.Kernel.Get<MainPresenter>();
+        var tree = ui.Kernel.Get<ProjectTreePresenter>();
+        var documents = ui.Kernel.Get<CustomDocumentDock>();
+        var plant = await Opened(ui, presenter, Ui.ProjectJson("target=" + Guid.Empty, "program=Main", "text:Main=PROGRAM Main"));
+        await Ui.Until(() => All<ProgramViewModel>(tree.ViewModel.Items).Any());
+        tree.EditProjectComponentCommand.Execute(All<ProgramViewModel>(tree.ViewModel.Items).Single());
+        (await Editor(window, "PROGRAM Main")).Text = "PROGRAM Main\nx := 1;";
+
+        var beta = Ui.ProjectJson("target=" + Guid.Empty, "program=Heater");
+        ui.Opened.Clear();
+        var file = await Opened(ui, presenter, beta);
+        Answer(await ui.Window<Window>(), "Yes");
+        ui.Opened.Clear();
+        Answer(await ui.Window<Window>(), "Yes");
+
+        await Ui.Until(() => All<ProgramViewModel>(tree.ViewModel.Items).Any(p => p.Name == "Heater") && presenter.CanSaveProject);
+        Assert.Empty(documents.VisibleDockables!.OfType<TabDocument>());
+        Assert.Contains("x := 1;", File.ReadAllText(plant));
+        Assert.Equal(beta, File.ReadAllText(file));
+    }
+
+    [AvaloniaFact]
     public async Task Dropping_a_program_between_a_tasks_links_links_it_there_and_save_keeps_the_order()
     {
         using var ui = new Ui();
