@@ -202,10 +202,10 @@ namespace CompiledAvaloniaXaml {
 
                 var innerRightPresenter = new ContentPresenter();
                 grid.Children.Add(innerRightPresenter);
-                // Set to column 1 with a span of 2, so this presenter overlaps the middle text
-                // column as well as the right Auto column.
-                innerRightPresenter.SetValue(Grid.ColumnProperty, 1, BindingPriority.Template);
-                innerRightPresenter.SetValue(Grid.ColumnSpanProperty, 2, BindingPriority.Template);
+                // Set to the right Auto column alone, so it sizes that column and leaves the middle
+                // text column free.
+                innerRightPresenter.SetValue(Grid.ColumnProperty, 2, BindingPriority.Template);
+                innerRightPresenter.SetValue(Grid.ColumnSpanProperty, 1, BindingPriority.Template);
                 innerRightPresenter.Bind(ContentPresenter.ContentProperty, new TemplateBinding(TextBox.InnerRightContentProperty));
 
                 // The name scope is not returned; callers see only the root, and the named parts

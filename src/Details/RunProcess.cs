@@ -63,6 +63,7 @@ internal sealed class RunProcess : IRunProcess {
 
 
                             }).Then(process.BeginOutputReadLine)
+                            .Then(process.BeginErrorReadLine) // drained, or a child that fills the error pipe blocks
                             .Then(() => process.WaitForExitAsync(cancellation.Token))
                             .Then(() => {
                                 // ExitCode is read only after WaitForExitAsync has completed

@@ -75,9 +75,16 @@ public class DeviceJobsTests
         using var ui = new Ui();
         var window = Show(ui);
         var presenter = await Opened(ui, Model);
+        var buildableWhenTheBuildEnds = new List<bool>(); // the build ends before the write does
+        presenter.PropertyChanged += (_, e) =>
+        {
+            if (e.PropertyName == nameof(MainPresenter.CodeGenerationStarted) && !presenter.CodeGenerationStarted)
+                buildableWhenTheBuildEnds.Add(presenter.CanStartBuilding(null));
+        };
 
         await Written(presenter);
 
+        Assert.Equal([false], buildableWhenTheBuildEnds);
         Assert.Matches(@"^Written to the device at 127\.0\.0\.1:\d+; it runs 1 program link\(s\)\.$", Lines(window).Last());
         Assert.True(presenter.CanStartBuilding(null));
         var progress = Assert.Single(ui.Opened.OfType<OperationProgressWindow>());

@@ -283,8 +283,10 @@ public sealed class ProjectJobsTests
         var upperHalfOfSpare = spare.TranslatePoint(new Point(spare.Bounds.Width / 2, spare.Bounds.Height / 4), view)!.Value;
         var drop = new DragEventArgs(DragDrop.DropEvent, data, view, upperHalfOfSpare, KeyModifiers.None) { DragEffects = DragDropEffects.Move, Source = view };
         var handler = Interaction.GetBehaviors(view).OfType<ContextDropBehavior>().Single().Handler!;
+        var lowerHalfOfSpare = spare.TranslatePoint(new Point(spare.Bounds.Width / 2, spare.Bounds.Height * 3 / 4), view)!.Value;
+        Assert.True(handler.Validate(view, new DragEventArgs(DragDrop.DragOverEvent, data, view, lowerHalfOfSpare, KeyModifiers.None) { DragEffects = DragDropEffects.Move, Source = view }, null, tree, null));
 
-        Assert.True(handler.Execute(view, drop, null, tree, null));
+        Assert.True(handler.Execute(view, drop, null, tree, null)); // the pointer moved up on the same row: the item goes above it
 
         IEnumerable<string> shownLinks() => view.GetVisualDescendants().OfType<Avalonia.Controls.TreeViewItem>()
             .Select(i => i.DataContext).OfType<ProgramLinkViewModel>().Select(l => l.Name);

@@ -30,7 +30,10 @@ internal class NodesTreeViewDropHandler : DropHandlerBase
 
     public override bool Execute(object? sender, DragEventArgs e, object sourceContext, object targetContext, object state)
     {
-        return TryDrag(sender, e, sourceContext, targetContext, true);
+        var executed = TryDrag(sender, e, sourceContext, targetContext, true);
+        if (!executed)
+            Cancel(sender, e);
+        return executed;
     }
 
     public override void Cancel(object? sender, RoutedEventArgs e)
@@ -132,7 +135,7 @@ internal class NodesTreeViewDropHandler : DropHandlerBase
 
     private void ApplyDraggingStyleClassForTreeViewItem(TreeViewItem hoveredItem, DragEventArgs e, object viewModel)
     {
-        if (_lastHoveredItem == hoveredItem)
+        if (_lastHoveredItem == hoveredItem && viewModel is not IProjectTreeDroppableLeaf)
             return;
 
         ClearDraggingStylesFromLastHoveredTreeViewItem();

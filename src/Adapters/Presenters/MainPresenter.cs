@@ -553,7 +553,8 @@ public class MainPresenter : ObservableObject, IAgent, ISyncAgent, IAgent<Projec
 
 	[DependsOn(nameof(CodeGenerationInitialized))]
 	[DependsOn(nameof(CodeGenerationStarted))]
-	public bool CanStartBuilding(object? _) => CodeGenerationInitialized && !CodeGenerationStarted;
+	[DependsOn(nameof(IsWriteProjectToDevice))]
+	public bool CanStartBuilding(object? _) => CodeGenerationInitialized && !CodeGenerationStarted && !IsWriteProjectToDevice;
 
 	/// <summary>
 	/// Marks code generation as started, clears the output, then requests the build.

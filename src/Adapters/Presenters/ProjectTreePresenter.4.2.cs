@@ -34,9 +34,8 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
         {
             FindViewModelFromRoot<TaskManagerViewModel>(viewModel => viewModel is TaskManagerViewModel)
                 .Match(
-                    taskManagerViewModel => from tasks in taskManagerViewModel.Items.OfType<ProgramViewModel>()
-                        where ContainsTaskComponent(tasks, command.ComponentUId)
-                        select tasks,
+                    taskManagerViewModel => taskManagerViewModel.Items.Remove(item =>
+                        item is TaskViewModel task && task.ProjectComponentUId == command.ComponentUId),
                     () => throw new InvalidOperationException());
         }
         

@@ -30,7 +30,8 @@ public sealed partial class ProjectTreePresenter : Tool, INameValidator, IAgent
             c.ConnectableComponents.Select(Translator.From).Select(connectableComponent => new MenuItemViewModel
             {
                 Header = connectableComponent.DisplayName.ToString(),
-                Command = RenameComponentCommand,
+                Command = new CommunityToolkit.Mvvm.Input.AsyncRelayCommand<ViewModels.ProjectTree.ConnectableComponent>(
+                    component => OnAddToCommunication(component, c.UniqueId), _ => !ViewModel.IsOnlineModeEnabled),
                 CommandParameter = connectableComponent
             }).ToArray().ToImmutableArray<MenuItemViewModel>(), c.MaxCount.AsOption());
 

@@ -51,8 +51,11 @@ internal class NodesTreeViewDropHandler : DropHandlerBase
         object? state)
     {
         // Passing canExecute as true makes the shared path perform the move instead of only
-        // checking it.
-        return TryDrag(sender, e, targetContext, true);
+        // checking it. A refused drop ends the drag too, so its highlight and label go.
+        var executed = TryDrag(sender, e, targetContext, true);
+        if (!executed)
+            Cancel(sender, e);
+        return executed;
     }
 
     public override void Cancel(object? sender, RoutedEventArgs e)
@@ -107,7 +110,8 @@ internal class NodesTreeViewDropHandler : DropHandlerBase
                              positionInTreeViewItem.Y > BorderThickness &&
                              positionInTreeViewItem.Y < bounds.Height - BorderThickness;
 
-        // Positions inside the margin reject this event but keep the current highlight and label.
+        // Positions inside the margin reject this event; a drag-over keeps the current highlight
+        // and label, a drop clears them in Execute.
         if (!isWithinBounds)
         {
             return false;
@@ -176,10 +180,9 @@ internal class NodesTreeViewDropHandler : DropHandlerBase
 
     private void ApplyDraggingStyleClassForTreeViewItem(TreeViewItem hoveredItem, DragEventArgs e, object? dataContext)
     {
-        // A class is chosen only when the pointer enters a new row. So a leaf keeps its first
-        // upper or lower choice while the pointer stays on that row, and GetInsertionIndex later
-        // reads that choice.
-        if (_lastHoveredItem == hoveredItem)
+        // A node's class is chosen only when the pointer enters a new row. A leaf's upper or lower
+        // choice follows the pointer on every event, and GetInsertionIndex later reads it.
+        if (_lastHoveredItem == hoveredItem && dataContext is not IProjectTreeDroppableLeaf)
         {
             return;
         }

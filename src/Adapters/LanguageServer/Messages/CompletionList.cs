@@ -6,7 +6,7 @@ namespace BrariTix.Infrastructure.Adapters.LanguageServer.Messages;
 internal sealed class CompletionList
 {
     [JsonInclude, JsonPropertyName("isIncomplete")]
-    internal bool IsComplete { get; init; }
+    internal bool IsIncomplete { get; init; }
 
     [JsonInclude, JsonPropertyName("items")]
     internal ImmutableArray<CompletionItem> Items { get; init; }
