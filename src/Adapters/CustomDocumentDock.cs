@@ -1,7 +1,7 @@
 /*
  * A document dock that also works as a message agent. Send, Ask, Stop and Name are forwarded to a
  * DocumentDockAgent created in the constructor. Editor documents from a factory are added here and
- * made active and focused. Tab documents are gathered from this dock and from floating windows.
+ * made active and focused. Tab documents are gathered from this dock's layout and from floating windows.
  * Nested message classes describe close and activate-or-open requests.
  */
 using Serilog;
@@ -85,9 +85,11 @@ namespace BrariTix.Infrastructure.Adapters
 
         internal FList<TabDocument> GetAllDocuments()
         {
-            // Only this dock's direct visible dockables are checked here, not nested docks, and
-            // they are combined with the floating documents.
-            return GetFloatingDocuments().AddRangeFirst(VisibleDockables?.OfType<TabDocument>().ToFList() ?? FList.Empty);
+            // The whole layout this dock sits in is searched through its nested docks, so a tab
+            // split off into a new document dock counts too, and they are combined with the
+            // floating documents.
+            return GetFloatingDocuments().AddRangeFirst(
+                ((IDock?)Factory?.FindRoot(this, _ => true) ?? this).GetAllVisibleDockables().OfType<TabDocument>().ToFList());
         }
 
         /// <summary>

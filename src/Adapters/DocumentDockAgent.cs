@@ -81,9 +81,10 @@ namespace BrariTix.Infrastructure.Adapters
 
         private FList<TabData> HandleAsk(GetAllUnsavedTabs b)
         {
-            // A null or empty dockable list answers with an empty list; otherwise only
-            // TabDocuments whose IsModified is true contribute their UniqueId, URN and title.
-            return _documentDock.VisibleDockables.AsOption()
+            // An empty document list answers with an empty list; otherwise only TabDocuments
+            // whose IsModified is true contribute their UniqueId, URN and title. Floated and
+            // split-off tabs are among the documents.
+            return _documentDock.GetAllDocuments().ToList().AsOption()
                                 .Where(list => list.Count > 0)
                                 .Match(list =>
                                        {
@@ -121,7 +122,7 @@ namespace BrariTix.Infrastructure.Adapters
 
         private void Handle(CloseAllDocuments b)
         {
-            _documentDock.VisibleDockables.AsOption()
+            _documentDock.GetAllDocuments().ToList().AsOption()
                          .Tap(list =>
                          {
                              // A Factory that is not an IDockFactory throws

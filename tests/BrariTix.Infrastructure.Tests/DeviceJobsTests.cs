@@ -172,7 +172,9 @@ public class DeviceJobsTests
     {
         using var ui = new Ui();
         Show(ui);
-        var presenter = await Online(ui, Model);
+        var presenter = await Online(ui, [.. Model, "tcpMaster=Modbus1"]);
+        var addSlave = ProjectTreeTests.All<Adapters.ViewModels.ProjectTree.ModbusComponentViewModel>(ui.Kernel.Get<ProjectTreePresenter>().ViewModel.Items).Single().MenuItems[0];
+        Assert.False(addSlave.Command!.CanExecute(addSlave.CommandParameter)); // no adding while online
 
         await presenter.OnSwitchOnlineMode();
 

@@ -247,6 +247,7 @@ public sealed class ProjectJobsTests
         await Ui.Until(() => All<ProgramViewModel>(tree.ViewModel.Items).Any());
         tree.EditProjectComponentCommand.Execute(All<ProgramViewModel>(tree.ViewModel.Items).Single());
         (await Editor(window, "PROGRAM Main")).Text = "PROGRAM Main\nx := 1;";
+        ui.Kernel.Get<DockFactory>().NewHorizontalDocumentDock(documents.VisibleDockables!.OfType<TabDocument>().Single()); // the tab menu's split
 
         var beta = Ui.ProjectJson("target=" + Guid.Empty, "program=Heater");
         ui.Opened.Clear();
@@ -256,7 +257,7 @@ public sealed class ProjectJobsTests
         Answer(await ui.Window<Window>(), "Yes");
 
         await Ui.Until(() => All<ProgramViewModel>(tree.ViewModel.Items).Any(p => p.Name == "Heater") && presenter.CanSaveProject);
-        Assert.Empty(documents.VisibleDockables!.OfType<TabDocument>());
+        Assert.Empty(documents.GetAllDocuments());
         Assert.Contains("x := 1;", File.ReadAllText(plant));
         Assert.Equal(beta, File.ReadAllText(file));
     }

@@ -198,7 +198,7 @@ public sealed partial class ProjectTreePresenter : Tool, INameValidator, IAgent
                             .Select(component => new ProjectTreeMenuItemViewModel
                             {
                                 Header = string.Format(Properties.Resources.ProjectTreeContextMenu_Add, component.DisplayName),
-                                Command = new AsyncRelayCommand<ConnectableComponent>(handler),
+                                Command = new AsyncRelayCommand<ConnectableComponent>(handler, _ => !ViewModel.IsOnlineModeEnabled),
                                 CommandParameter = component,
                             })
                             .Concat(CreateStandardMenuItems(modbusComponent)).ToArray().ToImmutableArray();
