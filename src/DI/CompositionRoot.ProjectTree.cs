@@ -30,7 +30,7 @@ internal static partial class CompositionRoot
             Avalonia.Application.Current?.DataTemplates.Add(
                 new FuncDataTemplate<ProjectTreePresenter>((tree, _) => new ProjectTreeView { DataContext = tree }));
             if (ctx.Kernel.Get<IMessageBus>() is InProcessMessageBus bus)
-                bus.Connect(new StandInEditorEndPoint(() => TreeAgent(ctx.Kernel, InjectingAgentType.CustomDocumentDock), ctx.Kernel.Get<StandInEditors>()));
+                bus.Connect(new StandInEditorEndPoint(() => AgentOf(ctx.Kernel, InjectingAgentType.CustomDocumentDock), ctx.Kernel.Get<StandInEditors>()));
         });
         kernel.Bind<Tool>().ToMethod(ctx => ctx.Kernel.Get<ProjectTreePresenter>()).Named("ProjectTree");
         kernel.Bind<IAgent>().ToMethod(ctx => ctx.Kernel.Get<ProjectTreePresenter>())
@@ -45,9 +45,9 @@ internal static partial class CompositionRoot
         kernel.Bind<IChangeFileNameByComponentNameServiceFactory>().To<StandInChangeFileNameByComponentNameServiceFactory>().InSingletonScope();
     }
 
-    private static IAgent TreeAgent(IKernel kernel, InjectingAgentType type) =>
-        kernel.GetAll<IAgent>(metadata => IsTreeAgent(metadata, type)).First();
+    private static IAgent AgentOf(IKernel kernel, InjectingAgentType type) =>
+        kernel.GetAll<IAgent>(metadata => IsAgentOfType(metadata, type)).First();
 
-    private static bool IsTreeAgent(Ninject.Planning.Bindings.IBindingMetadata metadata, InjectingAgentType type) =>
+    private static bool IsAgentOfType(Ninject.Planning.Bindings.IBindingMetadata metadata, InjectingAgentType type) =>
         metadata.Has(AgentKey) && metadata.Get<InjectingAgentType>(AgentKey) == type;
 }

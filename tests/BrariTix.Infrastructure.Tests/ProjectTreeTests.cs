@@ -28,18 +28,18 @@ public sealed class ProjectTreeTests
     internal static readonly Guid Device = Guid.NewGuid(), TaskManager = Guid.NewGuid(), Task1 = Guid.NewGuid(),
         Pou = Guid.NewGuid(), Program1 = Guid.NewGuid(), Function1 = Guid.NewGuid();
 
-    internal static Urn U(string nss) => new(new Nid("plugin"), nss);
+    internal static Urn PluginUrn(string nss) => new(new Nid("plugin"), nss);
 
     /// <summary>A project with a device, its task manager with one task, and a POU folder with a program and a function.</summary>
     internal static async Task<ProjectTreePresenter> Project(IKernel kernel)
     {
         var tree = kernel.Get<ProjectTreePresenter>();
-        await tree.Send(new AddDeviceToTree(Device, "Plc", "Model 1", U("device"), U("connection_settings"), Guid.NewGuid()));
-        await tree.Send(new AddTaskManagerToTree(TaskManager, "Tasks", [new ConnectableComponent("Task", U("task"))], U("task_manager"), Device));
-        await tree.Send(new AddTaskToTree(Task1, "Fast", "Task", U("task"), TaskManager));
-        await tree.Send(new AddPouToTree(Pou, Device, "POU", [new ConnectableComponent("Program", U("program"))]));
-        await tree.Send(new AddPouComponentToTree(Program1, "Main", "Program", U("program"), PouType.Program, "Main"));
-        await tree.Send(new AddPouComponentToTree(Function1, "Add", "Function", U("function"), PouType.Function, "Add"));
+        await tree.Send(new AddDeviceToTree(Device, "Plc", "Model 1", PluginUrn("device"), PluginUrn("connection_settings"), Guid.NewGuid()));
+        await tree.Send(new AddTaskManagerToTree(TaskManager, "Tasks", [new ConnectableComponent("Task", PluginUrn("task"))], PluginUrn("task_manager"), Device));
+        await tree.Send(new AddTaskToTree(Task1, "Fast", "Task", PluginUrn("task"), TaskManager));
+        await tree.Send(new AddPouToTree(Pou, Device, "POU", [new ConnectableComponent("Program", PluginUrn("program"))]));
+        await tree.Send(new AddPouComponentToTree(Program1, "Main", "Program", PluginUrn("program"), PouType.Program, "Main"));
+        await tree.Send(new AddPouComponentToTree(Function1, "Add", "Function", PluginUrn("function"), PouType.Function, "Add"));
         await Settle();
         return tree;
     }
@@ -142,7 +142,7 @@ public sealed class ProjectTreeTests
         using var ui = new Ui();
         var tree = await Project(ui.Kernel);
         await Shown(ui, tree);
-        await tree.Send(new AddPouComponentToTree(Guid.NewGuid(), "Sub", "Function", U("function"), PouType.Function, "Sub"));
+        await tree.Send(new AddPouComponentToTree(Guid.NewGuid(), "Sub", "Function", PluginUrn("function"), PouType.Function, "Sub"));
         var pou = Node<PouViewModel>(tree, _ => true);
 
         Assert.False(tree.RemoveComponentCommand.CanExecute(Node<DeviceViewModel>(tree, _ => true)));
