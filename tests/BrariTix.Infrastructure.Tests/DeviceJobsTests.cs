@@ -250,7 +250,6 @@ public class DeviceJobsTests
         return window;
     }
 
-    /// <summary>Opens a project file with the given lines, as File > Open does, and waits until it may be built.</summary>
     [AvaloniaFact]
     public async Task The_device_row_menu_connects_and_then_offers_to_disconnect_until_the_device_is_disconnected()
     {
@@ -271,6 +270,7 @@ public class DeviceJobsTests
         await Ui.Until(() => Equals(connection.Header, "Connect"));
     }
 
+    /// <summary>Opens a project file with the given lines, as File > Open does, and waits until it may be built.</summary>
     private static async Task<MainPresenter> Opened(Ui ui, string[] lines)
     {
         var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Line" + PathExtensions.ProjectFileExtension);

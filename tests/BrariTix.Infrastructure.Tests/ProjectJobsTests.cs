@@ -280,7 +280,7 @@ public sealed class ProjectJobsTests
         var spare = view.GetVisualDescendants().OfType<Avalonia.Controls.TreeViewItem>().Single(i => i.DataContext is ProgramLinkViewModel { Name: "Spare" });
         var extra = All<ProgramViewModel>(tree.ViewModel.Items).Single(p => p.Name == "Extra");
         var data = new DataTransfer();
-        data.Add(DataTransferItem.Create(DataFormat.CreateInProcessFormat<object>(ContextDropBehaviorBase.ContextDataTransferFormat.Identifier), (object)extra));
+        data.Add(DataTransferItem.Create(DataFormat.CreateInProcessFormat<object>(ContextDropBehaviorBase.ContextDataTransferFormat.Identifier), extra));
         var upperHalfOfSpare = spare.TranslatePoint(new Point(spare.Bounds.Width / 2, spare.Bounds.Height / 4), view)!.Value;
         var drop = new DragEventArgs(DragDrop.DropEvent, data, view, upperHalfOfSpare, KeyModifiers.None) { DragEffects = DragDropEffects.Move, Source = view };
         var handler = Interaction.GetBehaviors(view).OfType<ContextDropBehavior>().Single().Handler!;
