@@ -37,7 +37,6 @@ internal sealed class LoadApplicationInfoService : IAgent<LoadApplicationInfo>
     internal ImmutableArray<ApplicationComponentData> Load()
     {
         var program = typeof(LoadApplicationInfoService).Assembly;
-        var programName = program.GetName();
         return [
             new ApplicationComponentData(Properties.Resources.AppTitle, VersionOf(program), AppResources.ApplicationComponentGroupName_AltaIDE),
             .._plugins.Select(p => Of(p.GetType().Assembly, AppResources.ApplicationComponentGroupName_Plugins)),

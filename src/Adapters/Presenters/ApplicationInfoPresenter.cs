@@ -46,8 +46,8 @@ public sealed class ApplicationInfoPresenter : IAgent
         {
             GetNeedGroupBy(componentInfo).Match(group =>
             {
-                var target = Prelude.Some()
-                                   .Map(_ =>
+                Prelude.Some()
+                       .Map(_ =>
                                    {
                                        // Takes the index of the first entry whose Name sorts
                                        // ordinally after the new one, or the list's end. Example:
@@ -57,8 +57,8 @@ public sealed class ApplicationInfoPresenter : IAgent
                                                         .FirstOrDefault(x => string.CompareOrdinal(x.data.Name, componentInfo.Name) > 0)?.index
                                                 ?? group.Count;
                                        return (group, position);
-                                   });
-                target.Tap(tuple => tuple.group.Insert(tuple.position, componentInfo));
+                                   })
+                       .Tap(tuple => tuple.group.Insert(tuple.position, componentInfo));
             }, () =>
             {
                 // Components outside the three groups are kept only when their group is the
