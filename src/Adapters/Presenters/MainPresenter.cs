@@ -597,13 +597,13 @@ public class MainPresenter : ObservableObject, IAgent, ISyncAgent, IAgent<Projec
 					selectedTarget => newProjectViewModel.DeviceParametersPageViewModel.SelectedModification.AsOption(),
 					(selectedTarget, modification) => new { selectedTarget, modification })
 				.Select(
-					t => new { t.selectedTarget, t.modification, authors = newProjectViewModel.SettingsPageViewModel.AuthorName })
+					t => new { t.selectedTarget, t.modification, authorName = newProjectViewModel.SettingsPageViewModel.AuthorName })
 				.Select(
 					t => new
 					{
 						t.selectedTarget,
 						t.modification,
-						t.authors,
+						t.authorName,
 						projectPath =
 						Path.ChangeExtension(
 							Path.Combine(
@@ -621,7 +621,7 @@ public class MainPresenter : ObservableObject, IAgent, ISyncAgent, IAgent<Projec
 						tuple.selectedTarget.TargetUniqueId,
 						tuple.selectedTarget.TargetFileName,
 						tuple.modification.Id,
-						tuple.authors,
+						tuple.authorName,
 						_self,
 						header)).Start();
 			}))
