@@ -23,7 +23,7 @@ public class ProgramImageConverter : IMultiValueConverter
     if (values.Count < 2)
       return null;
 
-    // values[0] is the link flag and values[1] the error flag, the reverse of TaskImageConverter.
+    // values[0] is the link flag and values[1] the error flag.
     // A null or non-bool value counts as false.
     var hasLinks = values[0] is bool hl && hl;
     var isError = values[1] is bool b && b;

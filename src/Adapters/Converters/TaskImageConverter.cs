@@ -20,14 +20,15 @@ public class TaskImageConverter : IMultiValueConverter
     if (values.Count < 2)
       return null;
 
-    // The error flag comes first and the links flag second. With no error the default image wins
-    // whatever the links are: (false, true) gives DefaultImage, (true, true) gives RunningImage.
-    bool isError = values[0] is bool b && b;
-    bool hasLinks = values[1] is bool hl && hl;
+    // The online-mode flag comes first and the running flag second. Outside online mode the default
+    // image wins whatever the running flag is: (false, true) gives DefaultImage, (true, true) gives
+    // RunningImage.
+    bool isOnlineMode = values[0] is bool online && online;
+    bool isRunning = values[1] is bool running && running;
 
-    if (!isError)
+    if (!isOnlineMode)
       return DefaultImage;
 
-    return hasLinks ? RunningImage : SuspendedImage;
+    return isRunning ? RunningImage : SuspendedImage;
   }
 }

@@ -36,10 +36,10 @@ internal class LanguageServerProxy : BaseAgent<ILanguageServerMessage>, ISyncAge
     private Exception _failure;
 
     public LanguageServerProxy(IAgent<Exception> errorHandler,
-        IAgent<LogMessage> loAgent,
+        IAgent<LogMessage> logAgent,
         IRunLanguageServerProcess runLanguageServerProcess,
         IMessageBus messageBus)
-        : base(errorHandler, loAgent)
+        : base(errorHandler, logAgent)
     {
         _errorHandler = errorHandler;
         _runLanguageServerProcess = runLanguageServerProcess;
@@ -48,7 +48,7 @@ internal class LanguageServerProxy : BaseAgent<ILanguageServerMessage>, ISyncAge
             Name,
             message => Self.Send(message),
             errorHandler.Send,
-            loAgent.Send);
+            logAgent.Send);
 
         _createUri = Memoization.Memoize<string, string>(CreateUriPath);
         _messageStash = new MessageStash<ILanguageServerMessage>();
@@ -393,20 +393,20 @@ internal class LanguageServerProxy : BaseAgent<ILanguageServerMessage>, ISyncAge
     private static ImmutableArray<SemanticToken> AggregateTokens(uint[] tokens)
     {
         FList<SemanticToken> list = FList<SemanticToken>.Empty;
-        uint systemLocationStart = 0;
-        uint systemLocationEnd = 0;
+        uint line = 0;
+        uint startChar = 0;
         for (int i = 0; i < tokens.Length; i++)
         {
-            systemLocationStart += tokens[i];
+            line += tokens[i];
             if (tokens[i] > 0)
             {
-                systemLocationEnd = 0;
+                startChar = 0;
             }
 
-            systemLocationEnd += tokens[++i];
+            startChar += tokens[++i];
             list = list.AddFirst(new SemanticToken(
-                systemLocationStart,
-                systemLocationEnd,
+                line,
+                startChar,
                 tokens[++i],
                 tokens[++i],
                 tokens[++i]));

@@ -18,18 +18,18 @@ namespace BrariTix.Infrastructure.Adapters.LanguageServer.Messages
 
         [JsonInclude]
         [JsonPropertyName("didSave")]
-        internal bool? DisSave { get; }
+        internal bool? DidSave { get; }
 
         public TextDocumentSyncClientCapabilities(
             bool? dynamicRegistration = null,
             bool? willSave = null,
             bool? willSaveWaitUntil = null,
-            bool? disSave = null)
+            bool? didSave = null)
         {
             DynamicRegistration = dynamicRegistration;
             WillSave = willSave;
             WillSaveWaitUntil = willSaveWaitUntil;
-            DisSave = disSave;
+            DidSave = didSave;
         }
     }
 }
