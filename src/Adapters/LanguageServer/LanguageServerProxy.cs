@@ -61,22 +61,21 @@ internal class LanguageServerProxy : BaseAgent<ILanguageServerMessage>, ISyncAge
 
     private Task Handle(ILanguageServerMessage message)
     {
-        Option<bool> handle = Prelude
+        return Prelude
             .Some(_isInitialized)
             .Where(isInitialized => isInitialized)
-            .IfNone(() => HandleBeforeInitialize(message));
-
-        return handle.Tap(_ => message switch
-        {
-            Initialize initialize => Handle(initialize),
-            SourceCodeChangedV2 changed => Handle(changed),
-            ProgramOpenedV2 opened => Handle(opened),
-            ProgramClosedV2 closed => Handle(closed),
-            StopV2 stopV2 => Handle(stopV2),
-            Stop stop => Handle(stop),
-            RequestCompletionListV2 request => Handle(request),
-            _ => throw new NotSupportedException()
-        });
+            .IfNone(() => HandleBeforeInitialize(message))
+            .Tap(_ => message switch
+            {
+                Initialize initialize => Handle(initialize),
+                SourceCodeChangedV2 changed => Handle(changed),
+                ProgramOpenedV2 opened => Handle(opened),
+                ProgramClosedV2 closed => Handle(closed),
+                StopV2 stopV2 => Handle(stopV2),
+                Stop stop => Handle(stop),
+                RequestCompletionListV2 request => Handle(request),
+                _ => throw new NotSupportedException()
+            });
     }
 
     private Task Handle(ResponseMessage response)
@@ -198,8 +197,7 @@ internal class LanguageServerProxy : BaseAgent<ILanguageServerMessage>, ISyncAge
                             .Map(result => result.ServerCapabilities)
                             .Tap(capabilities =>
                             {
-                                Option<CompletionOptions> completionOptions = capabilities.CompletionProvider.AsOption();
-                                completionOptions.Tap(options =>
+                                capabilities.CompletionProvider.AsOption().Tap(options =>
                                     _completionTriggerCharacters =
                                         options.TriggerCharacters ?? ImmutableArray<string>.Empty);
                             })
@@ -257,7 +255,7 @@ internal class LanguageServerProxy : BaseAgent<ILanguageServerMessage>, ISyncAge
 
     private Task Handle(Stop c)
     {
-        Option<ILanguageServerProcess> result = _languageServerProcess
+        return _languageServerProcess
             .Tap(_ => _createUri = Memoization.Memoize<string, string>(CreateUriPath))
             .Tap(_ => _languageServerProcess = Prelude.None)
             .Tap(_ => _requestActions.Clear())
@@ -266,9 +264,8 @@ internal class LanguageServerProxy : BaseAgent<ILanguageServerMessage>, ISyncAge
             .Tap(_ => _documentVersions.Clear())
             .Tap(process => process.Stop())
             .Tap(process => _isInitialized = false)
-            .Tap(process => _messageStash = new MessageStash<ILanguageServerMessage>());
-
-        return result.Ignore();
+            .Tap(process => _messageStash = new MessageStash<ILanguageServerMessage>())
+            .Ignore();
     }
 
     private Task Handle(ProgramOpenedV2 c)
@@ -279,9 +276,8 @@ internal class LanguageServerProxy : BaseAgent<ILanguageServerMessage>, ISyncAge
             .IfNone(() => throw new InvalidOperationException())
             .Map(process => (process, 0));
 
-        processWithVersion = processWithVersion.Tap(tuple => _documentVersions.Add(c.Uri, tuple.Version));
-
         return processWithVersion
+            .Tap(tuple => _documentVersions.Add(c.Uri, tuple.Version))
             .Tap(tuple => tuple.Process.SendMessage(new NotificationMessage(
                 "textDocument/didOpen",
                 new DidOpenTextDocumentParams(
@@ -294,11 +290,11 @@ internal class LanguageServerProxy : BaseAgent<ILanguageServerMessage>, ISyncAge
         return _languageServerProcess.Match(
             process =>
             {
-                Option<string> fileUri = Prelude.Some(c.Uri);
-                fileUri = fileUri.Tap(fileUri => _documentVersions.Remove(fileUri));
-                return fileUri.Tap(fileUri => process.SendMessage(new NotificationMessage(
-                    "textDocument/didClose",
-                    new DidCloseTextDocumentParams(new TextDocumentIdentifier(fileUri)))));
+                return Prelude.Some(c.Uri)
+                    .Tap(fileUri => _documentVersions.Remove(fileUri))
+                    .Tap(fileUri => process.SendMessage(new NotificationMessage(
+                        "textDocument/didClose",
+                        new DidCloseTextDocumentParams(new TextDocumentIdentifier(fileUri)))));
             },
             () => Task.CompletedTask);
     }
@@ -342,14 +338,13 @@ internal class LanguageServerProxy : BaseAgent<ILanguageServerMessage>, ISyncAge
     {
         return response =>
         {
-            Option<CompletionList> result = response.Result.AsOption()
+            return response.Result.AsOption()
                 .Map(result => result.ToString())
-                .Map(Deserialize<CompletionList>);
-
-            return result.Tap(completion => onCompletionReceived(
-                completion.Items
-                    .Select(Translator.From)
-                    .ToImmutableArray()));
+                .Map(Deserialize<CompletionList>)
+                .Tap(completion => onCompletionReceived(
+                    completion.Items
+                        .Select(Translator.From)
+                        .ToImmutableArray()));
         };
     }
 
@@ -362,12 +357,10 @@ internal class LanguageServerProxy : BaseAgent<ILanguageServerMessage>, ISyncAge
     {
         return response =>
         {
-            Option<SemanticTokens> semanticTokens = response.Result.AsOption()
+            return response.Result.AsOption()
                 .Map(result => result.ToString())
                 .OrElse(() => throw new InvalidOperationException())
-                .Map(Deserialize<SemanticTokens>);
-
-            return semanticTokens
+                .Map(Deserialize<SemanticTokens>)
                 .Tap(tokens => redrawAgent.Send(
                     new RedrawHighlight(AggregateTokens(tokens.Tokens))))
                 .Ignore();
