@@ -1,5 +1,0 @@
-namespace BrariTix.Infrastructure.Adapters.Messages.ProjectTree;
-
-internal sealed class ClosingCancelled
-{
-}
