@@ -49,11 +49,11 @@ internal class MoveWindowBehavior : Behavior<Control>
 
         if (_parent.WindowState == WindowState.Maximized)
         {
-            var diffWindow = e.GetPosition(null);
-            var chaos = diffWindow.X / _parent.Width;
+            var position = e.GetPosition(null);
+            var relativeToWindowXOfCursor = position.X / _parent.Width;
             _parent.WindowState = WindowState.Normal;
-            _parent.Position = new PixelPoint((int)(diffWindow.X - _parent.Width * chaos), (int)diffWindow.Y);
-            _previous = new Point(_parent.Width * chaos, diffWindow.Y);
+            _parent.Position = new PixelPoint((int)(position.X - _parent.Width * relativeToWindowXOfCursor), (int)position.Y);
+            _previous = new Point(_parent.Width * relativeToWindowXOfCursor, position.Y);
             return;
         }
         var diff = e.GetPosition(null) - _previous;

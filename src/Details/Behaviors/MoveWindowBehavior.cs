@@ -85,8 +85,8 @@ internal class MoveWindowBehavior : Behavior<Control>
         // The position is relative to the window, which moves along with the pointer. So the
         // offset from the press point stays the shift still to apply, and _previous is not updated
         // here.
-        var position = e.GetPosition(null) - _previous;
-        var point = new PixelPoint(_parent.Position.X + (int)position.X, _parent.Position.Y + (int)position.Y);
+        var offset = e.GetPosition(null) - _previous;
+        var point = new PixelPoint(_parent.Position.X + (int)offset.X, _parent.Position.Y + (int)offset.Y);
         _parent.Position = point;
     }
 

@@ -81,7 +81,7 @@ namespace BrariTix.Infrastructure.Details.Views
 
                 var icon = new Image();
                 icon.BindClass("UnavailableComponent", new Binding("IsUnavailable"), null);
-                icon.BindClass("AvailableTaskManger", new Binding("!IsUnavailable"), null);
+                icon.BindClass("AvailableTaskManager", new Binding("!IsUnavailable"), null);
                 icon.Stretch = Stretch.None;
                 icon.VerticalAlignment = VerticalAlignment.Center;
                 icon.Margin = new Thickness(5, 0, 5, 0);

@@ -87,7 +87,7 @@ public partial class ProjectTreeView : UserControl
 
         var image = new Image();
         image.BindClass("UnavailableComponent", new Binding("IsUnavailable"), null);
-        image.BindClass("AvailableTaskManger", new Binding("!IsUnavailable"), null);
+        image.BindClass("AvailableTaskManager", new Binding("!IsUnavailable"), null);
         image.Width = 20d;
         image.Height = 20d;
         image.Stretch = Stretch.None;

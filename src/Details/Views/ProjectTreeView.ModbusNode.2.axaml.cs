@@ -19,7 +19,7 @@ using BrariTix.Infrastructure.Adapters.Presenters;
 namespace BrariTix.Infrastructure.Details.Views {
     public partial class ProjectTreeView : UserControl {
         private partial class XamlClosure_13 {
-            public static object Build_26(IServiceProvider serviceProvider) {
+            public static object BuildModbusItem(IServiceProvider serviceProvider) {
                 var editableBlock = new EditableBlock();
 
                 editableBlock.Bind(EditableBlock.CommitChangesCommandProperty, PresenterCommand(CompiledAvaloniaXaml.XamlIlHelpers.bwg()));

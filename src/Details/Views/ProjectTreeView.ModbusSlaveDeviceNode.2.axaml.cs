@@ -34,7 +34,7 @@ public partial class ProjectTreeView : UserControl
         /// Every binding and markup value below is resolved through the single context created
         /// here, so the helper functions capture it rather than taking it as a parameter.
         /// </summary>
-        public static object Build_29(IServiceProvider serviceProvider)
+        public static object BuildModbusSlaveDeviceItem(IServiceProvider serviceProvider)
         {
             var context = CreateContext(serviceProvider);
             context.IntermediateRoot = new EditableBlock();

@@ -11,7 +11,7 @@ public partial class ProjectTreeView : UserControl
 {
     internal static Control BuildPouNode() => BuildComponentNode("PouMenuItems", "AvailablePou");
 
-    internal static Control BuildTaskManagerNode() => BuildComponentNode("TaskManagerMenuItems", "AvailableTaskManger");
+    internal static Control BuildTaskManagerNode() => BuildComponentNode("TaskManagerMenuItems", "AvailableTaskManager");
 
     static Control BuildComponentNode(string menuItemsPath, string availableClass)
     {

@@ -24,7 +24,7 @@ namespace BrariTix.Infrastructure.Details.Views
     {
         private partial class XamlClosure_8
         {
-            public static object Build_19(IServiceProvider serviceProvider)
+            public static object BuildProgramLinkItem(IServiceProvider serviceProvider)
             {
                 var context = CreateContext(serviceProvider);
                 context.IntermediateRoot = new StackPanel();
@@ -179,7 +179,7 @@ namespace BrariTix.Infrastructure.Details.Views
                 return root;
             }
 
-            public static object Build_20(IServiceProvider serviceProvider)
+            public static object BuildAddingItem(IServiceProvider serviceProvider)
             {
                 var context = CreateContext(serviceProvider);
                 context.IntermediateRoot = new EditableBlock();

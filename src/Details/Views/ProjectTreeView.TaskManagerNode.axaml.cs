@@ -59,7 +59,7 @@ public partial class ProjectTreeView : UserControl
         panel.Children.Add(icon);
         icon.BindClass("UnavailableComponent", new Binding("IsUnavailable"), null);
         // The negated binding means exactly one of the two classes applies at any time.
-        icon.BindClass("AvailableTaskManger", new Binding("!IsUnavailable"), null);
+        icon.BindClass("AvailableTaskManager", new Binding("!IsUnavailable"), null);
         icon.Width = 20d;
         icon.Height = 20d;
         // With no stretching, the image keeps its own size and is centred within the 20 by 20 box.

@@ -29,7 +29,7 @@ public partial class ProjectTreeView : UserControl
         /// Uses the service provider to resolve static resources and the SVG asset, and returns a
         /// new control tree on each call, so every tree node gets its own instances.
         /// </summary>
-        public static object Build_20(IServiceProvider b)
+        public static object BuildTaskItem(IServiceProvider serviceProvider)
         {
             EditableBlock editableBlock = new EditableBlock();
 
@@ -71,7 +71,7 @@ public partial class ProjectTreeView : UserControl
             // IsRunning.
             MultiBinding imageBinding = new MultiBinding
             {
-                Converter = (IMultiValueConverter)new StaticResourceExtension("TaskImageConverter").ProvideValue(b)
+                Converter = (IMultiValueConverter)new StaticResourceExtension("TaskImageConverter").ProvideValue(serviceProvider)
             };
             imageBinding.Bindings.Add(new Binding("DataContext.ViewModel.IsOnlineModeEnabled")
             {
@@ -88,12 +88,12 @@ public partial class ProjectTreeView : UserControl
 
             StackPanel stackPanel = new StackPanel();
             editableBlock.OriginalControl = stackPanel;
-            stackPanel.Theme = (ControlTheme)new StaticResourceExtension("ControlWithTooltip").ProvideValue(b);
+            stackPanel.Theme = (ControlTheme)new StaticResourceExtension("ControlWithTooltip").ProvideValue(serviceProvider);
             stackPanel.Orientation = Orientation.Horizontal;
 
             Image image = new Image();
             stackPanel.Children.Add(image);
-            image.Source = (IImage)new SvgImageExtension("../../Assets/ProjectTree_Task_SuspenseMarker.svg").ProvideValue(b);
+            image.Source = (IImage)new SvgImageExtension("../../Assets/ProjectTree_Task_SuspenseMarker.svg").ProvideValue(serviceProvider);
             image.Margin = new Thickness(0d, 0d, 3d, 0d);
             // The marker shows only when all three values are true, for example online mode on,
             // linked program suspended and IsRunning false; the "!" prefix negates IsRunning.

@@ -37,7 +37,7 @@ namespace BrariTix.Infrastructure.Details.Views
             /// provider, typed as object.
             /// </summary>
             public static object
-            Build_27(global::System.IServiceProvider serviceProvider)
+            BuildTcpServerItem(global::System.IServiceProvider serviceProvider)
             {
                 // The context carries the parent stack and the target property that every
                 // ProvideValue call below reads.

@@ -10,7 +10,7 @@ using Avalonia.Svg;
 namespace BrariTix.Infrastructure.Details.Views {
     public partial class ProjectTreeView : UserControl {
             private partial class XamlClosure_8 {
-                public static object Build_24(IServiceProvider serviceProvider) {
+                public static object BuildTcpServerItem(IServiceProvider serviceProvider) {
                     var block = new EditableBlock();
 
                     block.Bind(EditableBlock.CommitChangesCommandProperty, new Binding("DataContext.CommitChangesCommand") {

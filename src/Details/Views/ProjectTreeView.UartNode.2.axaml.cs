@@ -27,10 +27,10 @@ namespace BrariTix.Infrastructure.Details.Views
         private partial class XamlClosure_13
         {
             /// <summary>
-            /// Creates a new, separate control tree on every call. The provider b is used only to
+            /// Creates a new, separate control tree on every call. The provider is used only to
             /// look up the "UartImageConverter" and "ControlWithTooltip" static resources.
             /// </summary>
-            public static object Build_28(IServiceProvider b)
+            public static object BuildUartItem(IServiceProvider serviceProvider)
             {
                 var block = new EditableBlock();
 
@@ -72,7 +72,7 @@ namespace BrariTix.Infrastructure.Details.Views
                 {
                     // The converter is resolved once, when this block is built, and then applied
                     // to the value at the end of the two-step path.
-                    Converter = (IValueConverter)new StaticResourceExtension("UartImageConverter").ProvideValue(b)
+                    Converter = (IValueConverter)new StaticResourceExtension("UartImageConverter").ProvideValue(serviceProvider)
                 });
 
                 block.Bind(EditableBlock.DisplayTextProperty, new CompiledBindingExtension(
@@ -128,7 +128,7 @@ namespace BrariTix.Infrastructure.Details.Views
                 block.OriginalControl = original;
                 // The as cast leaves Theme null when the resource is not a ControlTheme, instead
                 // of throwing.
-                original.Theme = new StaticResourceExtension("ControlWithTooltip").ProvideValue(b) as ControlTheme;
+                original.Theme = new StaticResourceExtension("ControlWithTooltip").ProvideValue(serviceProvider) as ControlTheme;
 
                 var border = new Border();
                 original.Children.Add(border);
