@@ -149,9 +149,7 @@ public class DragBehavior : ContextDragBehavior
 
             var point = e.GetPosition(null);
             var diff = _dragStartPoint - point;
-            var hThreshold = HorizontalDragThreshold;
-            var vThreshold = VerticalDragThreshold;
-            if (Math.Abs(diff.X) > hThreshold || Math.Abs(diff.Y) > vThreshold)
+            if (Math.Abs(diff.X) > HorizontalDragThreshold || Math.Abs(diff.Y) > VerticalDragThreshold)
             {
                 if (_lock)
                 {

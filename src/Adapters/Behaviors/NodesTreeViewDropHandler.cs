@@ -82,11 +82,10 @@ internal class NodesTreeViewDropHandler : DropHandlerBase
         
         ApplyDraggingStyleClassForTreeViewItem(hoveredTreeViewItem, e, hoveredTreeViewItem.DataContext);
 
-        var createEventArgs = e;
         var overlayPanel = treeView.FindAncestorOfType<Grid>()?.FindDescendantOfType<Canvas>() ??
                            throw new InvalidOperationException();
 
-        CreateOrUpdateGhostItem(createEventArgs, overlayPanel, draggedItem);
+        CreateOrUpdateGhostItem(e, overlayPanel, draggedItem);
 
         _lastHoveredItem = hoveredTreeViewItem;
 

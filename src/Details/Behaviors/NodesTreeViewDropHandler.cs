@@ -67,7 +67,7 @@ internal class NodesTreeViewDropHandler : DropHandlerBase
 
     private bool TryDrag(object? sender, DragEventArgs e, object? targetContext, bool canExecute = false)
     {
-        return sender is TreeView treeView && e.Source is Control draggedControl &&
+        return sender is TreeView treeView && e.Source is Control &&
                ValidateDrag(e, targetContext, treeView, canExecute);
     }
 

@@ -32,7 +32,7 @@ namespace BrariTix.Infrastructure.Details.Behaviors
 
         private void OnTextChanged(object? sender, TextChangedEventArgs e)
         {
-            if ((e.Source as TextBox) is not { } textBox) return;
+            if (e.Source is not TextBox textBox) return;
             if (textBox.DataContext is not Adapters.ViewModels.ProjectTree.IEditableNameViewModel viewModel) return;
 
             var validationResult = Validation(viewModel);

@@ -26,7 +26,7 @@ public partial class ProjectTreeView : UserControl
 	{
 		var panel = new DockPanel
 		{
-			Background = new ImmutableSolidColorBrush(0x00FFFFFF),
+			Background = new ImmutableSolidColorBrush(Colors.Transparent),
 			Focusable = true,
 			HorizontalAlignment = HorizontalAlignment.Stretch,
 			LastChildFill = true

@@ -29,7 +29,7 @@ public partial class ProjectTreeView : UserControl
     {
         var panel = new DockPanel
         {
-            Background = new ImmutableSolidColorBrush(0x00FFFFFFu),
+            Background = new ImmutableSolidColorBrush(Colors.Transparent),
             Focusable = true,
             HorizontalAlignment = HorizontalAlignment.Stretch,
             LastChildFill = true

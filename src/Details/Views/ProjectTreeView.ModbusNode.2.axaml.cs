@@ -73,7 +73,7 @@ namespace BrariTix.Infrastructure.Details.Views {
                 static CompiledBindingPathBuilder AncestorDataContext(Type ancestorType) =>
                     new CompiledBindingPathBuilder()
                         .Ancestor(ancestorType, 0)
-                        .Property((IPropertyInfo)StyledElement.DataContextProperty, PropertyInfoAccessorFactory.CreateAvaloniaPropertyAccessor);
+                        .Property(StyledElement.DataContextProperty, PropertyInfoAccessorFactory.CreateAvaloniaPropertyAccessor);
 
                 // Extends that path with a cast to ProjectTreePresenter and one of its properties,
                 // read as change-notifying so that a replaced command is picked up.

@@ -55,7 +55,7 @@ public partial class ProjectTreeView : UserControl
             var commandParameter = ProvideBinding(
                 new CompiledBindingExtension(new CompiledBindingPathBuilder()
                     .Ancestor(typeof(TreeViewItem), 0)
-                    .Property((IPropertyInfo)StyledElement.DataContextProperty, PropertyInfoAccessorFactory.CreateAvaloniaPropertyAccessor)
+                    .Property(StyledElement.DataContextProperty, PropertyInfoAccessorFactory.CreateAvaloniaPropertyAccessor)
                     .Build()),
                 EditableBlock.CommandParameterProperty);
             // This binding is applied through a dynamic setter rather than BindTo, so it is
@@ -84,15 +84,15 @@ public partial class ProjectTreeView : UserControl
             BindTo(block, EditableBlock.IsEditingProperty, isEditing);
 
             var editor = new TextBox();
-            ((ISupportInitialize)editor).BeginInit();
+            editor.BeginInit();
             block.EditableControl = editor;
             context.PushParent(editor);
             BindTo(editor, TextBox.TextProperty, PropertyBinding(XamlIlHelpers.bzq()));
             context.PopParent();
-            ((ISupportInitialize)editor).EndInit();
+            editor.EndInit();
 
             var panel = new StackPanel();
-            ((ISupportInitialize)panel).BeginInit();
+            panel.BeginInit();
             block.OriginalControl = panel;
             context.PushParent(panel);
             context.ProvideTargetProperty = StyledElement.ThemeProperty;
@@ -101,7 +101,7 @@ public partial class ProjectTreeView : UserControl
             XamlDynamicSetters.cdu(panel, theme);
 
             var border = new Border();
-            ((ISupportInitialize)border).BeginInit();
+            border.BeginInit();
             panel.Children.Add(border);
             context.PushParent(border);
             var hasError = PropertyBinding(XamlIlHelpers.bvd(), XamlIlHelpers.bvf());
@@ -111,20 +111,20 @@ public partial class ProjectTreeView : UserControl
             StyledElementExtensions.BindClass(border, "WavyUnderlineError", ProvideBinding(hasError, "class:WavyUnderlineError"), null);
 
             var label = new TextBlock();
-            ((ISupportInitialize)label).BeginInit();
+            label.BeginInit();
             border.Child = label;
             context.PushParent(label);
             BindTo(label, TextBlock.TextProperty, PropertyBinding(XamlIlHelpers.bvq()));
             context.PopParent();
-            ((ISupportInitialize)label).EndInit();
+            label.EndInit();
 
             context.PopParent();
-            ((ISupportInitialize)border).EndInit();
+            border.EndInit();
             context.PopParent();
-            ((ISupportInitialize)panel).EndInit();
+            panel.EndInit();
 
             var menu = new ContextMenu();
-            ((ISupportInitialize)menu).BeginInit();
+            menu.BeginInit();
             block.ContextMenu = menu;
             context.PushParent(menu);
             // The menu carries the UnavailableComponent class while the value bound through bvi is
@@ -133,7 +133,7 @@ public partial class ProjectTreeView : UserControl
                 ProvideBinding(PropertyBinding(XamlIlHelpers.bvi()), "class:UnavailableComponent"), null);
             BindTo(menu, ItemsControl.ItemsSourceProperty, PropertyBinding(XamlIlHelpers.bzt()));
             context.PopParent();
-            ((ISupportInitialize)menu).EndInit();
+            menu.EndInit();
 
             context.PopParent();
             ((ISupportInitialize)root).EndInit();
@@ -167,7 +167,7 @@ public partial class ProjectTreeView : UserControl
             static CompiledBindingExtension PresenterBinding(IPropertyInfo property) =>
                 new CompiledBindingExtension(new CompiledBindingPathBuilder()
                     .Ancestor(typeof(UserControl), 0)
-                    .Property((IPropertyInfo)StyledElement.DataContextProperty, PropertyInfoAccessorFactory.CreateAvaloniaPropertyAccessor)
+                    .Property(StyledElement.DataContextProperty, PropertyInfoAccessorFactory.CreateAvaloniaPropertyAccessor)
                     .TypeCast<ProjectTreePresenter>()
                     .Property(property, PropertyInfoAccessorFactory.CreateInpcPropertyAccessor)
                     .Build());

@@ -72,7 +72,7 @@ public partial class ProjectTreeView : UserControl {
 			// right-clicking anywhere on the row opens the context menu.
 			var panel = new StackPanel {
 				Orientation = Orientation.Horizontal,
-				Background = new ImmutableSolidColorBrush(0x00FFFFFFu)
+				Background = new ImmutableSolidColorBrush(Colors.Transparent)
 			};
 
 			var contextMenu = new ContextMenu();

@@ -32,7 +32,7 @@ namespace BrariTix.Infrastructure.Details.Views
                 root.BeginInit();
                 context.PushParent(root);
                 root.Orientation = Orientation.Horizontal;
-                root.Background = new ImmutableSolidColorBrush(16777215u);
+                root.Background = new ImmutableSolidColorBrush(Colors.Transparent);
                 root.Focusable = true;
 
                 var defaultClass = new CompiledBindingExtension(new CompiledBindingPathBuilder(1)

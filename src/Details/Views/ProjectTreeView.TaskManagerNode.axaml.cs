@@ -29,7 +29,7 @@ public partial class ProjectTreeView : UserControl
         var panel = new StackPanel
         {
             Orientation = Orientation.Horizontal,
-            Background = new ImmutableSolidColorBrush(0x00FFFFFFu)
+            Background = new ImmutableSolidColorBrush(Colors.Transparent)
         };
         panel.Classes.Add("ArrowToolTip");
         panel.BindClass("WithError",
