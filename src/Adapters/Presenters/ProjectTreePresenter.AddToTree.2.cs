@@ -127,7 +127,7 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
                     .Tap(program => Some(links)
                         .Where(_ => !links.Contains(l => EqualsProgramNames(l.ProgramName, c.ProgramName)))
                         .Tap(_ => program.LinkedTaskComponentUIds.Remove(c.TaskComponentUId))))
-                .Tap(a => _isModified = true))
+                .Tap(_ => _isModified = true))
             .Ignore();
     }
 }

@@ -155,7 +155,7 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
                     TaskViewModel task => RemoveFromDevice(task, header, (uid, service) => _removeComponentOrchestratorFactory.ConfigureForTask(uid, service)),
                     PouComponentViewModel component => RemoveFromDevice(component, header, (uid, service) => _removeComponentOrchestratorFactory.ConfigureForPou(uid, service)),
                     SlaveDeviceViewModel slave => RemoveFromDevice(slave, header, (uid, service) => _removeComponentOrchestratorFactory.ConfigureForSlave(uid, service)),
-                    ModbusComponentViewModel modbusConnSettings => RemoveFromDevice(modbusConnSettings, header, (uid, service) => _removeComponentOrchestratorFactory.ConfigureForModbus(uid, service)),
+                    ModbusComponentViewModel modbus => RemoveFromDevice(modbus, header, (uid, service) => _removeComponentOrchestratorFactory.ConfigureForModbus(uid, service)),
                     TcpServerViewModel server => RemoveFromDevice(server, header, (uid, service) => _removeComponentOrchestratorFactory.ConfigureForTcpServer(uid, service)),
                     UartViewModel uart => RemoveFromDevice(uart, header, (uid, service) => _removeComponentOrchestratorFactory.ConfigureForUart(uid, service)),
                     ProgramLinkViewModel programLink => RemoveProgramLink(programLink, header, (uid, service) => _removeComponentOrchestratorFactory.ConfigureForProgramLink(uid, service)),

@@ -54,7 +54,7 @@ public sealed partial class ProjectTreePresenter : Tool, INameValidator, IAgent
         switch (eventComponent)
         {
             case CommunicationsComponent comp:
-                return Return(FindViewModelFromRoot<DeviceViewModel>(y => y.CommunicationsComponent is not null)
+                return Return(FindViewModelFromRoot<DeviceViewModel>(device => device.CommunicationsComponent is not null)
                     .Match<Option<CommunicationViewModel>>
                     (device => device.CommunicationsComponent.Match<Option<CommunicationViewModel>>
                              (communication => Some(new CommunicationViewModel(comp.UniqueId, comp.InstanceName, comp.DisplayName, comp.PluginUrn, communication))
@@ -113,8 +113,8 @@ public sealed partial class ProjectTreePresenter : Tool, INameValidator, IAgent
     private void Handle(MarkAsSaved c) => _isModified = false;
     private Task Handle(SaveProjectIfModified c) => c.SaveAction(_isModified);
 
-    private void Handle(EnableOnlineMode a) => ViewModel.IsOnlineModeEnabled = true;
-    private void Handle(DisableOnlineMode a) => ViewModel.IsOnlineModeEnabled = false;
+    private void Handle(EnableOnlineMode c) => ViewModel.IsOnlineModeEnabled = true;
+    private void Handle(DisableOnlineMode c) => ViewModel.IsOnlineModeEnabled = false;
 
     private static void ReplaceComponent(IComponentContainer container, ViewModelBase oldItem, ViewModelBase newItem) => Some(container.Items.IndexOf(oldItem))
         .Where(index => index >= 0).OrElse(() => throw new InvalidOperationException())

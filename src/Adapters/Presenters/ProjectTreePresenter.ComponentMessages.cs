@@ -189,7 +189,7 @@ public sealed partial class ProjectTreePresenter : Tool, INameValidator, IAgent
     /// </summary>
     private Task Handle(SaveProjectIfModified c) => c.SaveAction(_isModified);
 
-    private void Handle(EnableOnlineMode b)
+    private void Handle(EnableOnlineMode c)
     {
         // Every TaskViewModel in the tree is shown as running as soon as online mode starts,
         // whether or not the task is paused.
@@ -198,7 +198,7 @@ public sealed partial class ProjectTreePresenter : Tool, INameValidator, IAgent
             .ForEach(task => task.IsRunning = true);
     }
 
-    private void Handle(DisableOnlineMode b)
+    private void Handle(DisableOnlineMode c)
     {
         // Leaving online mode also clears the paused mark on every task, so no debug state carries
         // over into the next session.

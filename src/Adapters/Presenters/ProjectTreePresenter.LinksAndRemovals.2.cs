@@ -115,7 +115,7 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
                 .Tap(_ => _isModified = false)
                 .Tap(_ => c.OnReset());
 
-        private Task Handle(OpenDeviceConnectionSettings a) =>
+        private Task Handle(OpenDeviceConnectionSettings c) =>
             FindViewModelFromRoot<DeviceViewModel>(_ => true)
                 .Match(
                     device => _documentDockAgent.Send(
@@ -123,7 +123,7 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
                             device.ConnectionSettingsEditorPluginName, null)),
                     () => throw new InvalidOperationException());
         
-        private Task Handle(ConnectToDevice a) =>
+        private Task Handle(ConnectToDevice c) =>
             FindViewModelFromRoot<DeviceViewModel>(_ => true)
                 .Match(
                     device => _messageBus.Send(new PluginsBridge.Messages.Commands.ConnectToDeviceCommand(

@@ -198,7 +198,7 @@ public sealed partial class ProjectTreePresenter : Tool, INameValidator, IAgent
     /// are sent to the document dock agent. Of the two callbacks, the first returns a completed
     /// task and the second throws. If there is no device node, the call throws.
     /// </summary>
-    private Task Handle(OpenDeviceConnectionSettings b) =>
+    private Task Handle(OpenDeviceConnectionSettings c) =>
         FindViewModelFromRoot<DeviceViewModel>(_ => true)
             .Match(device =>
                     _documentDockAgent.Send(new ActivateOrOpenTab(
@@ -214,7 +214,7 @@ public sealed partial class ProjectTreePresenter : Tool, INameValidator, IAgent
     /// Uses the same first-device lookup as opening the settings, but sends ConnectToDeviceCommand
     /// on the message bus instead of through the dock agent.
     /// </summary>
-    private Task Handle(ConnectToDevice b) =>
+    private Task Handle(ConnectToDevice c) =>
         FindViewModelFromRoot<DeviceViewModel>(_ => true)
             .Match(device =>
                     _messageBus.Send(new ConnectToDeviceCommand(device.ConnectionSettingsUId, device.ConnectionSettingsEditorPluginName)),

@@ -231,11 +231,11 @@ public sealed partial class ProjectTreePresenter
     private void Handle(BrariTix.Infrastructure.Adapters.Messages.ProjectTree.MarkComponentAsUnavailable c)
     {
         // Finds the item with the component's own id, not its parent.
-        var parentOpt = this.FindViewModelFromRoot<NewProjectTreeItemViewModel>(viewModel => viewModel.ProjectComponentUId == c.ComponentUId);
+        var item = this.FindViewModelFromRoot<NewProjectTreeItemViewModel>(viewModel => viewModel.ProjectComponentUId == c.ComponentUId);
         
         // A missing item throws InvalidOperationException. When the item is found, it is flagged,
         // given the message as its node text, and its display name is set to empty.
-        parentOpt.Match(
+        item.Match(
             component =>
             {
                 component.IsUnavailable = true;

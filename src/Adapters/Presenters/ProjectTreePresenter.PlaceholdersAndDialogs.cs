@@ -54,8 +54,8 @@ public sealed partial class ProjectTreePresenter : Tool, INameValidator, IAgent
                 .SelectMany(
                     existNames => _generateInstanceNameService.GenerateInstanceNameBy(c.TemplateName, existNames),
                     (existNames, newInstanceName) => new { existNames, newInstanceName })
-                .Select(b => new { b, addingViewModel = new AddingViewModel(c.NewComponentUId, b.newInstanceName, true, c.DisplayName, c.TargetComponentId)})
-                .Select(b => (parent, b.addingViewModel)))
+                .Select(named => new { named, addingViewModel = new AddingViewModel(c.NewComponentUId, named.newInstanceName, true, c.DisplayName, c.TargetComponentId)})
+                .Select(added => (parent, added.addingViewModel)))
             .ThrowIfNone<InvalidOperationException>()
             .Tap(tuple => { tuple.parent.Items.Insert(0, tuple.addingViewModel); });
     }

@@ -262,7 +262,7 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
                 .ToResult(() => new InvalidOperationException())
                 .Bind(
                     vm => vm.AsOption<AddingViewModel>().Match(
-                        b =>
+                        _ =>
                             _addingComponentOrchestrator.ToResult(() => new InvalidOperationException())
                                 .Tap(
                                     agent => agent.Send(new CancelAdding()))
