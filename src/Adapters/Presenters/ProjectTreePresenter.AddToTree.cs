@@ -164,14 +164,12 @@ public sealed partial class ProjectTreePresenter : Tool, IAgent, INameValidator
                     // Entries follow the order of ConnectableComponents, and the Edit entry is
                     // appended last. For example, two connectable components give three menu
                     // items, with Edit third.
-                    var menuItem = new MenuItemViewModel()
+                    return new MenuItemViewModel()
                     {
                         Header = component.DisplayName,
                         Command = handler,
                         CommandParameter = component,
                     };
-
-                    return menuItem;
                 })
                 .Append(new MenuItemViewModel()
                 {

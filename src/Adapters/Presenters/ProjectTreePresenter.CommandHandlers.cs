@@ -130,7 +130,7 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
                             .OrElse(() => 0)
                             .Tap(lastProgramLinkOrder =>
                                 _linkProgramToTaskOrchestratorFactory.CreateWithProgramSelection(
-                                    new(header, this as IAgent, taskViewModel.ProjectComponentUId, lastProgramLinkOrder),
+                                    new(header, this, taskViewModel.ProjectComponentUId, lastProgramLinkOrder),
                                     taskViewModel.Name).Start()))
                 )
                 .MatchError(_errorHandler.Send, default);
@@ -255,7 +255,7 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
             draggedItem.AsOption<ProgramViewModel>()
                 .Tap(vm => _projectTreeCoordinator.Forward(header =>
                     _linkProgramToTaskOrchestratorFactory.CreateForLinkByDragAndDrop(
-                        new(header, this as IAgent, task.ProjectComponentUId, order), vm.InstanceName).Start()));
+                        new(header, this, task.ProjectComponentUId, order), vm.InstanceName).Start()));
 
         /// <summary>
         /// Searches the whole tree, starting from the root items of ViewModel.

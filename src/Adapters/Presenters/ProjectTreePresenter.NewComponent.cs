@@ -165,8 +165,7 @@ public sealed partial class ProjectTreePresenter
                 allConfiguratorDevices =>
                 {
                     var observableConfiguratorDevices = new System.Collections.ObjectModel.ObservableCollection<ConfiguratorDeviceViewModel>(allConfiguratorDevices);
-                    var presenter = new ConfiguratorDeviceSelectionPresenter(observableConfiguratorDevices);
-                    return presenter;
+                    return new ConfiguratorDeviceSelectionPresenter(observableConfiguratorDevices);
                 })
             .Bind(presenter => ConfiguratorDeviceSelectionView.Show(presenter))
             .Match(
