@@ -5,7 +5,7 @@
  * AddingViewModel placeholder that already sits in the tree. Most lookups throw
  * InvalidOperationException when a node is missing, so a message must arrive after the node it
  * refers to exists. The shared _isModified flag is set by the add and rename handlers, cleared
- * only by MarkAsSaved, and read by SaveProjectIfModified.
+ * by MarkAsSaved and ResetTree, and read by SaveProjectIfModified.
  */
 using System.Collections.Immutable;
 
@@ -179,7 +179,7 @@ public sealed partial class ProjectTreePresenter : Tool, INameValidator, IAgent
 
     private void Handle(MarkAsSaved c)
     {
-        // This is the only place in these handlers that clears the flag.
+        // Besides ResetTree, this is the only handler that clears the flag.
         _isModified = false;
     }
 
