@@ -273,9 +273,7 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
                             // name and validation no longer sees the rejected value.
                             vm.EditableName = vm.OriginalName;
                             vm.IsEditing = false;
-                            // The explicit cast gives this branch the same result type as the
-                            // other Match branch.
-                            return Task.FromResult(((Result<Unit>)Prelude.Ok(Unit.Default)));
+                            return Task.FromResult(Prelude.Ok(Unit.Default));
                         }))
                 .MatchError(
                     _errorHandler.Send);
