@@ -68,9 +68,9 @@ internal static class ProjectTreeDialogs
 
     internal static Window Confirm(ConfirmActionPresenter p)
     {
-        var ask = new CheckBox { Content = "Don't ask again", IsChecked = p.ViewModel.IsNotNeedConfirmation };
-        ask.IsCheckedChanged += (_, _) => p.ViewModel.IsNotNeedConfirmation = ask.IsChecked == true;
-        var body = new StackPanel { Spacing = 12, Children = { new TextBlock { Text = p.ViewModel.Message, TextWrapping = Avalonia.Media.TextWrapping.Wrap }, ask } };
+        var dontAskAgain = new CheckBox { Content = "Don't ask again", IsChecked = p.ViewModel.IsNotNeedConfirmation };
+        dontAskAgain.IsCheckedChanged += (_, _) => p.ViewModel.IsNotNeedConfirmation = dontAskAgain.IsChecked == true;
+        var body = new StackPanel { Spacing = 12, Children = { new TextBlock { Text = p.ViewModel.Message, TextWrapping = Avalonia.Media.TextWrapping.Wrap }, dontAskAgain } };
         var dialog = Dialog(R.AppTitle, body, Button(R.MessageBoxButton_Yes, p.HandleYes), Button(R.MessageBoxButton_No, p.HandleNo));
         return Cancelled(dialog, p.HandleNo);
     }

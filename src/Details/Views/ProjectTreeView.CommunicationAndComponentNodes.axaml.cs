@@ -1,8 +1,8 @@
 /*
- * Builds the project tree's visual tree from its markup and supplies two code-built item templates
- * that bind by property name to each entry's data context. Communication rows bind MenuItems and
- * Name. Component rows bind Name and Signature, and use IsUnavailable to set style classes and to
- * turn on a warning tooltip whose header and text come from Status.
+ * Supplies two code-built item templates of the project tree that bind by property name to each
+ * entry's data context. Communication rows bind MenuItems and Name. Component rows bind Name and
+ * Signature, and use IsUnavailable to set style classes and to turn on an error tooltip whose
+ * header and text come from Status.
  */
 using Alta.Themes.Controls;
 using Avalonia;

@@ -24,7 +24,7 @@ namespace BrariTix.Infrastructure.Details.Views
         /// </summary>
         private static readonly Uri ViewBaseUri = new Uri("avares://BrariTix.Infrastructure/Details/Views/ProjectTreeView.axaml");
 
-        private Control BuildNodeEditor()
+        private Control BuildConfiguratorDeviceItem()
         {
             var block = new EditableBlock();
 

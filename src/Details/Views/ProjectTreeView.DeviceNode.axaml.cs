@@ -82,8 +82,7 @@ public partial class ProjectTreeView : UserControl
 
         menu.Items.Add(new Separator());
 
-        // The Enter gesture is shown as a hint in the menu. The shown code attaches no key binding
-        // for it.
+        // The Enter gesture is only a hint in the menu: the tree item runs its edit command on Enter.
         var editItem = new MenuItem
         {
             InputGesture = KeyGesture.Parse("Enter"),

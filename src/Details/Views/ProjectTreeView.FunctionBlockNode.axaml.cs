@@ -20,7 +20,7 @@ namespace BrariTix.Infrastructure.Details.Views;
 
 public partial class ProjectTreeView : UserControl
 {
-    private Control BuildProjectItemBlock()
+    private Control BuildFunctionBlockItem()
     {
         var block = new EditableBlock();
 
@@ -70,7 +70,7 @@ public partial class ProjectTreeView : UserControl
 
         var underline = new Border();
         original.Children.Add(underline);
-        // The class is applied only when ErrorMessage is neither null nor empty.
+        // The class is applied only when NodeMessage.Message is neither null nor empty.
         underline.BindClass("WavyUnderlineError", new Binding("NodeMessage.Message")
         {
             Converter = StringConverters.IsNotNullOrEmpty

@@ -33,7 +33,7 @@ public partial class ProjectTreeView : UserControl
 			: viewModel;
 
 	// Build the editable block showing a project tree item.
-	Control BuildItemBlock()
+	Control BuildFunctionItem()
 	{
 		var block = new EditableBlock();
 		block.Bind(EditableBlock.CommitChangesCommandProperty, new Binding("DataContext.CommitChangesCommand")
@@ -51,7 +51,7 @@ public partial class ProjectTreeView : UserControl
 		{
 			RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(TreeViewItem) },
 		});
-		// The icon is chosen from the function kind through a converter found in resources.
+		// The icon is chosen from the icon message's type through a converter found in resources.
 		block.Bind(EditableBlock.ImageProperty, new Binding("IconMessage.Type")
 		{
 			Converter = this.FindResource("FunctionImageConverter") as IValueConverter,

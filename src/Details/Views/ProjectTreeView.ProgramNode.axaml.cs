@@ -17,7 +17,7 @@ namespace BrariTix.Infrastructure.Details.Views;
 
 public partial class ProjectTreeView : UserControl
 {
-    private EditableBlock BuildTreeItem()
+    private EditableBlock BuildProgramItem()
     {
         var editableBlock = new EditableBlock();
 

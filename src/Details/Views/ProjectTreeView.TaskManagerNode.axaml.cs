@@ -20,9 +20,9 @@ namespace BrariTix.Infrastructure.Details.Views;
 public partial class ProjectTreeView : UserControl
 {
     /// <summary>
-    /// Builds the visual of a component entry with its error tooltip.
+    /// Builds the visual of the task manager entry with its error tooltip.
     /// </summary>
-    private static Control BuildComponentItem(IServiceProvider serviceProvider)
+    private static Control BuildTaskManagerItem(IServiceProvider serviceProvider)
     {
         // A non-null background lets the whole row, not just its children, receive pointer input
         // for the tooltip and context menu.

@@ -12,7 +12,7 @@ namespace BrariTix.Infrastructure.Details.Views;
 
 public partial class ProjectTreeView : UserControl
 {
-    private static Control BuildProjectItem(IServiceProvider serviceProvider)
+    private static Control BuildUartItem(IServiceProvider serviceProvider)
     {
         var editableBlock = new EditableBlock();
         editableBlock.Bind(EditableBlock.CommitChangesCommandProperty, new Binding("DataContext." + nameof(ProjectTreePresenter.CommitChangesCommand))

@@ -130,8 +130,7 @@ public class EditableTreeViewItem : TreeViewItem
 
     public static void FocusAncestorControl(Control control)
     {
-        var ancestor = control.FindAncestorOfType<Panel>(false).AsOption();
-        ancestor.Tap(panel =>
+        control.FindAncestorOfType<Panel>(false).AsOption().Tap(panel =>
         {
             Prelude.Some(panel)
                 .If(_ => !panel.Focus(), FocusAncestorControl);
