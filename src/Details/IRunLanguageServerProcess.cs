@@ -6,5 +6,5 @@ namespace BrariTix.Infrastructure.Details;
 
 internal interface IRunLanguageServerProcess
 {
-    ILanguageServerProcess Run(IAgent<ILanguageServerMessage> self);
+    ILanguageServerProcess Run(IAgent<ILanguageServerMessage> proxy);
 }

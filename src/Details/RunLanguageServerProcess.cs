@@ -33,7 +33,7 @@ internal sealed class RunLanguageServerProcess : IRunLanguageServerProcess
         _logAgent = logAgent;
     }
 
-    public ILanguageServerProcess Run(IAgent<ILanguageServerMessage> self)
+    public ILanguageServerProcess Run(IAgent<ILanguageServerMessage> proxy)
     {
         var fileName = _settings.LanguageServerPath;
         if (!_fileSystemManager.ExistsFile(fileName))
@@ -54,6 +54,6 @@ internal sealed class RunLanguageServerProcess : IRunLanguageServerProcess
             StandardErrorEncoding = Encoding.UTF8
         }) ?? throw new InvalidOperationException("The language server did not start.");
 
-        return new LanguageServerProcess(process, self, _arguments.IsWithLspLog ? _logAgent : null);
+        return new LanguageServerProcess(process, proxy, _arguments.IsWithLspLog ? _logAgent : null);
     }
 }

@@ -45,17 +45,15 @@ internal sealed class ShowMessage : IShowMessage
 
     internal static async Task<ButtonResult> Show(string content, IEnumerable<ButtonDefinition> buttons, string? header, Window owner, Icon icon)
     {
-        var definitions = buttons.ToArray();
         var box = MessageBoxManager.GetMessageBoxCustom(new MessageBoxCustomParams
         {
-            ButtonDefinitions = definitions,
+            ButtonDefinitions = buttons.ToArray(),
             ContentTitle = header ?? Properties.Resources.AppTitle,
             ContentMessage = content,
             Icon = icon,
             WindowStartupLocation = WindowStartupLocation.CenterOwner
         });
-        var clicked = await box.ShowWindowDialogAsync(owner);
-        return ToButtonResult(clicked);
+        return ToButtonResult(await box.ShowWindowDialogAsync(owner));
     }
 
     internal static ButtonResult ToButtonResult(string? clicked) =>

@@ -95,20 +95,20 @@ internal sealed class Scenario(Action work, StandInProject project, IMessageBus 
 
     private async Task Announce()
     {
-        var device = StandInProject.IdOf("device", "");
+        var deviceId = StandInProject.IdOf("device", "");
         var taskManager = StandInProject.IdOf("taskManager", "");
         var communications = StandInProject.IdOf("communications", "");
         var target = TargetsService.Read(TargetsService.FileName).FirstOrDefault(t => t.UniqueId.ToString().Equals(project.Values("target").FirstOrDefault(), StringComparison.OrdinalIgnoreCase));
         var modification = project.Values("modification").FirstOrDefault() ?? string.Empty;
         modification = target?.Modifications.FirstOrDefault(m => m.Id == modification)?.DisplayName ?? modification;
-        await bus.Send(new DeviceAddedEvent(device, "PLC", modification, new Urn(new Nid("device"), "plc"), ConnectionSettingsEditor.Urn, StandInProject.IdOf("connectionSettings", "")));
-        await bus.Send(new TaskManagerAddedEvent(taskManager, "Tasks", [new ConnectableComponentData("Task", UrnOf("task"))], new Urn(new Nid("device"), "task_manager"), device));
-        await bus.Send(new PouAddedEvent(StandInProject.IdOf("pou", ""), device, "POU",
+        await bus.Send(new DeviceAddedEvent(deviceId, "PLC", modification, StandInEditors.DeviceUrn, ConnectionSettingsEditor.Urn, StandInProject.IdOf("connectionSettings", "")));
+        await bus.Send(new TaskManagerAddedEvent(taskManager, "Tasks", [new ConnectableComponentData("Task", UrnOf("task"))], StandInEditors.TaskManagerUrn, deviceId));
+        await bus.Send(new PouAddedEvent(StandInProject.IdOf("pou", ""), deviceId, "POU",
             [new ConnectableComponentData("Program", UrnOf("program")), new ConnectableComponentData("Function", UrnOf("function")),
              new ConnectableComponentData("Function block", UrnOf("functionBlock"))]));
         await bus.Send(new ComponentAddedEvent(new CommunicationsComponent(communications, "Communications", "Communications", UrnOf("communications"), "Communications",
             [new ConnectableComponentData("Modbus TCP master", UrnOf("tcpMaster")), new ConnectableComponentData("TCP server", UrnOf("tcpServer")),
-             new ConnectableComponentData("UART", UrnOf("uart"))], device)));
+             new ConnectableComponentData("UART", UrnOf("uart"))], deviceId)));
         foreach (var name in project.Values("task"))
         {
             await bus.Send(new TaskAddedEvent(StandInProject.IdOf("task", name), name, name, UrnOf("task"), taskManager));

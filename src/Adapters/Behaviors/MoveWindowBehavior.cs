@@ -11,9 +11,9 @@ namespace BrariTix.Infrastructure.Adapters.Behaviors;
 internal class MoveWindowBehavior : Behavior<Control>
 {
     private const string MoveableControlClassName = "Moveable";
-    private Point _previous;
+    private Point _pressPosition;
     private bool _isDragging;
-    private Window? _parent;
+    private Window? _window;
 
     protected override void OnAttachedToVisualTree()
     {
@@ -32,33 +32,33 @@ internal class MoveWindowBehavior : Behavior<Control>
             _isDragging = false;
         }
 
-        if (_parent is not null)
+        if (_window is not null)
         {
-            _parent.PointerMoved -= WindowOnPointerMoved;
-            _parent.PointerReleased -= WindowOnPointerReleased;
-            _parent = null;
+            _window.PointerMoved -= WindowOnPointerMoved;
+            _window.PointerReleased -= WindowOnPointerReleased;
+            _window = null;
         }
     }
 
     private void WindowOnPointerMoved(object? sender, PointerEventArgs e)
     {
-        if (_isDragging == false || _parent is null)
+        if (_isDragging == false || _window is null)
         {
             return;
         }
 
-        if (_parent.WindowState == WindowState.Maximized)
+        if (_window.WindowState == WindowState.Maximized)
         {
             var position = e.GetPosition(null);
-            var relativeToWindowXOfCursor = position.X / _parent.Width;
-            _parent.WindowState = WindowState.Normal;
-            _parent.Position = new PixelPoint((int)(position.X - _parent.Width * relativeToWindowXOfCursor), (int)position.Y);
-            _previous = new Point(_parent.Width * relativeToWindowXOfCursor, position.Y);
+            var relativeToWindowXOfCursor = position.X / _window.Width;
+            _window.WindowState = WindowState.Normal;
+            _window.Position = new PixelPoint((int)(position.X - _window.Width * relativeToWindowXOfCursor), (int)position.Y);
+            _pressPosition = new Point(_window.Width * relativeToWindowXOfCursor, position.Y);
             return;
         }
-        var diff = e.GetPosition(null) - _previous;
-        var point = new PixelPoint(_parent.Position.X + (int)diff.X, _parent.Position.Y + (int)diff.Y);
-        _parent.Position = point;
+        var diff = e.GetPosition(null) - _pressPosition;
+        var point = new PixelPoint(_window.Position.X + (int)diff.X, _window.Position.Y + (int)diff.Y);
+        _window.Position = point;
     }
 
     private void WindowOnPointerPressed(object? sender, PointerPressedEventArgs e)
@@ -80,11 +80,11 @@ internal class MoveWindowBehavior : Behavior<Control>
             return;
         }
 
-        _parent = window;
-        _previous = e.GetPosition(null);
+        _window = window;
+        _pressPosition = e.GetPosition(null);
         _isDragging = true;
-        _parent.PointerMoved += WindowOnPointerMoved;
-        _parent.PointerReleased += WindowOnPointerReleased;
+        _window.PointerMoved += WindowOnPointerMoved;
+        _window.PointerReleased += WindowOnPointerReleased;
 
         window.CapturePointer(e.Pointer);
 

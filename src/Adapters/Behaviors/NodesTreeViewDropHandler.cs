@@ -44,14 +44,14 @@ internal class NodesTreeViewDropHandler : DropHandlerBase
         RemoveGhostItem();
     }
 
-    private bool TryDrag(object? sender, DragEventArgs e, object sourceContext, object targetContext, bool canExecute = false)
+    private bool TryDrag(object? sender, DragEventArgs e, object sourceContext, object targetContext, bool execute = false)
     {
         return sender is TreeView treeView
                && e.Source is Control
-               && ValidateDrag(e, sourceContext, targetContext, treeView, canExecute);
+               && ValidateDrag(e, sourceContext, targetContext, treeView, execute);
     }
 
-    private bool ValidateDrag(DragEventArgs e, object sourceContext, object targetContext, TreeView treeView, bool canExecute)
+    private bool ValidateDrag(DragEventArgs e, object sourceContext, object targetContext, TreeView treeView, bool execute)
     {
         if (treeView.GetVisualAt(e.GetPosition(treeView)) is not Control hoveredControl)
             return false;
@@ -89,17 +89,17 @@ internal class NodesTreeViewDropHandler : DropHandlerBase
 
         _lastHoveredItem = hoveredTreeViewItem;
 
-        return HandleDragDropEffects(e, canExecute, presenter, draggedItem, hoveredTreeViewItem);
+        return HandleDragDropEffects(e, execute, presenter, draggedItem, hoveredTreeViewItem);
     }
 
-    private bool HandleDragDropEffects(DragEventArgs e, bool canExecute, ProjectTreePresenter presenter,
+    private bool HandleDragDropEffects(DragEventArgs e, bool execute, ProjectTreePresenter presenter,
         IProjectTreeDraggableItem draggedItem, TreeViewItem hoveredTreeViewItem)
     {
         switch (e.DragEffects)
         {
             case DragDropEffects.Move:
             {
-                if (!canExecute)
+                if (!execute)
                     return true;
 
                 HandleHoveredTreeViewItemMoved(hoveredTreeViewItem, draggedItem, presenter);

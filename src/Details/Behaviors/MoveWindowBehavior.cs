@@ -26,9 +26,9 @@ internal class MoveWindowBehavior : Behavior<Control>
     /// Pointer position relative to the window at the press, used as the origin for each move
     /// offset.
     /// </summary>
-    private Point _previous;
+    private Point _pressPosition;
     private bool _isDragging;
-    private Window? _parent;
+    private Window? _window;
 
     /// <inheritdoc />
     protected override void OnAttachedToVisualTree()
@@ -52,17 +52,17 @@ internal class MoveWindowBehavior : Behavior<Control>
             _isDragging = false;
         }
 
-        if (_parent is not null)
+        if (_window is not null)
         {
-            _parent.PointerMoved -= WindowOnPointerMoved;
-            _parent.PointerReleased -= WindowOnPointerReleased;
-            _parent = null;
+            _window.PointerMoved -= WindowOnPointerMoved;
+            _window.PointerReleased -= WindowOnPointerReleased;
+            _window = null;
         }
     }
 
     private void WindowOnPointerMoved(object? sender, PointerEventArgs e)
     {
-        if (!_isDragging || _parent is null)
+        if (!_isDragging || _window is null)
         {
             return;
         }
@@ -70,24 +70,22 @@ internal class MoveWindowBehavior : Behavior<Control>
         // A maximized window is first restored and placed so the cursor keeps the same fraction of
         // the window width. For example, a cursor at X 600 on a 1200-wide window gives 0.5, so the
         // cursor stays halfway across the restored window.
-        if (_parent.WindowState is WindowState.Maximized)
+        if (_window.WindowState is WindowState.Maximized)
         {
-            var currentX = e.GetPosition(null).X;
-            var relativeToWindowXOfCursor = currentX / _parent.Width;
-            _parent.WindowState = WindowState.Normal;
-            _parent.Position = new(
-                (int)(e.GetPosition(null).X - (_parent.Width * relativeToWindowXOfCursor)),
+            var relativeToWindowXOfCursor = e.GetPosition(null).X / _window.Width;
+            _window.WindowState = WindowState.Normal;
+            _window.Position = new(
+                (int)(e.GetPosition(null).X - (_window.Width * relativeToWindowXOfCursor)),
                 (int)(e.GetPosition(null).Y));
-            _previous = new Point(_parent.Width * relativeToWindowXOfCursor, e.GetPosition(null).Y);
+            _pressPosition = new Point(_window.Width * relativeToWindowXOfCursor, e.GetPosition(null).Y);
             return;
         }
 
         // The position is relative to the window, which moves along with the pointer. So the
-        // offset from the press point stays the shift still to apply, and _previous is not updated
-        // here.
-        var offset = e.GetPosition(null) - _previous;
-        var point = new PixelPoint(_parent.Position.X + (int)offset.X, _parent.Position.Y + (int)offset.Y);
-        _parent.Position = point;
+        // offset from the press point stays the shift still to apply, and _pressPosition is not
+        // updated here.
+        var offset = e.GetPosition(null) - _pressPosition;
+        _window.Position = new PixelPoint(_window.Position.X + (int)offset.X, _window.Position.Y + (int)offset.Y);
     }
 
     private void WindowOnPointerPressed(object? sender, PointerPressedEventArgs e)
@@ -105,22 +103,22 @@ internal class MoveWindowBehavior : Behavior<Control>
             return;
         }
 
-        var parent = AssociatedObject?.FindAncestorOfType<Window>();
+        var window = AssociatedObject?.FindAncestorOfType<Window>();
 
-        if (parent is null)
+        if (window is null)
         {
             return;
         }
 
-        _parent = parent;
-        _previous = e.GetPosition(null);
+        _window = window;
+        _pressPosition = e.GetPosition(null);
         _isDragging = true;
-        _parent.PointerMoved += WindowOnPointerMoved;
-        _parent.PointerReleased += WindowOnPointerReleased;
+        _window.PointerMoved += WindowOnPointerMoved;
+        _window.PointerReleased += WindowOnPointerReleased;
         // Capturing on the window keeps move and release events going to it after the pointer
         // leaves the marked area. Marking the press as handled stops it from reaching further
         // handlers.
-        parent.CapturePointer(e.Pointer);
+        window.CapturePointer(e.Pointer);
         e.Handled = true;
     }
 

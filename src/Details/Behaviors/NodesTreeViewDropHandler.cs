@@ -50,7 +50,7 @@ internal class NodesTreeViewDropHandler : DropHandlerBase
     public override bool Execute(object? sender, DragEventArgs e, object? sourceContext, object? targetContext,
         object? state)
     {
-        // Passing canExecute as true makes the shared path perform the move instead of only
+        // Passing execute as true makes the shared path perform the move instead of only
         // checking it. A refused drop ends the drag too, so its highlight and label go.
         var executed = TryDrag(sender, e, targetContext, true);
         if (!executed)
@@ -65,13 +65,13 @@ internal class NodesTreeViewDropHandler : DropHandlerBase
         RemoveGhostItem();
     }
 
-    private bool TryDrag(object? sender, DragEventArgs e, object? targetContext, bool canExecute = false)
+    private bool TryDrag(object? sender, DragEventArgs e, object? targetContext, bool execute = false)
     {
         return sender is TreeView treeView && e.Source is Control &&
-               ValidateDrag(e, targetContext, treeView, canExecute);
+               ValidateDrag(e, targetContext, treeView, execute);
     }
 
-    private bool ValidateDrag(DragEventArgs e, object? targetContext, TreeView treeView, bool canExecute)
+    private bool ValidateDrag(DragEventArgs e, object? targetContext, TreeView treeView, bool execute)
     {
         // The dragged object is read from the in-process format used by the context drop
         // behaviors.
@@ -121,27 +121,27 @@ internal class NodesTreeViewDropHandler : DropHandlerBase
 
         // The label is drawn on the first Canvas inside the tree view's nearest Grid ancestor; a
         // missing grid or canvas throws.
-        var treeViewContainer = treeView.FindAncestorOfType<Grid>()
-                                ?.FindDescendantOfType<Canvas>() ??
-                                throw new InvalidOperationException();
+        var overlayCanvas = treeView.FindAncestorOfType<Grid>()
+                            ?.FindDescendantOfType<Canvas>() ??
+                            throw new InvalidOperationException();
 
-        CreateOrUpdateGhostItem(e, treeViewContainer, draggedItem);
+        CreateOrUpdateGhostItem(e, overlayCanvas, draggedItem);
 
         // Recorded after styling, so that on the next event ApplyDraggingStyleClassForTreeViewItem
         // can tell whether the pointer is on a new row.
         _lastHoveredItem = hoveredTreeViewItem;
-        return HandleDragDropEffects(e, canExecute, presenter, draggedItem, hoveredTreeViewItem);
+        return HandleDragDropEffects(e, execute, presenter, draggedItem, hoveredTreeViewItem);
     }
 
-    private bool HandleDragDropEffects(DragEventArgs e, bool canExecute, ProjectTreePresenter presenter,
+    private bool HandleDragDropEffects(DragEventArgs e, bool execute, ProjectTreePresenter presenter,
         IProjectTreeDraggableItem draggedItem, TreeViewItem hoveredTreeViewItem)
     {
         // Only the Move effect accepts the drag, and the presenter is called only on drop, when
-        // canExecute is set.
+        // execute is set.
         switch (e.DragEffects)
         {
             case DragDropEffects.Move:
-                if (canExecute)
+                if (execute)
                 {
                     HandleHoveredTreeViewItemMoved(hoveredTreeViewItem, draggedItem, presenter);
                     ClearDraggingStylesFromLastHoveredTreeViewItem();
@@ -244,7 +244,7 @@ internal class NodesTreeViewDropHandler : DropHandlerBase
 
     private static Control CreateGhostItem(IProjectTreeDraggableItem item)
     {
-        var border = new Border
+        return new Border
         {
             Background = Brushes.Transparent,
             Width = 150,
@@ -261,8 +261,6 @@ internal class NodesTreeViewDropHandler : DropHandlerBase
                 }
             }
         };
-
-        return border;
     }
 
     private void RemoveGhostItem()
