@@ -1,5 +1,6 @@
 /*
- * A started back-end scenario (open or create a project, remove all breakpoints).
+ * A started back-end scenario (open or create a project, a change to the project tree, removing all
+ * breakpoints).
  */
 namespace Application;
 

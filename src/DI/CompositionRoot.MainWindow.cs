@@ -69,14 +69,14 @@ internal static partial class CompositionRoot
             ctx.Kernel.Get<OutputPresenter>(),
             ctx.Kernel.Get<PropertiesPresenter>())).InSingletonScope();
 
-        Agent<MainPresenter>(kernel, InjectingAgentType.MainPresenter);
-        Agent<OutputPresenter>(kernel, InjectingAgentType.OutputPresenter);
-        Agent<CustomDocumentDock>(kernel, InjectingAgentType.DocumentDock);
-        Agent<CustomDocumentDock>(kernel, InjectingAgentType.CustomDocumentDock);
-        Agent<NewProjectPresenter>(kernel, InjectingAgentType.NewProjectPresenter);
-        Agent<ShowOpenFileDialogPresenter>(kernel, InjectingAgentType.ShowOpenFileDialogPresenter);
-        Agent<CloseMainViewService>(kernel, InjectingAgentType.CloseMainViewService);
-        Agent<CodeGenerationStateAggregator>(kernel, InjectingAgentType.UpdateCodeGenerationStateAggregator);
+        BindAgent<MainPresenter>(kernel, InjectingAgentType.MainPresenter);
+        BindAgent<OutputPresenter>(kernel, InjectingAgentType.OutputPresenter);
+        BindAgent<CustomDocumentDock>(kernel, InjectingAgentType.DocumentDock);
+        BindAgent<CustomDocumentDock>(kernel, InjectingAgentType.CustomDocumentDock);
+        BindAgent<NewProjectPresenter>(kernel, InjectingAgentType.NewProjectPresenter);
+        BindAgent<ShowOpenFileDialogPresenter>(kernel, InjectingAgentType.ShowOpenFileDialogPresenter);
+        BindAgent<CloseMainViewService>(kernel, InjectingAgentType.CloseMainViewService);
+        BindAgent<CodeGenerationStateAggregator>(kernel, InjectingAgentType.UpdateCodeGenerationStateAggregator);
 
         BindBackEndStandIns(kernel);
         ReportUnhandledExceptions(kernel);
@@ -125,6 +125,6 @@ internal static partial class CompositionRoot
         };
     }
 
-    private static void Agent<T>(IKernel kernel, InjectingAgentType agentType) where T : IAgent =>
+    private static void BindAgent<T>(IKernel kernel, InjectingAgentType agentType) where T : IAgent =>
         kernel.Bind<IAgent>().ToMethod(ctx => ctx.Kernel.Get<T>()).WithMetadata(AgentKey, agentType);
 }

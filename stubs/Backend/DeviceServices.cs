@@ -47,7 +47,7 @@ internal sealed class DeviceServices : MessageEndPoint, IDisposable
         RegisterCommandHandler<ContinueExecutingCommand>(c => Step(c.Header.ResultChannel, failed => new ContinueExecutingResult(failed), false));
         RegisterCommandHandler<UnforceAllVariablesCommand>(_ => UnforceAll());
         RegisterCommandHandler<WriteAllPreparedValuesCommand>(WritePreparedValues);
-        device.Loaded += () => _ = Poll(_polling?.Token, restart: true);
+        device.Loaded += () => _ = Poll(_polling?.Token, once: true);
     }
 
     /// <summary>Where the debugger stopped: task, program and line; null while nothing is suspended.</summary>
@@ -78,18 +78,18 @@ internal sealed class DeviceServices : MessageEndPoint, IDisposable
         }
         _polling = new CancellationTokenSource();
         await _bus.Send(new DevicePollingStartedEvent(_device.Address));
-        _ = Poll(_polling.Token, restart: false);
+        _ = Poll(_polling.Token, once: false);
     }
 
     private bool? _running;
 
-    private async Task Poll(CancellationToken? polling, bool restart)
+    private async Task Poll(CancellationToken? polling, bool once)
     {
         if (polling is not { } token)
         {
             return;
         }
-        if (!restart)
+        if (!once)
         {
             _running = null;
         }
@@ -103,7 +103,7 @@ internal sealed class DeviceServices : MessageEndPoint, IDisposable
                     _running = running;
                     await _bus.Send(new DeviceConnectedEvent(_device.Address, running));
                 }
-                if (restart)
+                if (once)
                 {
                     return;
                 }

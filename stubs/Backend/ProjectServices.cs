@@ -1,6 +1,6 @@
 /*
- * Stand-ins for the application back end's save, build and write-to-device services. Save stamps
- * the project file; build runs the compiler stand-in on the project with the cancellation agent's
+ * Stand-ins for the application back end's save, build and write-to-device services. Save writes
+ * the model to the project file; build runs the compiler stand-in on the project with the cancellation agent's
  * token and reports to the output pane; writing builds first and then sends the image to the
  * device stand-in over loopback (its address comes from the Device setting), reporting what
  * happened, with the progress window open while the image goes to the device and a message box

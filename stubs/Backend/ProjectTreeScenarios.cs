@@ -64,7 +64,7 @@ internal sealed class StandInAddNewComponentOrchestratorFactory(StandInProject p
                     project.Add(_newComponentUId, Key(), _name, context.ParentComponentUId);
                     // A new POU's text opens and closes with its kind's keywords, under its name.
                     if (Key() switch { "program" => "PROGRAM", "function" => "FUNCTION", "functionBlock" => "FUNCTION_BLOCK", _ => null } is { } keyword)
-                        project.SetValues("text:" + _name, [keyword + " " + _name, "END_" + keyword]);
+                        project.SetValues(StandInProject.TextKey(Key(), _name), [keyword + " " + _name, "END_" + keyword]);
                     if (Key() == "uart") await ModelEvents.UartsInUse(project, bus);
                     break;
                 case CancelAdding:
@@ -219,7 +219,7 @@ internal sealed class StandInRemoveComponentOrchestratorFactory(StandInProject p
         var context = service.Context;
         if (_notAskAgain.Contains(context.ConfirmationKey))
         {
-            await Removed(service, removal);
+            await Remove(service, removal);
             context.Header.Complete();
             return;
         }
@@ -229,7 +229,7 @@ internal sealed class StandInRemoveComponentOrchestratorFactory(StandInProject p
             if (result.IsConfirmed)
             {
                 if (result.IsNotNeedConfirmation) _notAskAgain.Add(context.ConfirmationKey);
-                await Removed(service, removal);
+                await Remove(service, removal);
             }
 
             context.Header.Complete();
@@ -241,7 +241,7 @@ internal sealed class StandInRemoveComponentOrchestratorFactory(StandInProject p
     /// closes the component's tab and tells the tree; an unlinking comes with the new orders of the links after it). A UART
     /// whose removal leaves one is no longer used twice.
     /// </summary>
-    private async Task Removed(IRemoveComponentService service, Func<object> removal)
+    private async Task Remove(IRemoveComponentService service, Func<object> removal)
     {
         var removed = project.Component(service.Context.ComponentUId);
         project.Remove(service.Context.ComponentUId);
@@ -341,9 +341,9 @@ internal sealed class StandInImportTagsOrchestratorFactory(StandInProject projec
         {
             if (chosen.Select(project.Component).FirstOrDefault() is ("configurator", var device) && project.Component(context.ComponentUId) is var (_, slave))
             {
-                var tags = project.Values("text:" + slave);
+                var tags = project.Values(StandInProject.TextKey("slave", slave));
                 var imported = project.Values(StandInProject.TextKey("configurator", device)).Where(tag => !tags.Contains(tag)).ToList();
-                project.SetValues("text:" + slave, tags.Concat(imported));
+                project.SetValues(StandInProject.TextKey("slave", slave), tags.Concat(imported));
                 await bus.Send(new AddMessageToFooter($"Imported {imported.Count} tag(s) of {device} into {slave}."));
             }
             context.Header.Complete();

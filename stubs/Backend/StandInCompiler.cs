@@ -33,15 +33,15 @@ internal static class StandInCompiler
         await report($"Compiling {project.Name}: {programs.Count} program(s), {tasks.Count} task(s).");
         foreach (var program in programs)
         {
-            await Unit(token);
-            var fault = TextCheck.Fault(program, string.Join('\n', project.Values("text:" + program)));
+            await WaitUnitTime(token);
+            var fault = TextCheck.Fault(program, string.Join('\n', project.Values(StandInProject.TextKey("program", program))));
             await report(fault is null ? $"Program {program}: compiled." : $"Error: program {program}, {fault}");
             errors += fault is null ? 0 : 1;
             await publish(new UpdateProjectComponentErrorCommand(project.Id("program", program), fault is not null));
         }
         foreach (var task in tasks)
         {
-            await Unit(token);
+            await WaitUnitTime(token);
             var runs = links.Where(link => link.Task == task && programs.Contains(link.Program)).Select(link => link.Program).ToList();
             await report(runs.Count > 0 ? $"Task {task}: runs {string.Join(", ", runs)}." : $"Warning: task {task} runs no program.");
             warnings += runs.Count > 0 ? 0 : 1;
@@ -81,7 +81,7 @@ internal static class StandInCompiler
     /// <summary>The picture of a program link in the tree.</summary>
     private static ImmutableArray<byte> LinkImage => [.. Encoding.UTF8.GetBytes(Properties.Resources.ProgramLinkImage)];
 
-    private static async Task Unit(CancellationToken token)
+    private static async Task WaitUnitTime(CancellationToken token)
     {
         token.ThrowIfCancellationRequested();
         await Task.Delay(UnitTime, token);

@@ -21,9 +21,9 @@ internal sealed class StandInEditorEndPoint : MessageEndPoint
             await c.ResultChannel.Send(new ExtensionsBridge.Messages.CommandResults.SaveComponentResult(!await editors.Save(c.ComponentUId))));
         RegisterCommandHandler<OpenDocument>(c =>
             documentDock().Send(new ActivateOrOpenTab(c.ComponentUId, c.PluginUrn, _ => Task.CompletedTask)));
-        RegisterEventHandler<DocumentTabActived>(e =>
+        RegisterEventHandler<DocumentTabActived>(ev =>
         {
-            e.Header.Complete();
+            ev.Header.Complete();
             return Task.CompletedTask;
         });
     }

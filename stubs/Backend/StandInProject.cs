@@ -90,21 +90,21 @@ internal sealed class StandInProject(Func<IAgent> mainWindow)
     {
         List(key).Add(key == "slave" ? Component(parent)?.Name + ">" + name : name);
         _ids[id] = (key, name);
-        Modified();
+        MarkModified();
     }
 
     /// <summary>Renames the component, its links or slaves, and its text (names are unique in a project).</summary>
     public void Rename(Guid id, string newName)
     {
         if (Component(id) is not var (key, name)) return;
-        // A configurator device's name is its own: no link, slave or text goes by it.
+        // A configurator device's name is its own: no link or slave goes by it.
         foreach (var list in (key == "configurator" ? [key] : new[] { key, "link", "slave" }).Distinct().Select(List))
         {
             for (var i = 0; i < list.Count; i++) list[i] = string.Join('>', list[i].Split('>').Select(part => part == name ? newName : part));
         }
         if (_values.Remove(TextKey(key, name), out var text)) _values[TextKey(key, newName)] = text;
         _ids[id] = (key, newName);
-        Modified();
+        MarkModified();
     }
 
     /// <summary>Removes the component and its text; a task takes its links along, a Modbus master its slaves.</summary>
@@ -115,14 +115,14 @@ internal sealed class StandInProject(Func<IAgent> mainWindow)
         _values.Remove(TextKey(key, name));
         _ids.Remove(id);
         if (key is "task" or "tcpMaster") List(key == "task" ? "link" : "slave").RemoveAll(entry => entry.StartsWith(name + ">", StringComparison.Ordinal));
-        Modified();
+        MarkModified();
     }
 
     /// <summary>Replaces the values of the key, as an editor saves them.</summary>
     public void SetValues(string key, IEnumerable<string> values)
     {
         _values[key] = values.ToList();
-        Modified();
+        MarkModified();
     }
 
     /// <summary>The declaration that opens a POU's text: PROGRAM, FUNCTION or FUNCTION_BLOCK and a name.</summary>
@@ -149,7 +149,7 @@ internal sealed class StandInProject(Func<IAgent> mainWindow)
         var links = List("link");
         links.RemoveAll(link => link.StartsWith(task + ">", StringComparison.Ordinal));
         links.AddRange(programs.Select(program => task + ">" + program));
-        Modified();
+        MarkModified();
     }
 
     private List<string> List(string key) => _values.TryGetValue(key, out var list) ? list : _values[key] = [];
@@ -171,7 +171,7 @@ internal sealed class StandInProject(Func<IAgent> mainWindow)
     private static void Write(string fileName, Dictionary<string, List<string>> values) =>
         File.WriteAllText(fileName, JsonSerializer.Serialize(values, new JsonSerializerOptions { WriteIndented = true, Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
 
-    private void Modified()
+    private void MarkModified()
     {
         IsModified = true;
         _ = mainWindow().Send(new UpdateTitle(Name, true));

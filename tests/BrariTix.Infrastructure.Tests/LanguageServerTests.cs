@@ -167,12 +167,12 @@ public sealed class LanguageServerTests : IDisposable
 
     private static IAgent<T> Collect<T>(List<T> into) => Collect(into, (T item) => item);
 
-    private static IAgent<T> Collect<T, TItem>(List<TItem> into, Func<T, TItem> item) =>
+    private static IAgent<T> Collect<T, TItem>(List<TItem> into, Func<T, TItem> select) =>
         Agent.Start<T>(null, message =>
         {
             lock (into)
             {
-                into.Add(item(message));
+                into.Add(select(message));
             }
 
             return Task.CompletedTask;

@@ -8,13 +8,13 @@ namespace ProjectTree.Messages.Events;
 
 public sealed class TaskManagerAddedEvent
 {
-    public TaskManagerAddedEvent(Guid componentUId, string instanceName, ImmutableArray<ConnectableComponentData> taskConnectableComponents, Urn pluginUrn, Guid deviceCompoentUId)
+    public TaskManagerAddedEvent(Guid componentUId, string instanceName, ImmutableArray<ConnectableComponentData> taskConnectableComponents, Urn pluginUrn, Guid deviceComponentUId)
     {
         ComponentUId = componentUId;
         InstanceName = instanceName;
         TaskConnectableComponents = taskConnectableComponents;
         PluginUrn = pluginUrn;
-        DeviceCompoentUId = deviceCompoentUId;
+        DeviceCompoentUId = deviceComponentUId;
     }
 
     public Guid ComponentUId { get; }

@@ -1,5 +1,0 @@
-/*
- * Namespace of the device model. Nothing in it is used yet; it exists so that files importing it
- * compile.
- */
-namespace AgentModel.DeviceModel;
