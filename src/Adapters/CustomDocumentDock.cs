@@ -50,12 +50,12 @@ namespace BrariTix.Infrastructure.Adapters
             IDocumentFactoryV2 documentFactory,
             Guid componentUId)
         {
-            var editorOption =
+            var document =
                 await documentFactory.CreateDocument(componentUId);
 
             // A null result or any result that is not a TabDocument returns None, and the dock is
             // left unchanged.
-            if (editorOption is not TabDocument editor)
+            if (document is not TabDocument editor)
             {
                 return None;
             }

@@ -76,10 +76,10 @@ namespace BrariTix.Infrastructure.Adapters
                                          .Bind(documentUrn => _documentFactories.GetValueOrNone(documentUrn))
                                          .ThrowIfNone(() => new InvalidOperationException(string.Format(Resources.ExtensionNotFound,
                                                                                               c.DocumentUrn.NamespaceIdentifier.Value)))
-                                         .Tap(editor => _documentDock.CreateEditor(editor, Guid.Empty)));
+                                         .Tap(factory => _documentDock.CreateEditor(factory, Guid.Empty)));
         }
 
-        private FList<TabData> HandleAsk(GetAllUnsavedTabs b)
+        private FList<TabData> HandleAsk(GetAllUnsavedTabs c)
         {
             // An empty document list answers with an empty list; otherwise only TabDocuments
             // whose IsModified is true contribute their UniqueId, URN and title. Floated and
@@ -120,7 +120,7 @@ namespace BrariTix.Infrastructure.Adapters
                                         .Match(_ => c.OnSuccess(Unit.Default), () => c.OnFailure()));
         }
 
-        private void Handle(CloseAllDocuments b)
+        private void Handle(CloseAllDocuments c)
         {
             _documentDock.GetAllDocuments().ToList().AsOption()
                          .Tap(list =>

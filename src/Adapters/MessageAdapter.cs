@@ -305,16 +305,16 @@ class MessageAdapter : MessageEndPoint
         /// Saving clears the project tree's unsaved marking. Nothing else about the save is passed
         /// on.
         /// </summary>
-        Task Handle(ProjectSavedEvent e) => _projectTreePresenter.Send(new MarkAsSaved());
+        Task Handle(ProjectSavedEvent ev) => _projectTreePresenter.Send(new MarkAsSaved());
 
         /// <summary>
         /// The new name and id are read from the changed component object carried by the event.
         /// </summary>
-        Task Handle(ComponentNameChangedEvent e) =>
-            _projectTreePresenter.Send(new UpdateComponentName(e.ChangedComponent.Name, e.ChangedComponent.UniqueId));
+        Task Handle(ComponentNameChangedEvent ev) =>
+            _projectTreePresenter.Send(new UpdateComponentName(ev.ChangedComponent.Name, ev.ChangedComponent.UniqueId));
 
-        Task Handle(ComponentInstanceNameChangedEvent e) =>
-            _projectTreePresenter.Send(new UpdateComponentInstanceName(e.ComponentUId, e.NewInstanceName));
+        Task Handle(ComponentInstanceNameChangedEvent ev) =>
+            _projectTreePresenter.Send(new UpdateComponentInstanceName(ev.ComponentUId, ev.NewInstanceName));
 
         Task Handle(TaskAddedEvent ev) =>
             _projectTreePresenter.Send(new AddTaskToTree(ev.ComponentUId, ev.InstanceName, ev.DisplayName, ev.PluginUrn, ev.TaskManagerUId));
@@ -349,8 +349,8 @@ class MessageAdapter : MessageEndPoint
         /// which is not the same as ProjectTree.Messages.PouType. Any other component class throws
         /// NotSupportedException before anything is sent.
         /// </summary>
-        Task Handle(PouComponentAddedEvent e) =>
-            e.Component switch
+        Task Handle(PouComponentAddedEvent ev) =>
+            ev.Component switch
             {
                 ProgramComponent c => _projectTreePresenter.Send(new AddPouComponentToTree(c.UniqueId, c.Name, c.DisplayName, c.PluginUrn, TaskPouType.Program, c.InstanceName)),
                 FunctionComponent c => _projectTreePresenter.Send(new AddPouComponentToTree(c.UniqueId, c.Name, c.DisplayName, c.PluginUrn, TaskPouType.Function, c.InstanceName)),
@@ -358,37 +358,37 @@ class MessageAdapter : MessageEndPoint
                 _ => throw new NotSupportedException(),
             };
             
-        Task Handle(PouAddedEvent e) =>
-            _projectTreePresenter.Send(new AddPouToTree(e.ComponentUId, e.DeviceUId, e.InstanceName, From(e.ConnectableComponents)));
+        Task Handle(PouAddedEvent ev) =>
+            _projectTreePresenter.Send(new AddPouToTree(ev.ComponentUId, ev.DeviceUId, ev.InstanceName, From(ev.ConnectableComponents)));
 
-        Task Handle(ProjectToDeviceWritingCompletedEvent arg) => _mainPresenter.Send(arg);
-        Task Handle(ProjectBuildingCompletedEvent e) => _mainPresenter.Send(e);
+        Task Handle(ProjectToDeviceWritingCompletedEvent ev) => _mainPresenter.Send(ev);
+        Task Handle(ProjectBuildingCompletedEvent ev) => _mainPresenter.Send(ev);
         
         /// <summary>
         /// The language server is reset synchronously before the code-generation aggregator is told
         /// that project creation has started, so that state is cleared before the aggregator
         /// reacts.
         /// </summary>
-        Task Handle(ProjectCreationStartedEvent e)
+        Task Handle(ProjectCreationStartedEvent ev)
         {
             _languageServerGateway.Reset();
-            return _codeGenerationStateAggregator.Send(e);
+            return _codeGenerationStateAggregator.Send(ev);
         }
 
         /// <summary>
         /// Together with project creation started and project created, this is one of the three
         /// events forwarded to the code-generation aggregator.
         /// </summary>
-        Task Handle(CodeGenerationInitializedEvent e) => _codeGenerationStateAggregator.Send(e);
+        Task Handle(CodeGenerationInitializedEvent ev) => _codeGenerationStateAggregator.Send(ev);
 
         /// <summary>
         /// The window title is set from the created project's file name at the same time as the
         /// aggregator is notified.
         /// </summary>
-        Task Handle(ProjectCreatedEvent e) =>
+        Task Handle(ProjectCreatedEvent ev) =>
             Task.WhenAll(
-                _mainPresenter.Send(new UpdateTitle(e.FileName, false)),
-                _codeGenerationStateAggregator.Send(e));
+                _mainPresenter.Send(new UpdateTitle(ev.FileName, false)),
+                _codeGenerationStateAggregator.Send(ev));
 
         Task Handle(ProgramUnlinkedFromTaskEvent ev) =>
             _projectTreePresenter.Send(new UnlinkProgramFromTask(ev.TaskComponentUId, ev.LinkName, ev.ProgramExecutionOrder));

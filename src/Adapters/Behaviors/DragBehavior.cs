@@ -85,8 +85,8 @@ public class DragBehavior : ContextDragBehavior
             return;
         }
 
-        var p = e.GetCurrentPoint(AssociatedObject).Properties;
-        if (!p.IsLeftButtonPressed)
+        var pointerProperties = e.GetCurrentPoint(AssociatedObject).Properties;
+        if (!pointerProperties.IsLeftButtonPressed)
         {
             return;
         }
@@ -139,8 +139,8 @@ public class DragBehavior : ContextDragBehavior
             return;
         }
 
-        var p = e.GetCurrentPoint(AssociatedObject).Properties;
-        if (_captured && p.IsLeftButtonPressed)
+        var pointerProperties = e.GetCurrentPoint(AssociatedObject).Properties;
+        if (_captured && pointerProperties.IsLeftButtonPressed)
         {
             if (_triggerEvent is null)
             {

@@ -25,8 +25,8 @@ public class ProgramImageConverter : IMultiValueConverter
 
     // values[0] is the link flag and values[1] the error flag.
     // A null or non-bool value counts as false.
-    var hasLinks = values[0] is bool hl && hl;
-    var isError = values[1] is bool b && b;
+    var hasLinks = values[0] is bool linked && linked;
+    var isError = values[1] is bool error && error;
 
     return (isError, hasLinks) switch
     {

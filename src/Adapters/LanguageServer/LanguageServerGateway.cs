@@ -29,47 +29,47 @@ internal sealed class LanguageServerGateway : ILanguageServerGateway
         uint position)
     {
         return _registeredEditors.GetValueOrDefault(channelLocation).AsOption()
-            .Match(fileName => Prelude.Some(fileName).Tap(_ => _languageServer.Send(new SourceCodeChangedV2
+            .Match(uri => Prelude.Some(uri).Tap(_ => _languageServer.Send(new SourceCodeChangedV2
             {
                 Content = allInputText,
-                Uri = fileName
-            })), () => Prelude.Some(_createUri(channelLocation)).Tap(fileName => _languageServer.Send(
+                Uri = uri
+            })), () => Prelude.Some(_createUri(channelLocation)).Tap(uri => _languageServer.Send(
                 new ProgramOpenedV2(
                     allInputText,
-                    fileName,
+                    uri,
                     "st-inline"
-                ))).Tap(fileName => _registeredEditors.Add(channelLocation, fileName))
-        ).Map(fileName => (fileName, new TaskCompletionSource<ImmutableArray<global::LanguageServerProxy.Messages.Completion.CompletionItem>>(TaskCreationOptions.RunContinuationsAsynchronously)))
+                ))).Tap(uri => _registeredEditors.Add(channelLocation, uri))
+        ).Map(uri => (uri, completion: new TaskCompletionSource<ImmutableArray<global::LanguageServerProxy.Messages.Completion.CompletionItem>>(TaskCreationOptions.RunContinuationsAsynchronously)))
             .Tap(tuple =>
                 Prelude.TryCatch(() =>
                         {
                             return Prelude.Some(GetCorrectOffsetWithLastCharacter(position, allInputText))
-                                .Tap(charInfo => _languageServer.Send(new RequestCompletionListV2(charInfo.Item1,
-                                    0, charInfo.Item2,
-                                    tuple.fileName,
+                                .Tap(charInfo => _languageServer.Send(new RequestCompletionListV2(charInfo.Offset,
+                                    0, charInfo.LastCharacter,
+                                    tuple.uri,
                                     items =>
                                     {
                                         return TaskEx.Return(Prelude.Some(items).Tap(_ =>
                                         {
-                                            tuple.Item2.SetResult(items);
+                                            tuple.completion.SetResult(items);
                                         }));
                                     },
-                                    exception => tuple.Item2.TrySetException(exception))));
+                                    exception => tuple.completion.TrySetException(exception))));
                         })
                     .MatchError(exception => TaskEx.Return(Prelude.Some(Unit.Default).Tap(_ =>
                         {
-                            tuple.Item2.SetException(exception);
+                            tuple.completion.SetException(exception);
                         })))
             )
-            .Match(tuple => tuple.Item2.Task.Select(items => items.Select(Translator.From).ToImmutableArray()),
+            .Match(tuple => tuple.completion.Task.Select(items => items.Select(Translator.From).ToImmutableArray()),
                 () => throw new InvalidOperationException());
     }
 
     public void Reset()
     {
-        foreach (var fileName in _registeredEditors.Values)
+        foreach (var uri in _registeredEditors.Values)
         {
-            _languageServer.Send(new ProgramClosedV2(fileName));
+            _languageServer.Send(new ProgramClosedV2(uri));
         }
 
         _registeredEditors.Clear();
@@ -80,7 +80,7 @@ internal sealed class LanguageServerGateway : ILanguageServerGateway
         return $"altacomponent:/{location.ComponentId}/{location.ComponentName}/io_channels/{location.ChannelId}";
     }
 
-    private static (uint, char) GetCorrectOffsetWithLastCharacter(uint position, string allInputText)
+    private static (uint Offset, char LastCharacter) GetCorrectOffsetWithLastCharacter(uint position, string allInputText)
     {
         if (position <= allInputText.Length)
         {

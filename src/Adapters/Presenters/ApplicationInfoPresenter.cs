@@ -44,7 +44,7 @@ public sealed class ApplicationInfoPresenter : IAgent
     {
         msg.ComponentsInfo.ForEach(componentInfo =>
         {
-            GetNeedGroupBy(componentInfo).Match(group =>
+            GetGroupCollection(componentInfo).Match(group =>
             {
                 Prelude.Some()
                        .Map(_ =>
@@ -70,7 +70,7 @@ public sealed class ApplicationInfoPresenter : IAgent
         });
     }
 
-    private Option<System.Collections.ObjectModel.ObservableCollection<Application.BoundaryObjects.ApplicationComponentData>> GetNeedGroupBy(
+    private Option<System.Collections.ObjectModel.ObservableCollection<Application.BoundaryObjects.ApplicationComponentData>> GetGroupCollection(
         Application.BoundaryObjects.ApplicationComponentData componentInfo)
     {
         var groupName = componentInfo.GroupName;

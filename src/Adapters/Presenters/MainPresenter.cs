@@ -1003,7 +1003,7 @@ public class MainPresenter : ObservableObject, IAgent, ISyncAgent, IAgent<Projec
 		_updatesAgent.Send(new CheckUpdates(_self));
 	}
 
-	private Task Handle(LoadTarget b)
+	private Task Handle(LoadTarget c)
 	{
 		return _messageBus.Send(new LoadTargetsCommand());
 	}
@@ -1042,7 +1042,7 @@ public class MainPresenter : ObservableObject, IAgent, ISyncAgent, IAgent<Projec
 		CanSaveProject = c.Enabled;
 	}
 
-	private void Handle(ProjectToDeviceWritingCompletedEvent b)
+	private void Handle(ProjectToDeviceWritingCompletedEvent ev)
 	{
 		IsWriteProjectToDevice = false;
 	}
@@ -1050,17 +1050,17 @@ public class MainPresenter : ObservableObject, IAgent, ISyncAgent, IAgent<Projec
 	/// <summary>
 	/// The disconnect task is not awaited, so this handler returns before the disconnect finishes.
 	/// </summary>
-	private void Handle(BreakConnectionStartedEvent b)
+	private void Handle(BreakConnectionStartedEvent ev)
 	{
 		_disconnectDeviceService.Disconnect(IsOnlineModeEnabled, _self);
 	}
 
-	private void Handle(ProjectBuildingCompletedEvent b)
+	private void Handle(ProjectBuildingCompletedEvent ev)
 	{
 		CodeGenerationStarted = false;
 	}
 
-	private void Handle(CodeGenerationInitialized b)
+	private void Handle(CodeGenerationInitialized c)
 	{
 		CodeGenerationInitialized = true;
 	}
@@ -1080,7 +1080,7 @@ public class MainPresenter : ObservableObject, IAgent, ISyncAgent, IAgent<Projec
 	/// <summary>
 	/// Ignored when already offline; otherwise runs the same confirmed disable flow as the toolbar.
 	/// </summary>
-	private Task Handle(BrariTix.Infrastructure.Adapters.Messages.DisableOnlineMode b)
+	private Task Handle(BrariTix.Infrastructure.Adapters.Messages.DisableOnlineMode c)
 	{
 		return Some()
 			.Where(_ => IsOnlineModeEnabled)
@@ -1092,7 +1092,7 @@ public class MainPresenter : ObservableObject, IAgent, ISyncAgent, IAgent<Projec
 	/// Clears the online flag at once without asking the device, then tells the project tree and
 	/// resets the remaining indicators after it answers.
 	/// </summary>
-	private void Handle(Application.Messages.MainPresenter.DisableOnlineMode b)
+	private void Handle(Application.Messages.MainPresenter.DisableOnlineMode c)
 	{
 		Some(IsOnlineModeEnabled = false)
 			.Tap(_ => _projectTreePresenterAgent.Send(new Application.Messages.ProjectTree.DisableOnlineMode())
@@ -1192,32 +1192,32 @@ public class MainPresenter : ObservableObject, IAgent, ISyncAgent, IAgent<Projec
 					c.Header));
 	}
 
-	private void Handle(ClosingCancelled b)
+	private void Handle(ClosingCancelled c)
 	{
 		_isClosing = false;
 	}
 
-	private void Handle(EnableOnlineMode b)
+	private void Handle(EnableOnlineMode c)
 	{
 		IsOnlineModeEnabled = true;
 	}
 
-	private void Handle(AllVariablesUnforcedEvent b)
+	private void Handle(AllVariablesUnforcedEvent ev)
 	{
 		ViewModel.IsForcedVariablesExist = false;
 	}
 
-	private void Handle(ForcedVariablesDiscovered b)
+	private void Handle(ForcedVariablesDiscovered c)
 	{
 		ViewModel.IsForcedVariablesExist = true;
 	}
 
-	private void Handle(AllPreparedValuesWrittenEvent b)
+	private void Handle(AllPreparedValuesWrittenEvent ev)
 	{
 		ViewModel.IsPreparedValuesExist = false;
 	}
 
-	private void Handle(VariablePreparedValueDiscoveredEvent b)
+	private void Handle(VariablePreparedValueDiscoveredEvent ev)
 	{
 		ViewModel.IsPreparedValuesExist = true;
 	}
@@ -1250,7 +1250,7 @@ public class MainPresenter : ObservableObject, IAgent, ISyncAgent, IAgent<Projec
 	/// The project is ready: save, connect, connection settings, open and new are enabled, and the
 	/// project is marked loaded.
 	/// </summary>
-	private void Handle(ProjectCreationEnded b)
+	private void Handle(ProjectCreationEnded c)
 	{
 		Some()
 			.Tap(_ => CanSaveProject = true)
@@ -1265,7 +1265,7 @@ public class MainPresenter : ObservableObject, IAgent, ISyncAgent, IAgent<Projec
 	/// Re-enables open and new so the user can try again, while the project-specific buttons stay
 	/// off.
 	/// </summary>
-	private void Handle(ProjectCreationFailed b)
+	private void Handle(ProjectCreationFailed c)
 	{
 		Some()
 			.Tap(_ => CanSaveProject = false)

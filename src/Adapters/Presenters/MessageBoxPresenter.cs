@@ -65,9 +65,9 @@ public class MessageBoxPresenter(IShowMessage showMessage)
             : _showMessage.ShowInformation(msg.Content, From(msg.Buttons), msg.Header, owner);
     }
 
-    private static IEnumerable<ButtonDefinition> From(MessageBoxButtons b)
+    private static IEnumerable<ButtonDefinition> From(MessageBoxButtons buttons)
     {
-        return b switch
+        return buttons switch
         {
             MessageBoxButtons.YesNo => _yesNoButtons,
             MessageBoxButtons.YesNoCancel => _yesNoCancelButtons,

@@ -42,7 +42,7 @@ public sealed partial class ProjectTreePresenter :
                         .Tap(
                             handler => device.Items.Add(new PouViewModel(
                                 c.ComponentUId,
-                                c.Text,
+                                c.InstanceName,
                                 c.ConnectableComponents
                                     .Select(component => new MenuItemViewModel
                                     {

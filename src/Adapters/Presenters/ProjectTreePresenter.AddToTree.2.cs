@@ -71,7 +71,7 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
                 .Bind(device => Some(new Func<ConnectableComponent, Task>(component => OnAddToPou(component, c.ComponentUId)))
                     .Tap(handler => device.Items.Add(new PouViewModel(
                         c.ComponentUId,
-                        c.Text,
+                        c.InstanceName,
                         [.. c.ConnectableComponents.Select(component => new MenuItemViewModel()
                         {
                             Header = string.Format(Resources.ProjectTreeContextMenu_Add, component.DisplayName),

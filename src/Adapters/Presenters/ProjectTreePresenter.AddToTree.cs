@@ -45,7 +45,7 @@ public sealed partial class ProjectTreePresenter : Tool, IAgent, INameValidator
                     c.ModificationName,
                     c.PluginUrn,
                     c.ConnectionSettingsPluginUrn,
-                    c.ConnectionsSettingsUId)
+                    c.ConnectionSettingsUId)
                 select (libraryManager, deviceViewModel);
 
         createdDevice = createdDevice.Tap(tuple =>

@@ -73,7 +73,7 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
         viewModel.AsOption()
             .ToResult(() => new InvalidOperationException())
             .Tap(vm => _projectTreeCoordinator.Forward(
-                    header => _documentDock.Send(new ActivateOrOpenTab(vm.ConnectionSettingsUId, vm.ConnectionSettingsEditorPluginName, _ => Task.CompletedTask)).ContinueWith(_ => header.Complete()), [vm.ConnectionSettingsUId])
+                    header => _documentDock.Send(new ActivateOrOpenTab(vm.ConnectionSettingsUId, vm.ConnectionSettingsPluginUrn, _ => Task.CompletedTask)).ContinueWith(_ => header.Complete()), [vm.ConnectionSettingsUId])
             )
             .MatchError(_errorHandler.Send, default);
 
@@ -95,7 +95,7 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
         public Task OnConnect(DeviceViewModel viewModel) =>
             viewModel.AsOption()
                 .ToResult(() => new InvalidOperationException())
-                .Tap(device => _messageBus.Send(new pluginsBridgeCommands.ConnectToDeviceCommand(device.ConnectionSettingsUId, device.ConnectionSettingsEditorPluginName)))
+                .Tap(device => _messageBus.Send(new pluginsBridgeCommands.ConnectToDeviceCommand(device.ConnectionSettingsUId, device.ConnectionSettingsPluginUrn)))
                 .MatchError(_errorHandler.Send, default);
 
         /// <summary>

@@ -259,7 +259,7 @@ public sealed partial class ProjectTreePresenter : Tool, INameValidator, IAgent
 
         return _documentDock.Send(new ActivateOrOpenTab(
           viewModel.ConnectionSettingsUId,
-          viewModel.ConnectionSettingsEditorPluginName));
+          viewModel.ConnectionSettingsPluginUrn));
       })
     .MatchError(_errorHandler.Send);
 
@@ -273,7 +273,7 @@ public sealed partial class ProjectTreePresenter : Tool, INameValidator, IAgent
           .Match(
             d => _messageBus.Send(new ConnectToDeviceCommand(
               d.ConnectionSettingsUId,
-              d.ConnectionSettingsEditorPluginName)),
+              d.ConnectionSettingsPluginUrn)),
             () => throw new InvalidOperationException());
       })
     .MatchError(_errorHandler.Send);

@@ -120,20 +120,20 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
                 .Match(
                     device => _documentDockAgent.Send(
                         new CustomDocumentDock.ActivateOrOpenTab(device.ConnectionSettingsUId,
-                            device.ConnectionSettingsEditorPluginName, null)),
+                            device.ConnectionSettingsPluginUrn, null)),
                     () => throw new InvalidOperationException());
         
         private Task Handle(ConnectToDevice c) =>
             FindViewModelFromRoot<DeviceViewModel>(_ => true)
                 .Match(
                     device => _messageBus.Send(new PluginsBridge.Messages.Commands.ConnectToDeviceCommand(
-                        device.ConnectionSettingsUId, device.ConnectionSettingsEditorPluginName)),
+                        device.ConnectionSettingsUId, device.ConnectionSettingsPluginUrn)),
                     () => throw new InvalidOperationException());
         
         private void Handle(AddDeviceToTree c)
         {
             ViewModel.Items.Insert(0, new DeviceViewModel(c.ComponentUId, c.InstanceName, c.ModificationName,
-                c.PluginUrn, c.ConnectionSettingsPluginUrn, c.ConnectionsSettingsUId));
+                c.PluginUrn, c.ConnectionSettingsPluginUrn, c.ConnectionSettingsUId));
             _isModified = true;
         }
         

@@ -203,7 +203,7 @@ public sealed partial class ProjectTreePresenter : Tool, INameValidator, IAgent
             .Match(device =>
                     _documentDockAgent.Send(new ActivateOrOpenTab(
                         device.ConnectionSettingsUId,
-                        device.ConnectionSettingsEditorPluginName,
+                        device.ConnectionSettingsPluginUrn,
                         _ => Task.CompletedTask, 
                         () => throw new InvalidOperationException()
                     )),
@@ -217,7 +217,7 @@ public sealed partial class ProjectTreePresenter : Tool, INameValidator, IAgent
     private Task Handle(ConnectToDevice c) =>
         FindViewModelFromRoot<DeviceViewModel>(_ => true)
             .Match(device =>
-                    _messageBus.Send(new ConnectToDeviceCommand(device.ConnectionSettingsUId, device.ConnectionSettingsEditorPluginName)),
+                    _messageBus.Send(new ConnectToDeviceCommand(device.ConnectionSettingsUId, device.ConnectionSettingsPluginUrn)),
                 () => throw new InvalidOperationException()
             );
 }

@@ -80,16 +80,16 @@ public sealed partial class ProjectTreePresenter
         IAgent documentDockAgent)
     {
         _documentDockAgent = documentDockAgent;
-        // The registrator dispatches on message type, and the agent calls r.Handle for every
-        // message. Because the same registrator instance is shared, handlers registered after
-        // Start are still reached.
-        var r = new MessageRegistrator(Name);
+        // The registrator dispatches on message type, and the agent calls registrator.Handle for
+        // every message. Because the same registrator instance is shared, handlers registered
+        // after Start are still reached.
+        var registrator = new MessageRegistrator(Name);
         // FromCurrentSynchronizationContext throws InvalidOperationException when
         // SynchronizationContext.Current is null. Handlers then run on the captured context, which
         // lets them change tree items directly.
         _self = AgentModel.Agent.Start(
             Name,
-            r.Handle,
+            registrator.Handle,
             errorHandler.Send,
             logAgent.Send,
             TaskScheduler.FromCurrentSynchronizationContext(),
@@ -97,60 +97,60 @@ public sealed partial class ProjectTreePresenter
 
         // Each type argument makes the compiler pick the Handle overload for that message, so a
         // new message needs both a Handle method and a line here.
-        r.RegisterHandler<ResetTree>(Handle);
-        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.AddDeviceToTree>(Handle);
-        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.AddPouToTree>(HandleAddPouToTree);
-        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.AddPouComponentToTree>(Handle);
-        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.AddTaskManagerToTree>(Handle);
-        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.AddTaskToTree>(Handle);
-        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.AddOpeningComponentToTree>(Handle);
-        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.AddConfiguratorDeviceToTree>(Handle);
-        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.UpdateComponentName>(Handle);
-        r.RegisterHandler<MarkAsSaved>(Handle);
-        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.RemoveTaskFromTree>(Handle);
-        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.RemoveCommunicationFromTree>(Handle);
-        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.RemoveCommunicationInterfaceFromTree>(Handle);
-        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.RemovePouComponentFromTree>(Handle);
-        r.RegisterHandler<RemoveComponentFromTree>(Handle);
-        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.LinkProgramToTask>(Handle);
-        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.MarkComponentAsUnavailable>(Handle);
-        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.UpdateProjectTreeItemError>(Handle);
-        r.RegisterHandler<UpdateProjectTreeItemIcon>(Handle);
-        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.UpdateProgramLinkError>(Handle);
-        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.MarkProgramLinkAsValid>(Handle);
-        r.RegisterHandler<ShowConfiguratorDeviceSelectionView>(Handle);
-        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.OpenDeviceConnectionSettings>(Handle);
-        r.RegisterHandler<SaveProjectIfModified>(Handle);
-        r.RegisterHandler<UpdateDeviceConnectionStatus>(Handle);
-        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.UnlinkProgramFromTask>(Handle);
-        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.ConnectToDevice>(Handle);
-        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.UpdateProgramLinkOrder>(Handle);
-        r.RegisterHandler<global::Application.Messages.EnableOnlineMode>(Handle);
-        r.RegisterHandler<DisableOnlineMode>(Handle);
-        r.RegisterHandler<ProjectTree.Messages.Events.ComponentOpenedEvent>(Handle);
-        r.RegisterHandler<ProjectTree.Messages.Events.ComponentAddedEvent>(Handle);
+        registrator.RegisterHandler<ResetTree>(Handle);
+        registrator.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.AddDeviceToTree>(Handle);
+        registrator.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.AddPouToTree>(HandleAddPouToTree);
+        registrator.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.AddPouComponentToTree>(Handle);
+        registrator.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.AddTaskManagerToTree>(Handle);
+        registrator.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.AddTaskToTree>(Handle);
+        registrator.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.AddOpeningComponentToTree>(Handle);
+        registrator.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.AddConfiguratorDeviceToTree>(Handle);
+        registrator.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.UpdateComponentName>(Handle);
+        registrator.RegisterHandler<MarkAsSaved>(Handle);
+        registrator.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.RemoveTaskFromTree>(Handle);
+        registrator.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.RemoveCommunicationFromTree>(Handle);
+        registrator.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.RemoveCommunicationInterfaceFromTree>(Handle);
+        registrator.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.RemovePouComponentFromTree>(Handle);
+        registrator.RegisterHandler<RemoveComponentFromTree>(Handle);
+        registrator.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.LinkProgramToTask>(Handle);
+        registrator.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.MarkComponentAsUnavailable>(Handle);
+        registrator.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.UpdateProjectTreeItemError>(Handle);
+        registrator.RegisterHandler<UpdateProjectTreeItemIcon>(Handle);
+        registrator.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.UpdateProgramLinkError>(Handle);
+        registrator.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.MarkProgramLinkAsValid>(Handle);
+        registrator.RegisterHandler<ShowConfiguratorDeviceSelectionView>(Handle);
+        registrator.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.OpenDeviceConnectionSettings>(Handle);
+        registrator.RegisterHandler<SaveProjectIfModified>(Handle);
+        registrator.RegisterHandler<UpdateDeviceConnectionStatus>(Handle);
+        registrator.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.UnlinkProgramFromTask>(Handle);
+        registrator.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.ConnectToDevice>(Handle);
+        registrator.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.UpdateProgramLinkOrder>(Handle);
+        registrator.RegisterHandler<global::Application.Messages.EnableOnlineMode>(Handle);
+        registrator.RegisterHandler<DisableOnlineMode>(Handle);
+        registrator.RegisterHandler<ProjectTree.Messages.Events.ComponentOpenedEvent>(Handle);
+        registrator.RegisterHandler<ProjectTree.Messages.Events.ComponentAddedEvent>(Handle);
 
         //Confirmation
-        r.RegisterHandler<ShowConfirmationView>(Handle);
+        registrator.RegisterHandler<ShowConfirmationView>(Handle);
 
         //New component
-        r.RegisterHandler<ShowAddingComponent>(Handle);
+        registrator.RegisterHandler<ShowAddingComponent>(Handle);
 
-        r.RegisterHandler<ShowMessageView>(Handle);
-        r.RegisterHandler<ShowSelectProgramView>(Handle);
+        registrator.RegisterHandler<ShowMessageView>(Handle);
+        registrator.RegisterHandler<ShowSelectProgramView>(Handle);
 
         //Rename form
-        r.RegisterHandler<CancelNameEditing>(Handle);
+        registrator.RegisterHandler<CancelNameEditing>(Handle);
 
         //update component name
-        r.RegisterHandler<MarkComponentNameAsSynced>(Handle);
-        r.RegisterHandler<MarkComponentNameAsUnsynced>(Handle);
-        r.RegisterHandler<UpdateComponentInstanceName>(Handle);
+        registrator.RegisterHandler<MarkComponentNameAsSynced>(Handle);
+        registrator.RegisterHandler<MarkComponentNameAsUnsynced>(Handle);
+        registrator.RegisterHandler<UpdateComponentInstanceName>(Handle);
 
         // online debug
-        r.RegisterHandler<global::Application.Messages.ProjectTree.OnlineDebug.MarkTasksAsPaused>(Handle);
-        r.RegisterHandler<global::Application.Messages.ProjectTree.OnlineDebug.MarkTasksAsExecuting>(Handle);
-        r.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.ChangeProgramState>(Handle);
+        registrator.RegisterHandler<global::Application.Messages.ProjectTree.OnlineDebug.MarkTasksAsPaused>(Handle);
+        registrator.RegisterHandler<global::Application.Messages.ProjectTree.OnlineDebug.MarkTasksAsExecuting>(Handle);
+        registrator.RegisterHandler<BrariTix.Infrastructure.Adapters.Messages.ProjectTree.ChangeProgramState>(Handle);
     }
 
     /// <summary>

@@ -13,7 +13,7 @@ namespace BrariTix.Infrastructure.Adapters.Validators
     {
         private readonly IEnumerable<char> _invalidCharsForFilePath;
 
-        private const int MaxFileNameLength = 260;
+        private const int MaxProjectPathLength = 260;
 
         public NewProjectSettingsValidator()
         {
@@ -45,7 +45,7 @@ namespace BrariTix.Infrastructure.Adapters.Validators
             if(string.IsNullOrEmpty(path))
                 return true;
 
-            return Combine(path, fileName + ProjectFileExtension).Length <= MaxFileNameLength;
+            return Combine(path, fileName + ProjectFileExtension).Length <= MaxProjectPathLength;
         }
 
         private bool DoNotHaveInvalidCharsInPath(string path)

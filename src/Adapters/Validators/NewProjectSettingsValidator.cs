@@ -26,7 +26,7 @@ public sealed class NewProjectSettingsValidator : AbstractValidator<NewProjectSe
     /// <summary>
     /// Limit for the whole combined project file path, not only the name.
     /// </summary>
-    private const int MaxFileNameLength = 260;
+    private const int MaxProjectPathLength = 260;
 
     public NewProjectSettingsValidator()
     {
@@ -66,7 +66,7 @@ public sealed class NewProjectSettingsValidator : AbstractValidator<NewProjectSe
         // Example: a 200-character folder leaves 60 characters for the separator Path.Combine
         // inserts, the name and the extension.
         var fullPath = System.IO.Path.Combine(path, fileName + PathExtensions.ProjectFileExtension);
-        return fullPath.Length <= MaxFileNameLength;
+        return fullPath.Length <= MaxProjectPathLength;
     }
 
     private bool DoNotHaveInvalidCharsInPath(string path)

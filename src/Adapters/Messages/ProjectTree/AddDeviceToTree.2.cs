@@ -6,14 +6,14 @@ namespace BrariTix.Infrastructure.Adapters.Messages.ProjectTree;
 
 internal sealed class AddDeviceToTree
 {
-    internal AddDeviceToTree(Guid componentUId, string instanceName, string modificationName, Urn pluginUrn, Urn connectionSettingsPluginUrn, Guid connectionsSettingsUId)
+    internal AddDeviceToTree(Guid componentUId, string instanceName, string modificationName, Urn pluginUrn, Urn connectionSettingsPluginUrn, Guid connectionSettingsUId)
     {
         ComponentUId = componentUId;
         InstanceName = instanceName;
         ModificationName = modificationName;
         PluginUrn = pluginUrn;
         ConnectionSettingsPluginUrn = connectionSettingsPluginUrn;
-        ConnectionsSettingsUId = connectionsSettingsUId;
+        ConnectionSettingsUId = connectionSettingsUId;
     }
 
     internal Guid ComponentUId { get; }
@@ -21,5 +21,5 @@ internal sealed class AddDeviceToTree
     internal string ModificationName { get; }
     public Urn PluginUrn { get; }
     public Urn ConnectionSettingsPluginUrn { get; }
-    public Guid ConnectionsSettingsUId { get; }
+    public Guid ConnectionSettingsUId { get; }
 }

@@ -10,14 +10,14 @@ namespace BrariTix.Infrastructure.Adapters.Messages.ProjectTree
   internal sealed class AddDeviceToTree
   {
     internal AddDeviceToTree(Guid componentUId, string instanceName, string modificationName,
-      Urn pluginUrn, Urn connectionSettingsPluginUrn, Guid connectionsSettingsUId)
+      Urn pluginUrn, Urn connectionSettingsPluginUrn, Guid connectionSettingsUId)
     {
       ComponentUId = componentUId;
       InstanceName = instanceName;
       ModificationName = modificationName;
       PluginUrn = pluginUrn;
       ConnectionSettingsPluginUrn = connectionSettingsPluginUrn;
-      ConnectionsSettingsUId = connectionsSettingsUId;
+      ConnectionSettingsUId = connectionSettingsUId;
     }
 
     internal Guid ComponentUId { get; }
@@ -28,6 +28,6 @@ namespace BrariTix.Infrastructure.Adapters.Messages.ProjectTree
     /// </summary>
     public Urn PluginUrn { get; }
     public Urn ConnectionSettingsPluginUrn { get; }
-    public Guid ConnectionsSettingsUId { get; }
+    public Guid ConnectionSettingsUId { get; }
   }
 }

@@ -7,17 +7,17 @@ namespace BrariTix.Infrastructure.Adapters.Messages.ProjectTree;
 
 internal sealed class AddPouToTree
 {
-    internal AddPouToTree(Guid componentUId, Guid deviceUId, string text, ImmutableArray<ConnectableComponent> connectableComponents, Option<int> maxCount)
+    internal AddPouToTree(Guid componentUId, Guid deviceUId, string instanceName, ImmutableArray<ConnectableComponent> connectableComponents, Option<int> maxCount)
 	{
 		ComponentUId = componentUId;
 		DeviceUId = deviceUId;
-        Text = text;
+        InstanceName = instanceName;
         ConnectableComponents = connectableComponents;
         MaxCount = maxCount;
 	}
 
     internal Guid ComponentUId { get; }
-    internal string Text { get; }
+    internal string InstanceName { get; }
     internal ImmutableArray<ConnectableComponent> ConnectableComponents { get; }
     internal Option<int> MaxCount { get; }
     internal Guid DeviceUId { get; }

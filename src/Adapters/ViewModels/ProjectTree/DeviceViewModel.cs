@@ -14,12 +14,12 @@ public sealed class DeviceViewModel : NewProjectTreeItemViewModel, IComponentCon
         Urn connectionSettingsPluginUrn, Guid connectionSettingsUId)
         : base(uid, instanceName, pluginUrn, modificationName)
     {
-        ConnectionSettingsEditorPluginName = connectionSettingsPluginUrn;
+        ConnectionSettingsPluginUrn = connectionSettingsPluginUrn;
         ConnectionSettingsUId = connectionSettingsUId;
     }
 
     public Guid ConnectionSettingsUId { get; }
-    public Urn ConnectionSettingsEditorPluginName { get; }
+    public Urn ConnectionSettingsPluginUrn { get; }
     public ObservableCollection<ViewModelBase> Items { get; } = [];
 
     public ConnectionStatus ConnectionStatus { get => _connectionStatus; set => SetProperty(ref _connectionStatus, value); }
