@@ -225,7 +225,7 @@ internal class LanguageServerProxy : BaseAgent<ILanguageServerMessage>, ISyncAge
             .IfNone(() => throw new InvalidOperationException())
             .Tap(_ => _documentVersions[c.Uri] += 1);
 
-        var withConsumedSemanticInfo = withUpdatedVersion
+        return withUpdatedVersion
             .Tap(process => process.SendMessage(new NotificationMessage(
                 "textDocument/didChange",
                 new DidChangeTextDocumentParams(
@@ -239,9 +239,8 @@ internal class LanguageServerProxy : BaseAgent<ILanguageServerMessage>, ISyncAge
                     "textDocument/semanticTokens/full",
                     new SemanticTokensParams(
                         new TextDocumentIdentifier(c.Uri))),
-                HandleSemanticTokensResponse(c.SenderV2 ?? throw new InvalidOperationException())));
-
-        return withConsumedSemanticInfo.Ignore();
+                HandleSemanticTokensResponse(c.SenderV2 ?? throw new InvalidOperationException())))
+            .Ignore();
     }
 
     private Task Handle(StopV2 c)

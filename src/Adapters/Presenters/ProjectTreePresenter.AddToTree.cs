@@ -35,7 +35,7 @@ public sealed partial class ProjectTreePresenter : Tool, IAgent, INameValidator
     {
         // The library manager and the device are built together in one query over Some, so the
         // steps below always work on both.
-        var createdDevice = from libraryManager in Some(new LibraryManagerViewModel(
+        _ = (from libraryManager in Some(new LibraryManagerViewModel(
                     int.MaxValue,
                     Resources.ProjectTreeItem_LibraryManager,
                     new(LibraryManagerExtension.LibraryManagerNid, "library_manager.extension")))
@@ -46,9 +46,8 @@ public sealed partial class ProjectTreePresenter : Tool, IAgent, INameValidator
                     c.PluginUrn,
                     c.ConnectionSettingsPluginUrn,
                     c.ConnectionSettingsUId)
-                select (libraryManager, deviceViewModel);
-
-        createdDevice = createdDevice.Tap(tuple =>
+                select (libraryManager, deviceViewModel))
+            .Tap(tuple =>
             {
                 // The library manager gets a single Edit entry that passes the node itself to
                 // EditLibraryManagerCommand and uses Enter as its shortcut.
@@ -84,10 +83,9 @@ public sealed partial class ProjectTreePresenter : Tool, IAgent, INameValidator
     {
         // The predicate accepts every node, so only the first DeviceViewModel the search reaches
         // is updated.
-        var device = FindViewModelFromRoot<DeviceViewModel>(_ => true);
-
         // Having no device at all counts as an invalid state and throws InvalidOperationException.
-        device.Match(device => device.ConnectionStatus = c.ConnectionStatus,
+        FindViewModelFromRoot<DeviceViewModel>(_ => true)
+            .Match(device => device.ConnectionStatus = c.ConnectionStatus,
             () => throw new InvalidOperationException());
     }
 
@@ -96,9 +94,8 @@ public sealed partial class ProjectTreePresenter : Tool, IAgent, INameValidator
         // An AddingViewModel with the same ProjectComponentUId is a placeholder node for this
         // component. When one exists, it is replaced by the real component node rather than a
         // second node being added.
-        var adding = FindViewModelFromRoot<AddingViewModel>(viewModel => viewModel.ProjectComponentUId == c.ComponentUId);
-
-        adding.Match(adding =>
+        FindViewModelFromRoot<AddingViewModel>(viewModel => viewModel.ProjectComponentUId == c.ComponentUId)
+            .Match(adding =>
             {
                 // The placeholder's container is searched from the root view model, and a
                 // placeholder without a container throws. ReplaceComponent receives both the
@@ -150,7 +147,7 @@ public sealed partial class ProjectTreePresenter : Tool, IAgent, INameValidator
         // arrives as CommandParameter and is passed, with the task manager's ComponentUId, to
         // OnAddToContainer. Its CanExecute turns these entries off while
         // ViewModel.IsOnlineModeEnabled is true.
-        var deviceAndTaskManagerAndMenuItems = device.Bind(deviceView =>
+        device.Bind(deviceView =>
             from taskManager in 
                 Some(new TaskManagerViewModel(
                     c.ComponentUId,
@@ -179,9 +176,8 @@ public sealed partial class ProjectTreePresenter : Tool, IAgent, INameValidator
                     InputGesture = new(Key.Enter),
                 })
                 .ToImmutableArray()
-            select (deviceView, taskManager, menuItems));
-
-        deviceAndTaskManagerAndMenuItems = deviceAndTaskManagerAndMenuItems.Tap(tuple =>
+            select (deviceView, taskManager, menuItems))
+        .Tap(tuple =>
         {
             // Menu items are attached before the node joins the device, so the node already has
             // its menu when it appears in the tree.

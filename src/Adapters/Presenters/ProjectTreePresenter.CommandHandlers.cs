@@ -180,14 +180,13 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
 
             // Having no DeviceViewModel in the tree raises InvalidOperationException. The lookup
             // goes through SingleOrDefault, so it expects at most one device.
-            var orchestrator = service.Bind(service =>
-                FindViewModelFromRoot<DeviceViewModel>(_ => true)
-                    .ThrowIfNone<InvalidOperationException>()
-                    .Map(device => configureFor(device.ProjectComponentUId, service)));
-
             // Start runs only when the orchestrator option holds a value, and Ignore turns the
             // result into the Task the caller awaits.
-            return orchestrator.Tap(orchestrator => orchestrator.Start()).Ignore();
+            return service.Bind(service =>
+                FindViewModelFromRoot<DeviceViewModel>(_ => true)
+                    .ThrowIfNone<InvalidOperationException>()
+                    .Map(device => configureFor(device.ProjectComponentUId, service)))
+                .Tap(orchestrator => orchestrator.Start()).Ignore();
         }
 
         /// <summary>
@@ -198,9 +197,7 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
         {
             var service = Some(_removeComponentOrchestratorFactory.Create(new(removing.ToConfirmationKey(), removing.ToDialogMessage(), header, removing.ProjectComponentUId), this));
 
-            var orchestrator = service.Map(configureFor);
-
-            return orchestrator.Tap(orchestrator => orchestrator.Start()).Ignore();
+            return service.Map(configureFor).Tap(orchestrator => orchestrator.Start()).Ignore();
         }
 
         private Task RemoveProgramLink(ProgramLinkViewModel programLink, CompletionHeader header, Func<Guid, IRemoveComponentService, IOrchestrator> configureFor)
@@ -210,12 +207,11 @@ namespace BrariTix.Infrastructure.Adapters.Presenters
             // The owning task is the one whose direct Items contain a link equal to programLink.
             // No such task raises InvalidOperationException, and more than one matching task is
             // outside what SingleOrDefault expects.
-            var orchestrator = service.Bind(service =>
+            return service.Bind(service =>
                 FindViewModel(ViewModel.Items, (TaskViewModel task) => task.Items.OfType<ProgramLinkViewModel>().Any(l => Equals(l, programLink)))
                 .ThrowIfNone<InvalidOperationException>()
-                .Map(task => configureFor(task.ProjectComponentUId, service)));
-
-            return orchestrator.Tap(orchestrator => orchestrator.Start()).Ignore();
+                .Map(task => configureFor(task.ProjectComponentUId, service)))
+                .Tap(orchestrator => orchestrator.Start()).Ignore();
         }
 
         /// <summary>

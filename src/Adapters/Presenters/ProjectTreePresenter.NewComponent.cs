@@ -164,8 +164,7 @@ public sealed partial class ProjectTreePresenter
             .Map(
                 allConfiguratorDevices =>
                 {
-                    var observableConfiguratorDevices = new System.Collections.ObjectModel.ObservableCollection<ConfiguratorDeviceViewModel>(allConfiguratorDevices);
-                    return new ConfiguratorDeviceSelectionPresenter(observableConfiguratorDevices);
+                    return new ConfiguratorDeviceSelectionPresenter(new System.Collections.ObjectModel.ObservableCollection<ConfiguratorDeviceViewModel>(allConfiguratorDevices));
                 })
             .Bind(presenter => ConfiguratorDeviceSelectionView.Show(presenter))
             .Match(
@@ -230,11 +229,10 @@ public sealed partial class ProjectTreePresenter
     private void Handle(BrariTix.Infrastructure.Adapters.Messages.ProjectTree.MarkComponentAsUnavailable c)
     {
         // Finds the item with the component's own id, not its parent.
-        var item = this.FindViewModelFromRoot<NewProjectTreeItemViewModel>(viewModel => viewModel.ProjectComponentUId == c.ComponentUId);
-        
         // A missing item throws InvalidOperationException. When the item is found, it is flagged,
         // given the message as its node text, and its display name is set to empty.
-        item.Match(
+        this.FindViewModelFromRoot<NewProjectTreeItemViewModel>(viewModel => viewModel.ProjectComponentUId == c.ComponentUId)
+            .Match(
             component =>
             {
                 component.IsUnavailable = true;

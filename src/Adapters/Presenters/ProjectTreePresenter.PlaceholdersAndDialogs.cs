@@ -101,11 +101,10 @@ public sealed partial class ProjectTreePresenter : Tool, INameValidator, IAgent
     /// </summary>
     private static void ReplaceComponent(IComponentContainer container, ViewModelBase oldItem, ViewModelBase newItem)
     {
-        Option<int> indexOption = Option<int>.Some(container.Items.IndexOf(oldItem))
+        Option<int>.Some(container.Items.IndexOf(oldItem))
             .Where(index => index >= 0)
-            .ThrowIfNone<InvalidOperationException>();
-
-        indexOption.Tap(index => container.Items[index] = newItem);
+            .ThrowIfNone<InvalidOperationException>()
+            .Tap(index => container.Items[index] = newItem);
     }
 
     /// <summary>
@@ -125,10 +124,9 @@ public sealed partial class ProjectTreePresenter : Tool, INameValidator, IAgent
             {
                 // The sort key order is computed once before the first move, so later moves only
                 // bring each item to its target slot.
-                Option<int> oldIndex = Option<int>.Some(container.Items.IndexOf(item))
-                    .Where(currentIndex => currentIndex != index);
-
-                oldIndex.Tap(currentIndex => container.Items.Move(currentIndex, index));
+                Option<int>.Some(container.Items.IndexOf(item))
+                    .Where(currentIndex => currentIndex != index)
+                    .Tap(currentIndex => container.Items.Move(currentIndex, index));
             });
     }
 
@@ -164,13 +162,9 @@ public sealed partial class ProjectTreePresenter : Tool, INameValidator, IAgent
     /// </summary>
     private Option<IComponentContainer> ReplaceAddingViewModel(NewProjectTreeItemViewModel newViewModel)
     {
-        Option<AddingViewModel> addingViewModelOption =
-            FindViewModelFromRoot<AddingViewModel>(vm =>
-                vm.ProjectComponentUId == newViewModel.ProjectComponentUId);
-
-        addingViewModelOption = addingViewModelOption.ThrowIfNone<InvalidOperationException>();
-
-        return addingViewModelOption
+        return FindViewModelFromRoot<AddingViewModel>(vm =>
+                vm.ProjectComponentUId == newViewModel.ProjectComponentUId)
+            .ThrowIfNone<InvalidOperationException>()
             .Bind(adding => FindParentComponentContainer(adding, ViewModel).ThrowIfNone<InvalidOperationException>()
                 .Tap(parent =>
                 {

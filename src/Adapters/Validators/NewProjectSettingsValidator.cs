@@ -97,7 +97,6 @@ public sealed class NewProjectSettingsValidator : AbstractValidator<NewProjectSe
         if (string.IsNullOrEmpty(path)) return true;
         // A folder that does not exist yet passes.
         if (!Directory.Exists(path)) return true;
-        var items = Directory.EnumerateFileSystemEntries(path);
-        return !items.Any();
+        return !Directory.EnumerateFileSystemEntries(path).Any();
     }
 }
