@@ -859,7 +859,7 @@ public class MainPresenter : ObservableObject, IAgent, ISyncAgent, IAgent<Projec
 	#endregion
 	#endregion // Панель инструментов
 
-	#region Endregion
+	#region Helpers
 
 	private static bool DetectLinuxPlatform()
 	{

@@ -2,7 +2,8 @@
  * Backs the settings page of the new-project wizard. One command opens a folder picker through the
  * calling control's top-level storage provider and rebuilds the path as the chosen folder plus the
  * current file name. The other command rewrites the file-name part of the path after the name is
- * edited. Both commands end by re-running validation on the view model.
+ * edited. Both commands end by re-running validation on the view model, except that the second
+ * returns first, leaving Path and the errors as they are, when the file name already has an error.
  * A third command only re-runs the validation; the page runs it when a box is edited.
  */
 using System.Windows.Input;

@@ -138,8 +138,7 @@ public sealed partial class ProjectTreePresenter : Tool, IAgent, INameValidator
 
     private void Handle(AddTaskManagerToTree c)
     {
-        // The device is matched here by ProjectComponentUId, whereas AddPouToTree matches devices
-        // by PluginUrn.
+        // The device is matched here by ProjectComponentUId.
         var device = FindViewModelFromRoot<DeviceViewModel>(device => device.ProjectComponentUId == c.DeviceUId)
             .ThrowIfNone<InvalidOperationException>();
 
